@@ -1,0 +1,11 @@
+using Microsoft.Practices.Prism.Events;
+
+namespace TaxDeed.WPF.Events
+{
+    /// <summary>
+    /// Prism event whose payload is a ReportParms.
+    /// </summary>
+    public class ImageReportWithParms : CompositePresentationEvent<ReportParms>
+    {
+    }
+}

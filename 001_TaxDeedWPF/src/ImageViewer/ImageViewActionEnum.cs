@@ -1,0 +1,57 @@
+namespace TaxDeed.WPF.ImageViewer
+{
+    public enum ImageViewActionEnum
+    {
+        /// <summary>
+        /// Members are numbered 0 upward in declaration order, so inserting one renumbers
+        /// everything after it. OCRLegal is 11 and Scan is 12.
+        /// </summary>
+        UpdateImage = 0,
+        FitWidth,
+        FitHeight,
+        RotateLeft,
+        RotateRight,
+        ScrollUp,
+        Despeckle,
+        Deskew,
+        UpdateSourceImageFromControl,
+        PrintDocument,
+        PrintView,
+        OCRLegal,
+        Scan,
+        ScanDuplex,
+        ScanUI,
+        SelectScanSource,
+        ChangeBrightness,
+        ZoomIn,
+        ZoomOut,
+        Zoom25,
+        Zoom50,
+        Zoom100,
+        Zoom200,
+        Zoom300,
+        Zoom400,
+        Zoom500,
+        ZoomRectangle,
+        Magnify,
+        SelectMark,
+        HandMode,
+        ArrowMode,
+        BlackOut,
+        WhiteOut,
+        TextAnnotation,
+        ChangeTextFont,
+        ClearAnnotations,
+        BurnIn,
+        OCRParcelID,
+        OCRClipboard,
+        SignaturePad,
+        RestoreOriginalImage,
+        RestoreAllOriginalImages,
+        EditAnnotationText,
+        LoadAnnotations,
+        ShowThumbnails,
+        HideThumbnails,
+        ScrollThumbnailIntoView,
+    };
+}

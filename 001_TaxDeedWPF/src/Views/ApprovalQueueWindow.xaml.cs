@@ -1,0 +1,72 @@
+#region
+
+using System.Windows;
+using System.Windows.Input;
+using Telerik.Windows.Controls;
+
+#endregion
+
+namespace TaxDeed.WPF.Views;
+
+public partial class ApprovalQueueWindow : Window
+{
+	/// <summary>
+	/// Holds the most recently constructed window, so GetInstance returns the last one opened.
+	/// </summary>
+	private static ApprovalQueueWindow _this;
+
+	public ApprovalQueueWindow()
+	{
+		_this = this;
+		InitializeComponent();
+		// Opens over the main window with the same position, size and maximized state.
+		Top = MainWindow.GetInstance().Top;
+		Left = MainWindow.GetInstance().Left;
+		Height = MainWindow.GetInstance().Height;
+		Width = MainWindow.GetInstance().Width;
+		if (MainWindow.GetInstance().WindowState == WindowState.Maximized)
+		{
+			WindowState = WindowState.Maximized;
+		}
+	}
+
+	public static ApprovalQueueWindow GetInstance()
+	{
+		return _this;
+	}
+
+	/// <summary>
+	/// A right-click on the results grid resets its sorting and filtering.
+	/// </summary>
+	private void MouseRightButtonUpSearchResultsGrid(object sender, MouseButtonEventArgs e)
+	{
+		ClearGridFilters(SearchResultsGrid);
+	}
+
+	public void ClearGridFilters(RadGridView grid)
+	{
+		try
+		{
+			// Clearing the descriptors alone can leave sort arrows on headers, so each column's
+			// state is also reset.
+			grid.SortDescriptors.Clear();
+			foreach (var gridViewDataColumn in grid.Columns)
+			{
+				gridViewDataColumn.SortingState = SortingState.None;
+			}
+
+			// Suspending notifications lets all column filters clear with a single refresh instead
+			// of one per column.
+			grid.FilterDescriptors.SuspendNotifications();
+			foreach (var gridViewDataColumn2 in grid.Columns)
+			{
+				gridViewDataColumn2.ClearFilters();
+			}
+
+			grid.FilterDescriptors.ResumeNotifications();
+		}
+		catch
+		{
+		}
+	}
+}

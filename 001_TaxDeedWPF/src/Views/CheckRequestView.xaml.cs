@@ -1,0 +1,77 @@
+#region
+
+using Microsoft.Practices.Prism.Events;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using TaxDeed.WPF.ClientServices.Container;
+using TaxDeed.WPF.Utility;
+using TaxDeed.WPF.ViewModels;
+using Telerik.Windows.Controls;
+
+#endregion
+
+namespace TaxDeed.WPF.Views;
+
+public partial class CheckRequestView : UserControl, IUnSubscribe
+{
+	public CheckRequestView()
+	{
+		InitializeComponent();
+	}
+
+	/// <summary>
+	/// Lets the view model drop its event subscriptions when the view is removed.
+	/// </summary>
+	public void RemoveEvents()
+	{
+		if (DataContext is ViewModelBase vm)
+		{
+			vm.UnSubscribeToEvents();
+		}
+	}
+
+	/// <summary>
+	/// Looked up through the service container on every access.
+	/// </summary>
+	protected IEventAggregator EventAggregator => GetService<IEventAggregator>();
+
+	protected T GetEvent<T>() where T : EventBase, new()
+	{
+		return EventAggregator.GetEvent<T>();
+	}
+
+	protected T GetService<T>() where T : class
+	{
+		return ServiceContainer.Instance.GetService<T>();
+	}
+
+	private void MouseRightButtonUpSearchResultsGrid(object sender, MouseButtonEventArgs e)
+	{
+		ClearGridFilters(SearchResultsGrid);
+	}
+
+	public void ClearGridFilters(RadGridView grid)
+	{
+		try
+		{
+			grid.SortDescriptors.Clear();
+			foreach (var gridViewDataColumn in grid.Columns)
+			{
+				gridViewDataColumn.SortingState = SortingState.None;
+			}
+
+			// Suspending notifications keeps the grid from refreshing once per cleared column.
+			grid.FilterDescriptors.SuspendNotifications();
+			foreach (var gridViewDataColumn2 in grid.Columns)
+			{
+				gridViewDataColumn2.ClearFilters();
+			}
+
+			grid.FilterDescriptors.ResumeNotifications();
+		}
+		catch
+		{
+		}
+	}
+}

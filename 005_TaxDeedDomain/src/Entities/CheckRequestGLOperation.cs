@@ -1,0 +1,17 @@
+namespace TaxDeed.Domain.Entities
+{
+    /// <summary>
+    /// Check Utilities transaction types.
+    /// </summary>
+    public enum CheckRequestGLOperation
+    {
+        /// <summary>
+        /// None = 0 is the default for an unset field. The stored numbers must stay stable.
+        /// </summary>
+        None = 0,
+        Disburse = 1,
+        Revise = 2,
+        Void = 3,
+        UnVoid = 4
+    }
+}

@@ -1,0 +1,11 @@
+namespace TaxDeed.Domain.Entities.Custom.Redaction
+{
+    /// <summary>
+    /// Outcome of a final redaction decision.
+    /// </summary>
+    public enum FinaleStatus
+    {
+        Accept,
+        Reject
+    }
+}

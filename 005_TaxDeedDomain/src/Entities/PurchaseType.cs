@@ -1,0 +1,13 @@
+namespace TaxDeed.Domain.Entities
+{
+    public enum PurchaseType
+    {
+        /// <summary>
+        /// NotPurchased = 0 is the default for an unset value.
+        /// </summary>
+        NotPurchased = 0,
+        AuctionWin = 1,
+        StruckToApplicant = 2,
+        LOLA = 3
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace TaxDeed.Domain.Entities
+{
+    /// <summary>
+    /// Summary description for ReceiptGLOperation.
+    /// </summary>
+    public enum ReceiptGLOperation
+    {
+        /// <summary>
+        /// Same numbers as CheckRequestGLOperation. Keep the two enums in step if either one
+        /// changes.
+        /// </summary>
+        None = 0,
+        Disburse = 1,
+        Revise = 2,
+        Void = 3,
+        UnVoid = 4
+    }
+}

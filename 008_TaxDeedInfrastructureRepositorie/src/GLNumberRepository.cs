@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity.Core.Objects;
+using System.Linq;
+using TaxDeed.Domain;
+using TaxDeed.Domain.Entities;
+using TaxDeed.Domain.Repositories;
+using TaxDeed.Domain.UnitofWork;
+using TaxDeed.Infrastructure.CrossCutting.Utilities;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
+using TaxDeed.Infrastructure.DBContext;
+
+namespace TaxDeed.Infrastructure.Repositories
+{
+    public class GLNumberRepository : IGLNumberRepository
+    {
+        private IDBContext _dbContext;
+        private long _loggedinUserId;
+
+        //Constructor
+        public GLNumberRepository(IDBContext dbContext)
+        {
+            this._dbContext = dbContext;
+        }
+
+        public IUnitofWork UnitofWork
+        {
+            get { return _dbContext; }
+        }
+
+        public void Init(long loggedinUserId)
+        {
+            this._loggedinUserId = loggedinUserId;
+        }
+
+        public DateTime GetCurrentDateTime()
+        {
+            return _dbContext.GetCurrentDateTime();
+        }
+
+        public List<GLNumber> GetAll()
+        {
+            List<GLNumber> list =  _dbContext.GLNumbers.ToList();
+            foreach (var l in list)
+            {
+                l.Dirty = false;
+            }
+            return list;
+        }
+
+        public void Modify(GLNumber entity)
+        {
+            //who changed it and when
+            DateTime currentdate = _dbContext.GetCurrentDateTime();
+
+            GLNumber _dbEntity;
+
+            if (entity.DBSynch == null)
+            {
+                _dbEntity = _dbContext.GLNumbers.First(t => t.Id == entity.Id);
+            }
+            else
+            {
+                if (_dbContext.GLNumbers.Local.Any(e => e.Id == entity.Id))
+                {
+                    if (!entity.DontResetDBSynch)
+                    {
+                        _dbEntity = _dbContext.GLNumbers.First(t => t.Id == entity.Id);
+                    }
+                    else
+                    {
+                        _dbEntity = entity.DBSynch;
+                    }
+                }
+                else
+                {
+                    _dbEntity = entity.DBSynch;
+                    _dbContext.GLNumbers.Attach(_dbEntity);
+                }
+            }
+
+            if (entity.Dirty)
+            {
+                entity.ModifyByUserId = _loggedinUserId;
+                entity.ModifyDate = _dbContext.GetCurrentDateTime();
+
+                if (entity.CreateDate == DateTime.MinValue)
+                {
+                    entity.CreateDate = entity.ModifyDate.Value;
+                }
+                if (entity.CreateByUserId == 0)
+                {
+                    entity.CreateByUserId = entity.ModifyByUserId.Value;
+                }
+
+                entity.Dirty = false;
+                if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
+                {
+                    //record changes in log
+                    Audit audit = new Audit();
+                    audit.TableId = entity.Id;
+                    audit.TableName = ObjectContext.GetObjectType(entity.GetType()).Name;
+                    audit.Action = "Modified";
+                    audit.CreateByUserId = _loggedinUserId;
+                    audit.CreateDate = currentdate;
+                    audit.ModifyByUserId = _loggedinUserId;
+                    audit.ModifyDate = currentdate;
+
+                    audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
+                    audit.OldValue = FastSerialize.SerializeObject(_dbEntity, ObjectContext.GetObjectType(_dbEntity.GetType()).Name, TypeAccessor.Create(_dbEntity.GetType()));
+
+                    _dbContext.Audits.Add(audit);
+                }
+                _dbContext.Entry(_dbEntity).CurrentValues.SetValues(entity);
+            }
+
+        }
+
+        public void Delete(GLNumber entity)
+        {
+            var _entity = _dbContext.GLNumbers.First(t => t.Id == entity.Id);
+            _dbContext.GLNumbers.Remove(_entity);
+
+            if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
+            {
+                //record changes in log
+                Audit audit = new Audit();
+                audit.TableId = entity.Id;
+                audit.TableName = ObjectContext.GetObjectType(entity.GetType()).Name;
+                audit.Action = "Deleted";
+                var currentdate = _dbContext.GetCurrentDateTime();
+                audit.CreateByUserId = _loggedinUserId;
+                audit.CreateDate = currentdate;
+                audit.ModifyByUserId = _loggedinUserId;
+                audit.ModifyDate = currentdate;
+                audit.OldValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
+                _dbContext.Audits.Add(audit);
+            }
+        }
+
+        public void Add(GLNumber entity)
+        {
+
+            //who changed it and when
+            DateTime currentdate = _dbContext.GetCurrentDateTime();
+            entity.CreateByUserId = _loggedinUserId;
+            entity.CreateDate = currentdate;
+            entity.ModifyByUserId = _loggedinUserId;
+            entity.ModifyDate = entity.CreateDate;
+
+            entity.Dirty = false;
+
+            _dbContext.GLNumbers.Add(entity);
+
+            if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
+            {
+                Audit audit = new Audit();
+                audit.NeedToSave = entity;
+                audit.TableId = entity.Id;
+                audit.TableName = ObjectContext.GetObjectType(entity.GetType()).Name;
+                audit.Action = "Added";
+                audit.CreateByUserId = _loggedinUserId;
+                audit.CreateDate = currentdate;
+                audit.ModifyByUserId = _loggedinUserId;
+                audit.ModifyDate = currentdate;
+                audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
+                _dbContext.NeedToSaveAudits.Add(audit);
+            }
+        }
+
+        public GLNumber ById(long Id)
+        {
+            GLNumber entity =  _dbContext.GLNumbers.FirstOrDefault(t => t.Id == Id);
+            if (entity != null)
+            {
+                entity.Dirty = false;
+            }
+            else {
+                return null;
+            }
+            entity.UpdateDBCopy();
+
+            return entity;
+        }
+
+        /// <summary>
+        /// This method sets transaction isolatin level to readuncommitted
+        /// It doesn't use optimistic locking like ById
+        /// Very performant
+        /// </summary>
+        /// <param name="id"></param>
+        /// <returns></returns>
+        public GLNumber ByIdWithNoLock(long id)
+        {
+            var transaction = _dbContext.BeginTransaction(System.Transactions.IsolationLevel.ReadUncommitted);
+            try
+            {
+                return ById(id);
+            }
+            catch (Exception)
+            {
+                _dbContext.RollBackTransaction(transaction);
+                throw;
+            }
+            finally
+            {
+                _dbContext.CommitTransaction(transaction);
+            }
+        }
+
+    }
+}

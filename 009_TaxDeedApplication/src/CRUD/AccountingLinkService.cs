@@ -1,0 +1,126 @@
+using System.Collections.Generic;
+
+
+using TaxDeed.Domain.Entities;
+using TaxDeed.Domain.Services;
+using TaxDeed.Domain.Repositories;
+using TaxDeed.Domain.DomainExceptions;
+using TaxDeed.Domain.DTOs;
+using TaxDeed.Domain.ValueTypes;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
+
+
+namespace TaxDeed.Application.CRUD
+{
+	/// <summary>
+	/// CRUD for accounting links. Every write saves immediately.
+	/// </summary>
+	public class AccountingLinkService: IAccountingLinkService
+	{
+		private IAccountingLinkRepository _repository;
+		private long _loggedinUserId;
+
+		public AccountingLinkService(IAccountingLinkRepository repository)
+		{
+			this._repository = repository;
+		}
+
+		public void Init(long loggedinUserId)
+		{
+			_loggedinUserId = loggedinUserId;
+			_repository.Init(loggedinUserId);
+		}
+
+		#region Query Methods
+
+		public List<AccountingLink> GetAll()
+		{
+			return _repository.GetAll();
+		}
+
+		public List<AccountingLink> GetAllAndUpdateDBCopy()
+		{
+			var results = _repository.GetAll();
+
+			results.ForEach(t => t.UpdateDBCopy());
+
+			return results;
+		}
+
+		/// <summary>
+		/// Inserts when the id is 0, otherwise updates. The DBSynch snapshot is refreshed only
+		/// after a successful save, and a failed save restores the previous snapshot before
+		/// rethrowing.
+		/// </summary>
+		public AccountingLink ModifyAndUpdateDBCopy(AccountingLink entity)
+		{
+			var origValue = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
+
+			if (entity.Id == 0)
+			{
+				_repository.Add(entity);
+			}
+			else
+			{
+				_repository.Modify(entity);
+			}
+
+			try
+			{
+				_repository.UnitofWork.Save();
+
+				entity.UpdateDBCopy();
+			}
+			catch
+			{
+				//revert
+				entity.DBSynch = origValue;
+				throw;
+			}
+
+			return entity;
+		}
+
+		
+		/// <summary>
+		/// Id 0 means a new entity, which is added; any other id is updated.
+		/// </summary>
+		public void Modify(AccountingLink entity)
+		{
+			if (entity.Id == 0)
+			{
+				_repository.Add(entity);
+			}
+			else
+			{
+				_repository.Modify(entity);
+			}
+
+			_repository.UnitofWork.Save();
+		}
+
+		public void Delete(AccountingLink entity)
+		{
+			_repository.Delete(entity);
+			_repository.UnitofWork.Save();
+		}
+
+		public void Add(AccountingLink entity)
+		{
+			_repository.Add(entity);
+
+			_repository.UnitofWork.Save();
+		}
+		
+		
+		public AccountingLink ById(long Id)
+		{
+			var entity = _repository.ById(Id);
+
+			return entity;
+		}
+
+	
+		#endregion
+	}
+}

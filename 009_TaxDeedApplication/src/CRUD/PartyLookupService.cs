@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+
+using TaxDeed.Domain.Entities;
+using TaxDeed.Domain.Repositories;
+
+namespace TaxDeed.Application.CRUD
+{
+	/// <summary>
+	/// Thin service over the repository; call Init before other members so the repository knows the
+	/// logged-in user.
+	/// </summary>
+	public  class PartyLookupService : IPartyLookupService
+	{
+		private IPartyLookupRepository _repository;
+		private Int64 _loggedinUserId;
+		public PartyLookupService(IPartyLookupRepository repository)
+		{
+			_repository = repository;
+		}
+		public void Init(Int64 loggedinUserId)
+		{
+			_loggedinUserId = loggedinUserId;
+			_repository.Init(loggedinUserId);
+		}
+
+		public List<PartyLookup> GetAll()
+		{
+			return _repository.GetAll();
+		}
+
+		public List<PartyLookup> GetAllAndUpdateDBCopy() 
+		{
+
+			List<PartyLookup> list = _repository.GetAll();
+			list.ForEach(t => t.UpdateDBCopy());
+			return list;
+		}
+		public PartyLookup ModifyAndUpdateDBCopy(PartyLookup entity) 
+		{
+			// Snapshot taken before any change so a failed save can restore the last saved copy;
+			// null when the entity was never synced.
+			PartyLookup currentData = entity.DBSynch?.Copy();
+			// Id 0 marks a record not yet stored, so it is added instead of modified.
+			if(entity.Id == 0) 
+			{
+				_repository.Add(entity);
+			}
+			else 
+			{
+				_repository.Modify(entity);
+			}
+			try
+			{
+				_repository.UnitofWork.Save();
+				// Snapshot refreshed only after Save succeeds, so it always matches the database.
+				entity.UpdateDBCopy();
+			}
+			catch
+			{
+				// Restores the pre-save snapshot before rethrowing, so the caller still sees the
+				// last saved state.
+				entity.DBSynch = currentData;
+				throw;
+			}
+			return entity;
+		}
+		public void Modify(PartyLookup entity)
+		{
+			if(entity.Id == 0) 
+			{
+				_repository.Add(entity);
+			}
+			else 
+			{
+				_repository.Modify(entity);
+			}
+			_repository.UnitofWork.Save();
+		}
+
+		public void Delete(PartyLookup entity)
+		{
+			_repository.Delete(entity);
+			_repository.UnitofWork.Save();
+		}
+
+		public void Add(PartyLookup entity) 
+		{
+			_repository.Add(entity);
+			_repository.UnitofWork.Save();
+		}
+		public PartyLookup ById(Int64 Id)
+		{
+			return _repository.ById(Id);
+		}
+	}
+}

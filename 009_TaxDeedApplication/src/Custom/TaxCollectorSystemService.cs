@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+
+
+using TaxDeed.Domain.Entities;
+using TaxDeed.Domain.Services;
+using TaxDeed.Domain.Repositories;
+using TaxDeed.Domain.DomainExceptions;
+using TaxDeed.Domain.DTOs;
+using TaxDeed.Domain.ValueTypes;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
+
+namespace TaxDeed.Application.Custom
+{
+    /// <summary>
+    /// Looks up tax collector records by certificate number and tax collector number.
+    /// </summary>
+    public class TaxCollectorSystemService : ITaxCollectorSystemService
+    {
+        private ITaxCollectorSystemRepository _taxCollectorSystemRepository;
+        private ISettingRepository _settingRepository;
+		private long _loggedinUserId;
+
+        public TaxCollectorSystemService(ITaxCollectorSystemRepository searchRepository, ISettingRepository settingRepository)
+        {
+            this._taxCollectorSystemRepository = searchRepository;
+            this._settingRepository = settingRepository;
+        }
+
+		public void Init(long loggedinUserId)
+        {
+			_loggedinUserId = loggedinUserId;
+			_taxCollectorSystemRepository.Init(loggedinUserId);
+			_settingRepository.Init(loggedinUserId);
+        }
+		#region Query Methods
+
+        public List<TaxCollector> GetTaxCollector(string certNumber, string taxCollectorNumber)
+        {
+            return _taxCollectorSystemRepository.GetTaxCollector(certNumber, taxCollectorNumber);
+        }
+
+
+		#endregion
+    }
+}

@@ -1,0 +1,11 @@
+namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging
+{
+    /// <summary>
+    /// The stored numbers must not change, since 0 marks a working page and 1 a kept original.
+    /// </summary>
+    public enum ImageType
+    {
+        normal = 0,
+        original = 1
+    }
+}

@@ -24,7 +24,7 @@ using TaxDeed.ServiceAgent;
 
 namespace TaxDeed.WPF
 {
-	public partial class App : Application
+	public partial class App : System.Windows.Application
 	{
 		public delegate IImGearFormat InsertDelegate();
 		public delegate void InitializeDelegate();

@@ -9,7 +9,6 @@ using TaxDeed.WPF.Views;
 using TaxDeed.Domain.Entities;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.ViewModels;
-using TaxDeed.WPF.ClientServices.Proxies;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.WPF.ClientServices.Container;
 using TaxDeed.Application.ServiceModel;
@@ -1562,11 +1561,11 @@ namespace TaxDeed.WPF
         {
             get
             {
-                if (Application.Current.MainWindow == null)
+                if (System.Windows.Application.Current.MainWindow == null)
                 {
                     return true;
                 }
-                return DesignerProperties.GetIsInDesignMode(Application.Current.MainWindow);
+                return DesignerProperties.GetIsInDesignMode(System.Windows.Application.Current.MainWindow);
             }
         }
 

@@ -16,9 +16,10 @@ using Dalvaza.ServiceAgents;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dalvaza.Infrastructure.CrossCutting.Utility.TimeDelay;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.TimeDelay;
 using System.Windows.Forms;
-using Dalvaza.Infrastructure.CrossCutting.Utility.ImageManipulation;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using System.IO;
 using Dalvaza.Domain.MainModule.Entities.Business.Aggregates.Payment;
 

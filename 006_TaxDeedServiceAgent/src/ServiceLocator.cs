@@ -1,14 +1,9 @@
 using System.Data.SqlClient;
-using Microsoft.Practices.Unity;
+using Unity;
 using TaxDeed.Application.CRUD;
 using TaxDeed.Application.Custom;
-using TaxDeed.Connection.Base;
-using TaxDeed.Connection.SQLServer;
-using TaxDeed.Domain.Base;
 using TaxDeed.Domain.Entities;
-using TaxDeed.ErrorLog;
 using TaxDeed.ServiceAgent.IOC;
-using TaxDeed.Utility;
 
 namespace TaxDeed.ServiceAgent
 {

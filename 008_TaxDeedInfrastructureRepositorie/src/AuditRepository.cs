@@ -1,9 +1,7 @@
 using System.Transactions;
 using TaxDeed.Infrastructure.DBContext;
 using TaxDeed.Domain.Repositories;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Interfaces;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Entities.Relations;
 using System.Linq;
 using System.Collections.Generic;
 using TaxDeed.Domain.UnitofWork;
@@ -12,7 +10,6 @@ using System.Data.Entity;
 using System.Data.Entity.Core.Objects;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
 using System;
-using TaxDeed.Infrastructure.CrossCutting.Types;
 
 namespace TaxDeed.Infrastructure.Repositories
 {

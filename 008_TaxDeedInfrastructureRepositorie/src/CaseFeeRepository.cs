@@ -8,8 +8,6 @@ using System.Data.Entity.Core.Objects;
 using TaxDeed.Infrastructure.DBContext;
 using System.Linq;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
-using TaxDeed.Domain.Financial;
-using TaxDeed.Domain.Data;
 using System.Data.SqlClient;
 
 namespace TaxDeed.Infrastructure.Repositories

@@ -436,19 +436,19 @@ namespace TaxDeed.Infrastructure.Repositories
                 CheckRequestQueue.CreateDate = CheckRequestQueue.ModifyDate.Value;
                 CheckRequestQueue.CreateByUserId = CheckRequestQueue.ModifyByUserId.Value;
                 CheckRequestQueue.Dirty = false;
-                var TableName = ObjectContext.GetObjectType(CheckRequestQueue.GetType()).Name;
-                if (_dbContext.NeedToAuditTable(TableName))
+                var TableNameQueue = ObjectContext.GetObjectType(CheckRequestQueue.GetType()).Name;
+                if (_dbContext.NeedToAuditTable(TableNameQueue))
                 {
                     var auditRecord = new Audit();
                     auditRecord.NeedToSave = CheckRequestQueue;
                     auditRecord.TableId = CheckRequestQueue.Id;
-                    auditRecord.TableName = TableName;
+                    auditRecord.TableName = TableNameQueue;
                     auditRecord.Action = "Added";
                     auditRecord.CreateByUserId = this._loggedinUserId;
                     auditRecord.CreateDate = now;
                     auditRecord.ModifyByUserId = this._loggedinUserId;
                     auditRecord.ModifyDate = now;
-                    auditRecord.NewValue = FastSerialize.SerializeObject(CheckRequestQueue, TableName, TypeAccessor.Create(CheckRequestQueue.GetType()));
+                    auditRecord.NewValue = FastSerialize.SerializeObject(CheckRequestQueue, TableNameQueue, TypeAccessor.Create(CheckRequestQueue.GetType()));
                     this._dbContext.NeedToSaveAudits.Add(auditRecord);
                 }
 

@@ -3,7 +3,6 @@ using System.Linq;
 
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
-using TaxDeed.Infrastructure.UnitOfWork;
 
 using TaxDeed.Domain.Entities;
 

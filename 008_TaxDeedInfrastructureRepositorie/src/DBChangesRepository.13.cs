@@ -7,10 +7,7 @@ namespace TaxDeed.Infrastructure.Repositories
     using System.Linq;
     using TaxDeed.Domain.Entities;
     using TaxDeed.Domain.Repositories;
-    using TaxDeed.Domain.SearchCriteria;
-    using TaxDeed.Domain.ValueTypes;
     using TaxDeed.Infrastructure.CrossCutting.Utilities;
-    using TaxDeed.Infrastructure.CrossCutting.Utilities.EmailManagement;
 
     #endregion namespace
 

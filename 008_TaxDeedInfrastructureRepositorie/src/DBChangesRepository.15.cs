@@ -2,7 +2,6 @@ using System.Data.Entity;
 using System.Linq;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Repositories;
-using TaxDeed.Infrastructure.Data.Context;
 
 namespace TaxDeed.Infrastructure.Repositories
 {

@@ -2,8 +2,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Infrastructure.DataRepository;
-using TaxDeed.Infrastructure.Tables;
 using System.Data.Entity;
 
 namespace TaxDeed.Infrastructure.Repositories

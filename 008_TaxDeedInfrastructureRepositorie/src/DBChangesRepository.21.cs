@@ -3,9 +3,6 @@ using System.Data.SqlTypes;
 using System.Linq;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Repositories;
-using TaxDeed.Domain.Services;
-using TaxDeed.Infrastructure.Repositories.Base;
-using TaxDeed.Infrastructure.DataAccess;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 
 namespace TaxDeed.Infrastructure.Repositories

@@ -1,7 +1,7 @@
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Linq;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 

@@ -5,7 +5,6 @@ namespace TaxDeed.Infrastructure.Repositories
     using TaxDeed.Domain.Repositories;
     using TaxDeed.Domain.Entities;
     using TaxDeed.Domain;
-    using CrossCutting.Logging;
     using Repositories;
     using TaxDeed.Infrastructure.CrossCutting.Utilities;
 

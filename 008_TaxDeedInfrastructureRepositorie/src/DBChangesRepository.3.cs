@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Repositories;
-using TaxDeed.Infrastructure.CrossCutting.NetFramework.Logging;
 using TaxDeed.Infrastructure.DBContext;
-using TaxDeed.Infrastructure.CrossCutting.Security;
-using TaxDeed.Infrastructure.CrossCutting.NetFramework.DependencyResolution;
 using System.Data.SqlClient;
 using System.Data.Entity.Validation;
-using TaxDeed.Infrastructure.CrossCutting.NetFramework.Util;
 namespace TaxDeed.Infrastructure.Repositories
 {
     public partial class DBChangesRepository : IDBChangesRepository

@@ -13,8 +13,6 @@ using System.Data.Entity.SqlServer;
 using System.Data.SqlClient;
 
 
-using TaxDeed.Infrastructure.Services.UWS;
-using TaxDeed.Infrastructure.Serialization.Service.UWS;
 
 
 using System.Xml.Serialization;
@@ -27,10 +25,6 @@ using System.Data;
 
 
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
-using AuthorizeNet.Api.Contracts.V1;
-using AuthorizeNet.Api.Controllers;
-using AuthorizeNet.Api.Controllers.Bases;
-using AuthorizeNet.Utility;
 using System.Security.Cryptography;
 
 namespace TaxDeed.Infrastructure.Repositories

@@ -8,7 +8,6 @@ using TaxDeed.Domain.Repositories;
 using TaxDeed.Domain.UnitofWork;  
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
 using TaxDeed.Infrastructure.DBContext;
-using TaxDeed.Infrastructure.DBContext.Infrastructure;
 
 namespace TaxDeed.Infrastructure.Repositories
 {

@@ -9,8 +9,6 @@ using System.Data.Entity;
 using System.Data.Entity.Core.Objects;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
 
-using TaxDeed.Domain.Constants.Common;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Common.Create;
 using System.Linq.Expressions;
 
 #pragma warning disable CS0168

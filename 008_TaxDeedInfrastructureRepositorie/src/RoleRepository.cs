@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Entity;
 using System.Transactions;
-using TaxDeed.Domain.Models;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.DBContext;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Extensions;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
 using TaxDeed.Domain.UnitofWork;
 

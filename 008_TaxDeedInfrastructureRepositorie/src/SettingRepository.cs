@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Infrastructure.Caching;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Domain.UnitofWork;
 using TaxDeed.Infrastructure.DBContext;

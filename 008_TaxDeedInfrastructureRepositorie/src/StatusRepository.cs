@@ -9,8 +9,6 @@ using TaxDeed.Domain.Repositories;
 using TaxDeed.Domain.UnitofWork;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
 using TaxDeed.Infrastructure.DBContext;
-using ErrorCode = TaxDeed.Domain.Entities.ErrorCode;
-using ErrorCodeValidationException = TaxDeed.Domain.Entities.ErrorCodeValidationException;
 
 namespace TaxDeed.Infrastructure.Repositories
 {

@@ -5,7 +5,6 @@ using System.Data.Entity;
 using System.Data.Entity.Core.Objects;
 using System.Linq;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Exceptions;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.DBContext;
 using System.Transactions;

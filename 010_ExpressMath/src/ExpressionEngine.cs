@@ -1218,6 +1218,7 @@ namespace ExpressMath
 
                 str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
                 string[] func = str.Split(',');
+                if (!IsNumeric(func[0])) func[0] = Calculate(func[0]).ToString();
                 // With one argument, RoundData's default of 2 places is used. For example
                 // Round(.444) gives 0.44.
                 if (func.Length == 1)

@@ -405,6 +405,22 @@ namespace ExpressMath
             return lCount;
         }
 
+        public static string SingleVariableName(this IFeeHeader fee)
+        {
+            // only works for header with one calculation
+            if (VariableCount(fee) == 1)
+            {
+                foreach (IFeeDetail x in fee.FeeDetailLines)
+                {
+                    if ( (x.FormulaFunction ?? "").Trim() == "" && (x.CalcBasedOn ?? "").Trim() == "" && x.VariableType == FeeVariableType.NumericVariable )
+                    {
+                        return (x.VariableName ?? "").Trim();
+                    }
+                }
+            }
+            return "";
+        }
+
         public static decimal SingleVariableAmount(this IFeeHeader fee)
         {
             // only works for header with one calculation

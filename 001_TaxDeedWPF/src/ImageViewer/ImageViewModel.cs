@@ -99,7 +99,7 @@ namespace TaxDeed.WPF.ImageViewer
         /// </summary>
         public static void DoEvents()
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
         }
 
         public bool IsBusy
@@ -659,7 +659,7 @@ namespace TaxDeed.WPF.ImageViewer
             DialogParameters parameters = new DialogParameters();
             parameters.Content = "Navigate to Page #";
             parameters.Closed = new EventHandler<WindowClosedEventArgs>(OnPromptChoosePageSelection);
-            parameters.Owner = Application.Current.MainWindow;// you can specify the window that opens the dialog here
+            parameters.Owner = System.Windows.Application.Current.MainWindow;// you can specify the window that opens the dialog here
             parameters.Theme = new Expression_DarkTheme();
             RadWindow.Prompt(parameters);
         }

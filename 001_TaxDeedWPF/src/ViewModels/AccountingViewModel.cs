@@ -14,9 +14,7 @@ using TaxDeed.ServiceAgent.Interfaces;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
-using TaxDeed.WPF.ViewModels.Interfaces;
 using TaxDeed.WPF.Views;
-using IApplicationController = TaxDeed.WPF.ViewModels.Interfaces.IApplicationController;
 
 namespace TaxDeed.WPF.ViewModels
 {

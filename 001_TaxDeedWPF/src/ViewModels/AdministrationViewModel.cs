@@ -539,7 +539,7 @@ namespace TaxDeed.WPF.ViewModels
             // Queuing an empty delegate at Background priority and waiting on it lets the
             // dispatcher first handle work of higher priority, such as layout and rendering. The
             // busy indicator is drawn before the navigation below ties up the UI thread.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
         }
 
         /// <summary>

@@ -15,7 +15,6 @@ using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.ViewModels;
 using TaxDeed.WPF.Views;
 using System.ComponentModel;
-using MessageboxService = TaxDeed.WPF.ClientServices.MessageboxService;
 
 namespace TaxDeed.WPF.ViewModels
 {
@@ -1515,7 +1514,7 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         public static void DoEvents()
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background,
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background,
                 new ThreadStart(delegate { }));
         }
 

@@ -479,7 +479,7 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         public static void DoEvents()
         {
-            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background,
+            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background,
                 new System.Threading.ThreadStart(delegate { }));
         }
 
@@ -1793,7 +1793,7 @@ namespace TaxDeed.WPF.ViewModels
                 {
                     TraceLogging.LogInfo("SHUTDOWN Due To Failure To Reload Case: " + ex1.ToString());
                     _messageBoxService.Show("Data is in an invalid state and TaxSmart must close", "TaxSmart Shutting Down");
-                    Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                     return;
                 }
 

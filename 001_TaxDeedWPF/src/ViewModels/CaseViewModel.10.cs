@@ -13,9 +13,7 @@ using System.Windows;
 using System.IO;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
-using TaxDeed.WPF.Reports;
 using Timer = System.Windows.Forms.Timer;
-using TaxDeed.WPF.Adhoc;
 using TaxDeed.ServiceAgent;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -940,7 +938,7 @@ namespace TaxDeed.WPF.ViewModels
 			RadWindow.Prompt(new DialogParameters()
 			                 {
 				                 Content = "Open Case by Case Number", Closed = OnPromptClosedCaseNumber
-				                 , Owner = Application.Current.MainWindow
+				                 , Owner = System.Windows.Application.Current.MainWindow
 				                 , Theme = new Expression_DarkTheme()
 			                 });
 			

@@ -278,7 +278,7 @@ namespace TaxDeed.WPF.ViewModels
             parameters.Content = "Enter Advertising Rate";
 
             parameters.Closed += OnPromptAdvertisingRate;
-            parameters.Owner = Application.Current.MainWindow;
+            parameters.Owner = System.Windows.Application.Current.MainWindow;
             parameters.Theme = new Expression_DarkTheme();
 
             RadWindow.Prompt(parameters);

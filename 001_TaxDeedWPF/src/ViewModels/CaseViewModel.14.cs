@@ -11,10 +11,6 @@ using TaxDeed.Domain.Entities.Setting;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.Events;
-using TaxDeed.WPF.EventServices;
-using TaxDeed.WPF.Main;
-using TaxDeed.WPF.Services;
-using TaxDeed.WPF.Services.OfflineSignature;
 using TaxDeed.WPF.Utility;
 
 namespace TaxDeed.WPF.ViewModels

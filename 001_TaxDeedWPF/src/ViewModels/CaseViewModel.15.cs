@@ -15,12 +15,8 @@ using TaxDeed.Domain.Entities.Validation.Cases;
 using TaxDeed.Infrastructure.CrossCutting.Exceptions;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;
-using TaxDeed.WPF.Messages;
-using TaxDeed.WPF.ReportServices;
 using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.Views;
-using TaxDeed.WPF.Views.Dialogs;
-using TaxDeed.WPF.Views.Search;
 
 namespace TaxDeed.WPF.ViewModels;
 

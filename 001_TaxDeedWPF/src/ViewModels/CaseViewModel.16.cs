@@ -19,10 +19,8 @@ namespace TaxDeed.WPF.ViewModels
 	using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
     using TaxDeed.WPF.Views;
     using TaxDeed.WPF.Events;
-	using TaxDeed.WPF.Forms;
 	using Telerik.Windows.Controls;
 	using Domain.Entities.Setting;
-	using ReportOptionsView = TaxDeed.WPF.Forms.ReportOptionsView;
 	using Microsoft.Practices.ObjectBuilder2;
 	using Microsoft.Practices.Prism.Events;
 	using Microsoft.Practices.Unity;

@@ -9,10 +9,7 @@ using System.Windows.Xps.Packaging;
 using ImageGear.Core;
 using TaxDeed.Domain.Entities;
 using TaxDeed.WPF.ClientServices.MessageboxService;
-using TaxDeed.WPF.Controls;
-using TaxDeed.WPF.ReportViewerV2.Messages;
 using TaxDeed.WPF.Utility;
-using TaxDeed.WPF.ViewModels.PrintVoucherCheck;
 using ServiceLocator = TaxDeed.ServiceAgent.ServiceLocator;
 
 namespace TaxDeed.WPF.ViewModels

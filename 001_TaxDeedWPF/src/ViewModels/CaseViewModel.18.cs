@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using TaxDeed.Domain.Entities;
-using TaxDeed.WPF.Extensions;
 using TaxDeed.WPF.Utility;
 
 namespace TaxDeed.WPF.ViewModels

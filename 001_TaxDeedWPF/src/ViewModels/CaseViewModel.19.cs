@@ -53,15 +53,11 @@ namespace TaxDeed.WPF.ViewModels
 
     using TaxDeed.ServiceAgent.ServiceInterfaces;
 
-    using TaxDeed.WPF.AppInfrastructure;
 
-    using TaxDeed.WPF.Command;
 
     using TaxDeed.WPF.Events;
 
-    using TaxDeed.WPF.Factory;
 
-    using TaxDeed.WPF.Services;
 
     using TaxDeed.WPF.Utility;
 
@@ -79,7 +75,6 @@ namespace TaxDeed.WPF.ViewModels
 
     using Microsoft.Practices.Prism.PubSubEvents;   
 
-    using Areas = TaxDeed.WPF.ViewModels.CommonMessages.Areas;
 
     public partial class CaseViewModel : ViewModelBase, INotifyPropertyChanged
     {

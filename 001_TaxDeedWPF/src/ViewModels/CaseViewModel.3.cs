@@ -20,10 +20,8 @@ using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.ImageViewer;
-using TaxDeed.WPF.Reporting;
 using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.Views;
-using static TaxDeed.WPF.Utility.BusinessObjects;
 
 namespace TaxDeed.WPF.ViewModels
 {

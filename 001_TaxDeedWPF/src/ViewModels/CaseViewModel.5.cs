@@ -11,7 +11,6 @@ using TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Domain.Interfaces;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Utility;
-using static TaxDeed.WPF.Utility.NavigationQueryStringDefinition;
 
 namespace TaxDeed.WPF.ViewModels
 {

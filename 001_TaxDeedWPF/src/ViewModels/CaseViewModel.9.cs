@@ -20,7 +20,6 @@ using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.ImageViewer;
-using TaxDeed.WPF.Reports;
 using TaxDeed.WPF.Utility;
 using Timer = System.Windows.Forms.Timer;
 using DelegateCommand = TaxDeed.WPF.Utility.DelegateCommand;
@@ -274,7 +273,7 @@ namespace TaxDeed.WPF.ViewModels
 
             parms.Content = "Add Dalvaza Image - Enter CFN or Book/Page";
             parms.Closed = OnPromptClosedAddDalvazaImage;
-            parms.Owner = Application.Current.MainWindow;
+            parms.Owner = System.Windows.Application.Current.MainWindow;
             parms.Theme = new Expression_DarkTheme();
 
             RadWindow.Prompt(parms);
@@ -440,7 +439,7 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         public static void DoEvents()
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
         }
 
         /// <summary>

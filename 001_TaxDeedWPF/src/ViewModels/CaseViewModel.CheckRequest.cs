@@ -6,8 +6,6 @@ using System.Windows.Input;
 using TaxDeed.Domain.Entities;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.ClientServices;
-using TaxDeed.WPF.Configuration;
-using TaxDeed.WPF.Controllers;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
 

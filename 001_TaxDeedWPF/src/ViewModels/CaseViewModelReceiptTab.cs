@@ -8,7 +8,6 @@ using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Helper;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Utility;
-using TaxDeed.WPF.Utility.Telerik;
 using System.ComponentModel;
 using System.Windows.Input;
 

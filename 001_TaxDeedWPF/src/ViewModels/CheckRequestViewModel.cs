@@ -1445,7 +1445,7 @@ namespace TaxDeed.WPF.ViewModels
                         {
                         TraceLogging.LogInfo("SHUTDOWN Due To Failure To Reload Case: " + e.ToString());
                         _messageBoxService.Show("Data is in an invalid state and TaxSmart must close", "TaxSmart Shutting Down");
-                        Application.Current.Shutdown();
+                        System.Windows.Application.Current.Shutdown();
                         return;
                         }
                     throw expect;
@@ -1476,7 +1476,7 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         public static void DoEvents()
             {
-            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new ThreadStart(delegate { }));
+            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new ThreadStart(delegate { }));
             }
 
         public System.Windows.Input.ICommand ReviseCheckRequestCommand
@@ -1569,7 +1569,7 @@ namespace TaxDeed.WPF.ViewModels
                     {
                     TraceLogging.LogInfo("SHUTDOWN Due To Failure To Reload Case: " + x.ToString());
                     _messageBoxService.Show("Data is in an invalid state and TaxSmart must close", "TaxSmart Shutting Down");
-                    Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                     return;
                     }
                 throw e;
@@ -1666,7 +1666,7 @@ namespace TaxDeed.WPF.ViewModels
                     {
                     TraceLogging.LogInfo("SHUTDOWN Due To Failure To Reload Case: " + x.ToString());
                     _messageBoxService.Show("Data is in an invalid state and TaxSmart must close", "TaxSmart Shutting Down");
-                    Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                     return;
                     }
                 throw e;
@@ -1746,7 +1746,7 @@ namespace TaxDeed.WPF.ViewModels
                     {
                     TraceLogging.LogInfo("SHUTDOWN Due To Failure To Reload Case: " + x.ToString());
                     _messageBoxService.Show("Data is in an invalid state and TaxSmart must close", "TaxSmart Shutting Down");
-                    Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                     return;
                     }
                 throw e;

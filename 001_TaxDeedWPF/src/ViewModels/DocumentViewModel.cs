@@ -6,7 +6,6 @@ using TaxDeed.Domain.Entities.Core;
 using TaxDeed.ServiceAgent;
 using TaxDeed.ServiceAgent.Services;
 using TaxDeed.WPF.ImageViewer;
-using TaxDeed.WPF.DataModels;
 using TaxDeed.WPF.Utility;
 using System.Windows;
 using System.Windows.Controls;

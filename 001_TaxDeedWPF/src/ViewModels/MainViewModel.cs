@@ -139,7 +139,7 @@ namespace TaxDeed.WPF.ViewModels {
         /// higher-priority work, such as rendering the busy indicator, before continuing.
         /// </summary>
         public static void DoEvents () {
-            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.ThreadStart(delegate { }));
+            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.ThreadStart(delegate { }));
         }
 
         public MainViewModel () {
@@ -388,7 +388,7 @@ namespace TaxDeed.WPF.ViewModels {
         }
 
         void DispatcherInvoke (Action action) {
-            Application.Current.Dispatcher.Invoke(new Action(() => { action(); }));
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { action(); }));
         }
 
         int _homeMenuSize;
@@ -421,7 +421,7 @@ namespace TaxDeed.WPF.ViewModels {
         /// fires with the mouse elsewhere.
         /// </summary>
         void HideIfNeeded () {
-            if (((MainWindow)Application.Current.MainWindow).menugrid.IsMouseOver)
+            if (((MainWindow)System.Windows.Application.Current.MainWindow).menugrid.IsMouseOver)
                 return;
             HideMenu();
         }

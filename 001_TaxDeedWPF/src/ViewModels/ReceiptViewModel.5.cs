@@ -407,7 +407,7 @@ namespace TaxDeed.WPF.ViewModels
                     // down rather than let further edits run on that state.
                     TraceLogging.LogInfo("SHUTDOWN Due To Failure To Reload Case: " + yy.ToString());
                     _messageBoxService.Show("Data is in an invalid state and TaxSmart must close", "TaxSmart Shutting Down");
-                    Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                     return;
                 }
 
@@ -536,7 +536,7 @@ namespace TaxDeed.WPF.ViewModels
                 {
                     TraceLogging.LogInfo("SHUTDOWN Due To Failure To Reload Case: " + yy.ToString());
                     _messageBoxService.Show("Data is in an invalid state and TaxSmart must close", "TaxSmart Shutting Down");
-                    Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                     return;
                 }
 
@@ -624,7 +624,7 @@ namespace TaxDeed.WPF.ViewModels
                 {
                     TraceLogging.LogInfo("SHUTDOWN Due To Failure To Reload Case: " + yy.ToString());
                     _messageBoxService.Show("Data is in an invalid state and TaxSmart must close", "TaxSmart Shutting Down");
-                    Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                     return;
                 }
 

@@ -2096,7 +2096,7 @@ namespace TaxDeed.WPF.ViewModels
        /// </summary>
        public static void DoEvents()
        {
-           Application.Current.Dispatcher.Invoke(
+           System.Windows.Application.Current.Dispatcher.Invoke(
                DispatcherPriority.Background,
                new Action(() => { }));
         }

@@ -547,7 +547,7 @@ namespace TaxDeed.WPF.ViewModels
             get
             {
                 if (!_defaultedSelectedStatus)
-                    if (TaxDeed.WPF.ViewModels.Singleton.Setting.DefaultSearchStatusToSale)
+                    if (TaxDeed.WPF.Singleton.Setting.DefaultSearchStatusToSale)
                         _selectedStatus = Statuses2.FirstOrDefault(t => StringExtensions.NullSafeTrimToLower(t.ProgramControl) == "sale");
                 _defaultedSelectedStatus = true;
                 return _selectedStatus;

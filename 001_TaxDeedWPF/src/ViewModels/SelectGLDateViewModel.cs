@@ -4,7 +4,6 @@ using TaxDeed.ServiceAgent;
 using System.Windows.Input;
 using System.Windows.Controls;
 using TaxDeed.WPF.Utility;
-using TaxDeed.WPF.Utility.Keyboard;
 
 namespace TaxDeed.WPF.ViewModels
 {

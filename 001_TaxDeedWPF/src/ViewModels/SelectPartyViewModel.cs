@@ -6,7 +6,6 @@ using TaxDeed.ServiceAgent;
 using System.ComponentModel;
 using System.Windows.Input;
 using TaxDeed.WPF.Utility;
-using TaxDeed.WPF.Utility.Keyboard;
 
 namespace TaxDeed.WPF.ViewModels
 {

@@ -9,7 +9,6 @@ using TaxDeed.Domain.DTOs;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.ServiceAgent;
-using TaxDeed.WPF.SharedViewModels;
 using TaxDeed.WPF.Utility;
 
 namespace TaxDeed.WPF.ViewModels

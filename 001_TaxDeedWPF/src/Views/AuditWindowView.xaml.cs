@@ -23,7 +23,7 @@ public partial class AuditWindowView : RadWindow
 	public AuditWindowView(Dictionary<string, List<long>> tables, string header)
 		: this()
 	{
-		Owner = Application.Current.MainWindow;
+		Owner = System.Windows.Application.Current.MainWindow;
 		Header = header;
 		DataContext = new ViewModelAuditWindow(tables);
 	}

@@ -103,7 +103,7 @@ namespace TaxDeed.WPF.Views
 
         public static void DoEvents()
         {
-            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background,
+            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background,
                                                   new System.Threading.ThreadStart(delegate { }));
         }
 

@@ -2,10 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using TaxDeed.WPF.ClientServices.ViewService;
 using Microsoft.Practices.Unity;
 using TaxDeed.ServiceAgent;
-using TaxDeed.WPF.ClientServices.NavigationService;
 using TaxDeed.WPF.ClientServices.ServiceLocator;
 using System.Windows.Ink;
 using TaxDeed.WPF.Properties;
@@ -14,7 +12,7 @@ using TaxDeed.Domain.Entities;
 using TaxDeed.ServiceAgent.TaxDeedService;
 using TaxDeed.WPF.ClientServices.Container;
 
-namespace TaxDeed.WPF.Views
+namespace TaxDeed.WPF
 {
 	/// <summary>
 	/// Interaction logic for MainWindow.xaml

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Interfaces;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Interfaces;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Interfaces;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Interfaces;

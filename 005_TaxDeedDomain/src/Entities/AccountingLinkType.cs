@@ -12,6 +12,8 @@ namespace TaxDeed.Domain.Entities
 		/// </summary>
 		DoNothing				=0,
 		UpdateCheckNumberAndDate=1,
-		Void					=2
+		Void					=2,
+		Change					=UpdateCheckNumberAndDate,
+		CommentOnly				=DoNothing
 	}
 }

@@ -11,8 +11,6 @@ using TaxDeed.Domain;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Exceptions;
-using TaxDeed.Domain.Services;
 using TaxDeed.Domain.DTOs;
 
 namespace TaxDeed.Domain.Entities

@@ -21,5 +21,7 @@ namespace TaxDeed.Domain.Entities
         SurplusClerkandMailFees,
         //6
         readdallcasefees,
+        // Matched by name against ActionHeader.ProgramControl.
+        Bid, LandsSale, PostponedDatePostedOnWebsite, Published, Redeemed, SatisfiedInFull, TaxDeedMailing, Struck, StruckOffFees,
     }
 }

@@ -10,7 +10,6 @@ namespace TaxDeed.Domain.Entities
     using System.Linq.Expressions;
 
     using ExpressMath;
-    using TaxDeed.Domain.QueryFilter;
 
     using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 

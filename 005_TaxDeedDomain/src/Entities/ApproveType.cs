@@ -11,5 +11,10 @@ namespace TaxDeed.Domain.Entities
         Approved = 2,
         Denied = 3,
         Voided = 4,
+        Void = Voided,
+        /// <summary>
+        /// Neither approved nor denied, not voided.
+        /// </summary>
+        Active = Pending,
     }
 }

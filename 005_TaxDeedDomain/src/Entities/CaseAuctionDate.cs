@@ -7,7 +7,6 @@ using System.IO;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 using TaxDeed.Domain.Entities.Custom.OnlineAuction;
 using System.Collections.ObjectModel;
-using TaxDeed.Domain.Entities.Extensions;
 
 namespace TaxDeed.Domain.Entities
 {

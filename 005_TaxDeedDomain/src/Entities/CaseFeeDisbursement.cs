@@ -280,6 +280,12 @@ namespace TaxDeed.Domain.Entities
         }
         private int _displayOrder;
 
+        /// <summary>
+        /// Working log the fee calculator appends to before it copies the text into the property below.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore, IgnoreDataMember]
+        public System.Text.StringBuilder CalculationDetailBuilder { get; set; } = new System.Text.StringBuilder();
+
         [DataMember]
         public string CalculationDetail
         {

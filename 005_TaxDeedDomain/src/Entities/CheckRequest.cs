@@ -1359,7 +1359,7 @@ namespace TaxDeed.Domain.Entities {
 			bool autoDeny = crt != null && crt.AutoDenyAmount(this.Amount.GetValueOrDefault());
 
 			// If both auto-approve and auto-deny match, both flags go to ProcessAuto together.
-			q.ProcessAuto(denied: autoDeny, approved: autoApp);
+			q.ProcessAuto(autoDeny: autoDeny, autoApprove: autoApp);
 		}
 		
 		public string QueueStatus

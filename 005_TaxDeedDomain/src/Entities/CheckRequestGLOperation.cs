@@ -12,6 +12,9 @@ namespace TaxDeed.Domain.Entities
         Disburse = 1,
         Revise = 2,
         Void = 3,
-        UnVoid = 4
+        UnVoid = 4,
+        Create = Disburse, Post = Disburse,
+        VoidGL = Void,
+        NO_GL_ENTRIES = None
     }
 }

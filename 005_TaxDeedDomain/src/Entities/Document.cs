@@ -804,6 +804,12 @@ namespace TaxDeed.Domain.Entities
 			}
 		}
 
+		// RedactStatus values of the redaction workflow.
+		public const int NORMALWILLNEEDREDACTION = 0;
+		public const int WAITINGTOBECHECKEDIFREDACTED = 1;
+		public const int READYTOBESENT = 2;
+		public const int READYTOBESENTREDACTIONREVIEWED = 2;
+
 		[DataMember]
 		public int? RedactStatus
 		{

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using TaxDeed.Domain.DTOs;
-using TaxDeed.Domain.Id;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Extensions;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging;

@@ -26,5 +26,9 @@ namespace TaxDeed.Domain.Entities
         Null = 11,
         // Used when Lable is used for the Transfer Form
         TransferFormLabel = 12,
+        First = FirstPage, Middle = MiddlePage, Last = LastPage, TransferForm = TransferFormLabel,
+        // Matched by name against Endorsement.Code.
+        Info = 13, StampOnly = 14, QCStamp = 15, Page1 = 16, Page2 = 17, Page3 = 18, Page4 = 19,
+        PaymentType = 20, ReceiptPayment = PaymentType,
     }
 }

@@ -7,7 +7,11 @@ namespace TaxDeed.Domain.Entities
     {
         BlackAndWhite,
         GrayScale,
-        Color
+        Color,
+        /// <summary>
+        /// The plain TIFF the stamper writes by default (0: black and white, CCITT4).
+        /// </summary>
+        Tiff = BlackAndWhite, Tif = BlackAndWhite
     }
 
     /// <summary>
@@ -89,7 +93,14 @@ namespace TaxDeed.Domain.Entities
         ApproveChecksBeforeApprovalDate,
         ChangeTaskDueDatesInBulk,
         UnReconcile,
-        WebViewSurplus
+        WebViewSurplus,
+        // Right names written by the upgrade steps and checked by the services.
+        Reader, Redactor, NewRedactor,
+        GISAdmin, SettingsCountyLogo, EditUserSignature, LookupList, DeleteReplaceImage, ViewOriginalImage, ViewHiddenImage,
+        ViewAnyImage, ViewOriginalImageFromClient, RestoreOriginalImage, NSFChecks, UnNNSFChecks, UpdateNoteTypes,
+        DeleteReplaceImageWithPrompt, InsertAppendImage, InsertAppendImageWithPrompt, CaseDocumentImageManager,
+        MoveImagesFromOneDocToAnother, MoveImagesFromOneDocToAnotherWithPrompt, ClaimStatus, CanDismissMODAppsXDaysFromApproved,
+        GlobalReportSearch, CreateDeposits
     }
 
     /// <summary>
@@ -117,7 +128,28 @@ namespace TaxDeed.Domain.Entities
         TaskType,
         NoteType,
         Claim,
-        RedeemedWithoutApplicantBill
+        RedeemedWithoutApplicantBill,
+
+        // The same searches under the names the search screens and the search repository use.
+        TaxCertificateNumber = CertificateNumber, ByCertificateNumber = CertificateNumber, Certificate = CertificateNumber, Taxcertificate = CertificateNumber,
+        ByParcelID = ParcelID, Parcel = ParcelID,
+        ByCaseNumber = CaseNumber, FileNumber = CaseNumber, Case = CaseNumber,
+        ApplicantName = Applicant, ByApplicant = Applicant,
+        OwnerName = Owner, ByOwner = Owner,
+        PostSale = LandsAvailable,
+        Auction = SaleDate, ByAuctionDate = SaleDate, DateSelection = SaleDate,
+        ByStatus = Status,
+        ByEntryDate = EntryDateRange, EntryDate = EntryDateRange, MOBPropertyAddress = EntryDateRange,
+        ByTaxCollectorNumber = TaxCollectorNumber, Taxcollector = TaxCollectorNumber,
+        SurplusFunds = Surplus, HasSurplus = Surplus,
+        PartyName = AllPartyTypes, ByAnyParty = AllPartyTypes,
+        ByPropertyAddress = PropertyAddress,
+        CountyHoldingSurplus = NonZeroLedger,
+        NoSaleDate = NoAuctionDate,
+        Tasks = TaskType, ByTaskType = TaskType,
+        NoteSearch = NoteType, ByNoteType = NoteType,
+        ClaimSearch = Claim, ByClaimStatus = Claim,
+        OwnerRedeemedAndApplicantNotBillyetX = RedeemedWithoutApplicantBill, RedeemedBeforeBilling = RedeemedWithoutApplicantBill, RedeemedNoAppBill = RedeemedWithoutApplicantBill
     }
 
     /// <summary>
@@ -127,7 +159,10 @@ namespace TaxDeed.Domain.Entities
     {
         NotCompleted,
         Completed,
-        All
+        All,
+        Incomplete = NotCompleted, ExcludeCompleted = NotCompleted,
+        OnlyCompleted = Completed,
+        AllTasks = All
     }
 
     /// <summary>
@@ -140,7 +175,10 @@ namespace TaxDeed.Domain.Entities
         Sold,
         Redeemed,
         LandsAvailable,
-        Pulled
+        Pulled,
+        // Matched by name against Status.ProgramControl, so these are members of their own.
+        LOLA,
+        Advertising
     }
 
     /// <summary>
@@ -190,5 +228,28 @@ namespace TaxDeed.Domain.Entities
         /// Misc holds batch fees and check requests not tied to a single case.
         /// </summary>
         Misc,
+        Deed = Normal,
+        Lien = Misc,
+    }
+
+    /// <summary>
+    /// Setting ReAdvertisingFeeInterestMonthChoice: where the months of re-advertising fee
+    /// interest are counted from, always up to the sale date.
+    /// </summary>
+    public enum ReAdvertisingFeeInterestMonthChoiceType
+    {
+        ApplicationToSaleDate = 0,
+        CertificationToSaleDate = 1,
+        ReceivedToSaleDate = 2,
+        FeeAddedToSaleDate = 3
+    }
+
+    /// <summary>
+    /// ILedger.LedgerType: a receipt (0) is a credit, a check request a debit (see Ledger.BalanceAdjustment).
+    /// </summary>
+    public enum LedgerType
+    {
+        Receipt = 0,
+        CheckRequest = 1
     }
 }

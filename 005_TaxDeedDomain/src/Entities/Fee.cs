@@ -437,6 +437,12 @@ namespace TaxDeed.Domain.Entities
 
         private string _calcLog;
 
+        /// <summary>
+        /// Working log the fee calculator appends to before it copies the text into the property below.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore, IgnoreDataMember]
+        public System.Text.StringBuilder CalcLogBuilder { get; set; } = new System.Text.StringBuilder();
+
         [DataMember]
         public string CalcLog
         {

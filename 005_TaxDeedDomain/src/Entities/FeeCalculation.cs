@@ -751,7 +751,7 @@ namespace TaxDeed.Domain.Entities
                 get { 
                     
                     if (RoundingRule == 0){
-                        return ExpressionEngine.RoundingTieBreakingRule.ToNearest;
+                        return ExpressionEngine.RoundingTieBreakingRule.ToEven;
                     }else{
                         return ExpressionEngine.RoundingTieBreakingRule.AwayFromZero;
                     }

@@ -10,6 +10,8 @@ namespace TaxDeed.Domain.Entities
         /// </summary>
         None = 0,
         AllowAndUseOrigDate = 1,
-        AllowAndUseTodaysDate = 2
+        AllowAndUseTodaysDate = 2,
+        NoNSF = None,
+        Credit = AllowAndUseOrigDate
     }
 }

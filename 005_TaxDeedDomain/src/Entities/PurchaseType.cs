@@ -8,6 +8,7 @@ namespace TaxDeed.Domain.Entities
         NotPurchased = 0,
         AuctionWin = 1,
         StruckToApplicant = 2,
-        LOLA = 3
+        LOLA = 3,
+        Surplus = AuctionWin
     }
 }

@@ -15,6 +15,12 @@ namespace TaxDeed.Domain.Entities
         Disburse = 1,
         Revise = 2,
         Void = 3,
-        UnVoid = 4
+        UnVoid = 4,
+        New = Disburse, Insert = Disburse,
+        NO_GL_ENTRIES = None,
+        /// <summary>
+        /// The receipt is taken off; no closeout is looked up for it.
+        /// </summary>
+        Remove = 5
     }
 }

@@ -9,7 +9,7 @@ using System.Runtime.Serialization;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 using TaxDeed.Domain.Entities.Custom.OnlineAuction;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.EMail;
-using ExpressMath.ExpressionEngine;
+using static ExpressMath.ExpressionEngine;
 
 #pragma warning disable 1591
 
@@ -1403,9 +1403,9 @@ namespace TaxDeed.Domain.Entities
             /// </summary>
             public RoundingTieBreakingRule RoundingRuleMethod { get {
                 if (RoundingRule == 0)
-                    return RoundingTieBreakingRule.RoundHalfEven;
+                    return RoundingTieBreakingRule.ToEven;
                 else
-                    return  RoundingTieBreakingRule.RoundHalfUp;
+                    return  RoundingTieBreakingRule.AwayFromZero;
                 } }
 
             /// <summary>

@@ -42,7 +42,7 @@ namespace TaxDeed.ServiceAgent.IOC
                 // The context is registered under the connection key, so repositories resolved
                 // with the same key get the context for that database; with no connections
                 // configured nothing is registered.
-                ioc.Register<IDBContext, LockingEntities>(TDC.ConnectionKey, new Microsoft.Practices.Unity.InjectionConstructor(Injector));
+                ioc.Register<IDBContext, LockingEntities>(TDC.ConnectionKey, new Unity.Injection.InjectionConstructor(Injector));
 
                 // Called after the context for this key is registered, so every type registered
                 // below can depend on IDBContext under the same key.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Entities.Custom.OnlineAuction;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FTP;
 

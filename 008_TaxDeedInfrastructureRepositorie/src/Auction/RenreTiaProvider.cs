@@ -10,7 +10,7 @@ using TaxDeed.Domain.Entities.Custom.OnlineAuction;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FTP;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using System.Collections.Concurrent;
 
 namespace TaxDeed.Infrastructure.Repositories.Auction

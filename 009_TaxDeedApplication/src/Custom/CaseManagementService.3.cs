@@ -6,16 +6,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Transactions;
 using TaxDeed.Application.CRUD;
-using TaxDeed.Application.ViewModels;
 
-using TaxDeed.Domain.Conversions;
 
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Exceptions;
-using TaxDeed.Domain.Helpers;
-using TaxDeed.Domain.Helpers.Caching;
-using TaxDeed.Domain.Helpers.CriteriaLibrary;
-using TaxDeed.Domain.Helpers.DomainClasses;
 using TaxDeed.Domain.Repositories;
 
 using TaxDeed.Infrastructure;

@@ -5,16 +5,11 @@ using System.ServiceModel;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Transactions;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Extensions;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Reflection;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Entities.Custom;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.Repositories;
-using TaxDeed.Infrastructure.Repositories.CrossCutting.Utilities;
-using TaxDeed.Application.Custom.Rendering;
-using TaxDeed.Infrastructure.Common;
 using TaxDeed.Infrastructure.Repositories.CreditCard;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.TimeDelay;
 #endregion

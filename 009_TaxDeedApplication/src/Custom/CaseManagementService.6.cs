@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Domain.Repositories;
 
 namespace TaxDeed.Application.Custom
@@ -277,7 +277,7 @@ namespace TaxDeed.Application.Custom
 
             // The note is rebuilt from the ReceiptNote setting with this case's and receipt type's
             // values substituted, so it follows the current receipt type.
-            receipt.Note = Setting.ReceiptNote.ReplaceStampVariables(caseItem, null, null, null, Setting.Prefs, null, null, null, null, null, receiptType);  
+            receipt.Note = Stamps.ReplaceStampVariables(Setting.ReceiptNote, caseItem, null, null, null, Setting.Prefs, null, null, null, null, null, receiptType);  
 
             CaseReceiptFee crf = null;
 

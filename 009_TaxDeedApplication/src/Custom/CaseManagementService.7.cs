@@ -5,10 +5,7 @@ using System.Linq;
 using System.ServiceModel;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Infrastructure.CrossCutting.NetFramework.Util;
-using TaxDeed.Domain.Entities.Setting;
-using TaxDeed.Domain.Common;
-using TaxDeed.Infrastructure.CrossCutting.Annotate.TemplateFilters;
+using static TaxDeed.Domain.Entities.Setting;
 using System.Transactions;
 
 namespace TaxDeed.Application.Custom

@@ -316,7 +316,7 @@ namespace TaxDeed.Application.Custom
             }
         }
 
-        private void WriteToCaseManagementLog(string message, bool important, bool error = false)
+        private void WriteToCaseManagementLog(string message, bool important = false, bool error = false)
         {
             if (Setting.NoLogging)
                 return;

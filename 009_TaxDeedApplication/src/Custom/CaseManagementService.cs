@@ -8,7 +8,6 @@ using TaxDeed.Domain.Entities.Custom.OnlineAuction;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
-using TaxDeed.Application.Custom.Models;
 using TaxDeed.Application.CRUD;
 
 namespace TaxDeed.Application.Custom
@@ -63,15 +62,7 @@ namespace TaxDeed.Application.Custom
         private List<Report> _reports;
 
         //properties
-        public Setting.Retriever Setting
-        {
-            // This stays null unless _retriever is assigned elsewhere. LoadCase and the sheriff
-            // methods read settings through it.
-            get
-            {
-                return _retriever;
-            }
-        }
+        // Setting is the cached retriever in CaseManagementService.6.cs.
 
         public CaseManagementService(IPartyTypeRepository partyTypeRepository,
             IDocumentTypeRepository documentTypeRepository,

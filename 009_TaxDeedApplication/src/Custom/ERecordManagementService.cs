@@ -408,7 +408,7 @@ namespace TaxDeed.Application.Custom
 
                 caseInfo.Documents.Add(newDoc);
 
-                var normalDoc = ((IDocument)newDoc);
+                var normalDoc = ((IImages)newDoc);
                 foreach (var img in result.Images.OrderBy(t => t.ImageSequence))
                 {
                     var image = normalDoc.CreateNewImage();
@@ -434,7 +434,7 @@ namespace TaxDeed.Application.Custom
             }
             else
             {
-                var normalDoc = ((IDocument)doc);
+                var normalDoc = ((IImages)doc);
                 // The count is taken before new images are added, so rule 0 knows how many leading
                 // images are the old ones.
                 int existingImgCnt = normalDoc.Images.Count();

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 
 namespace TaxDeed.Application.Custom
 {

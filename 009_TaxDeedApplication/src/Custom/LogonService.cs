@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TaxDeed.Application.CRUD;
-using TaxDeed.Application.ServiceContracts;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Repositories;
-using TaxDeed.Domain.Enumeration;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.OSVersion;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Password;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.OSVersion;
 
 namespace TaxDeed.Application.Custom
 {

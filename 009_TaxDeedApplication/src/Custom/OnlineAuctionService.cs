@@ -5,11 +5,9 @@ using System.Linq;
 using TaxDeed.Application.CRUD;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Entities.Custom.OnlineAuction;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Domain.Repositories;
-using TaxDeed.Domain.Services;
 using TaxDeed.Infrastructure.CrossCutting.Annotate;
-using TaxDeed.Infrastructure.CrossCutting.Serialization;
 using TaxDeed.Infrastructure.Repositories.Auction;
 
 namespace TaxDeed.Application.Custom
@@ -635,11 +633,11 @@ namespace TaxDeed.Application.Custom
 
             // A posted payment receipt for the same bidder number means this file was already
             // applied.
-            foreach (CaseReceipt cr in caseInfo.CaseReceipts)
+            foreach (CaseReceipt existing in caseInfo.CaseReceipts)
             {
-                if (cr.Receipt.ReceiptTypeId == misuReceiptTypeId && cr.Receipt.IsPosted())
+                if (existing.Receipt.ReceiptTypeId == misuReceiptTypeId && existing.Receipt.IsPosted())
                 {
-                    Party p = caseInfo.Parties.FirstOrDefault(t => t.Id == cr.PartyId);
+                    Party p = caseInfo.Parties.FirstOrDefault(t => t.Id == existing.PartyId);
                     if (p != null && p.OnLineAuctionNumber.CompareValue() == paymentData.Case.BidderNumber.CompareValue())
                     {
                         throw new Exception("ApplyPaymentToCase - Posted Payment Receipt Already Exists in CaseId= " + caseInfo.Id + " Case #: " +

@@ -1,6 +1,5 @@
 using TaxDeed.Application.CRUD;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Enumeration;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.CrossCutting.Annotate;
 

@@ -7,12 +7,12 @@ using TaxDeed.Application.CRUD;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Entities.Custom;
 using TaxDeed.Domain.Entities.Custom.Redaction;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.OSVersion;
 using TaxDeed.Infrastructure.Repositories.Redaction.RedactionProviders;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.OSVersion;
 
 namespace TaxDeed.Application.Custom
 {

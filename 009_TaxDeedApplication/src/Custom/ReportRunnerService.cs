@@ -4,11 +4,8 @@ using System;
 
 
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Services;
 using TaxDeed.Domain.Repositories;
-using TaxDeed.Domain.DomainExceptions;
 using TaxDeed.Domain.DTOs;
-using TaxDeed.Domain.ValueTypes;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using System.Data;
 

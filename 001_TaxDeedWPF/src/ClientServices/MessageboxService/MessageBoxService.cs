@@ -29,7 +29,7 @@ namespace TaxDeed.WPF.ClientServices.MessageboxService
             // Application.Current.MainWindow is some other Window type.
             if (owner == null)
             {
-                prompt.Owner = (MainWindow)Application.Current.MainWindow;
+                prompt.Owner = (MainWindow)System.Windows.Application.Current.MainWindow;
             }
             else
             {
@@ -49,7 +49,7 @@ namespace TaxDeed.WPF.ClientServices.MessageboxService
             param.Header = caption;
             param.Theme = new Expression_DarkTheme();
             param.Content = new TextBlock() { Text = message, MaxWidth = 400, TextWrapping = TextWrapping.Wrap };
-            param.Owner = (MainWindow)Application.Current.MainWindow;
+            param.Owner = (MainWindow)System.Windows.Application.Current.MainWindow;
             RadWindow.Alert(param);
         }
     }

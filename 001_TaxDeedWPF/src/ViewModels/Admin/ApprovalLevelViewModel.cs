@@ -15,7 +15,6 @@ using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.Views;
 using TaxDeed.WPF.Views.Admin;
-using TaxDeed.WPF.Views.Users;
 using TaxDeed.Application.Custom;
 using TaxDeed.Domain.Base;
 using TaxDeed.Domain.Extensions;

@@ -561,7 +561,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         {
             // Invoking an empty delegate at Background priority returns only after the dispatcher
             // has handled higher-priority work such as rendering.
-            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.ThreadStart(delegate { }));
+            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.ThreadStart(delegate { }));
         }
 
         public Visibility CurrentCaseLoaded

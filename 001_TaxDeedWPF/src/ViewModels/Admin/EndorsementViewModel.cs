@@ -100,7 +100,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
                     };
 
                     //Navigate to Audit Window
-                    TaxDeed.WPF.Utility.NavigationController.ShowAuditWindow(searchKeyValuePairs, "Audits");
+                    TaxDeed.WPF.NavigationController.ShowAuditWindow(searchKeyValuePairs, "Audits");
                 }
             }
             finally

@@ -18,7 +18,6 @@ using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
-using TaxDeed.WPF.ViewModels.Forms;
 using TaxDeed.WPF.Views;
 using TaxDeed.WPF.Views.Admin;
 
@@ -645,7 +644,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         /// </summary>
         public static void DoEvents()
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
         }
                
         public Visibility CurrentCaseLoaded

@@ -291,7 +291,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         public static void DoEvents()
         {
 
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background,
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background,
                                                   new System.Threading.ThreadStart(() => { }));
         }
 

@@ -21,8 +21,6 @@ using TaxDeed.Infrastructure.CrossCutting.Utilities.TimeDelay;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
-using TaxDeed.WPF.Utility.Loaders;
-using TaxDeed.WPF.Utility.Validators;
 using TaxDeed.WPF.Views;
 using ViewModelBase = TaxDeed.WPF.Utility.ViewModelBase;
 using DelegateCommand = TaxDeed.WPF.Utility.DelegateCommand;

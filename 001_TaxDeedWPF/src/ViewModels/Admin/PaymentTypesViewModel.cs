@@ -14,7 +14,6 @@ using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.Views;
 using TaxDeed.WPF.Views.Admin;
-using Singleton = TaxDeed.WPF.ClientServices.Singleton;
 
 namespace TaxDeed.WPF.ViewModels.Admin
 {

@@ -468,7 +468,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         /// </summary>
         public static void DoEvents()
         {
-            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background,
+            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background,
                                                   new System.Threading.ThreadStart(delegate { }));
         }
         public Visibility CurrentCaseLoaded

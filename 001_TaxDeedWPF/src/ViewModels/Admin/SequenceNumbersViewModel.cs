@@ -9,12 +9,9 @@ using TaxDeed.Domain.Entities;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.Events;
-using TaxDeed.WPF.Model;
-using TaxDeed.WPF.ProxyServices;
 using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.Views;
 using TaxDeed.WPF.Views.Admin;
-using TaxDeed.WPF.Views.CurrentCase;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 
 namespace TaxDeed.WPF.ViewModels.Admin

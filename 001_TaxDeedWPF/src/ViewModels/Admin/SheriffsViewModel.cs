@@ -347,7 +347,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
     /// </summary>
     public static void DoEvents()
     {
-      Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
+      System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
     }
 
     public Visibility CurrentCaseLoaded

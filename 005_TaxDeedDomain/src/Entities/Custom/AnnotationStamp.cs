@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TaxDeed.Infrastructure.CrossCutting.Utilities;
+using Serializer = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 
 namespace TaxDeed.Domain.Entities.Custom
 {

@@ -1,7 +1,6 @@
 using System;
 
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.QueryFilters;
 
 namespace TaxDeed.Domain.Entities.Custom
 {

@@ -212,7 +212,7 @@ namespace TaxDeed.Infrastructure.Repositories.ERecording.ERecordProviders
             return pDoc;
         }
 
-        private string CreateERecordXML(ERecord erecord, Document doc, Case caseInfo)
+        internal string CreateERecordXML(ERecord erecord, Document doc, Case caseInfo)
         {
             PriaRequestv242.PRIA_REQUEST_GROUP_Type requestG = CreateRequestGroup(erecord, doc, caseInfo);
             
@@ -379,7 +379,7 @@ namespace TaxDeed.Infrastructure.Repositories.ERecording.ERecordProviders
         /// Reads only the first response entry and its first document. When any level is missing
         /// the result is left unchanged, so Success stays true with no endorsement data.
         /// </summary>
-        private void GetResponseEndorsement(ref ERecordReceiveReturn result, FENRIZA.ERecord.PriaClasses.PRIA_RESPONSE_v2_4_2_STD.PRIA_RESPONSE_GROUP_Type priaResponse)
+        internal void GetResponseEndorsement(ref ERecordReceiveReturn result, FENRIZA.ERecord.PriaClasses.PRIA_RESPONSE_v2_4_2_STD.PRIA_RESPONSE_GROUP_Type priaResponse)
         {
             if (priaResponse.RESPONSE != null && priaResponse.RESPONSE.RESPONSE_DATA != null && priaResponse.RESPONSE.RESPONSE_DATA.PRIA_RESPONSE_Type != null &&
                 priaResponse.RESPONSE.RESPONSE_DATA.PRIA_RESPONSE_Type.Count() > 0 && priaResponse.RESPONSE.RESPONSE_DATA.PRIA_RESPONSE_Type[0] != null &&

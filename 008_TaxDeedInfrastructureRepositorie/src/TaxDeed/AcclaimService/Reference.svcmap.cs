@@ -2,6 +2,7 @@ namespace TaxDeed.AcclaimService {
     using System;
     using System.Diagnostics.CodeAnalysis;
     using System.Runtime.Serialization.Json;
+    using Dalvaza.Domain.MainModule.Entitiesx;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]

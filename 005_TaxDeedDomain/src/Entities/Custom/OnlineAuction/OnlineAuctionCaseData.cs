@@ -32,8 +32,8 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
             var ret = new OnlineAuctionCaseData();
 
             ret.CaseInfo.ApplicationDate = caseInfo.ApplicationDate.GetValueOrDefault();
-            ret.CaseInfo.AssessedValue = caseInfo.AssessedValue.GetValueOrDefault().RoundData(2);
-            ret.CaseInfo.BaseBid = caseInfo.OpeningBid.GetValueOrDefault().RoundData(2);
+            ret.CaseInfo.AssessedValue = ExpressionEngine.RoundData(caseInfo.AssessedValue.GetValueOrDefault(), 2);
+            ret.CaseInfo.BaseBid = ExpressionEngine.RoundData(caseInfo.OpeningBid.GetValueOrDefault(), 2);
             ret.CaseInfo.CaseID = caseInfo.Id;
             ret.CaseInfo.CaseNumber = caseInfo.CaseNumber.NullSafeTrim();
             ret.CaseInfo.CertificateNumber = caseInfo.CertificateNumber.NullSafeTrim();

@@ -6,6 +6,9 @@ namespace TaxDeed.Domain.Entities.Custom.Redaction
     public enum FinaleStatus
     {
         Accept,
-        Reject
+        Reject,
+        // Sent to the redaction vendor by name.
+        Success,
+        RedactionFailedIntegrity
     }
 }

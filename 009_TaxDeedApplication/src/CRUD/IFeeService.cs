@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using TaxDeed.Domain.Entities;
+namespace TaxDeed.Application.CRUD
+{
+	/// <summary>
+	/// Fee access. Each write method commits through the unit of work.
+	/// </summary>
+	public interface IFeeService
+	{
+        List<Fee> GetAll();
+        List<Fee> GetAllAndUpdateDBCopy();
+        Fee ModifyAndUpdateDBCopy(Fee entity);
+		void Modify(Fee entity);
+        void Delete(Fee entity);
+        void Add(Fee entity);
+        Fee ById(long Id);
+        void Init(long loggedinUserId);
+	}
+}

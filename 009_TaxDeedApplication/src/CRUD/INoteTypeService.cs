@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using TaxDeed.Domain.Entities;
+namespace TaxDeed.Application.CRUD
+{
+	/// <summary>
+	/// Note type access. Each write method commits through the unit of work.
+	/// </summary>
+	public interface INoteTypeService
+	{
+        List<NoteType> GetAll();
+        List<NoteType> GetAllAndUpdateDBCopy();
+        NoteType ModifyAndUpdateDBCopy(NoteType entity);
+		void Modify(NoteType entity);
+        void Delete(NoteType entity);
+        void Add(NoteType entity);
+        NoteType ById(long Id);
+        void Init(long loggedinUserId);
+	}
+}

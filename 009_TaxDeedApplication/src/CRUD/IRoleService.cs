@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using TaxDeed.Domain.Entities;
+namespace TaxDeed.Application.CRUD
+{
+	/// <summary>
+	/// Role access. Each write method commits through the unit of work.
+	/// </summary>
+	public interface IRoleService
+	{
+        List<Role> GetAll();
+        List<Role> GetAllAndUpdateDBCopy();
+        Role ModifyAndUpdateDBCopy(Role entity);
+		void Modify(Role entity);
+        void Delete(Role entity);
+        void Add(Role entity);
+        Role ById(long Id);
+        void Init(long loggedinUserId);
+	}
+}

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using TaxDeed.Domain.Entities;
+namespace TaxDeed.Application.CRUD
+{
+	/// <summary>
+	/// Sequence number access. Each write method commits through the unit of work.
+	/// </summary>
+	public interface ISequenceNumberService
+	{
+        List<SequenceNumber> GetAll();
+        List<SequenceNumber> GetAllAndUpdateDBCopy();
+        SequenceNumber ModifyAndUpdateDBCopy(SequenceNumber entity);
+		void Modify(SequenceNumber entity);
+        void Delete(SequenceNumber entity);
+        void Add(SequenceNumber entity);
+        SequenceNumber ById(long Id);
+        void Init(long loggedinUserId);
+	}
+}

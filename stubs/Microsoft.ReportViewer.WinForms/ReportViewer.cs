@@ -1,0 +1,123 @@
+// Stand-in for the WinForms report viewer (Microsoft.Reporting.WinForms), a report renderer: a plain WinForms
+// control whose LocalReport keeps its definition path, parameters and data sources; rendering needs the
+// renderer, which is not here, and says so.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+
+namespace Microsoft.Reporting.WinForms
+{
+    public enum PageCountMode { Estimate, Actual }
+
+    public delegate Stream CreateStreamCallback(string name, string extension, Encoding encoding, string mimeType, bool willSeek);
+
+    public sealed class Warning
+    {
+        public string Message { get; internal set; }
+    }
+
+    public class ReportParameter
+    {
+        public ReportParameter() { }
+        public ReportParameter(string name) { Name = name; }
+        public ReportParameter(string name, string value) : this(name) { Values.Add(value); }
+        public ReportParameter(string name, string[] values) : this(name) { Values.AddRange(values); }
+        public ReportParameter(string name, string value, bool visible) : this(name, value) { Visible = visible; }
+
+        public string Name { get; set; }
+        public List<string> Values { get; } = new List<string>();
+        public bool Visible { get; set; } = true;
+    }
+
+    public sealed class ReportParameterInfo
+    {
+        public string Name { get; internal set; }
+        public IList<string> Values { get; internal set; }
+    }
+
+    public sealed class ReportParameterInfoCollection : ReadOnlyCollection<ReportParameterInfo>
+    {
+        internal ReportParameterInfoCollection(IList<ReportParameterInfo> list) : base(list) { }
+    }
+
+    public class ReportDataSource
+    {
+        public ReportDataSource() { }
+        public ReportDataSource(string name, object dataSourceValue) { Name = name; Value = dataSourceValue; }
+        public string Name { get; set; }
+        public object Value { get; set; }
+    }
+
+    public sealed class ReportDataSourceCollection : Collection<ReportDataSource>
+    {
+    }
+
+    public class RenderingCompleteEventArgs : EventArgs
+    {
+        public Exception Exception { get; internal set; }
+        public Warning[] Warnings { get; internal set; } = new Warning[0];
+    }
+
+    public delegate void RenderingCompleteEventHandler(object sender, RenderingCompleteEventArgs e);
+
+    public sealed class LocalReport
+    {
+        internal const string NoRenderer = "The report renderer is not installed on this machine.";
+        private readonly Dictionary<string, ReportParameter> _parameters = new Dictionary<string, ReportParameter>(StringComparer.OrdinalIgnoreCase);
+
+        public string ReportPath { get; set; }
+        public bool EnableExternalImages { get; set; }
+        public ReportDataSourceCollection DataSources { get; } = new ReportDataSourceCollection();
+
+        public ReportParameterInfoCollection GetParameters()
+            => new ReportParameterInfoCollection(_parameters.Values.Select(p => new ReportParameterInfo { Name = p.Name, Values = p.Values }).ToList());
+
+        public void SetParameters(ReportParameter parameter) => _parameters[parameter.Name] = parameter;
+
+        public void SetParameters(IEnumerable<ReportParameter> parameters)
+        {
+            foreach (var p in parameters) SetParameters(p);
+        }
+
+        public IList<string> GetDataSourceNames() => DataSources.Select(d => d.Name).ToList();
+
+        public byte[] Render(string format) => throw new NotSupportedException(NoRenderer);
+
+        public void Render(string format, string deviceInfo, CreateStreamCallback createStream, out Warning[] warnings)
+            => throw new NotSupportedException(NoRenderer);
+    }
+
+    public class ReportViewer : UserControl
+    {
+        public LocalReport LocalReport { get; } = new LocalReport();
+        public PrinterSettings PrinterSettings { get; set; } = new PrinterSettings();
+        public PageCountMode PageCountMode { get; set; }
+        public int CurrentPage { get; set; }
+        public bool ShowRefreshButton { get; set; } = true;
+
+        public event CancelEventHandler RenderingBegin;
+        public event RenderingCompleteEventHandler RenderingComplete;
+
+        public int GetTotalPages() => 0;
+
+        public int GetTotalPages(out PageCountMode pageCountMode)
+        {
+            pageCountMode = PageCountMode;
+            return 0;
+        }
+
+        public void RefreshReport()
+        {
+            var begin = new CancelEventArgs();
+            RenderingBegin?.Invoke(this, begin);
+            if (begin.Cancel) return;
+            RenderingComplete?.Invoke(this, new RenderingCompleteEventArgs { Exception = new NotSupportedException(LocalReport.NoRenderer) });
+        }
+    }
+}

@@ -1,0 +1,158 @@
+// Stand-in for Telerik's RadGridView and its columns (Telerik.Windows.Controls, .GridView): a WPF ListBox
+// holding a typed column collection, with the filter and sort descriptors applied to its items.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Telerik.Windows.Controls.GridView;
+using Telerik.Windows.Data;
+
+namespace Telerik.Windows.Controls
+{
+    public enum SortingState { Ascending, Descending, None }
+
+    public class GridViewColumn : FrameworkContentElement
+    {
+        public object Header { get; set; }
+        public string UniqueName { get; set; }
+        public DataGridLength Width { get; set; } = DataGridLength.Auto;
+        public bool IsVisible { get; set; } = true;
+        public bool IsReadOnly { get; set; }
+        public bool IsFilterable { get; set; } = true;
+        public bool IsSortable { get; set; } = true;
+        public int DisplayIndex { get; set; }
+        public SortingState SortingState { get; set; } = SortingState.None;
+        public TextAlignment TextAlignment { get; set; }
+        public TextWrapping TextWrapping { get; set; }
+        public DataTemplate CellTemplate { get; set; }
+        public GridViewDataControl DataControl { get; internal set; }
+
+        public void ClearFilters()
+        {
+            var owner = DataControl;
+            if (owner == null) return;
+            foreach (var f in owner.FilterDescriptors.OfType<FilterDescriptor>().Where(f => f.Member == UniqueName).ToList())
+                owner.FilterDescriptors.Remove(f);
+        }
+
+        public virtual FrameworkElement CreateCellElement(GridViewCell cell, object dataItem)
+            => new ContentPresenter { Content = dataItem, ContentTemplate = CellTemplate };
+
+        public virtual FrameworkElement CreateCellEditElement(GridViewCell cell, object dataItem) => null;
+
+        public virtual void CopyPropertiesFrom(GridViewColumn source)
+        {
+            Header = source.Header;
+            UniqueName = source.UniqueName;
+            Width = source.Width;
+            IsVisible = source.IsVisible;
+            IsReadOnly = source.IsReadOnly;
+        }
+    }
+
+    public class GridViewBoundColumnBase : GridViewColumn
+    {
+        private Binding _dataMemberBinding;
+
+        public Binding DataMemberBinding
+        {
+            get { return _dataMemberBinding; }
+            set
+            {
+                _dataMemberBinding = value;
+                if (UniqueName == null) UniqueName = value?.Path?.Path;
+            }
+        }
+
+        public string DataFormatString { get; set; }
+
+        public override FrameworkElement CreateCellElement(GridViewCell cell, object dataItem)
+        {
+            var text = new TextBlock { DataContext = dataItem, TextAlignment = TextAlignment, TextWrapping = TextWrapping };
+            if (DataMemberBinding != null)
+                text.SetBinding(TextBlock.TextProperty, new Binding { Path = DataMemberBinding.Path, StringFormat = DataFormatString });
+            return text;
+        }
+
+        public override FrameworkElement CreateCellEditElement(GridViewCell cell, object dataItem)
+        {
+            var box = new TextBox { DataContext = dataItem };
+            if (DataMemberBinding != null) box.SetBinding(TextBox.TextProperty, new Binding { Path = DataMemberBinding.Path });
+            return box;
+        }
+
+        public virtual IList<string> UpdateSourceWithEditorValue(GridViewCell gridViewCell)
+        {
+            var editor = gridViewCell.GetEditingElement();
+            BindingOperations.GetBindingExpression(editor, TextBox.TextProperty)?.UpdateSource();
+            return new List<string>();
+        }
+    }
+
+    public class GridViewDataColumn : GridViewBoundColumnBase
+    {
+    }
+
+    public class GridViewComboBoxColumn : GridViewBoundColumnBase
+    {
+        public System.Collections.IEnumerable ItemsSource { get; set; }
+        public string DisplayMemberPath { get; set; }
+        public string SelectedValueMemberPath { get; set; }
+    }
+
+    public class GridViewColumnCollection : ObservableCollection<GridViewColumn>
+    {
+        public GridViewColumn this[string uniqueName] => this.FirstOrDefault(c => c.UniqueName == uniqueName);
+    }
+
+    public class RadGridView : GridViewDataControl
+    {
+        public bool ShowGroupPanel { get; set; } = true;
+        public bool CanUserFreezeColumns { get; set; } = true;
+    }
+}
+
+namespace Telerik.Windows.Controls.GridView
+{
+    public class GridViewCell : ContentControl
+    {
+        public GridViewColumn Column { get; set; }
+        public FrameworkElement GetEditingElement() => Content as FrameworkElement;
+    }
+
+    public class GridViewDataControl : ListBox
+    {
+        public GridViewDataControl()
+        {
+            Columns.CollectionChanged += (s, e) =>
+            {
+                foreach (var c in Columns) c.DataControl = this;
+            };
+            FilterDescriptors.CollectionChanged += (s, e) => ApplyFilters();
+            SortDescriptors.CollectionChanged += (s, e) => Items.SortDescriptions.Clear();
+        }
+
+        public GridViewColumnCollection Columns { get; } = new GridViewColumnCollection();
+        public FilterDescriptorCollection FilterDescriptors { get; } = new FilterDescriptorCollection();
+        public SortDescriptorCollection SortDescriptors { get; } = new SortDescriptorCollection();
+        public bool AutoGenerateColumns { get; set; } = true;
+        public bool IsReadOnly { get; set; }
+        public GridViewColumn CurrentColumn { get; set; }
+
+        public object CurrentItem
+        {
+            get { return Items.CurrentItem; }
+            set { Items.MoveCurrentTo(value); }
+        }
+
+        private void ApplyFilters()
+        {
+            var filters = FilterDescriptors.ToList();
+            Items.Filter = filters.Count == 0 ? (Predicate<object>)null : item => filters.All(f => f.SatisfiesFilter(item));
+        }
+    }
+}

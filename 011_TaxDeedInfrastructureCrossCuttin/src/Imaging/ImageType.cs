@@ -5,7 +5,9 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging
     /// </summary>
     public enum ImageType
     {
-        normal = 0,
-        original = 1
+        Normal = 0,
+        Original = 1,
+        HiddenImages = 2,
+        NonHiddenImages = 3
     }
 }

@@ -6,22 +6,35 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer
 {
     /// <summary>
     /// XML round trip for entities and DTOs (their ToXML and LoadXML); members marked XmlIgnore are left out.
+    /// Text that is not the asked type reads back as null (default).
     /// </summary>
     public static class Serializer
     {
-        public static string SerializeResponse(object obj, Type type)
+        private static XmlSerializer For(Type type, string rootName)
+        {
+            return rootName == null ? new XmlSerializer(type) : new XmlSerializer(type, new XmlRootAttribute(rootName));
+        }
+
+        public static string SerializeResponse(object obj, Type type, string rootName = null)
         {
             using (var writer = new StringWriter())
             {
-                new XmlSerializer(type).Serialize(writer, obj);
+                For(type, rootName).Serialize(writer, obj);
                 return writer.ToString();
             }
         }
 
-        public static T DeserializeResponse<T>(string xml)
+        public static T DeserializeResponse<T>(string xml, string rootName = null)
         {
-            using (var reader = new StringReader(xml))
-                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            try
+            {
+                using (var reader = new StringReader(xml))
+                    return (T)For(typeof(T), rootName).Deserialize(reader);
+            }
+            catch (InvalidOperationException)
+            {
+                return default(T);
+            }
         }
     }
 }

@@ -100,7 +100,7 @@ namespace Telerik.Windows.Controls
         public int NumberDecimalDigits { get; set; }
     }
 
-    public enum MaskType { None, Standard, Numeric, DateTime }
+    public enum MaskType { None, Standard, Numeric, DateTime, Simple }
 
     public class RadMaskedTextInput : TextBox
     {
@@ -129,7 +129,7 @@ namespace Telerik.Windows.Controls
         public bool RefreshOnMaskChanged { get; set; }
     }
 
-    public enum SelectionOnFocus { Unchanged, SelectAll, CaretToBeginning, CaretToEnd, Default }
+    public enum SelectionOnFocus { Unchanged, SelectAll, CaretToBeginning, CaretToEnd, CaretToBeginField, Default }
 
     public class RadDateTimePicker : DatePicker
     {

@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Windows;
-using System.Windows.Threading;
 
 namespace Microsoft.Practices.Prism.Events
 {
@@ -27,13 +25,15 @@ namespace Microsoft.Practices.Prism.Events
     public class EventAggregator : IEventAggregator
     {
         private readonly Dictionary<Type, EventBase> _events = new Dictionary<Type, EventBase>();
+        // The UI thread's context, taken when the aggregator is made; UIThread subscribers run on it.
+        private readonly SynchronizationContext _syncContext = SynchronizationContext.Current;
 
         public TEventType GetEvent<TEventType>() where TEventType : EventBase, new()
         {
             lock (_events)
             {
                 if (!_events.TryGetValue(typeof(TEventType), out var e))
-                    _events[typeof(TEventType)] = e = new TEventType();
+                    _events[typeof(TEventType)] = e = new TEventType { SynchronizationContext = _syncContext };
                 return (TEventType)e;
             }
         }
@@ -50,6 +50,8 @@ namespace Microsoft.Practices.Prism.Events
         }
 
         internal readonly List<Subscription> Subscriptions = new List<Subscription>();
+
+        public SynchronizationContext SynchronizationContext { get; set; }
 
         public bool Contains(SubscriptionToken token)
         {
@@ -107,8 +109,8 @@ namespace Microsoft.Practices.Prism.PubSubEvents
                         ThreadPool.QueueUserWorkItem(_ => action(payload));
                         break;
                     case ThreadOption.UIThread:
-                        var dispatcher = Application.Current?.Dispatcher;
-                        if (dispatcher != null && !dispatcher.CheckAccess()) dispatcher.BeginInvoke(action, payload);
+                        var context = SynchronizationContext;
+                        if (context != null && context != System.Threading.SynchronizationContext.Current) context.Post(_ => action(payload), null);
                         else action(payload);
                         break;
                     default:

@@ -39,9 +39,6 @@ namespace Telerik.Windows.Controls
                 owner.FilterDescriptors.Remove(f);
         }
 
-        public virtual FrameworkElement CreateCellElement(GridViewCell cell, object dataItem)
-            => new ContentPresenter { Content = dataItem, ContentTemplate = CellTemplate };
-
         public virtual FrameworkElement CreateCellEditElement(GridViewCell cell, object dataItem) => null;
 
         public virtual void CopyPropertiesFrom(GridViewColumn source)
@@ -70,25 +67,13 @@ namespace Telerik.Windows.Controls
 
         public string DataFormatString { get; set; }
 
-        public override FrameworkElement CreateCellElement(GridViewCell cell, object dataItem)
-        {
-            var text = new TextBlock { DataContext = dataItem, TextAlignment = TextAlignment, TextWrapping = TextWrapping };
-            if (DataMemberBinding != null)
-                text.SetBinding(TextBlock.TextProperty, new Binding { Path = DataMemberBinding.Path, StringFormat = DataFormatString });
-            return text;
-        }
-
-        public override FrameworkElement CreateCellEditElement(GridViewCell cell, object dataItem)
-        {
-            var box = new TextBox { DataContext = dataItem };
-            if (DataMemberBinding != null) box.SetBinding(TextBox.TextProperty, new Binding { Path = DataMemberBinding.Path });
-            return box;
-        }
+        // The editor's property that the column's value binding is set on.
+        public DependencyProperty BindingTarget { get; protected set; }
 
         public virtual IList<string> UpdateSourceWithEditorValue(GridViewCell gridViewCell)
         {
             var editor = gridViewCell.GetEditingElement();
-            BindingOperations.GetBindingExpression(editor, TextBox.TextProperty)?.UpdateSource();
+            if (editor != null && BindingTarget != null) BindingOperations.GetBindingExpression(editor, BindingTarget)?.UpdateSource();
             return new List<string>();
         }
     }

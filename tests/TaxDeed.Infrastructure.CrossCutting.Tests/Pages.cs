@@ -35,7 +35,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
         /// <summary>A Group 4 TIFF page.</summary>
         internal static byte[] Tiff(string text, int width = 850, int height = 1100)
         {
-            return ImageManipulation.Tiff.FromSinglePagesToMultiPage(new List<byte[]> { Png(text, width, height) }, 0);
+            return Utilities.ImageManipulation.Tiff.FromSinglePagesToMultiPage(new List<byte[]> { Png(text, width, height) }, 0);
         }
 
         internal static Size SizeOf(byte[] image)

@@ -9,6 +9,7 @@ using Dalvaza.Domain.MainModule.Entities.Business;
 using Dalvaza.Domain.MainModule.Entities.Business.Aggregates.Payment;
 using Dalvaza.ServiceAgents;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.TimeDelay;
 using TaxDeedLink;
 using Xunit;
 
@@ -88,14 +89,14 @@ public class TaxDeedLinkTests
     }
 
     [Theory]
-    [InlineData(2, 3, "")]
-    [InlineData(99, 4, "Exceed Retrys")]
-    public void PostRetriesFailedSavesUpToTheLimit(int failures, int calls, string message)
+    [InlineData(2, "")]
+    [InlineData(99, "Exceed Retrys")]
+    public void PostRetriesFailedSavesUpToTheLimit(int failures, string message)
     {
         FailingSaves service = new FailingSaves { Failures = failures };
         ProxyLocator.Current = service;
         ReceiptPostParams entity = Main.PostandRetryAsNeeded(Entity(10, 10));
-        Assert.Equal(calls, service.Calls);
+        Assert.Equal(Math.Min(failures, TimeDelay.DefaultNumberofRetries) + 1, service.Calls);
         Assert.StartsWith(message, entity.PostExceptionMessage);
     }
 

@@ -262,7 +262,7 @@ namespace TaxDeed.Domain.Entities
 
 		public bool HasOriginalImage(int imageSequence)
 		{
-			var _img = DocumentImages.Where(x => x.ImageSequence == imageSequence && x.ImageType == ImageType.Original.ToString()).FirstOrDefault();
+			var _img = DocumentImages.Where(x => x.ImageSequence == imageSequence && x.ImageType.NullSafeTrimToLower() == ImageType.Original.ToString().NullSafeTrimToLower()).FirstOrDefault();
 			return _img != null;
 		}
 
@@ -333,7 +333,7 @@ namespace TaxDeed.Domain.Entities
 			// The new page goes at the end of the normal pages. The filter compares the lowercased
 			// type with the enum name, so it only counts rows when that name matches in lower
 			// case.
-			_di.ImageSequence = DocumentImages.Where(t => ( t.ImageType ?? "" ).NullSafeTrimToLower() == ImageType.Normal.ToString()).Count() + 1;
+			_di.ImageSequence = DocumentImages.Where(t => ( t.ImageType ?? "" ).NullSafeTrimToLower() == ImageType.Normal.ToString().NullSafeTrimToLower()).Count() + 1;
 			_di.ImageType = "normal";
 			_di.HideFromWeb = false;
 			DocumentImages.Add(_di);
@@ -558,8 +558,8 @@ namespace TaxDeed.Domain.Entities
 		/// </summary>
 		public void RestoreOriginalImage(int imageSequence, object props)
 		{
-			var _docimg_normal = DocumentImages.Where(x => x.ImageSequence == imageSequence && x.ImageType == ImageType.Normal.ToString()).FirstOrDefault();
-			var _docimg_original = DocumentImages.Where(x => x.ImageSequence == imageSequence && x.ImageType == ImageType.Original.ToString()).FirstOrDefault();
+			var _docimg_normal = DocumentImages.Where(x => x.ImageSequence == imageSequence && x.ImageType.NullSafeTrimToLower() == ImageType.Normal.ToString().NullSafeTrimToLower()).FirstOrDefault();
+			var _docimg_original = DocumentImages.Where(x => x.ImageSequence == imageSequence && x.ImageType.NullSafeTrimToLower() == ImageType.Original.ToString().NullSafeTrimToLower()).FirstOrDefault();
 
 			TraceLogging.LogInfo($"RestoreOriginalImage - normal", this, _docimg_normal);
 			TraceLogging.LogInfo($"RestoreOriginalImage - original ", this, _docimg_original);
@@ -585,7 +585,7 @@ namespace TaxDeed.Domain.Entities
 		/// </summary>
 		public void AddOriginalImageIfNecassry(byte[] original, byte[] newbytes, int imageSequence, object props)
 		{
-			DocumentImage _di = DocumentImages.Where(x => x.ImageType == ImageType.Normal.ToString() && x.ImageSequence == imageSequence).FirstOrDefault();
+			DocumentImage _di = DocumentImages.Where(x => x.ImageType.NullSafeTrimToLower() == ImageType.Normal.ToString().NullSafeTrimToLower() && x.ImageSequence == imageSequence).FirstOrDefault();
 			if (_di != null)
 			{
 				AddOriginalImageIfNecassry(newbytes, _di, props as DocumentImageSaveProps);
@@ -603,14 +603,14 @@ namespace TaxDeed.Domain.Entities
 			if (docimg_normal == null)
 				return null;
 
-			var _docimg_orig = DocumentImages.Where(x => x.ImageType == ImageType.Original.ToString() && x.ImageSequence == docimg_normal.ImageSequence).FirstOrDefault();
+			var _docimg_orig = DocumentImages.Where(x => x.ImageType.NullSafeTrimToLower() == ImageType.Original.ToString().NullSafeTrimToLower() && x.ImageSequence == docimg_normal.ImageSequence).FirstOrDefault();
 
 			if (_docimg_orig == null)
 			{
 				_docimg_orig = new DocumentImage();
 
 				_docimg_orig.DocumentId = docimg_normal.DocumentId;
-				_docimg_orig.ImageType = ImageType.Original.ToString();
+				_docimg_orig.ImageType = ImageType.Original.ToString().ToLower();
 
 				_docimg_orig.ImageSequence = docimg_normal.ImageSequence;
 				_docimg_orig.ImageExtension = docimg_normal.ImageExtension;

@@ -330,7 +330,7 @@ namespace TaxDeed.Domain.Entities
             {
                 // Reversing gives the digits in print order; the first 19 are kept and the
                 // trailing zero at index 0 is dropped, then MOD10 is appended to make 20 digits.
-                var rpic = string.Join("", this.PIC.Reverse());
+                var rpic = string.Join("", Enumerable.Reverse(this.PIC));
                 return rpic.Substring(0, 19) + this.MOD10;
             }
         }

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using TaxDeed.Infrastructure.CrossCutting.Annotate;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.OCR;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.PDFToTif;
+using Xunit;
+
+namespace TaxDeed.Infrastructure.CrossCutting.Tests
+{
+    public class ImagingTests
+    {
+        private static SortedList<string, string> Settings(params string[] pairs)
+        {
+            var settings = new SortedList<string, string>();
+            for (int i = 0; i < pairs.Length; i += 2) settings.Add(pairs[i], pairs[i + 1]);
+            return settings;
+        }
+
+        [Fact]
+        public void AStampAddsABandAboveThePageAndRemovingItGivesThePageBack()
+        {
+            byte[] page = Pages.Tiff("RECORDED");
+            var settings = Settings("Stamp_Text", "FILED 2026-12-13||BOOK 12 PAGE 34", "Stamp_FontSize", "12");
+            var stamper = new AnnotateStamp();
+
+            byte[] stamped = stamper.Stamp(page, settings);
+            byte[] removed = stamper.RemoveStamp(stamped, settings);
+
+            Size original = Pages.SizeOf(new AnnotateStamp().Stamp(page, Settings("Text", "x", "AddWhiteSpace", "false")));
+            Assert.True(Pages.SizeOf(stamped).Height > original.Height);
+            Assert.Equal(original, Pages.SizeOf(removed));
+        }
+
+        [Theory]
+        [InlineData("TOP", true)]
+        [InlineData("BOTTOM", false)]
+        public void TheStampGoesOnTheSideTheSettingNames(string side, bool inkOnTop)
+        {
+            byte[] stamped = new AtalaStamp().Stamp(Pages.Tiff("", 850, 1100), Settings("Text", "FILED", "AddWhiteSpace", "true", "PageSideToApplyAnnotation", side));
+
+            using (var bmp = new Bitmap(new MemoryStream(stamped)))
+            {
+                Assert.Equal(1100 + AtalaStamp.GetFontSize(), bmp.Height);
+                bool InkIn(int top, int bottom) => Enumerable.Range(top, bottom - top).Any(y => Enumerable.Range(0, 300).Any(x => bmp.GetPixel(x, y).R < 128));
+                Assert.Equal(inkOnTop, InkIn(0, 60));
+                Assert.Equal(!inkOnTop, InkIn(1100, 1155));
+            }
+        }
+
+        [Fact]
+        public void AtalaStampRemovesTheBandItAdded()
+        {
+            var settings = Settings("Text", "FILED||BOOK 1", "AddWhiteSpace", "true");
+            var stamper = new AtalaStamp();
+
+            byte[] removed = stamper.RemoveStamp(stamper.Stamp(Pages.Tiff("DEED"), settings), settings);
+
+            Assert.Equal(new Size(850, 1100), Pages.SizeOf(removed));
+        }
+
+        [Theory]
+        [InlineData("RklMRUQ=", true)]
+        [InlineData("FILED 12", false)]
+        [InlineData("abc", false)]
+        public void StampTextIsAPictureOnlyWhenItIsBase64(string text, bool isPicture)
+        {
+            Assert.Equal(isPicture, AnnotateStamp.IsBase64(text));
+        }
+
+        [Fact]
+        public void TextToTiffStampsThroughImageGear()
+        {
+            byte[] stamped = new TextToTiff().Stamp(Pages.Tiff("DEED"), Settings("Text", "FILED"));
+
+            Assert.True(Pages.SizeOf(stamped).Height > 1100);
+        }
+
+        [Fact]
+        public void BitonalConversionGivesOneBitBlackAndWhite()
+        {
+            using (var color = new Bitmap(20, 10))
+            {
+                using (var g = Graphics.FromImage(color)) { g.Clear(Color.LightYellow); g.FillRectangle(Brushes.DarkBlue, 0, 0, 10, 10); }
+
+                using (var bitonal = BitonalConverter.ConvertToBitonal(color))
+                {
+                    Assert.Equal(PixelFormat.Format1bppIndexed, bitonal.PixelFormat);
+                    Assert.Equal(Color.Black.ToArgb(), bitonal.GetPixel(5, 5).ToArgb());
+                    Assert.Equal(Color.White.ToArgb(), bitonal.GetPixel(15, 5).ToArgb());
+                }
+            }
+        }
+
+        [Fact]
+        public void TiffPagesMakeOnePdfAndComeBackAsPages()
+        {
+            byte[][] pages = { Pages.Tiff("ONE"), Pages.Tiff("TWO"), Pages.Tiff("THREE") };
+
+            byte[] pdf = ConvertTifToPDF.ConvertUsingABCPDF(pages, "COPY");
+
+            Assert.Equal(3, ConvertTifToPDF.GetPdfPageCount(pdf));
+            Assert.Equal(3, ConvertTifToPDF.PDFToSeperateTiffPages(pdf, 0).Length);
+            Assert.Equal(3, PDFConverter.GetTifFromPDF(pdf).ToSinglePages().Count);
+        }
+
+        [Fact]
+        public void OcrReadsPrintedText()
+        {
+            IOCRText ocr = new TessAdaptorOCR();
+
+            string text = ocr.GetOCRText(Pages.Tiff("PARCEL 12-345"));
+
+            Assert.Contains("PARCEL 12-345", text);
+        }
+    }
+}

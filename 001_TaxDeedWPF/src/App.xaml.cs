@@ -9,7 +9,7 @@ using System.IO;
 using TaxDeed.WPF.ClientServices.Container;
 using TaxDeed.WPF.ClientServices.ServiceLocator;
 using TaxDeed.WPF.ClientServices.MessageboxService;
-using Microsoft.Practices.Unity;
+using Unity;
 using Telerik.Windows.Controls;
 using System.IO.IsolatedStorage;
 using ImageGear.Formats;

@@ -11,7 +11,6 @@ using TaxDeed.WPF.Events;
 using TaxDeed.WPF.ViewModels;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.WPF.ClientServices.Container;
-using TaxDeed.Application.ServiceModel;
 using Microsoft.Win32;
 using TaxDeed.WPF.Utility;
 
@@ -405,10 +404,10 @@ namespace TaxDeed.WPF
                     case Workspace.Accounting:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.AccountingNavigation))
+                            if (!user.DoesHavePermission(RightConstants.AccountingWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.AccountingNavigation.ToString();
+                                parms.Permissions = RightConstants.AccountingWorkspace.ToString();
                                 parms.Prompt = "Accounting Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -423,10 +422,10 @@ namespace TaxDeed.WPF
                     case Workspace.Admin:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.aAdministration))
+                            if (!user.DoesHavePermission(RightConstants.AdministrationWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.aAdministration.ToString();
+                                parms.Permissions = RightConstants.AdministrationWorkspace.ToString();
                                 parms.Prompt = "Administration Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -440,7 +439,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_CheckRequestType:
                         {
-                            if (!HasPermission(RightConstants.AdminCheckRequests, "Admin Check Requests"))
+                            if (!HasPermission(RightConstants.Admin_CheckRequests, "Admin Check Requests"))
                             {
                                 return;
                             }
@@ -450,7 +449,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_DocumentTypes:
                         {
-                            if (!HasPermission(RightConstants.AdminDocumentTypes, "Admin Document Types"))
+                            if (!HasPermission(RightConstants.Admin_DocumentType, "Admin Document Types"))
                             {
                                 return;
                             }
@@ -460,7 +459,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_PartyType:
                         {
-                            if (!HasPermission(RightConstants.AdminPartyTypes, "Admin Party Types"))
+                            if (!HasPermission(RightConstants.Admin_PartyTypes, "Admin Party Types"))
                             {
                                 return;
                             }
@@ -470,7 +469,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_ZipCode:
                         {
-                            if (!HasPermission(RightConstants.AdminZipCodes, "Admin ZipCodes"))
+                            if (!HasPermission(RightConstants.Admin_ZipCodes, "Admin ZipCodes"))
                             {
                                 return;
                             }
@@ -480,7 +479,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_LookupList:
                         {
-                            if (!HasPermission(RightConstants.AdminLookupLists, "Admin Lookup Lists"))
+                            if (!HasPermission(RightConstants.Admin_LookupList, "Admin Lookup Lists"))
                             {
                                 return;
                             }
@@ -490,7 +489,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_PartyLookup:
                         {
-                            if (!HasPermission(RightConstants.AdminPartyLookups, "Admin Party Lookups"))
+                            if (!HasPermission(RightConstants.Admin_PartyLookups, "Admin Party Lookups"))
                             {
                                 return;
                             }
@@ -500,7 +499,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_ReceiptType:
                         {
-                            if (!HasPermission(RightConstants.AdminReceiptTypes, "Admin Receipt Types"))
+                            if (!HasPermission(RightConstants.Admin_ReceiptTypes, "Admin Receipt Types"))
                             {
                                 return;
                             }
@@ -510,7 +509,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Reports:
                         {
-                            if (!HasPermission(RightConstants.AdminReports, "Admin Reports"))
+                            if (!HasPermission(RightConstants.Admin_Reports, "Admin Reports"))
                             {
                                 return;
                             }
@@ -520,7 +519,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_SequenceNumbers:
                         {
-                            if (!HasPermission(RightConstants.AdminSequenceNumbers, "Admin Sequence Numbers"))
+                            if (!HasPermission(RightConstants.Admin_SequenceNumbers, "Admin Sequence Numbers"))
                             {
                                 return;
                             }
@@ -530,7 +529,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Sheriffs:
                         {
-                            if (!HasPermission(RightConstants.AdminSheriffs, "Admin Sheriffs"))
+                            if (!HasPermission(RightConstants.Admin_Sheriffs, "Admin Sheriffs"))
                             {
                                 return;
                             }
@@ -540,7 +539,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Statuses:
                         {
-                            if (!HasPermission(RightConstants.AdminStatuses, "Admin Statuses"))
+                            if (!HasPermission(RightConstants.Admin_Statuses, "Admin Statuses"))
                             {
                                 return;
                             }
@@ -550,7 +549,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_LoadTests:
                         {
-                            if (!HasPermission(RightConstants.AdminLoadTests, "Admin Load Tests"))
+                            if (!HasPermission(RightConstants.Admin_LoadTests, "Admin Load Tests"))
                             {
                                 return;
                             }
@@ -560,7 +559,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Users:
                         {
-                            if (!HasPermission(RightConstants.AdminUsers, "Admin Users"))
+                            if (!HasPermission(RightConstants.Admin_Users, "Admin Users"))
                             {
                                 return;
                             }
@@ -570,7 +569,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Rights:
                         {
-                            if (!HasPermission(RightConstants.AdminRights, "Admin Rights"))
+                            if (!HasPermission(RightConstants.Admin_Rights, "Admin Rights"))
                             {
                                 return;
                             }
@@ -580,7 +579,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Roles:
                         {
-                            if (!HasPermission(RightConstants.AdminRoles, "Admin Roles"))
+                            if (!HasPermission(RightConstants.Admin_Roles, "Admin Roles"))
                             {
                                 return;
                             }
@@ -590,7 +589,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Fees:
                         {
-                            if (!HasPermission(RightConstants.AdminFees, "Admin Fees"))
+                            if (!HasPermission(RightConstants.Admin_Fees, "Admin Fees"))
                             {
                                 return;
                             }
@@ -600,7 +599,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_GLNumbers:
                         {
-                            if (!HasPermission(RightConstants.AdminGLNumbers, "Admin GL Numbers"))
+                            if (!HasPermission(RightConstants.Admin_GLNumbers, "Admin GL Numbers"))
                             {
                                 return;
                             }
@@ -610,7 +609,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_PaymentTypes:
                         {
-                            if (!HasPermission(RightConstants.AdminPaymentType, "Admin Payment Types"))
+                            if (!HasPermission(RightConstants.Admin_PaymentTypes, "Admin Payment Types"))
                             {
                                 return;
                             }
@@ -620,7 +619,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Settings:
                         {
-                            if (!HasPermission(RightConstants.AdminSettings, "Admin Settings"))
+                            if (!HasPermission(RightConstants.Admin_Settings, "Admin Settings"))
                             {
                                 return;
                             }
@@ -630,7 +629,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_TaskType:
                         {
-                            if (!HasPermission(RightConstants.AdminTaskTypes, "Admin Task Types"))
+                            if (!HasPermission(RightConstants.Admin_TaskTypes, "Admin Task Types"))
                             {
                                 return;
                             }
@@ -640,7 +639,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_NoteType:
                         {
-                            if (!HasPermission(RightConstants.AdminClaimTypes, "Admin Note Types"))
+                            if (!HasPermission(RightConstants.Admin_ClaimStatuses, "Admin Note Types"))
                             {
                                 return;
                             }
@@ -650,7 +649,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_ClaimStatus:
                         {
-                            if (!HasPermission(RightConstants.AdminClaimTypes, "Admin Claim Statuses"))
+                            if (!HasPermission(RightConstants.Admin_ClaimStatuses, "Admin Claim Statuses"))
                             {
                                 return;
                             }
@@ -660,7 +659,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_Endorsement:
                         {
-                            if (!HasPermission(RightConstants.AdminEndorsements, "Admin Endorsements"))
+                            if (!HasPermission(RightConstants.Admin_Endorsements, "Admin Endorsements"))
                             {
                                 return;
                             }
@@ -670,7 +669,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_ApprovalLevel:
                         {
-                            if (!HasPermission(RightConstants.AdminApprovalLevels, "Admin Approval Levels"))
+                            if (!HasPermission(RightConstants.Admin_ApprovalLevels, "Admin Approval Levels"))
                             {
                                 return;
                             }
@@ -680,7 +679,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_AuctionDates:
                         {
-                            if (!HasPermission(RightConstants.AdminAuctionDates, "Admin Auction Dates"))
+                            if (!HasPermission(RightConstants.Admin_AuctionDates, "Admin Auction Dates"))
                             {
                                 return;
                             }
@@ -690,7 +689,7 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin_ActionHeader:
                         {
-                            if (!HasPermission(RightConstants.AdminFeeActions, "Admin Fee Actions"))
+                            if (!HasPermission(RightConstants.Admin_FeeActions, "Admin Fee Actions"))
                             {
                                 return;
                             }
@@ -702,10 +701,10 @@ namespace TaxDeed.WPF
                     case Workspace.CaseDetail:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.NavigateToCase))
+                            if (!user.DoesHavePermission(RightConstants.CaseWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.NavigateToCase.ToString();
+                                parms.Permissions = RightConstants.CaseWorkspace.ToString();
                                 parms.Prompt = "Case Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -724,10 +723,10 @@ namespace TaxDeed.WPF
                     case Workspace.Receipt:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.ReceiptNavigation))
+                            if (!user.DoesHavePermission(RightConstants.ReceiptWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.ReceiptNavigation.ToString();
+                                parms.Permissions = RightConstants.ReceiptWorkspace.ToString();
                                 parms.Prompt = "Receipt Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -742,10 +741,10 @@ namespace TaxDeed.WPF
                     case Workspace.CheckRequest:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.CheckRequestNavigation))
+                            if (!user.DoesHavePermission(RightConstants.CheckRequestWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.CheckRequestNavigation.ToString();
+                                parms.Permissions = RightConstants.CheckRequestWorkspace.ToString();
                                 parms.Prompt = "Check Request Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -760,10 +759,10 @@ namespace TaxDeed.WPF
                     case Workspace.Auction:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.AuctionNavigation))
+                            if (!user.DoesHavePermission(RightConstants.AuctionWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.AuctionNavigation.ToString();
+                                parms.Permissions = RightConstants.AuctionWorkspace.ToString();
                                 parms.Prompt = "Auction Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -778,10 +777,10 @@ namespace TaxDeed.WPF
                     case Workspace.CurrentCase:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.NavigateToCase))
+                            if (!user.DoesHavePermission(RightConstants.CaseWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.NavigateToCase.ToString();
+                                parms.Permissions = RightConstants.CaseWorkspace.ToString();
                                 parms.Prompt = "Case Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -804,10 +803,10 @@ namespace TaxDeed.WPF
                     case Workspace.Cases:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.NavigateToCase))
+                            if (!user.DoesHavePermission(RightConstants.CaseWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.NavigateToCase.ToString();
+                                parms.Permissions = RightConstants.CaseWorkspace.ToString();
                                 parms.Prompt = "Case Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -834,10 +833,10 @@ namespace TaxDeed.WPF
                             if (!Singleton.AllowPreferencesView)
                             {
                                 var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                                if (!user.DoesHavePermission(RightConstants.PreferencesNavigation))
+                                if (!user.DoesHavePermission(RightConstants.PreferencesWorkspace))
                                 {
                                     var parms = new OverrideParams();
-                                    parms.Permissions = RightConstants.PreferencesNavigation.ToString();
+                                    parms.Permissions = RightConstants.PreferencesWorkspace.ToString();
                                     parms.Prompt = "Preferences Workspace";
                                     ShowOverrideWindow(parms);
                                     if (!parms.OverrideSucceeded)
@@ -853,10 +852,10 @@ namespace TaxDeed.WPF
                     case Workspace.Reports:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.ReportNavigation))
+                            if (!user.DoesHavePermission(RightConstants.ReportsWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.ReportNavigation.ToString();
+                                parms.Permissions = RightConstants.ReportsWorkspace.ToString();
                                 parms.Prompt = "Reports Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -872,10 +871,10 @@ namespace TaxDeed.WPF
                     case Workspace.Search:
                         {
                             var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.SearchNavigation))
+                            if (!user.DoesHavePermission(RightConstants.SearchWorkspace))
                             {
                                 var parms = new OverrideParams();
-                                parms.Permissions = RightConstants.SearchNavigation.ToString();
+                                parms.Permissions = RightConstants.SearchWorkspace.ToString();
                                 parms.Prompt = "Search Workspace";
                                 ShowOverrideWindow(parms);
                                 if (!parms.OverrideSucceeded)
@@ -1427,7 +1426,7 @@ namespace TaxDeed.WPF
             // Users holding the e-prefixed right proceed silently, with a log entry. Others must
             // pass an override for the a-prefixed right. A case id of 0 is logged when no case
             // item is present.
-            if (!HasPermission(RightConstants.eImageMoveImagesFromOneDocToAnother, RightConstants.aMoveImagesFromOneDocToAnother, "Move Images from one Document to Another", "Imaging",parms.CaseItem?.Id??0))
+            if (!HasPermission(RightConstants.MoveImages, RightConstants.MoveImages, "Move Images from one Document to Another", "Imaging",parms.CaseItem?.Id??0))
             {
                 // A refused move returns the caller's parms unchanged, so callers cannot tell a
                 // refusal from a cancelled dialog by the return value alone.
@@ -1456,7 +1455,7 @@ namespace TaxDeed.WPF
 
         public static ApprovalQueueParms ShowApprovalQueueWindow(ApprovalQueueParms inparms = null)
         {
-            if (!HasPermission(RightConstants.aApprovalQueueWorkspace, "Approval Queue Workspace"))   
+            if (!HasPermission(RightConstants.ApprovalQueueWorkspace, "Approval Queue Workspace"))   
             {
                 //  This should never happen since they cant choose the queue if they dont have the permission.
                 return inparms;
@@ -1505,7 +1504,7 @@ namespace TaxDeed.WPF
 
         public static CheckRequestQueueDetailViewModelParams ShowCheckRequestQueueDetailWindow(CheckRequestQueueDetailViewModelParams inparms = null)
         {
-            if (!HasPermission(RightConstants.aApprovalQueueWorkspace, "Approval Queue Workspace"))
+            if (!HasPermission(RightConstants.ApprovalQueueWorkspace, "Approval Queue Workspace"))
             {
                 //  This should never happen since they cant choose the queue if they dont have the permission.
                 return inparms;

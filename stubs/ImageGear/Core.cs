@@ -1,7 +1,10 @@
 // Stand-in for the ImageGear imaging toolkit's core (ImageGear.Core): licence settings, pages and their
-// image data. The licence keeps what the code hands it and makes no key; the imaging engine is not here.
+// image data, drawn with System.Drawing. The licence keeps what the code hands it and makes no key; pages
+// are loaded and saved only once the code has handed it a solution key.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 
 namespace ImageGear.Core
 {
@@ -17,6 +20,11 @@ namespace ImageGear.Core
 
         public static void SetSolutionName(string name) => SolutionName = name;
         public static void SetSolutionKey(int key1, int key2, int key3, int key4) => SolutionKey = new[] { key1, key2, key3, key4 };
+
+        internal static void Demand()
+        {
+            if (SolutionName == null || SolutionKey == null) throw new ImGearException("ImageGear is not licensed: no solution name and key were set.");
+        }
     }
 
     public delegate void ImGearWarningFunction(object reserved, int code, string message);
@@ -36,6 +44,8 @@ namespace ImageGear.Core
 
     public class ImGearResolution
     {
+        public float X { get; set; } = 200;
+        public float Y { get; set; } = 200;
     }
 
     public class ImGearPalette
@@ -56,6 +66,9 @@ namespace ImageGear.Core
     public abstract class ImGearPage
     {
         public ImGearDIB DIB { get; } = new ImGearDIB();
+
+        // The pixels, held as 32-bit ARGB whatever the page's depth, so that they can be drawn on.
+        internal Bitmap Bitmap { get; set; }
     }
 
     public class ImGearRasterPage : ImGearPage
@@ -66,6 +79,21 @@ namespace ImageGear.Core
             DIB.Height = height;
             DIB.ColorSpace = colorSpace;
             DIB.ChannelDepths = channelDepths;
+            DIB.ImageResolution = new ImGearResolution();
+            Bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            using (var g = Graphics.FromImage(Bitmap)) g.Clear(Color.White);
+        }
+
+        internal ImGearRasterPage(Image image)
+            : this(image.Width, image.Height, null, null, true)
+        {
+            bool bitonal = image.PixelFormat == PixelFormat.Format1bppIndexed;
+            bool gray = image.PixelFormat == PixelFormat.Format8bppIndexed;
+            DIB.ColorSpace = new ImGearColorSpace(bitonal ? ImGearColorSpaceIDs.Bitonal : gray ? ImGearColorSpaceIDs.Gray : ImGearColorSpaceIDs.RGB);
+            DIB.ChannelDepths = bitonal ? new[] { 1 } : gray ? new[] { 8 } : new[] { 8, 8, 8 };
+            if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+                DIB.ImageResolution = new ImGearResolution { X = image.HorizontalResolution, Y = image.VerticalResolution };
+            using (var g = Graphics.FromImage(Bitmap)) g.DrawImage(image, 0, 0, image.Width, image.Height);
         }
     }
 

@@ -1,6 +1,9 @@
-// Stand-in for the ImageGear imaging toolkit's processing, annotation (ART) and display namespaces: the
-// members called; the pixel work needs the imaging engine, which is not here.
+// Stand-in for the ImageGear imaging toolkit's processing, annotation (ART) and display namespaces: merging
+// pages and burning text marks in with System.Drawing; a reduction sets the page's depth, and the 1-bit
+// threshold is applied when the page is written.
 using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
 using ImageGear.Core;
 
 namespace ImageGear.Processing
@@ -21,11 +24,18 @@ namespace ImageGear.Processing
 
     public static class ImGearRasterProcessing
     {
+        // Copies source onto target with its top-left corner at (x, y).
         public static void Merge(ImGearRasterPage target, ImGearRasterPage source, int x, int y, ImGearMergeModes mode)
-            => throw new ImGearException("The ImageGear imaging engine is not installed on this machine.");
+        {
+            using (var g = Graphics.FromImage(target.Bitmap))
+                g.DrawImage(source.Bitmap, x, y, source.Bitmap.Width, source.Bitmap.Height);
+        }
 
         public static void Reduce(ImGearRasterPage page, ImGearColorSpace colorSpace, int[] channelDepths, ImGearReductionMethods method, ImGearReductionOptions options)
-            => throw new ImGearException("The ImageGear imaging engine is not installed on this machine.");
+        {
+            page.DIB.ColorSpace = colorSpace;
+            page.DIB.ChannelDepths = channelDepths;
+        }
     }
 }
 
@@ -58,8 +68,27 @@ namespace ImageGear.ART
 
     public static class ImGearART
     {
+        // Draws each text mark into its rectangle on a copy of the page; the copy is 24-bit RGB.
         public static ImGearPage BurnIn(ImGearPage page, ImGearARTPage art, ImGearARTBurnInOptions options, object marks)
-            => throw new ImGearException("The ImageGear imaging engine is not installed on this machine.");
+        {
+            var result = new ImGearRasterPage(page.DIB.Width, page.DIB.Height, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
+            result.DIB.Palette = page.DIB.Palette;
+            result.DIB.ImageResolution = page.DIB.ImageResolution;
+            using (var g = Graphics.FromImage(result.Bitmap))
+            {
+                g.DrawImage(page.Bitmap, 0, 0, page.Bitmap.Width, page.Bitmap.Height);
+                foreach (var text in art.Marks.OfType<ImGearARTText>())
+                {
+                    var style = text.FontStyleART == ImGearARTFontStyles.Bold ? FontStyle.Bold : text.FontStyleART == ImGearARTFontStyles.Italic ? FontStyle.Italic
+                        : text.FontStyleART == ImGearARTFontStyles.Underline ? FontStyle.Underline : FontStyle.Regular;
+                    var r = text.Rectangle;
+                    using (var font = new Font(text.FontName ?? "Arial", (float)(text.FontSize > 0 ? text.FontSize : 10), style))
+                    using (var brush = new SolidBrush(Color.FromArgb(text.ForegroundColor.Red, text.ForegroundColor.Green, text.ForegroundColor.Blue)))
+                        g.DrawString(text.Text, font, brush, new RectangleF(r.Left, r.Top, r.Right - r.Left, r.Bottom - r.Top));
+                }
+            }
+            return result;
+        }
     }
 }
 

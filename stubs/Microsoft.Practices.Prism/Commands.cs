@@ -9,7 +9,6 @@ namespace Microsoft.Practices.Prism.Commands
     {
         private readonly Action<T> _execute;
         private readonly Func<T, bool> _canExecute;
-        private bool _isActive;
 
         public DelegateCommand(Action<T> executeMethod) : this(executeMethod, null) { }
 
@@ -20,14 +19,6 @@ namespace Microsoft.Practices.Prism.Commands
         }
 
         public event EventHandler CanExecuteChanged;
-        public event EventHandler IsActiveChanged;
-
-        public bool IsActive
-        {
-            get { return _isActive; }
-            set { if (_isActive != value) { _isActive = value; IsActiveChanged?.Invoke(this, EventArgs.Empty); } }
-        }
-
         public bool CanExecute(T parameter) => _canExecute == null || _canExecute(parameter);
         public void Execute(T parameter) => _execute(parameter);
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);

@@ -4,6 +4,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using Telerik.Windows;
 
 [assembly: XmlnsPrefix("http://schemas.telerik.com/2008/xaml/presentation", "telerik")]
 [assembly: XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls")]
@@ -13,9 +14,10 @@ using System.Windows.Markup;
 
 namespace Telerik.Windows
 {
+    public delegate void RadRoutedEventHandler(object sender, RadRoutedEventArgs e);
+
     public class RadRoutedEventArgs : RoutedEventArgs
     {
-        public RadRoutedEventArgs() { }
         public RadRoutedEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source) { }
     }
 }
@@ -33,12 +35,6 @@ namespace Telerik.Windows.Controls
     public static class StyleManager
     {
         public static Theme ApplicationTheme { get; set; }
-
-        public static readonly DependencyProperty ThemeProperty =
-            DependencyProperty.RegisterAttached("Theme", typeof(Theme), typeof(StyleManager));
-
-        public static Theme GetTheme(DependencyObject element) => (Theme)element.GetValue(ThemeProperty);
-        public static void SetTheme(DependencyObject element, Theme value) => element.SetValue(ThemeProperty, value);
     }
 
     public class RadButton : Button
@@ -70,14 +66,33 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    public class RadMenuItem : MenuItem
+    public class RadMenuItem : HeaderedItemsControl
     {
+        public static readonly RoutedEvent ClickEvent =
+            EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadMenuItem));
+
+        public event RadRoutedEventHandler Click
+        {
+            add { AddHandler(ClickEvent, value); }
+            remove { RemoveHandler(ClickEvent, value); }
+        }
+
+        protected override void OnMouseLeftButtonUp(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            RaiseEvent(new RadRoutedEventArgs(ClickEvent, this));
+            if (ItemsControlFromItemContainer(this) is ContextMenu menu) menu.IsOpen = false;
+        }
     }
 
     public class RadContextMenu : ContextMenu
     {
+        protected override bool IsItemItsOwnContainerOverride(object item) => item is RadMenuItem || base.IsItemItsOwnContainerOverride(item);
+
+        // Set on an element, the menu becomes that element's context menu, so it opens over it and takes its DataContext.
         public static readonly DependencyProperty ContextMenuProperty =
-            DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu));
+            DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu),
+                new PropertyMetadata(null, (d, e) => { if (d is FrameworkElement fe) fe.ContextMenu = (ContextMenu)e.NewValue; }));
 
         public static RadContextMenu GetContextMenu(DependencyObject element) => (RadContextMenu)element.GetValue(ContextMenuProperty);
         public static void SetContextMenu(DependencyObject element, RadContextMenu value) => element.SetValue(ContextMenuProperty, value);
@@ -94,10 +109,6 @@ namespace Telerik.Windows.Controls
             get { return (double?)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
-
-        public double Minimum { get; set; } = double.MinValue;
-        public double Maximum { get; set; } = double.MaxValue;
-        public int NumberDecimalDigits { get; set; }
     }
 
     public enum MaskType { None, Standard, Numeric, DateTime, Simple }
@@ -131,8 +142,19 @@ namespace Telerik.Windows.Controls
 
     public enum SelectionOnFocus { Unchanged, SelectAll, CaretToBeginning, CaretToEnd, CaretToBeginField, Default }
 
+    public enum InputMode { DatePicker, TimePicker, DateTimePicker }
+
     public class RadDateTimePicker : DatePicker
     {
+        public static readonly DependencyProperty InputModeProperty =
+            DependencyProperty.Register("InputMode", typeof(InputMode), typeof(RadDateTimePicker), new PropertyMetadata(InputMode.DateTimePicker));
+
+        public InputMode InputMode
+        {
+            get { return (InputMode)GetValue(InputModeProperty); }
+            set { SetValue(InputModeProperty, value); }
+        }
+
         public static readonly DependencyProperty SelectedValueProperty =
             DependencyProperty.Register("SelectedValue", typeof(DateTime?), typeof(RadDateTimePicker),
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,

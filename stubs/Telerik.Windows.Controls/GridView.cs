@@ -23,12 +23,10 @@ namespace Telerik.Windows.Controls
         public bool IsVisible { get; set; } = true;
         public bool IsReadOnly { get; set; }
         public bool IsFilterable { get; set; } = true;
-        public bool IsSortable { get; set; } = true;
         public int DisplayIndex { get; set; }
         public SortingState SortingState { get; set; } = SortingState.None;
         public TextAlignment TextAlignment { get; set; }
         public TextWrapping TextWrapping { get; set; }
-        public DataTemplate CellTemplate { get; set; }
         public GridViewDataControl DataControl { get; internal set; }
 
         public void ClearFilters()

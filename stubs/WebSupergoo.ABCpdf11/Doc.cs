@@ -180,10 +180,12 @@ namespace WebSupergoo.ABCpdf11
             return PageNumber;
         }
 
+        /// <summary>The PDF so far; PDFsharp closes a document it saves, so it is read back to go on.</summary>
         public byte[] GetData()
         {
             var ms = new MemoryStream();
             _pdf.Save(ms, false);
+            _pdf = PdfReader.Open(new MemoryStream(ms.ToArray()), PdfDocumentOpenMode.Modify);
             return ms.ToArray();
         }
 

@@ -23,16 +23,23 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
         [Fact]
         public void AStampAddsABandAboveThePageAndRemovingItGivesThePageBack()
         {
-            byte[] page = Pages.Tiff("RECORDED");
-            var settings = Settings("Stamp_Text", "FILED 2026-12-13||BOOK 12 PAGE 34", "Stamp_FontSize", "12");
+            byte[] page = Pages.WithResolution(Pages.Tiff("RECORDED"), 300);
+            var settings = Settings("Stamp_Text", "FILED 2026-12-13||BOOK 12 PAGE 34", "Stamp_PreserveOriginalImageDimensions", "false");
             var stamper = new AnnotateStamp();
 
             byte[] stamped = stamper.Stamp(page, settings);
-            byte[] removed = stamper.RemoveStamp(stamped, settings);
+            byte[] removed = stamper.RemoveStamp(Pages.WithResolution(stamped, 300), settings);
 
-            Size original = Pages.SizeOf(new AnnotateStamp().Stamp(page, Settings("Text", "x", "AddWhiteSpace", "false")));
-            Assert.True(Pages.SizeOf(stamped).Height > original.Height);
-            Assert.Equal(original, Pages.SizeOf(removed));
+            Assert.True(Pages.SizeOf(stamped).Height > 1100);
+            Assert.Equal(new Size(850, 1100), Pages.SizeOf(removed));
+        }
+
+        [Fact]
+        public void AStampKeepsThePageSizeWhenTheSettingSaysSo()
+        {
+            byte[] stamped = new AnnotateStamp().Stamp(Pages.WithResolution(Pages.Tiff("RECORDED"), 300), Settings("Text", "FILED", "PreserveOriginalImageDimensions", "true"));
+
+            Assert.Equal(new Size(850, 1100), Pages.SizeOf(stamped));
         }
 
         [Theory]
@@ -84,6 +91,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
         {
             using (var color = new Bitmap(20, 10))
             {
+                color.SetResolution(200, 200);
                 using (var g = Graphics.FromImage(color)) { g.Clear(Color.LightYellow); g.FillRectangle(Brushes.DarkBlue, 0, 0, 10, 10); }
 
                 using (var bitonal = BitonalConverter.ConvertToBitonal(color))

@@ -32,7 +32,7 @@ namespace TaxDeed.ServiceAgent.Tests
             PartyType.Items = new List<PartyType> { new PartyType() };
             ReceiptType.Items = new List<ReceiptType> { new ReceiptType() };
             var profile = ConnectionSingleton.Instance.ActiveConnection;
-            var expected = ConnectionGenerator.GenerateConnectionString(profile.ConnectionServer, profile.ConnectionDatabase,
+            var expected = ConnectionGenerator.GenerateSQLServerConnectionString(profile.ConnectionServer, profile.ConnectionDatabase,
                 profile.ConnectionUserID, profile.ConnectionPasswordDecrypted, profile.ConnectionIntegratedSecurity);
 
             var service = typeof(ServiceLocator).GetProperty(name).GetValue(null);
@@ -40,6 +40,7 @@ namespace TaxDeed.ServiceAgent.Tests
             Assert.Equal(name, service.GetType().Name);
             var contexts = Reachable(service, 3).OfType<LockingEntities>().ToList();
             Assert.NotEmpty(contexts);
+            // The context holds the store connection that the EntityClient string of the profile names.
             Assert.All(contexts, c => Assert.Equal(expected, c.Database.Connection.ConnectionString));
         }
 

@@ -198,10 +198,10 @@ namespace TaxDeed.WPF.ImageViewer
         /// </summary>
         private void ShowOriginalImageType()
         {
-            if (!ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission(RightConstants.SecCanViewOriginalImage))
+            if (!ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission(RightConstants.ViewOriginalImages))
             {
                 OverrideParams op = new OverrideParams();
-                op.Permissions = RightConstants.SecCanViewOriginalImage.ToString();
+                op.Permissions = RightConstants.ViewOriginalImages.ToString();
                 op.Prompt = "View Original Images";
                 NavigationController.ShowOverrideWindow(op);
                 if (!op.OverrideSucceeded)
@@ -732,7 +732,7 @@ namespace TaxDeed.WPF.ImageViewer
         {
             // Adding to an empty document needs no permission; adding pages to existing ones needs
             // the add right or an override.
-            if (ImageCollection.Images.Count() > 0 && !HasPermission(RightConstants.SecCanAddFile, RightConstants.SecCanAddPage, "Append Image"))
+            if (ImageCollection.Images.Count() > 0 && !HasPermission(RightConstants.AddImage, RightConstants.SecCanAddPage, "Append Image"))
             {
                 HideOptions();
                 return;
@@ -902,7 +902,7 @@ namespace TaxDeed.WPF.ImageViewer
         private void InsertPage()
         {
             // Same rule as appending: inserting into an empty document needs no permission.
-            if (ImageCollection.Images.Count() > 0 && !HasPermission(RightConstants.SecCanAddFile, RightConstants.SecCanAddPage, "Insert Page"))
+            if (ImageCollection.Images.Count() > 0 && !HasPermission(RightConstants.AddImage, RightConstants.SecCanAddPage, "Insert Page"))
             {
                 HideOptions();
                 return;
@@ -1756,10 +1756,10 @@ namespace TaxDeed.WPF.ImageViewer
 
         private void ChangeAnnotateMode()
         {
-            if (!ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission(RightConstants.SecCanRedactDocument))
+            if (!ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission(RightConstants.RedactDocument))
             {
                 OverrideParams op = new OverrideParams();
-                op.Permissions = RightConstants.SecCanRedactDocument.ToString();
+                op.Permissions = RightConstants.RedactDocument.ToString();
                 op.Prompt = "Redact Document";
                 NavigationController.ShowOverrideWindow(op);
                 if (!op.OverrideSucceeded)

@@ -214,7 +214,7 @@ namespace TaxDeed.WPF.Utility
         /// Carries the cached value into copies of this column so the copy's editor is seeded the
         /// same way.
         /// </summary>
-        public override void CopyPropertiesFrom(GridViewColumn source)
+        public override void CopyPropertiesFrom(Telerik.Windows.Controls.GridViewColumn source)
         {
             base.CopyPropertiesFrom(source);
             var stringColumn = source as QueryParameterEditCell;

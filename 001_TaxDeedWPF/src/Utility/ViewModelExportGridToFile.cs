@@ -63,16 +63,21 @@ namespace ViewModelExportGridToFileFormat
         {
             using (var writer = new StreamWriter(path, false, Encoding.UTF8))
             {
-                writer.WriteLine(string.Join(",", headers.Select(CsvField)));
+                writer.WriteLine(CsvLine(headers));
                 foreach (var row in rows)
-                    writer.WriteLine(string.Join(",", row.Select(v => CsvField(v?.ToString()))));
+                    writer.WriteLine(CsvLine(row));
             }
         }
 
-        private static string CsvField(string value)
+        private static string CsvLine(IEnumerable<object> values)
         {
-            value = value ?? "";
-            return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + value.Replace("\"", "\"\"") + "\"" : value;
+            var fields = new List<string>();
+            foreach (var value in values)
+            {
+                string text = value?.ToString() ?? "";
+                fields.Add(text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + text.Replace("\"", "\"\"") + "\"" : text);
+            }
+            return string.Join(",", fields);
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using TaxDeed.Domain.Entities;
 using TaxDeed.ServiceAgent;
-using TaxDeed.ServiceAgent.Interfaces;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
@@ -43,7 +42,7 @@ namespace TaxDeed.WPF.ViewModels
             if (!NavigationController.IsInDesignMode)
             {
                 SubScribeToEvents();
-                IsChiefCashier = ServiceLocator.PermissionService.DoesHavePermission(RightConstants.Cashier_Chief);
+                IsChiefCashier = ServiceLocator.PermissionService.DoesHavePermission(RightConstants.IsChiefCashiers);
                 if (IsChiefCashier)
                 {
                     ChiefCashierMode = true;
@@ -490,9 +489,9 @@ namespace TaxDeed.WPF.ViewModels
             {
                     // Holders of the right pass straight through; others get the override window,
                     // and only a failed override restores the flag.
-                    if (!ServiceLocator.PermissionService.DoesHavePermission(RightConstants.UnreconcileCloseout))
+                    if (!ServiceLocator.PermissionService.DoesHavePermission(RightConstants.UnReconcile))
                     {
-                        if (!HasPermision(RightConstants.UnreconcileCloseout, "Un-reconcile right"))
+                        if (!HasPermision(RightConstants.UnReconcile, "Un-reconcile right"))
                         {
                             _messageBoxService.Show("The Un-reconcile right is needed to perform this action.", "Cannot Un-reconcile");
                             try

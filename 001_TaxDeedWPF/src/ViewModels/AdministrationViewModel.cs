@@ -50,7 +50,7 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         private void ShowSecurity()
         {
-            RightConstants rc = RightConstants.AdministrationRoles;
+            RightConstants rc = RightConstants.Admin_Roles;
 
             if (!(ServiceLocator.PermissionService.DoesHavePermission(rc)))
             {

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using TaxDeed.Domain.Entities;
 using TaxDeed.WPF.Utility;
 

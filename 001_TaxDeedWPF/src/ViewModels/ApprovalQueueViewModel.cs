@@ -1267,7 +1267,7 @@ namespace TaxDeed.WPF.ViewModels
             }
 
             OverrideParams overrideParms = new OverrideParams();
-            overrideParms.Permissions = RightConstants.Approval_OverrideCutoffDate.ToString();
+            overrideParms.Permissions = RightConstants.ApproveChecksBeforeApprovalDate.ToString();
             overrideParms.Prompt = "Approve/Deny Checks Before Cutoff Days";
             NavigationController.ShowOverrideWindow(overrideParms);
             if (overrideParms.OverrideSucceeded == false)

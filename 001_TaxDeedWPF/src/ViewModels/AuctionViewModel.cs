@@ -8,7 +8,7 @@ using System.Windows.Input;
 using TaxDeed.Domain;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Entities.Custom.OnlineAuction;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
@@ -1320,7 +1320,7 @@ namespace TaxDeed.WPF.ViewModels
             entity.PostDateOverride = null;
             if (Setting.GetPickAccountingDate() == 1 || Setting.GetPickAccountingDate() == 3)
             {
-                if (HasPermision(RightConstants.Override_GLAccountingDate, "Pick Accounting Date"))
+                if (HasPermision(RightConstants.PickAccountingDate, "Pick Accounting Date"))
                 {
                     SelectGLDateParams parms = SelectGLDateParams.CreateNew();
                     parms.PickAccountingDateSetting = this.Setting.GetPickAccountingDate();
@@ -1376,7 +1376,7 @@ namespace TaxDeed.WPF.ViewModels
 
             if (Setting.GetPickAccountingDate() == 2 || Setting.GetPickAccountingDate() == 4)
             {
-                if (ServiceLocator.PermissionService.DoesHavePermission(RightConstants.Override_GLAccountingDate))
+                if (ServiceLocator.PermissionService.DoesHavePermission(RightConstants.PickAccountingDate))
                 {
                     SelectGLDateParams parms = SelectGLDateParams.CreateNew();
                     parms.PickAccountingDateSetting = this.Setting.GetPickAccountingDate();
@@ -1893,7 +1893,7 @@ namespace TaxDeed.WPF.ViewModels
                         { "AuctionDate", new List<long>(){ this.SelectedDate.Id } },
                         { "CaseAuctionDate", this.Cases.Select(x => x.Id ).ToList() }
                     };
-                    this.NavigationController.ShowAuditWindow(aList, "Auction Audits");
+                    NavigationController.ShowAuditWindow(aList, "Auction Audits");
                 }
             }
             finally

@@ -11,11 +11,8 @@ namespace TaxDeed.WPF.ViewModels
     using System.Windows.Input;
     using Domain.Entities;
     using Domain.Entities.Custom;
-    using Domain.Entities.Extensions;
     using Events;
-    using Infrastructure.CrossCutting.Log;
 
-    using Microsoft.Practices.ObjectBuilder2;
 
     using ServiceAgent;
 

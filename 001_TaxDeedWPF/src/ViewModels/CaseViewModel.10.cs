@@ -6,7 +6,7 @@ using System.ComponentModel;
 using TaxDeed.Domain.Entities;
 using System.Collections.Generic;
 using TaxDeed.WPF.ClientServices;
-using Microsoft.Practices.Unity;
+using Unity;
 using Telerik.Windows.Controls;
 using System.Linq;
 using System.Windows;
@@ -756,7 +756,7 @@ namespace TaxDeed.WPF.ViewModels
 					_messageBoxService.Show("Party Name cannot be blank.", "Cannot Update");
 					return;
 				}
-				if (HasPermision(RightConstants.CanAddAndUpdatePartyLookup, "Add And Update Party Lookup"))
+				if (HasPermision(RightConstants.AddAndUpdatePartyLookup, "Add And Update Party Lookup"))
 				{
 					AddUpdatePartyLookup(SelectedParty);
 				}

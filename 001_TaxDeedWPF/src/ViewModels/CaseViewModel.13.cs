@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
-using TaxDeed.Application.Utility;
 using TaxDeed.Domain.Entities;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.Events;

@@ -12,18 +12,14 @@ namespace TaxDeed.WPF.ViewModels
     using TaxDeed.ServiceAgent;
     using TaxDeed.Domain;
     using TaxDeed.Domain.Entities;
-    using TaxDeed.Domain.Entities.Util;
     using TaxDeed.Domain.Entities.Custom;
-	using TaxDeed.Domain.Services.Setting;
-	using TaxDeed.Domain.Services.Security;
 	using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
     using TaxDeed.WPF.Views;
     using TaxDeed.WPF.Events;
 	using Telerik.Windows.Controls;
-	using Domain.Entities.Setting;
-	using Microsoft.Practices.ObjectBuilder2;
+	using static Domain.Entities.Setting;
 	using Microsoft.Practices.Prism.Events;
-	using Microsoft.Practices.Unity;
+	using Unity;
 	using Application = System.Windows.Application;
 	using MessageBox = System.Windows.MessageBox;
 
@@ -164,7 +160,7 @@ namespace TaxDeed.WPF.ViewModels
 					
 					// When the receipt carries escrow fees, the party must allow escrow. Any
 					// non-zero total triggers the check, including a negative one.
-					if (receiptEntity.TotalReceiptEscrowFees() != 0)
+					if (FeeCalculation.TotalReceiptEscrowFees(receiptEntity) != 0)
 					{
 						PartyLookup partyLookupToCheck = null;
 						Party party = SelectedCase.Parties.FirstOrDefault(t => t.Id == SelectedCaseReceipt.PartyId.GetValueOrDefault());

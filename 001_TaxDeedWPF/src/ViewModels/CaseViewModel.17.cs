@@ -105,7 +105,7 @@ namespace TaxDeed.WPF.ViewModels
             // override, and a failed override cancels the post.
             if (Setting.GetPickAccountingDate() == 1 || Setting.GetPickAccountingDate() == 3)
             {
-                if (HasPermision(RightConstants.pickglpostdate, "Pick Accounting Date", false))
+                if (HasPermision(RightConstants.PickAccountingDate, "Pick Accounting Date", false))
                 {
                     SelectGLDateParams p = SelectGLDateParams.CreateNew();
                     p.PickAccountingDateSetting = Setting.GetPickAccountingDate();
@@ -156,7 +156,7 @@ namespace TaxDeed.WPF.ViewModels
             // else posts with the default date and no override prompt.
             if (Setting.GetPickAccountingDate() == 2 || Setting.GetPickAccountingDate() == 4)
             {
-                if (ServiceLocator.PermissionService.DoesHavePermission(RightConstants.pickglpostdate))
+                if (ServiceLocator.PermissionService.DoesHavePermission(RightConstants.PickAccountingDate))
                 {
                     SelectGLDateParams p = SelectGLDateParams.CreateNew();
                     p.PickAccountingDateSetting = Setting.GetPickAccountingDate();
@@ -211,7 +211,7 @@ namespace TaxDeed.WPF.ViewModels
             // it. Settings 2 and 4 only offer the picker to users who already hold it.
             if (Setting.GetPickAccountingDate() == 1 || Setting.GetPickAccountingDate() == 3)
             {
-                if (HasPermision(RightConstants.pickglpostdate, "Pick Accounting Date", false))
+                if (HasPermision(RightConstants.PickAccountingDate, "Pick Accounting Date", false))
                 {
                     SelectGLDateParams p = SelectGLDateParams.CreateNew();
                     p.PickAccountingDateSetting = Setting.GetPickAccountingDate();
@@ -255,7 +255,7 @@ namespace TaxDeed.WPF.ViewModels
             }
             if (Setting.GetPickAccountingDate() == 2 || Setting.GetPickAccountingDate() == 4)
             {
-                if (ServiceLocator.PermissionService.DoesHavePermission(RightConstants.pickglpostdate))
+                if (ServiceLocator.PermissionService.DoesHavePermission(RightConstants.PickAccountingDate))
                 {
                     SelectGLDateParams p = SelectGLDateParams.CreateNew();
                     p.PickAccountingDateSetting = Setting.GetPickAccountingDate();
@@ -418,7 +418,7 @@ namespace TaxDeed.WPF.ViewModels
         {
             // The void-receipt right, once granted in this session (by the user's own right or by
             // an override), is not asked for again.
-            if (right == RightConstants.voidreceipt && _sessionRights.Contains(right))
+            if (right == RightConstants.VoidReceipt && _sessionRights.Contains(right))
             {
                 return true;
             }
@@ -450,10 +450,10 @@ namespace TaxDeed.WPF.ViewModels
                             p.ReceiptId = SelectedCaseReceipt.ReceiptId.GetValueOrDefault();
                         }
                         break;
-                    case RightConstants.voidcheckrequest:
+                    case RightConstants.VoidCheckRequest:
                     case RightConstants.returncheckrequest:
                     case RightConstants.stoppaymentcheckrequest:
-                    case RightConstants.revisecheckrequest:
+                    case RightConstants.ReviseCheckRequest:
                         if (SelectedCaseCheckRequest != null)
                         {
                             p.CheckRequestId = SelectedCaseCheckRequest.CheckRequestId.GetValueOrDefault();
@@ -467,7 +467,7 @@ namespace TaxDeed.WPF.ViewModels
                 }
             }
             // The void-receipt right is cached only after the right or the override has succeeded.
-            if (right == RightConstants.voidreceipt && _sessionRights.Contains(right) == false)
+            if (right == RightConstants.VoidReceipt && _sessionRights.Contains(right) == false)
             {
                 _sessionRights.Add(right);
             }

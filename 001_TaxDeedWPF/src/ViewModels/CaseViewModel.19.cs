@@ -23,19 +23,13 @@ namespace TaxDeed.WPF.ViewModels
 
 
 
-    using TaxDeed.Application.Interfaces;
 
     using TaxDeed.Domain.Entities;
 
-    using TaxDeed.Domain.Enum;
 
-    using TaxDeed.Domain.Extension;
 
-    using TaxDeed.Domain.Interfaces;
 
-    using TaxDeed.Domain.Queries;
 
-    using TaxDeed.Domain.Specifications;
 
     using TaxDeed.Infrastructure.CrossCutting;
 
@@ -49,9 +43,7 @@ namespace TaxDeed.WPF.ViewModels
 
     using TaxDeed.Infrastructure.CrossCutting.Utilities;
 
-    using TaxDeed.ServiceAgent.ServiceImplementations;
 
-    using TaxDeed.ServiceAgent.ServiceInterfaces;
 
 
 

@@ -8,8 +8,6 @@ using System;
  using System.Windows.Interactivity;
  using System.Windows.Threading;
  using TaxDeed.Domain.Entities;
- using TaxDeed.Domain.Entities.ReferenceEntities;
- using TaxDeed.Domain.Logic;
  using TaxDeed.Domain;
  using TaxDeed.Infrastructure.CrossCutting.Utilities.TimeDelay;
  using TaxDeed.ServiceAgent;
@@ -468,7 +466,7 @@ using System;
         {
             // The permission check comes before the prompt, so unauthorised users never see the
             // dialog.
-            if (!HasPermision(RightConstants.PRCS_EDITS_CHG_CASE_NUM_SCRN, "Change Case Number", false))
+            if (!HasPermision(RightConstants.ChangeCaseNumber, "Change Case Number", false))
             {
                 return;
             }
@@ -568,7 +566,7 @@ using System;
             }
 
             // Receipt renumbering uses the same right as case renumbering.
-            if (!HasPermision(RightConstants.PRCS_EDITS_CHG_CASE_NUM_SCRN, "Change Receipt Number", false))
+            if (!HasPermision(RightConstants.ChangeCaseNumber, "Change Receipt Number", false))
             {
                 return;
             }
@@ -618,7 +616,7 @@ using System;
                 return;
             }
 
-            if (!HasPermision(RightConstants.PRCS_EDITS_CHG_CASE_NUM_SCRN, "Change Check Request Number", false))
+            if (!HasPermision(RightConstants.ChangeCaseNumber, "Change Check Request Number", false))
             {
                 return;
             }

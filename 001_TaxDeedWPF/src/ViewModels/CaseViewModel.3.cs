@@ -1,4 +1,3 @@
-using Microsoft.Practices.ObjectBuilder2;
 using Microsoft.Practices.Prism.Events;
 using SAPBusinessObjects.WPF.Viewer;
 using System;
@@ -15,7 +14,7 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;

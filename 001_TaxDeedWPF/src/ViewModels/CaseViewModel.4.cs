@@ -10,26 +10,15 @@ using TaxDeed.Domain.Entities;
 using System.Drawing;
 using System.Printing;
 using System.Windows.Input;
-using TaxDeed.Domain.Entities.Services.CaseManagement;
 using TaxDeed.Domain.Repositories;
-using TaxDeed.Domain.Services;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Utility;
 using CrystalDecisions.Shared;
-using TaxDeed.Domain.Entities.Services.Billing;
-using TaxDeed.Domain.Services.Finance;
-using TaxDeed.Application.Services.TaxDeepApp;
-using MiscCorrespondence = TaxDeed.Domain.Entities.MiscCorrespondence;
-using TaxDeed.Domain.Entities.Services;
 using System.Data;
-using Field = TaxDeed.Domain.Entities.Field;
-using TaxDeed.Application.Services.Billing;
-using TaxDeed.Domain.Entities.Support;
 using Telerik.Windows.Data;
 using Point = System.Windows.Point;
 using Size = System.Drawing.Size;
 using GridView = System.Windows.Controls.GridView;
-using TaxDeed.Domain.Entities.Finance;
 
 namespace TaxDeed.WPF.ViewModels
 {

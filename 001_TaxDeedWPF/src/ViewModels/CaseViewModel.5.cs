@@ -7,8 +7,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Entities.Custom.OnlineAuction;
-using TaxDeed.Domain.Entities.Setting;
-using TaxDeed.Domain.Interfaces;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Utility;
 

@@ -667,7 +667,7 @@ namespace TaxDeed.WPF.ViewModels
                     }
                     // The Complete Task right is needed only when the RequireCompleteTasksRight
                     // setting is on. It applies to both completing and un-completing.
-                    if (Singleton.Setting.RequireCompleteTasksRight && !HasPermision(TaxDeed.Domain.Entities.RightConstants.RequireCompleteTasks, "Complete Task"))
+                    if (Singleton.Setting.RequireCompleteTasksRight && !HasPermision(TaxDeed.Domain.Entities.RightConstants.CompleteTask, "Complete Task"))
                     {
                         SelectedTask.Completed = false;
                         return;
@@ -684,7 +684,7 @@ namespace TaxDeed.WPF.ViewModels
                         return;
                     }
 
-                    if (Singleton.Setting.RequireCompleteTasksRight && !HasPermision(TaxDeed.Domain.Entities.RightConstants.RequireCompleteTasks, "Complete Task"))
+                    if (Singleton.Setting.RequireCompleteTasksRight && !HasPermision(TaxDeed.Domain.Entities.RightConstants.CompleteTask, "Complete Task"))
                     {
                         SelectedTask.Completed = true;
                         return;

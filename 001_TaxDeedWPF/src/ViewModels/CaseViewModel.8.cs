@@ -1,5 +1,5 @@
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -11,8 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Entities.Reporting;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging;
 using TaxDeed.ServiceAgent;
@@ -897,7 +896,7 @@ namespace TaxDeed.WPF.ViewModels
                             case ".pdf":
                                 // A PDF is turned into TIFF bytes so both file types go through
                                 // the same page split below.
-                                toAdd = PDFToTif.PDFConverter.GetTifFromPDF(File.ReadAllBytes(fileName));
+                                toAdd = TaxDeed.Infrastructure.CrossCutting.Utilities.PDFToTif.PDFConverter.GetTifFromPDF(File.ReadAllBytes(fileName));
                                 break;
                             default:
                                 toAdd = null;
@@ -909,7 +908,7 @@ namespace TaxDeed.WPF.ViewModels
                         {
                             // Each page of a multi-page TIFF becomes its own image on the
                             // document.
-                            List<byte[]> pages = ImageManipulation.Tiff.ToSinglePages(toAdd);
+                            List<byte[]> pages = TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation.Tiff.ToSinglePages(toAdd);
 
                             foreach (byte[] page in pages)
                             {

@@ -25,11 +25,11 @@ namespace TaxDeed.WPF.ViewModels
             {
                 if (nsf)
                 {
-                    if (!HasPermision(RightConstants.NSFCheck, "NSF Check", true)) return;
+                    if (!HasPermision(RightConstants.NSF, "NSF Check", true)) return;
                 }
                 else if (unnsf)
                 {
-                    if (!HasPermision(RightConstants.UnNSFCheck, "Un-NSF Check", true)) return;
+                    if (!HasPermision(RightConstants.UnNSF, "Un-NSF Check", true)) return;
                 }
                 else
                 {

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TaxDeed.Domain;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.Events;

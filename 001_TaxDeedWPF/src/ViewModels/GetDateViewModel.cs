@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Windows.Input;
 using TaxDeed.WPF.Utility;
 using Telerik.Windows.Controls;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace TaxDeed.WPF.ViewModels
 {

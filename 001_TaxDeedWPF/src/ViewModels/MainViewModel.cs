@@ -195,7 +195,7 @@ namespace TaxDeed.WPF.ViewModels {
 
                 // Reversed so that index 0 is the last line. If the text ends with a newline, the
                 // last element is empty, and the line before it is used instead.
-                lines = lines.Reverse().ToArray();
+                lines = Enumerable.Reverse(lines).ToArray();
 
                 var line = lines[0].CompareValue();
 

@@ -17,6 +17,7 @@ using System.IO;
 using System.Printing;
 using System.Windows.Threading;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
+using TraceLogging = TaxDeed.Infrastructure.CrossCutting.Utilities.Logging.TraceLogging;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.Views;
@@ -333,7 +334,7 @@ namespace TaxDeed.WPF.ViewModels
             {
                 // Upload controls are collapsed for users without the UploadUserSignature right;
                 // signing by hand, through SignSignatureVisibility, stays visible to everyone.
-                if (!ServiceLocator.PermissionService.DoesHavePermission(Domain.Entities.RightConstants.UploadUserSignature))
+                if (!ServiceLocator.PermissionService.DoesHavePermission(Domain.Entities.RightConstants.UserSignatureUpload))
                     return Visibility.Collapsed;
 
                 return Visibility.Visible;
@@ -347,7 +348,7 @@ namespace TaxDeed.WPF.ViewModels
             {
                 // The county logo upload is shown only to users who hold the UploadCountyLogo
                 // right.
-                if (!ServiceLocator.PermissionService.DoesHavePermission(Domain.Entities.RightConstants.UploadCountyLogo))
+                if (!ServiceLocator.PermissionService.DoesHavePermission(Domain.Entities.RightConstants.CountyLogo))
                     return Visibility.Collapsed;
 
                 return Visibility.Visible;

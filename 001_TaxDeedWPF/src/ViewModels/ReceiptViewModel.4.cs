@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using Telerik.Windows.Controls.TimeBar;
-using TaxDeed.Application.Imaging.Services;
 using TaxDeed.Domain;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Entities.Custom;

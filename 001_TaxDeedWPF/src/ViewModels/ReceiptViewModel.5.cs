@@ -11,15 +11,13 @@ using System.Windows.Input;
 using R = System.Reflection;
 
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Enumerations;
 using TaxDeed.Domain;
 using TaxDeed.WPF.Utility;
 using Telerik.Windows.Controls.GridView;
 using G = Telerik.Windows.Controls.GridView;
 using TaxDeed.ServiceAgent;
 using CrystalDecisions.CrystalReports.Engine;
-using Microsoft.Practices.ObjectBuilder2;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using T = Telerik.Windows.Controls;
 using ImageGear.Cleanup;
 using ImageGear.Core;
@@ -261,14 +259,14 @@ namespace TaxDeed.WPF.ViewModels
                 // plain revise shows it only when the setting asks for it.
                 if (nsf)
                 {
-                    if (!HasPermision(RightConstants.ProcessNSFCheck, "NSF Check", true))
+                    if (!HasPermision(RightConstants.NSF, "NSF Check", true))
                     {
                         return;
                     }
                 }
                 else if (unnsf)
                 {
-                    if (!HasPermision(RightConstants.ProcessUnNSFCheck, "Un-NSF Check", true))
+                    if (!HasPermision(RightConstants.UnNSF, "Un-NSF Check", true))
                     {
                         return;
                     }

@@ -253,7 +253,7 @@ namespace TaxDeed.WPF.ViewModels
                 NavigationController.NavigateToWorkspace(Workspace.Preferences);
                 return;
             }
-            if (!HasPermision(RightConstants.ProcessCheckRequestPosting, "Post Check Request")) { return; }
+            if (!HasPermision(RightConstants.PostCheckRequest, "Post Check Request")) { return; }
             var pkg = new CheckRequestPostParms();
             pkg.Location = ServiceLocator.UserPreferenceManagementService.GetUserLocationPreference();
             pkg.CheckRequest = SelectedCaseCheckRequest.CheckRequest;

@@ -14,7 +14,7 @@ using System.Security.Principal;
 using System.Windows;
 using System.Windows.Forms;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Entities.Setting;
+using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.EMail;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging;

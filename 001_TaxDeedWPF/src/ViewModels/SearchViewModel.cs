@@ -497,7 +497,7 @@ namespace TaxDeed.WPF.ViewModels
 
             
             // Unlike Complete, this right is always checked, with no setting to turn it off.
-            if (!HasPermision(RightConstants.ChangeTaskDueDates, "Change Task Due Dates in Bulk"))
+            if (!HasPermision(RightConstants.ChangeTaskDueDatesInBulk, "Change Task Due Dates in Bulk"))
             {
                 return;
             }

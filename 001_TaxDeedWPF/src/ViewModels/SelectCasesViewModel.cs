@@ -368,7 +368,7 @@ namespace TaxDeed.WPF.ViewModels
                             break;
 
                         default:
-                            sf.CompletedType = SearchCompletedType.ALL;
+                            sf.CompletedType = SearchCompletedType.All;
                             break;
                     }
                     sf.StartDate = StartDate.GetValueOrDefault(DateTime.MinValue);

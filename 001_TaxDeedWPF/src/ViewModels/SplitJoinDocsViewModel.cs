@@ -281,14 +281,14 @@ namespace TaxDeed.WPF.ViewModels
             var rightWasPdf = false;
             // PDF viewers are switched to image mode for the move and restored afterwards, but
             // only if the collection still has original images.
-            if (View.imgLeft.VM.ImageType == ImageType.PDF)
+            if (View.imgLeft.VM.ImageType == ImageType.Original)
             {
-                View.imgLeft.VM.ImageType = ImageType.Images;
+                View.imgLeft.VM.ImageType = ImageType.Normal;
                 leftWasPdf = true;
             }
-            if (View.imgRight.VM.ImageType == ImageType.PDF)
+            if (View.imgRight.VM.ImageType == ImageType.Original)
             {
-                View.imgRight.VM.ImageType = ImageType.Images;
+                View.imgRight.VM.ImageType = ImageType.Normal;
                 rightWasPdf = true;
             }
 
@@ -429,11 +429,11 @@ namespace TaxDeed.WPF.ViewModels
 
                 if (leftWasPdf && leftImageCollection.OriginalImages.Count() > 0)
                 {
-                    View.imgLeft.VM.ImageType = ImageType.PDF;
+                    View.imgLeft.VM.ImageType = ImageType.Original;
                 }
                 if (rightWasPdf && rightImageCollection.OriginalImages.Count() > 0)
                 {
-                    View.imgRight.VM.ImageType = ImageType.PDF;
+                    View.imgRight.VM.ImageType = ImageType.Original;
                 }
             }
             finally

@@ -2,14 +2,13 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Microsoft.Practices.Unity;
+using Unity;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.ClientServices.ServiceLocator;
 using System.Windows.Ink;
 using TaxDeed.WPF.Properties;
 using Telerik.Windows.Controls;
 using TaxDeed.Domain.Entities;
-using TaxDeed.ServiceAgent.TaxDeedService;
 using TaxDeed.WPF.ClientServices.Container;
 
 namespace TaxDeed.WPF
@@ -113,10 +112,12 @@ namespace TaxDeed.WPF
 		{
 			SavePosition();
 			NavigationController.CloseDocumentWindow(false);
+			((ViewModels.MainViewModel)DataContext).ClosingCommand.Execute(null);
 		}
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{
 			InitSize();
+			NavigationController.NavigateToWorkspace(Views.Workspace.Home);
 		}
 	}
 }

@@ -7,7 +7,6 @@ using TaxDeed.WPF.ClientServices.Container;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
-using TaxDeed.Domain.Criteria;
 using TaxDeed.Domain.Entities;
 using TaxDeed.ServiceAgent;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using TaxDeed.WPF.Utility;
-using TaxDeed.Domain.Enumerations;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
 

@@ -15,6 +15,12 @@ namespace TaxDeed.Domain.Entities
         UnVoid = 4,
         Create = Disburse, Post = Disburse,
         VoidGL = Void,
-        NO_GL_ENTRIES = None
+        NO_GL_ENTRIES = None,
+        // The client's names for the same operations.
+        NewCheckRequest = Disburse, Generic = Disburse, CheckRequest = Disburse, Approve = Disburse,
+        PartialReturn = Revise, Refund = Revise,
+        Unvoid = UnVoid,
+        Undefined = None,
+        StopPayment = 5
     }
 }

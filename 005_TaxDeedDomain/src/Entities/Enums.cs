@@ -100,7 +100,10 @@ namespace TaxDeed.Domain.Entities
         ViewAnyImage, ViewOriginalImageFromClient, RestoreOriginalImage, NSFChecks, UnNNSFChecks, UpdateNoteTypes,
         DeleteReplaceImageWithPrompt, InsertAppendImage, InsertAppendImageWithPrompt, CaseDocumentImageManager,
         MoveImagesFromOneDocToAnother, MoveImagesFromOneDocToAnotherWithPrompt, ClaimStatus, CanDismissMODAppsXDaysFromApproved,
-        GlobalReportSearch, CreateDeposits
+        GlobalReportSearch, CreateDeposits,
+        Administrator, COS_DeleteDocument, COS_DeleteDocumentImages, CreateNewCase, Maintenance, Post_AntiqueAuctions, Receipt,
+        SecCanAddPage, SecCanDeleteDocument, SecCanModifyDocument, SecCanUnRedactDocument, defaultoverride, redepref, repostref,
+        returncheckrequest, returnchk, returnreceipt, stoppaymentcheckrequest
     }
 
     /// <summary>
@@ -178,6 +181,7 @@ namespace TaxDeed.Domain.Entities
         Pulled,
         // Matched by name against Status.ProgramControl, so these are members of their own.
         LOLA,
+        SoldToThirdParty,
         Advertising
     }
 

@@ -21,6 +21,12 @@ namespace TaxDeed.Domain.Entities
         /// <summary>
         /// The receipt is taken off; no closeout is looked up for it.
         /// </summary>
-        Remove = 5
+        Remove = 5,
+        // The client's names for the same operations.
+        Post = Disburse, PostReceipt = Disburse, Posting = Disburse, Deposit = Disburse, Receipt = Disburse,
+        JustUpdateGL = Revise, RevisePayment = Revise, PartialReturn = Revise,
+        VoidPayment = Void, VoidReceipt = Void, UnVoidPayment = UnVoid, UnVoidReceipt = UnVoid,
+        NoGL = None,
+        PostFuture = 6
     }
 }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using TaxDeed.Domain.DTOs;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 
 namespace TaxDeed.Domain.Entities
 {
@@ -98,22 +97,6 @@ namespace TaxDeed.Domain.Entities
                     return string.Empty;
                 var val = prop.GetValue(this, null);
                 return val == null ? string.Empty : val.ToString();
-            }
-            catch
-            {
-                return string.Empty;
-            }
-        }
-
-        public string GetDatePropByName(string name)
-        {
-            try
-            {
-                var prop = this.GetType().GetProperty(name);
-                if (prop == null || prop.GetIndexParameters().Count() > 0)
-                    return string.Empty;
-                var val = prop.GetValue(this, null);
-                return val == null ? string.Empty : ((DateTime)val).ToString("MM/dd/yyyy HH:mm:ss.fff");
             }
             catch
             {
@@ -216,30 +199,5 @@ namespace TaxDeed.Domain.Entities
 
         public bool Dirty { get; set; }
         #endregion Properties
-
-        #region ToXML
-        public string ToXML()
-        {
-            return Serializer.SerializeResponse(this, this.GetType());
-        }
-
-        public void SaveToXML(string file)
-        {
-            string tempFile = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllText(tempFile, ToXML());
-            System.IO.File.Move(tempFile, file);
-            System.IO.File.Delete(tempFile);
-        }
-
-        public static Task LoadXML(string xml)
-        {
-            return Serializer.DeserializeResponse<Task>(xml);
-        }
-
-        public static Task LoadXMLFromFile(string file)
-        {
-            return Serializer.DeserializeResponse<Task>(System.IO.File.ReadAllText(file));
-        }
-        #endregion ToXML
     }
 }

@@ -224,8 +224,8 @@ namespace TaxDeed.Application.Custom
                 return;
             }
 
-            string overPayment = Convert.ToString(OverageShortage.OverPayment).ToUpper();
-            string overFee = Convert.ToString(OverageShortage.OverFee).ToUpper();
+            string overPayment = Convert.ToString(OverageShortage.DayOverShortPayment).ToUpper();
+            string overFee = Convert.ToString(OverageShortage.DayOverShortFee).ToUpper();
 
             Fee overFeeItem = _feeRepository.GetAll().FirstOrDefault(x => x.ProgramControl.ToUpper() == overFee);
             PaymentType overPaymentItem = _paymentTypeRepository.GetAll().FirstOrDefault(x=> x.ProgramControl.ToUpper() == overPayment);

@@ -16,10 +16,8 @@ using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.Views;
 using TaxDeed.WPF.Views.Admin;
 using TaxDeed.Application.Custom;
-using TaxDeed.Domain.Base;
-using TaxDeed.Domain.Extensions;
 using DP = Microsoft.Practices.Prism.Regions.RegionManager;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 namespace TaxDeed.WPF.ViewModels.Admin

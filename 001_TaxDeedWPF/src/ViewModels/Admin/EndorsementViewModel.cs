@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Xml.Linq;
-using TaxDeed.Application.EventModels;
 using TaxDeed.Domain.Entities;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.ClientServices;

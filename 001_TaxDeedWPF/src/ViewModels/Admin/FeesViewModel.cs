@@ -15,6 +15,7 @@ using TaxDeed.Domain;
 using TaxDeed.Domain.DTOs;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
+using TraceLogging = TaxDeed.Infrastructure.CrossCutting.Utilities.Logging.TraceLogging;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;
@@ -56,7 +57,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         /// </summary>
         public FeesViewModel()
         {
-            if (this.NavigationController.IsInDesignMode == false)
+            if (NavigationController.IsInDesignMode == false)
             {
                 this.SubScribeToEvents();
             }
@@ -104,7 +105,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
                         { "Fee", new List<long> { this.SelectedFee.Id} },
                         { "FeeDisbursement", SelectedFee.FeeDisbursements.Select(x => x.Id).ToList() }
                     };
-                    this.NavigationController.ShowAuditWindow(ids, "Audits");
+                    NavigationController.ShowAuditWindow(ids, "Audits");
                 }
             }
             finally

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Entities.ReportEntities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.ClientServices;

@@ -127,10 +127,10 @@ namespace TaxDeed.WPF.ViewModels.Admin
         {
             // Without the right, the override prompt is shown, and the dialog opens only if the
             // override succeeds.
-            if (!ServiceLocator.PermissionService.DoesHavePermission(RightConstants.AdministrationRoles))
+            if (!ServiceLocator.PermissionService.DoesHavePermission(RightConstants.Admin_Roles))
             {
                 OverrideParams parms = new OverrideParams();
-                parms.Permissions = RightConstants.AdministrationRoles.ToString();
+                parms.Permissions = RightConstants.Admin_Roles.ToString();
                 parms.Prompt = "Administration Roles";
                 NavigationController.ShowOverrideWindow( parms );
 

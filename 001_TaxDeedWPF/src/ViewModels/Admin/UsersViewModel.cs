@@ -5,17 +5,12 @@ using System.Linq;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.ServiceAgent;
 using TaxDeed.Domain.Entities;
-using TaxDeed.ServiceAgent.Wrappers;
-using TaxDeed.ServiceAgent.UnitOfWrokHelpers;
 using System;
 using System.Windows.Controls;
 using TaxDeed.WPF.Utility;
-using TaxDeed.Domain.Constants;
-using TaxDeed.ServiceAgent.Services.Interfaces;
 using TaxDeed.WPF.Views;
 using TaxDeed.WPF.Views.Admin;
 using TaxDeed.WPF.Events;
-using TaxDeed.ServiceAgent.Entity_Framework;
 using System.Collections.Generic;
 using Telerik.Windows.Controls.GridView;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
@@ -109,10 +104,10 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
             // Without the MaintainAdminRoles right the user must pass an override prompt. If the
             // override fails, the security window is not opened.
-            if (!TaxDeed.ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission((RightConstants.MaintainAdminRoles)))
+            if (!TaxDeed.ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission((RightConstants.Admin_Roles)))
             {
                 var overrideParams = new OverrideParams();
-                overrideParams.Permissions = RightConstants.MaintainAdminRoles.ToString();
+                overrideParams.Permissions = RightConstants.Admin_Roles.ToString();
                 overrideParams.Prompt = "Administration Roles";
                 NavigationController.ShowOverrideWindow(overrideParams);
 

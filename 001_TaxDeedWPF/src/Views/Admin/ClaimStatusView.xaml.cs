@@ -1,3 +1,4 @@
+using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using System.Windows;
 using System.Windows.Controls;

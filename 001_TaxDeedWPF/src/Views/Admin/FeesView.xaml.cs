@@ -102,7 +102,7 @@ namespace TaxDeed.WPF.Views.Admin
             this.formula.CaretIndex = pos + field.Length;
         }
 
-        private void RadMenuItem_Click(object sender, RadRoutedEventArgs e)
+        private void RadMenuItem_Click(object sender, Telerik.Windows.RadRoutedEventArgs e)
         {
             // The menu item's header becomes the placeholder, wrapped in braces and padded with
             // spaces. A header of "Amount" inserts " {Amount} ".

@@ -5,33 +5,13 @@ namespace TaxDeed.AcclaimService
     using Dalvaza.Domain.MainModule.Entitiesx;
 
     [System.Runtime.Serialization.DataContractAttribute(Name="RecordingFeeQuoteRequest", Namespace="http://schemas.aptitudesolutions.com/2010/08/eRecord")]
-    public partial class RecordingFeeQuoteRequest
-    {
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string AgentKey { get; set; }
-    }
-
+    public partial class RecordingFeeQuoteRequest { }
     [System.Runtime.Serialization.DataContractAttribute(Name="RecordingFeeQuoteResponse", Namespace="http://schemas.aptitudesolutions.com/2010/08/eRecord")]
-    public partial class RecordingFeeQuoteResponse
-    {
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string ErrorMessage { get; set; }
-    }
-
+    public partial class RecordingFeeQuoteResponse { }
     [System.Runtime.Serialization.DataContractAttribute(Name="GetRedactedImageRequest", Namespace="http://schemas.aptitudesolutions.com/2010/08/eRecord")]
-    public partial class GetRedactedImageRequest
-    {
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string AgentKey { get; set; }
-    }
-
+    public partial class GetRedactedImageRequest { }
     [System.Runtime.Serialization.DataContractAttribute(Name="GetRedactedImageResponse", Namespace="http://schemas.aptitudesolutions.com/2010/08/eRecord")]
-    public partial class GetRedactedImageResponse
-    {
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string ErrorMessage { get; set; }
-    }
-
+    public partial class GetRedactedImageResponse { }
     public partial class IeRecordServiceClient : System.ServiceModel.ClientBase<IeRecordService>, IeRecordService
     {
         public IeRecordServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress) { }

@@ -33,23 +33,8 @@ namespace TaxDeed.Infrastructure.PartnerService
         }
     }
 
-    public class CalcConvenienceFeeCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
-    {
-        public CalcConvenienceFeeCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { }
-    }
-
-    public class MakePaymentCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
-    {
-        public MakePaymentCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { }
-    }
-
-    public class PayCitationsCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
-    {
-        public PayCitationsCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { }
-    }
-
-    public class PayCitationsSecureCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
-    {
-        public PayCitationsSecureCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { }
-    }
+    public class CalcConvenienceFeeCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs { public CalcConvenienceFeeCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { } }
+    public class MakePaymentCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs { public MakePaymentCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { } }
+    public class PayCitationsCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs { public PayCitationsCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { } }
+    public class PayCitationsSecureCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs { public PayCitationsSecureCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState) { } }
 }

@@ -3,12 +3,5 @@
 namespace Dalvaza.Domain.MainModule.Entities
 {
     [System.Runtime.Serialization.DataContractAttribute(Name = "DocumentType", Namespace = "http://schemas.datacontract.org/2004/07/Dalvaza.Domain.MainModule.Entities")]
-    public partial class DocumentType
-    {
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string Code { get; set; }
-
-        [System.Runtime.Serialization.DataMemberAttribute()]
-        public string Description { get; set; }
-    }
+    public partial class DocumentType { }
 }

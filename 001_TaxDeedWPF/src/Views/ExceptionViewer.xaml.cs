@@ -1,0 +1,30 @@
+using System;
+using System.Windows;
+
+namespace TaxDeed.WPF.Views
+{
+    /// <summary>
+    /// Shows an unhandled exception: its message, then the whole exception with inner exceptions
+    /// and stack traces, which the user can copy.
+    /// </summary>
+    public partial class ExceptionViewer : Window
+    {
+        public ExceptionViewer(string title, Exception ex)
+        {
+            InitializeComponent();
+            Title = title;
+            txtMessage.Text = ex.Message;
+            txtDetails.Text = ex.ToString();
+        }
+
+        private void Copy_Click(object sender, RoutedEventArgs e)
+        {
+            Clipboard.SetText(txtDetails.Text);
+        }
+
+        private void Close_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

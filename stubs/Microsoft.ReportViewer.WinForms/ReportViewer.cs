@@ -24,15 +24,11 @@ namespace Microsoft.Reporting.WinForms
 
     public class ReportParameter
     {
-        public ReportParameter() { }
-        public ReportParameter(string name) { Name = name; }
-        public ReportParameter(string name, string value) : this(name) { Values.Add(value); }
-        public ReportParameter(string name, string[] values) : this(name) { Values.AddRange(values); }
-        public ReportParameter(string name, string value, bool visible) : this(name, value) { Visible = visible; }
+        public ReportParameter(string name, string value) : this(name, new[] { value }) { }
+        public ReportParameter(string name, string[] values) { Name = name; Values.AddRange(values); }
 
         public string Name { get; set; }
         public List<string> Values { get; } = new List<string>();
-        public bool Visible { get; set; } = true;
     }
 
     public sealed class ReportParameterInfo

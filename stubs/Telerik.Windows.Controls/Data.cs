@@ -72,12 +72,6 @@ namespace Telerik.Windows.Data
     {
     }
 
-    public class SortDescriptor : ISortDescriptor
-    {
-        public string Member { get; set; }
-        public ListSortDirection SortDirection { get; set; }
-    }
-
     public class ObservableItemCollection<T> : ObservableCollection<T>
     {
         private int _suspended;

@@ -21,13 +21,12 @@ namespace Telerik.Windows.Controls
         public string UniqueName { get; set; }
         public DataGridLength Width { get; set; } = DataGridLength.Auto;
         public bool IsVisible { get; set; } = true;
-        public bool IsReadOnly { get; set; }
         public bool IsFilterable { get; set; } = true;
         public int DisplayIndex { get; set; }
         public SortingState SortingState { get; set; } = SortingState.None;
         public TextAlignment TextAlignment { get; set; }
         public TextWrapping TextWrapping { get; set; }
-        public GridViewDataControl DataControl { get; internal set; }
+        internal GridViewDataControl DataControl { get; set; }
 
         public void ClearFilters()
         {
@@ -45,7 +44,6 @@ namespace Telerik.Windows.Controls
             UniqueName = source.UniqueName;
             Width = source.Width;
             IsVisible = source.IsVisible;
-            IsReadOnly = source.IsReadOnly;
         }
     }
 
@@ -103,7 +101,6 @@ namespace Telerik.Windows.Controls.GridView
 {
     public class GridViewCell : ContentControl
     {
-        public GridViewColumn Column { get; set; }
         public FrameworkElement GetEditingElement() => Content as FrameworkElement;
     }
 

@@ -81,9 +81,9 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
         [Fact]
         public void TextToTiffStampsThroughImageGear()
         {
-            byte[] stamped = new TextToTiff().Stamp(Pages.Tiff("DEED"), Settings("Text", "FILED"));
+            byte[] stamped = new TextToTiff().Stamp(Pages.Tiff("DEED"), Settings("Text", "FILED||BOOK 1"));
 
-            Assert.True(Pages.SizeOf(stamped).Height > 1100);
+            Assert.Equal(new Size(850, 1100 + 2 * TextToTiff.GetFontSize()), Pages.SizeOf(stamped));
         }
 
         [Fact]

@@ -87,7 +87,8 @@ namespace TaxDeed.Infrastructure.Tests
             Assert.Contains("WHERE [Extent1].[Id] = @p__linq__0", sql);
         }
 
-        // Records each query and answers it with no rows, so nothing reaches a server.
+        // Records each command and answers it itself (a query with Answer as its one row, or none),
+        // so nothing reaches a server.
         internal class SqlCapture : IDbConnectionInterceptor, IDbCommandInterceptor
         {
             public readonly List<string> Commands = new List<string>();

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
+using Microsoft.Practices.Prism.Events;
 using TaxDeed.WPF.ClientServices;
+using TaxDeed.WPF.ClientServices.Container;
+using TaxDeed.WPF.Events;
 using ViewModelExportGridToFileFormat;
 using Xunit;
 
@@ -10,12 +13,27 @@ namespace TaxDeed.WPF.Tests
     public class ClientRulesTests
     {
         [Fact]
+        public void Startup_services_give_the_view_models_a_new_event_aggregator_that_delivers_client_events()
+        {
+            ServiceLoader.LoadRuntimeServices();
+            var aggregator = ServiceContainer.Instance.GetService<IEventAggregator>();
+            bool? received = null;
+            aggregator.GetEvent<RefreshCaseLabel>().Subscribe(v => received = v, true);
+            aggregator.GetEvent<RefreshCaseLabel>().Publish(true);
+            Assert.True(received);
+
+            ServiceLoader.LoadRuntimeServices();
+            Assert.NotSame(aggregator, ServiceContainer.Instance.GetService<IEventAggregator>());
+        }
+
+        [Fact]
         public void Grid_export_writes_a_header_line_then_one_quoted_csv_line_per_row()
         {
             string path = Path.GetTempFileName();
             ViewModelExportGridToFile.WriteCSV(path, new List<string> { "Case", "Owner, Name" },
                 new List<IList<object>> { new List<object> { 12, "Smith, \"Jo\"" }, new List<object> { null, "two\nlines" } });
-            Assert.Equal("Case,\"Owner, Name\"\r\n12,\"Smith, \"\"Jo\"\"\"\r\n,\"two\nlines\"\r\n", File.ReadAllText(path).Replace(System.Environment.NewLine, "\r\n"));
+            string nl = System.Environment.NewLine;
+            Assert.Equal("Case,\"Owner, Name\"" + nl + "12,\"Smith, \"\"Jo\"\"\"" + nl + ",\"two\nlines\"" + nl, File.ReadAllText(path));
             File.Delete(path);
         }
 

@@ -176,7 +176,17 @@ namespace TaxDeed.WPF.ImageViewer
                         }
                         ClearMarks();
                         break;
-                    case ImageViewActionEnum.ShowThumbnails: thumbnails.Visibility = Visibility.Visible; break;
+                    case ImageViewActionEnum.ShowThumbnails:
+                        thumbnails.Visibility = Visibility.Visible;
+                        // Pages not fetched yet show the loading picture until their bytes arrive.
+                        foreach (var img in vm.CurrentImageTypeCollectionImages.Where(i => !i.ThumbnailLoaded && !i.ThumbnailLoading))
+                        {
+                            var item = img;
+                            item.StartLoadingThumbnail();
+                            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
+                                new Action(() => item.SetThumbnail(ServiceAgent.ServiceLocator.ImageManagementService.GetImage(item))));
+                        }
+                        break;
                     case ImageViewActionEnum.HideThumbnails: thumbnails.Visibility = Visibility.Collapsed; break;
                     case ImageViewActionEnum.ScrollThumbnailIntoView:
                         if (thumbnails.SelectedItem != null)
@@ -188,6 +198,17 @@ namespace TaxDeed.WPF.ImageViewer
             {
                 MessageBox.Show(ex.Message, action.Action.ToString());
             }
+        }
+
+        /// <summary>Keeps the view model's SelectedThumbnails (the pages split and join move) as the list's selection.</summary>
+        private void Thumbnails_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (VM?.SelectedThumbnails == null)
+                return;
+            foreach (Infrastructure.CrossCutting.Utilities.Imaging.IImage removed in e.RemovedItems)
+                VM.SelectedThumbnails.Remove(removed);
+            foreach (Infrastructure.CrossCutting.Utilities.Imaging.IImage added in e.AddedItems)
+                VM.SelectedThumbnails.Add(added);
         }
 
         private void SetZoom(double scale)

@@ -103,7 +103,7 @@ namespace TaxDeed.Domain.Entities
         GlobalReportSearch, CreateDeposits,
         Administrator, COS_DeleteDocument, COS_DeleteDocumentImages, CreateNewCase, Maintenance, Post_AntiqueAuctions, Receipt,
         SecCanAddPage, SecCanDeleteDocument, SecCanModifyDocument, SecCanUnRedactDocument, defaultoverride, redepref, repostref,
-        returncheckrequest, returnchk, returnreceipt, stoppaymentcheckrequest
+        returncheckrequest, returnchk, returnreceipt, stoppaymentcheckrequest, voidchk
     }
 
     /// <summary>

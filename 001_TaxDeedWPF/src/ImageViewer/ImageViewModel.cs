@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System.IO;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Infrastructure.CrossCutting.Interfaces;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;

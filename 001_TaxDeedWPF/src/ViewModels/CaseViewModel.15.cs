@@ -8,7 +8,6 @@ using System.Windows.Input;
 using CrystalDecisions.CrystalReports.Engine;
 using TaxDeed.Domain;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Infrastructure.CrossCutting.Exceptions;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Events;
 using TaxDeed.WPF.Utility;

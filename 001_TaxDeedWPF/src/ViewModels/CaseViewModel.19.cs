@@ -33,13 +33,9 @@ namespace TaxDeed.WPF.ViewModels
 
     using TaxDeed.Infrastructure.CrossCutting;
 
-    using TaxDeed.Infrastructure.CrossCutting.Exceptions;
 
-    using TaxDeed.Infrastructure.CrossCutting.Extensions;
 
-    using TaxDeed.Infrastructure.CrossCutting.Security;
 
-    using TaxDeed.Infrastructure.CrossCutting.ServiceHandlers;
 
     using TaxDeed.Infrastructure.CrossCutting.Utilities;
 

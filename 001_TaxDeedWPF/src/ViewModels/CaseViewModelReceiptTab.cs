@@ -5,7 +5,6 @@ using TaxDeed.Domain;
 using TaxDeed.Domain.Entities;
 
 using TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Helper;
 using TaxDeed.ServiceAgent;
 using TaxDeed.WPF.Utility;
 using System.ComponentModel;

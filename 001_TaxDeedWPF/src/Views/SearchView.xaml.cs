@@ -4,7 +4,6 @@ using Microsoft.Practices.Prism.Events;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.EMail;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Exceptions;
 using TaxDeed.WPF.ClientServices.Container;
 using TaxDeed.WPF.ClientServices.MessageboxService;
 using TaxDeed.WPF.ClientServices.ServiceLocator;

@@ -4,7 +4,6 @@ using System.IO;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Interfaces;
 namespace TaxDeed.Domain.DTOs
 {
     /// <summary>

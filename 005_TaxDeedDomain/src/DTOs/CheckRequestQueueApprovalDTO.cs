@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Interfaces;
 using System;
 using System.IO;
 namespace TaxDeed.Domain.DTOs

@@ -9,7 +9,6 @@ using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using TaxDeed.Domain.DTOs;
 using TaxDeed.Infrastructure.CrossCutting.Utilities;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Extensions;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Extensions;
 
 namespace TaxDeed.Domain.Entities
 {

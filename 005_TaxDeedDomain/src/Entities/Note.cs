@@ -8,9 +8,7 @@ using System.Linq.Expressions;
 using System.Runtime.Serialization;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 using System.IO;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Diagnostics;
 using TaxDeed.Domain.DTOs;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Data;
 namespace TaxDeed.Domain.Entities 
 {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Extensions;
 using TaxDeed.Domain.DTOs;
 
 namespace TaxDeed.Domain.Entities

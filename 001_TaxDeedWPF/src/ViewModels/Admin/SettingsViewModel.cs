@@ -10,8 +10,6 @@ using System.Windows.Input;
 using Telerik.Windows.Data;
 using TaxDeed.Application.Custom;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.DataHelpers;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Exceptions;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.Utility;

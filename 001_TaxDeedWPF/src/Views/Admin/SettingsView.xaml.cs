@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TaxDeed.WPF.Utility;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Extensions;
 using System.Windows.Threading;
 
 namespace TaxDeed.WPF.Views.Admin

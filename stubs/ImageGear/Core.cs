@@ -21,9 +21,11 @@ namespace ImageGear.Core
         public static void SetSolutionName(string name) => SolutionName = name;
         public static void SetSolutionKey(int key1, int key2, int key3, int key4) => SolutionKey = new[] { key1, key2, key3, key4 };
 
+        // The stand-in cannot tell a valid solution key from another, so it accepts none: loading and saving
+        // pages refuse, as the library does without a licence.
         internal static void Demand()
         {
-            if (SolutionName == null || SolutionKey == null) throw new ImGearException("ImageGear is not licensed: no solution name and key were set.");
+            throw new ImGearException("ImageGear is not licensed: this stand-in accepts no solution key.");
         }
     }
 

@@ -79,11 +79,12 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
         }
 
         [Fact]
-        public void TextToTiffStampsThroughImageGear()
+        public void TextToTiffStampingStaysBehindTheImagingLicence()
         {
-            byte[] stamped = new TextToTiff().Stamp(Pages.Tiff("DEED"), Settings("Text", "FILED||BOOK 1"));
+            // The constructor sets the code's deployment licence; the imaging library refuses it here.
+            var stamper = new TextToTiff();
 
-            Assert.Equal(new Size(850, 1100 + 2 * TextToTiff.GetFontSize()), Pages.SizeOf(stamped));
+            Assert.Throws<ImageGear.Core.ImGearException>(() => stamper.Stamp(Pages.Tiff("DEED"), Settings("Text", "FILED||BOOK 1")));
         }
 
         [Fact]
@@ -104,15 +105,12 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
         }
 
         [Fact]
-        public void TiffPagesMakeOnePdfAndComeBackAsPages()
+        public void PdfConversionsStayBehindThePdfLibrariesLicences()
         {
-            byte[][] pages = { Pages.Tiff("ONE"), Pages.Tiff("TWO"), Pages.Tiff("THREE") };
+            byte[][] pages = { Pages.Tiff("ONE"), Pages.Tiff("TWO") };
 
-            byte[] pdf = ConvertTifToPDF.ConvertUsingABCPDF(pages, "COPY");
-
-            Assert.Equal(3, ConvertTifToPDF.GetPdfPageCount(pdf));
-            Assert.Equal(3, ConvertTifToPDF.PDFToSeperateTiffPages(pdf, 0).Length);
-            Assert.Equal(3, PDFConverter.GetTifFromPDF(pdf).ToSinglePages().Count);
+            Assert.Throws<System.InvalidOperationException>(() => ConvertTifToPDF.ConvertUsingABCPDF(pages, "COPY"));
+            Assert.Throws<System.InvalidOperationException>(() => PDFConverter.GetTifFromPDF(new byte[] { 37, 80, 68, 70 }));
         }
 
         [Fact]

@@ -1426,7 +1426,7 @@ namespace TaxDeed.WPF
             // Users holding the e-prefixed right proceed silently, with a log entry. Others must
             // pass an override for the a-prefixed right. A case id of 0 is logged when no case
             // item is present.
-            if (!HasPermission(RightConstants.MoveImages, RightConstants.MoveImages, "Move Images from one Document to Another", "Imaging",parms.CaseItem?.Id??0))
+            if (!HasPermission(RightConstants.MoveImages, RightConstants.MoveImagesWithPrompt, "Move Images from one Document to Another", "Imaging",parms.CaseItem?.Id??0))
             {
                 // A refused move returns the caller's parms unchanged, so callers cannot tell a
                 // refusal from a cancelled dialog by the return value alone.

@@ -14,7 +14,7 @@ namespace TaxDeed.Infrastructure.Repositories
         public bool UpdateToVersion434()
         {
 
-            AddRight(RightConstants.GISAdmin, "Admin ZipCodes", true);
+            AddRight(RightConstants.Admin_ZipCodes, "Admin ZipCodes", true);
 
 
 
@@ -429,9 +429,9 @@ namespace TaxDeed.Infrastructure.Repositories
         {
 
 
-            AddRight(RightConstants.SettingsCountyLogo, "Right to be able to access the ability to change the county logo", true);
+            AddRight(RightConstants.CountyLogo, "Right to be able to access the ability to change the county logo", true);
 
-            AddRight(RightConstants.EditUserSignature, "Right to be able to access the ability to change the user signature stamp for different users", true);
+            AddRight(RightConstants.UserSignatureUpload, "Right to be able to access the ability to change the user signature stamp for different users", true);
             return true;
         }
 
@@ -526,7 +526,7 @@ namespace TaxDeed.Infrastructure.Repositories
 
 
 
-            AddRight(RightConstants.LookupList, "Right to be able to access LookupList Table", true);
+            AddRight(RightConstants.Admin_LookupList, "Right to be able to access LookupList Table", true);
 
 
             return true;

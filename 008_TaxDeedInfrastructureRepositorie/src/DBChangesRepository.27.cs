@@ -107,9 +107,9 @@ END
         {
             // Adds the right and then grants it to the "Clerk" and "Finance" roles. The grants
             // name the roles by their text.
-            AddRight(RightConstants.DeleteReplaceImage, "Delete and Replace Image", true);
-            AddExistingRightToRole(RightConstants.DeleteReplaceImage, "Clerk");
-            AddExistingRightToRole(RightConstants.DeleteReplaceImage, "Finance");
+            AddRight(RightConstants.DeleteAndReplaceImage, "Delete and Replace Image", true);
+            AddExistingRightToRole(RightConstants.DeleteAndReplaceImage, "Clerk");
+            AddExistingRightToRole(RightConstants.DeleteAndReplaceImage, "Finance");
             return true;
         }
         public bool UpdateToVersion473()
@@ -265,19 +265,19 @@ END
         }
         public bool UpdateToVersion484()
         {
-            AddRight(RightConstants.ViewOriginalImage, "Determines if user can view original images on the web", true);
-            AddRight(RightConstants.ViewHiddenImage, "Determines if user can view hidden images on the web", true);
-            AddRight(RightConstants.ViewAnyImage, "Determines if user can view any images on the web", true);
+            AddRight(RightConstants.WebViewOriginalImages, "Determines if user can view original images on the web", true);
+            AddRight(RightConstants.WebViewHiddenImage, "Determines if user can view hidden images on the web", true);
+            AddRight(RightConstants.WebViewImage, "Determines if user can view any images on the web", true);
             return true;
         }
         public bool UpdateToVersion485()
         {
-            AddRight(RightConstants.ViewOriginalImageFromClient, "Determines if user can view original images in the client", true);
+            AddRight(RightConstants.ViewOriginalImages, "Determines if user can view original images in the client", true);
             return true;
         }
         public bool UpdateToVersion486()
         {
-            AddRight(RightConstants.RestoreOriginalImage, "Determines if user can restore original images", true);
+            AddRight(RightConstants.RestoreOriginalImages, "Determines if user can restore original images", true);
             return true;
         }
         public bool UpdateToVersion487()
@@ -504,8 +504,8 @@ EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'Date/Time stam
         }
         public bool UpdateToVersion500()
         {
-            AddRight(RightConstants.NSFChecks, "NSF Checks", true);
-            AddRight(RightConstants.UnNNSFChecks, "Un-NSF Checks", true);
+            AddRight(RightConstants.NSF, "NSF Checks", true);
+            AddRight(RightConstants.UnNSF, "Un-NSF Checks", true);
             return true;
         }
         public bool UpdateToVersion501()
@@ -606,7 +606,7 @@ end
         }
         public bool UpdateToVersion503()
         {
-            AddRight(RightConstants.UpdateNoteTypes, "Note Types", true);
+            AddRight(RightConstants.Admin_NoteTypes, "Note Types", true);
             return true;
         }
         public bool UpdateToVersion504()

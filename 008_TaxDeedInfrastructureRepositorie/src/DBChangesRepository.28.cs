@@ -280,23 +280,23 @@ namespace TaxDeed.Infrastructure.Repositories
 
         public bool UpdateToVersion528()
         {
-            AddRight(RightConstants.DeleteReplaceImageWithPrompt, "Delete and Replace Image with Prompt", true);
-            AddRight(RightConstants.InsertAppendImage, "Insert or Append Image", true);
-            AddRight(RightConstants.InsertAppendImageWithPrompt, "Insert or Append Image with Prompt", true);
+            AddRight(RightConstants.DeleteAndReplaceImageWithPrompt, "Delete and Replace Image with Prompt", true);
+            AddRight(RightConstants.AddImage, "Insert or Append Image", true);
+            AddRight(RightConstants.AddImageWithPrompt, "Insert or Append Image with Prompt", true);
             // Each new image right goes to every role that already has CaseDocumentImageManager,
             // so current users keep their abilities without manual role edits.
-            AddExistingRightToRolesWithOtherRight(RightConstants.DeleteReplaceImageWithPrompt, RightConstants.CaseDocumentImageManager);
-            AddExistingRightToRolesWithOtherRight(RightConstants.InsertAppendImage, RightConstants.CaseDocumentImageManager);
-            AddExistingRightToRolesWithOtherRight(RightConstants.InsertAppendImageWithPrompt, RightConstants.CaseDocumentImageManager);
+            AddExistingRightToRolesWithOtherRight(RightConstants.DeleteAndReplaceImageWithPrompt, RightConstants.CaseDocumentImageManager);
+            AddExistingRightToRolesWithOtherRight(RightConstants.AddImage, RightConstants.CaseDocumentImageManager);
+            AddExistingRightToRolesWithOtherRight(RightConstants.AddImageWithPrompt, RightConstants.CaseDocumentImageManager);
 
             return true;
         }
 
         public bool UpdateToVersion529()
         {
-            AddRight(RightConstants.MoveImagesFromOneDocToAnotherWithPrompt, "Move Images From One Document To Another with Prompt", true);
+            AddRight(RightConstants.MoveImagesWithPrompt, "Move Images From One Document To Another with Prompt", true);
             // Roles that can already move images also get the prompted variant.
-            AddExistingRightToRolesWithOtherRight(RightConstants.MoveImagesFromOneDocToAnotherWithPrompt, RightConstants.MoveImagesFromOneDocToAnother);
+            AddExistingRightToRolesWithOtherRight(RightConstants.MoveImagesWithPrompt, RightConstants.MoveImages);
 
             return true;
         }

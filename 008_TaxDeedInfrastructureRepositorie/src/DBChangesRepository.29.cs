@@ -149,7 +149,7 @@ EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'Date/Time stam
 
         public bool UpdateToVersion544()
         {
-            AddRight(RightConstants.ClaimStatus, "Claim Statuses", true);
+            AddRight(RightConstants.Admin_ClaimStatuses, "Claim Statuses", true);
             return true;
         }
 
@@ -645,7 +645,7 @@ ALTER TABLE PartyLookup ALTER COLUMN PartyName VARCHAR (900)
         {
             // Adds the right to approve or deny checks before the approval cutoff days set by
             // ApprovalDays in step 583 have passed.
-            AddRight(RightConstants.CanDismissMODAppsXDaysFromApproved, "Approve/Deny checks before approval cutoff days", true);
+            AddRight(RightConstants.ApproveChecksBeforeApprovalDate, "Approve/Deny checks before approval cutoff days", true);
             return true;
         }
         public bool UpdateToVersion586()

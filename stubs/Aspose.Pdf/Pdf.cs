@@ -30,9 +30,9 @@ namespace Aspose.Pdf
 
 namespace Aspose.Pdf.Devices
 {
-    public enum CompressionType { LZW, CCITT4, CCITT3, RLE, None }
-    public enum ColorDepth { Default, Format8bpp, Format4bpp, Format1bpp }
-    public enum ShapeType { None, Landscape, Portait }
+    public enum CompressionType { CCITT4 }
+    public enum ColorDepth { Format4bpp }
+    public enum ShapeType { Landscape }
 
     public class Resolution
     {

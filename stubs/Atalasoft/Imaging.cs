@@ -55,7 +55,7 @@ namespace Atalasoft.Imaging
         public byte[] ToByteArray(Codec.TiffEncoder encoder)
         {
             var tags = encoder.TiffTags == null ? null : encoder.TiffTags.Select(t => new KeyValuePair<int, object>(t.Id, t.Data)).ToList();
-            return StandIn.TiffPages.Write(new[] { Bitmap }, encoder.Compression == Codec.TiffCompression.Group4FaxEncoding, tags);
+            return StandIn.TiffPages.Write(Bitmap, encoder.Compression == Codec.TiffCompression.Group4FaxEncoding, tags);
         }
 
         public void Dispose() { Bitmap.Dispose(); }
@@ -64,7 +64,7 @@ namespace Atalasoft.Imaging
 
 namespace Atalasoft.Imaging.Codec
 {
-    public enum TiffCompression { Default, NoCompression, Group3FaxEncoding, Group4FaxEncoding, Lzw, JpegCompression, Deflate }
+    public enum TiffCompression { Lzw, Group4FaxEncoding }
 
     public class TiffEncoder
     {
@@ -77,11 +77,9 @@ namespace Atalasoft.Imaging.Metadata
 {
     public class TiffTag
     {
-        /// <summary>The field type is the TIFF field type code (1 byte .. 13 IFD) of the value.</summary>
-        public TiffTag(int id, object data, Enum dataType) { Id = id; Data = data; DataType = Convert.ToInt32(dataType); }
+        public TiffTag(int id, object data, Enum dataType) { Id = id; Data = data; }
         public int Id { get; }
         public object Data { get; }
-        public int DataType { get; }
     }
 
     public class TiffTagCollection : List<TiffTag> { }

@@ -24,20 +24,20 @@ namespace AuthorizeNet
 
     public class AuthorizationRequest : IGatewayRequest
     {
-        public NameValueCollection Values { get; private set; }
+        private readonly NameValueCollection _values;
 
         public AuthorizationRequest(NameValueCollection values)
         {
-            Values = values;
+            _values = values;
         }
 
         public void Queue(string key, string value)
         {
-            Values[key] = value;
+            _values[key] = value;
         }
     }
 
-    public class GatewayResponse : IGatewayResponse
+    internal class GatewayResponse : IGatewayResponse
     {
         public bool Approved { get; set; }
         public string AuthorizationCode { get; set; }

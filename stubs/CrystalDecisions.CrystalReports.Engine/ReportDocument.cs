@@ -1,8 +1,7 @@
 // Stand-in for the Crystal Reports engine (CrystalDecisions.CrystalReports.Engine), a report renderer: the
-// document keeps what it is given (file, data, formula texts, printer); rendering, export and printing
-// need the renderer, which is not here, and say so.
+// document keeps the formula texts and printer it is given; rendering, export and printing need the
+// renderer, which is not here, and say so.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using CrystalDecisions.Shared;
 
@@ -14,17 +13,9 @@ namespace CrystalDecisions.CrystalReports.Engine
         public string Text { get; set; }
     }
 
-    public class FormulaFieldDefinitions : List<FormulaFieldDefinition>
-    {
-    }
-
     public class DataDefinition
     {
-        public FormulaFieldDefinitions FormulaFields { get; } = new FormulaFieldDefinitions();
-    }
-
-    public class ReportDocuments : List<ReportDocument>
-    {
+        public List<FormulaFieldDefinition> FormulaFields { get; } = new List<FormulaFieldDefinition>();
     }
 
     public class PrintOptions
@@ -42,10 +33,7 @@ namespace CrystalDecisions.CrystalReports.Engine
     {
         internal const string NoRenderer = "The Crystal Reports renderer is not installed on this machine.";
 
-        public string FileName { get; private set; }
-        public bool IsLoaded => FileName != null;
-        public object DataSource { get; private set; }
-        public ReportDocuments Subreports { get; } = new ReportDocuments();
+        public List<ReportDocument> Subreports { get; } = new List<ReportDocument>();
         public DataDefinition DataDefinition { get; } = new DataDefinition();
         public PrintOptions PrintOptions { get; } = new PrintOptions();
         public FormatEngine FormatEngine { get; } = new FormatEngine();
@@ -53,17 +41,16 @@ namespace CrystalDecisions.CrystalReports.Engine
         public void Load(string filename)
         {
             if (!System.IO.File.Exists(filename)) throw new System.IO.FileNotFoundException("Report file not found.", filename);
-            FileName = filename;
         }
 
-        public void SetDataSource(object dataSet) => DataSource = dataSet;
+        public void SetDataSource(object dataSet) { }
 
         public void ExportToDisk(ExportFormatType formatType, string fileName) => throw new NotSupportedException(NoRenderer);
 
         public void PrintToPrinter(int nCopies, bool collated, int startPageN, int endPageN) => throw new NotSupportedException(NoRenderer);
 
-        public void Close() => FileName = null;
+        public void Close() { }
 
-        public void Dispose() => Close();
+        public void Dispose() { }
     }
 }

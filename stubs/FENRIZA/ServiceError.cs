@@ -5,7 +5,5 @@ namespace FENRIZA.DistributedServices.Core.ErrorHandlers
     [System.Runtime.Serialization.DataContract(Namespace = "FENRIZA.DistributedServices.Core.ErrorHandlers")]
     public class ServiceError
     {
-        [System.Runtime.Serialization.DataMember]
-        public string ErrorMessage { get; set; }
     }
 }

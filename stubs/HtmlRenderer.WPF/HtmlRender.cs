@@ -1,6 +1,5 @@
 // Stands in for the HTML Renderer for WPF (HTML text drawn to an image): a renderer, so a plain stand-in
-// that keeps the fonts it is given and answers with a white image of the asked width, one line high.
-using System.Collections.Generic;
+// that answers with a white image of the asked width, one line high.
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -9,9 +8,7 @@ namespace TheArtOfDev.HtmlRenderer.WPF
 {
     public static class HtmlRender
     {
-        private static readonly List<FontFamily> Fonts = new List<FontFamily>();
-
-        public static void AddFontFamily(FontFamily fontFamily) { Fonts.Add(fontFamily); }
+        public static void AddFontFamily(FontFamily fontFamily) { }
 
         public static BitmapFrame RenderToImage(string html, Size minSize, Size maxSize)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the ImageGear imaging toolkit's core (ImageGear.Core): licence settings, pages and their
-// image data, drawn with System.Drawing. The licence keeps what the code hands it and makes no key; pages
-// are loaded and saved only once the code has handed it a solution key.
+// image data, drawn with System.Drawing. The licence accepts no solution key, so pages are neither loaded
+// nor saved.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -15,17 +15,14 @@ namespace ImageGear.Core
 
     public static class ImGearLicense
     {
-        public static string SolutionName { get; private set; }
-        public static int[] SolutionKey { get; private set; }
-
-        public static void SetSolutionName(string name) => SolutionName = name;
-        public static void SetSolutionKey(int key1, int key2, int key3, int key4) => SolutionKey = new[] { key1, key2, key3, key4 };
+        public static void SetSolutionName(string name) { }
+        public static void SetSolutionKey(int key1, int key2, int key3, int key4) { }
 
         // The stand-in cannot tell a valid solution key from another, so it accepts none: loading and saving
         // pages refuse, as the library does without a licence.
-        internal static void Demand()
+        internal static ImGearException Refusal()
         {
-            throw new ImGearException("ImageGear is not licensed: this stand-in accepts no solution key.");
+            return new ImGearException("ImageGear is not licensed: this stand-in accepts no solution key.");
         }
     }
 
@@ -36,7 +33,7 @@ namespace ImageGear.Core
         public static ImGearWarningFunction AddWarning { get; set; }
     }
 
-    public enum ImGearColorSpaceIDs { Bitonal, I, RGB, BGR, CMYK, Gray = I }
+    public enum ImGearColorSpaceIDs { Bitonal, RGB }
 
     public class ImGearColorSpace
     {
@@ -46,8 +43,6 @@ namespace ImageGear.Core
 
     public class ImGearResolution
     {
-        public float X { get; set; } = 200;
-        public float Y { get; set; } = 200;
     }
 
     public class ImGearPalette
@@ -81,21 +76,8 @@ namespace ImageGear.Core
             DIB.Height = height;
             DIB.ColorSpace = colorSpace;
             DIB.ChannelDepths = channelDepths;
-            DIB.ImageResolution = new ImGearResolution();
             Bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
             using (var g = Graphics.FromImage(Bitmap)) g.Clear(Color.White);
-        }
-
-        internal ImGearRasterPage(Image image)
-            : this(image.Width, image.Height, null, null, true)
-        {
-            bool bitonal = image.PixelFormat == PixelFormat.Format1bppIndexed;
-            bool gray = image.PixelFormat == PixelFormat.Format8bppIndexed;
-            DIB.ColorSpace = new ImGearColorSpace(bitonal ? ImGearColorSpaceIDs.Bitonal : gray ? ImGearColorSpaceIDs.Gray : ImGearColorSpaceIDs.RGB);
-            DIB.ChannelDepths = bitonal ? new[] { 1 } : gray ? new[] { 8 } : new[] { 8, 8, 8 };
-            if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
-                DIB.ImageResolution = new ImGearResolution { X = image.HorizontalResolution, Y = image.VerticalResolution };
-            using (var g = Graphics.FromImage(Bitmap)) g.DrawImage(image, 0, 0, image.Width, image.Height);
         }
     }
 

@@ -1,6 +1,5 @@
 // Stand-in for the ImageGear imaging toolkit's processing, annotation (ART) and display namespaces: merging
-// pages and burning text marks in with System.Drawing; a reduction sets the page's depth, and the 1-bit
-// threshold is applied when the page is written.
+// pages and burning text marks in with System.Drawing; a reduction sets the page's depth.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -8,9 +7,9 @@ using ImageGear.Core;
 
 namespace ImageGear.Processing
 {
-    public enum ImGearMergeModes { Copy, Add, Subtract, And, Or, Xor }
-    public enum ImGearBitonalReductionModes { Threshold, Halftoning, ErrorDiffusion }
-    public enum ImGearReductionMethods { Bitonal, Gray, Palette }
+    public enum ImGearMergeModes { Copy }
+    public enum ImGearBitonalReductionModes { Halftoning }
+    public enum ImGearReductionMethods { Bitonal }
 
     public class ImGearBitonalReductionOptions
     {
@@ -41,9 +40,9 @@ namespace ImageGear.Processing
 
 namespace ImageGear.ART
 {
-    public enum ImGearARTFontStyles { Regular, Bold, Italic, Underline }
-    public enum ImGearARTCoordinatesType { Page, Device }
-    public enum ImGearARTBurnInOptions { Apply, Selected }
+    public enum ImGearARTFontStyles { Regular, Bold }
+    public enum ImGearARTCoordinatesType { Page }
+    public enum ImGearARTBurnInOptions { Apply }
 
     public abstract class ImGearARTMark
     {
@@ -79,8 +78,7 @@ namespace ImageGear.ART
                 g.DrawImage(page.Bitmap, 0, 0, page.Bitmap.Width, page.Bitmap.Height);
                 foreach (var text in art.Marks.OfType<ImGearARTText>())
                 {
-                    var style = text.FontStyleART == ImGearARTFontStyles.Bold ? FontStyle.Bold : text.FontStyleART == ImGearARTFontStyles.Italic ? FontStyle.Italic
-                        : text.FontStyleART == ImGearARTFontStyles.Underline ? FontStyle.Underline : FontStyle.Regular;
+                    var style = text.FontStyleART == ImGearARTFontStyles.Bold ? FontStyle.Bold : FontStyle.Regular;
                     var r = text.Rectangle;
                     using (var font = new Font(text.FontName ?? "Arial", (float)(text.FontSize > 0 ? text.FontSize : 10), style))
                     using (var brush = new SolidBrush(Color.FromArgb(text.ForegroundColor.Red, text.ForegroundColor.Green, text.ForegroundColor.Blue)))

@@ -1,21 +1,14 @@
 // Stands in for the Outlook interop types: Outlook is a desktop host program, so this is a plain stand-in
 // that keeps the mail item's fields and neither shows nor sends anything.
-using System.Collections.Generic;
-
 namespace Microsoft.Office.Interop.Outlook
 {
     public enum OlItemType { olMailItem = 0 }
 
-    public enum OlImportance { olImportanceLow = 0, olImportanceNormal = 1, olImportanceHigh = 2 }
+    public enum OlImportance { olImportanceHigh = 2 }
 
     public interface Application
     {
         dynamic CreateItem(OlItemType itemType);
-    }
-
-    public class ApplicationClass : Application
-    {
-        public dynamic CreateItem(OlItemType itemType) { return new MailItem(); }
     }
 
     public class MailItem
@@ -32,11 +25,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class Attachments
     {
-        public List<object> Items { get; } = new List<object>();
-        public object Add(object source, object type, object position, object displayName)
-        {
-            Items.Add(source);
-            return source;
-        }
+        public object Add(object source, object type, object position, object displayName) { return source; }
     }
 }

@@ -7,14 +7,10 @@ using System.Threading;
 
 namespace Microsoft.Practices.Prism.Events
 {
-    public enum ThreadOption { PublisherThread, UIThread, BackgroundThread }
+    public enum ThreadOption { PublisherThread, UIThread }
 
-    public class SubscriptionToken : IEquatable<SubscriptionToken>
+    public class SubscriptionToken
     {
-        private readonly Guid _token = Guid.NewGuid();
-        public bool Equals(SubscriptionToken other) => other != null && _token == other._token;
-        public override bool Equals(object obj) => Equals(obj as SubscriptionToken);
-        public override int GetHashCode() => _token.GetHashCode();
     }
 
     public interface IEventAggregator
@@ -51,16 +47,11 @@ namespace Microsoft.Practices.Prism.Events
 
         internal readonly List<Subscription> Subscriptions = new List<Subscription>();
 
-        public SynchronizationContext SynchronizationContext { get; set; }
-
-        public bool Contains(SubscriptionToken token)
-        {
-            lock (Subscriptions) return Subscriptions.Any(s => s.Token.Equals(token));
-        }
+        internal SynchronizationContext SynchronizationContext { get; set; }
 
         public virtual void Unsubscribe(SubscriptionToken token)
         {
-            lock (Subscriptions) Subscriptions.RemoveAll(s => s.Token.Equals(token));
+            lock (Subscriptions) Subscriptions.RemoveAll(s => s.Token == token);
         }
     }
 
@@ -76,9 +67,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
     public class PubSubEvent<TPayload> : EventBase
     {
         public SubscriptionToken Subscribe(Action<TPayload> action) => Subscribe(action, ThreadOption.PublisherThread, false, null);
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption) => Subscribe(action, threadOption, false, null);
         public SubscriptionToken Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive) => Subscribe(action, ThreadOption.PublisherThread, keepSubscriberReferenceAlive, null);
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive) => Subscribe(action, threadOption, keepSubscriberReferenceAlive, null);
 
         public virtual SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter)
         {
@@ -103,31 +92,17 @@ namespace Microsoft.Practices.Prism.PubSubEvents
                 var action = (Action<TPayload>)s.Action;
                 var filter = (Predicate<TPayload>)s.Filter;
                 if (filter != null && !filter(payload)) continue;
-                switch (s.Option)
-                {
-                    case ThreadOption.BackgroundThread:
-                        ThreadPool.QueueUserWorkItem(_ => action(payload));
-                        break;
-                    case ThreadOption.UIThread:
-                        var context = SynchronizationContext;
-                        if (context != null && context != System.Threading.SynchronizationContext.Current) context.Post(_ => action(payload), null);
-                        else action(payload);
-                        break;
-                    default:
-                        action(payload);
-                        break;
-                }
+                var context = SynchronizationContext;
+                if (s.Option == ThreadOption.UIThread && context != null && context != System.Threading.SynchronizationContext.Current)
+                    context.Post(_ => action(payload), null);
+                else
+                    action(payload);
             }
         }
 
         public virtual void Unsubscribe(Action<TPayload> subscriber)
         {
             lock (Subscriptions) Subscriptions.RemoveAll(s => Equals(s.Action, subscriber));
-        }
-
-        public virtual bool Contains(Action<TPayload> subscriber)
-        {
-            lock (Subscriptions) return Subscriptions.Any(s => Equals(s.Action, subscriber));
         }
     }
 }

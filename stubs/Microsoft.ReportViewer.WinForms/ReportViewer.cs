@@ -19,45 +19,30 @@ namespace Microsoft.Reporting.WinForms
 
     public sealed class Warning
     {
-        public string Message { get; internal set; }
     }
 
     public class ReportParameter
     {
         public ReportParameter(string name, string value) : this(name, new[] { value }) { }
-        public ReportParameter(string name, string[] values) { Name = name; Values.AddRange(values); }
+        public ReportParameter(string name, string[] values) { Name = name; }
 
-        public string Name { get; set; }
-        public List<string> Values { get; } = new List<string>();
+        public string Name { get; }
     }
 
     public sealed class ReportParameterInfo
     {
         public string Name { get; internal set; }
-        public IList<string> Values { get; internal set; }
-    }
-
-    public sealed class ReportParameterInfoCollection : ReadOnlyCollection<ReportParameterInfo>
-    {
-        internal ReportParameterInfoCollection(IList<ReportParameterInfo> list) : base(list) { }
     }
 
     public class ReportDataSource
     {
-        public ReportDataSource() { }
-        public ReportDataSource(string name, object dataSourceValue) { Name = name; Value = dataSourceValue; }
-        public string Name { get; set; }
-        public object Value { get; set; }
-    }
-
-    public sealed class ReportDataSourceCollection : Collection<ReportDataSource>
-    {
+        public ReportDataSource(string name, object dataSourceValue) { Name = name; }
+        public string Name { get; }
     }
 
     public class RenderingCompleteEventArgs : EventArgs
     {
         public Exception Exception { get; internal set; }
-        public Warning[] Warnings { get; internal set; } = new Warning[0];
     }
 
     public delegate void RenderingCompleteEventHandler(object sender, RenderingCompleteEventArgs e);
@@ -69,17 +54,11 @@ namespace Microsoft.Reporting.WinForms
 
         public string ReportPath { get; set; }
         public bool EnableExternalImages { get; set; }
-        public ReportDataSourceCollection DataSources { get; } = new ReportDataSourceCollection();
+        public Collection<ReportDataSource> DataSources { get; } = new Collection<ReportDataSource>();
 
-        public ReportParameterInfoCollection GetParameters()
-            => new ReportParameterInfoCollection(_parameters.Values.Select(p => new ReportParameterInfo { Name = p.Name, Values = p.Values }).ToList());
+        public IList<ReportParameterInfo> GetParameters() => _parameters.Values.Select(p => new ReportParameterInfo { Name = p.Name }).ToList();
 
         public void SetParameters(ReportParameter parameter) => _parameters[parameter.Name] = parameter;
-
-        public void SetParameters(IEnumerable<ReportParameter> parameters)
-        {
-            foreach (var p in parameters) SetParameters(p);
-        }
 
         public IList<string> GetDataSourceNames() => DataSources.Select(d => d.Name).ToList();
 

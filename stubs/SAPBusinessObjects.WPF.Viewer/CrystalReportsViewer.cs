@@ -8,7 +8,7 @@ namespace SAPBusinessObjects.WPF.Viewer
 {
     public static class Constants
     {
-        public enum SidePanelKind { None, GroupTree, ParameterPanel, Select }
+        public enum SidePanelKind { Select }
     }
 
     public class DocumentView : Control
@@ -28,7 +28,7 @@ namespace SAPBusinessObjects.WPF.Viewer
         public static readonly DependencyProperty TotalPageNumberProperty =
             DependencyProperty.Register("TotalPageNumber", typeof(int), typeof(ViewerCore));
 
-        public static readonly DependencyProperty CurrentPageNumberProperty =
+        private static readonly DependencyProperty CurrentPageNumberProperty =
             DependencyProperty.Register("CurrentPageNumber", typeof(int), typeof(ViewerCore));
 
         public int TotalPageNumber => (int)GetValue(TotalPageNumberProperty);

@@ -7,15 +7,12 @@ namespace Topaz
 {
     public class SigPlusNET : Control
     {
-        private int _imageXSize = 1, _imageYSize = 1;
-
         public bool TabletConnectQuery() => false;
         public void ClearTablet() { }
         public void SetTabletState(int state) { }
-        public int GetTabletState() => 0;
         public int NumberOfTabletPoints() => 0;
-        public void SetImageXSize(int size) => _imageXSize = size;
-        public void SetImageYSize(int size) => _imageYSize = size;
-        public Image GetSigImage() => new Bitmap(_imageXSize, _imageYSize);
+        public void SetImageXSize(int size) { }
+        public void SetImageYSize(int size) { }
+        public Image GetSigImage() => null;
     }
 }

@@ -10,14 +10,7 @@ using System.Windows.Media.Animation;
 
 namespace System.Windows.Interactivity
 {
-    public interface IAttachedObject
-    {
-        DependencyObject AssociatedObject { get; }
-        void Attach(DependencyObject dependencyObject);
-        void Detach();
-    }
-
-    public abstract class Behavior : Animatable, IAttachedObject
+    public abstract class Behavior : Animatable
     {
         private readonly Type _associatedType;
         private DependencyObject _associatedObject;
@@ -25,10 +18,8 @@ namespace System.Windows.Interactivity
         internal Behavior(Type associatedType) { _associatedType = associatedType; }
 
         protected DependencyObject AssociatedObject => _associatedObject;
-        DependencyObject IAttachedObject.AssociatedObject => _associatedObject;
-        protected Type AssociatedType => _associatedType;
 
-        public void Attach(DependencyObject dependencyObject)
+        internal void Attach(DependencyObject dependencyObject)
         {
             if (dependencyObject == _associatedObject) return;
             if (_associatedObject != null) throw new InvalidOperationException("A behavior can be attached to one object only.");
@@ -38,7 +29,7 @@ namespace System.Windows.Interactivity
             OnAttached();
         }
 
-        public void Detach()
+        internal void Detach()
         {
             OnDetaching();
             _associatedObject = null;

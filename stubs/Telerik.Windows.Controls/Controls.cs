@@ -100,37 +100,13 @@ namespace Telerik.Windows.Controls
 
     public class RadNumericUpDown : TextBox
     {
-        public static readonly DependencyProperty ValueProperty =
-            DependencyProperty.Register("Value", typeof(double?), typeof(RadNumericUpDown),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-        public double? Value
-        {
-            get { return (double?)GetValue(ValueProperty); }
-            set { SetValue(ValueProperty, value); }
-        }
     }
 
-    public enum MaskType { None, Standard, Numeric, DateTime, Simple }
+    public enum MaskType { Simple }
 
     public class RadMaskedTextInput : TextBox
     {
-        public static readonly DependencyProperty ValueProperty =
-            DependencyProperty.Register("Value", typeof(string), typeof(RadMaskedTextInput),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
-                    (d, e) => ((RadMaskedTextInput)d).Text = (string)e.NewValue));
-
-        public string Value
-        {
-            get { return (string)GetValue(ValueProperty); }
-            set { SetValue(ValueProperty, value); }
-        }
-
-        protected override void OnTextChanged(TextChangedEventArgs e)
-        {
-            base.OnTextChanged(e);
-            Value = Text;
-        }
+        public string Value => Text;
 
         public string Mask { get; set; }
         public MaskType MaskType { get; set; }
@@ -140,9 +116,9 @@ namespace Telerik.Windows.Controls
         public bool RefreshOnMaskChanged { get; set; }
     }
 
-    public enum SelectionOnFocus { Unchanged, SelectAll, CaretToBeginning, CaretToEnd, CaretToBeginField, Default }
+    public enum SelectionOnFocus { CaretToBeginField, CaretToEnd }
 
-    public enum InputMode { DatePicker, TimePicker, DateTimePicker }
+    public enum InputMode { DatePicker, DateTimePicker }
 
     public class RadDateTimePicker : DatePicker
     {

@@ -1,78 +1,39 @@
-// Stand-in for Telerik's data layer (Telerik.Windows.Data): filter and sort descriptors that really filter,
-// descriptor collections that can hold back notifications, and QueryableCollectionView over a source.
+// Stand-in for Telerik's data layer (Telerik.Windows.Data): an equality filter descriptor that really filters,
+// a filter descriptor collection that can hold back notifications, and QueryableCollectionView over a source.
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using System.Data;
 using System.Windows.Data;
 
 namespace Telerik.Windows.Data
 {
-    public enum FilterOperator
-    {
-        IsLessThan, IsLessThanOrEqualTo, IsEqualTo, IsNotEqualTo, IsGreaterThanOrEqualTo, IsGreaterThan,
-        StartsWith, EndsWith, Contains, DoesNotContain, IsContainedIn, IsNotContainedIn, IsNull, IsNotNull, IsEmpty, IsNotEmpty
-    }
+    public enum FilterOperator { IsEqualTo }
 
-    public interface IFilterDescriptor
+    public class FilterDescriptor
     {
-        bool SatisfiesFilter(object item);
-    }
+        private readonly object _value;
+        private readonly bool _isCaseSensitive;
 
-    public class FilterDescriptor : IFilterDescriptor
-    {
-        public FilterDescriptor() { }
-
+        // IsEqualTo is the only operator the client names.
         public FilterDescriptor(string member, FilterOperator filterOperator, object filterValue, bool isCaseSensitive = false)
         {
             Member = member;
-            Operator = filterOperator;
-            Value = filterValue;
-            IsCaseSensitive = isCaseSensitive;
+            _value = filterValue;
+            _isCaseSensitive = isCaseSensitive;
         }
 
-        public string Member { get; set; }
-        public FilterOperator Operator { get; set; }
-        public object Value { get; set; }
-        public bool IsCaseSensitive { get; set; }
+        public string Member { get; }
 
-        public bool SatisfiesFilter(object item)
+        internal bool SatisfiesFilter(object item)
         {
-            object actual = item is DataRowView rv ? rv[Member] : item is DataRow row ? row[Member]
-                : TypeDescriptor.GetProperties(item)[Member]?.GetValue(item);
-            if (actual == DBNull.Value) actual = null;
-            var comparison = IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-            string a = actual?.ToString() ?? "", v = Value?.ToString() ?? "";
-            int order = actual is IComparable c && Value != null && actual.GetType() == Value.GetType() ? c.CompareTo(Value) : string.Compare(a, v, comparison);
-            switch (Operator)
-            {
-                case FilterOperator.IsEqualTo: return order == 0;
-                case FilterOperator.IsNotEqualTo: return order != 0;
-                case FilterOperator.IsLessThan: return order < 0;
-                case FilterOperator.IsLessThanOrEqualTo: return order <= 0;
-                case FilterOperator.IsGreaterThan: return order > 0;
-                case FilterOperator.IsGreaterThanOrEqualTo: return order >= 0;
-                case FilterOperator.StartsWith: return a.StartsWith(v, comparison);
-                case FilterOperator.EndsWith: return a.EndsWith(v, comparison);
-                case FilterOperator.Contains: return a.IndexOf(v, comparison) >= 0;
-                case FilterOperator.DoesNotContain: return a.IndexOf(v, comparison) < 0;
-                case FilterOperator.IsContainedIn: return v.IndexOf(a, comparison) >= 0;
-                case FilterOperator.IsNotContainedIn: return v.IndexOf(a, comparison) < 0;
-                case FilterOperator.IsNull: return actual == null;
-                case FilterOperator.IsNotNull: return actual != null;
-                case FilterOperator.IsEmpty: return a.Length == 0;
-                default: return a.Length != 0;
-            }
+            object actual = TypeDescriptor.GetProperties(item)[Member]?.GetValue(item);
+            return string.Equals(actual?.ToString() ?? "", _value?.ToString() ?? "", _isCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
         }
     }
 
-    public interface ISortDescriptor
-    {
-    }
-
-    public class ObservableItemCollection<T> : ObservableCollection<T>
+    public class FilterDescriptorCollection : ObservableCollection<FilterDescriptor>
     {
         private int _suspended;
 
@@ -90,11 +51,7 @@ namespace Telerik.Windows.Data
         }
     }
 
-    public class FilterDescriptorCollection : ObservableItemCollection<IFilterDescriptor>
-    {
-    }
-
-    public class SortDescriptorCollection : ObservableItemCollection<ISortDescriptor>
+    public class SortDescriptorCollection : Collection<object>
     {
     }
 
@@ -103,8 +60,5 @@ namespace Telerik.Windows.Data
         public QueryableCollectionView(IEnumerable source) : base(source)
         {
         }
-
-        public FilterDescriptorCollection FilterDescriptors { get; } = new FilterDescriptorCollection();
-        public SortDescriptorCollection SortDescriptors { get; } = new SortDescriptorCollection();
     }
 }

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,7 +12,7 @@ using Telerik.Windows.Data;
 
 namespace Telerik.Windows.Controls
 {
-    public enum SortingState { Ascending, Descending, None }
+    public enum SortingState { None }
 
     public class GridViewColumn : FrameworkContentElement
     {
@@ -32,7 +31,7 @@ namespace Telerik.Windows.Controls
         {
             var owner = DataControl;
             if (owner == null) return;
-            foreach (var f in owner.FilterDescriptors.OfType<FilterDescriptor>().Where(f => f.Member == UniqueName).ToList())
+            foreach (var f in owner.FilterDescriptors.Where(f => f.Member == UniqueName).ToList())
                 owner.FilterDescriptors.Remove(f);
         }
 
@@ -66,12 +65,7 @@ namespace Telerik.Windows.Controls
         // The editor's property that the column's value binding is set on.
         public DependencyProperty BindingTarget { get; protected set; }
 
-        public virtual IList<string> UpdateSourceWithEditorValue(GridViewCell gridViewCell)
-        {
-            var editor = gridViewCell.GetEditingElement();
-            if (editor != null && BindingTarget != null) BindingOperations.GetBindingExpression(editor, BindingTarget)?.UpdateSource();
-            return new List<string>();
-        }
+        public virtual IList<string> UpdateSourceWithEditorValue(GridViewCell gridViewCell) => new List<string>();
     }
 
     public class GridViewDataColumn : GridViewBoundColumnBase
@@ -83,11 +77,6 @@ namespace Telerik.Windows.Controls
         public System.Collections.IEnumerable ItemsSource { get; set; }
         public string DisplayMemberPath { get; set; }
         public string SelectedValueMemberPath { get; set; }
-    }
-
-    public class GridViewColumnCollection : ObservableCollection<GridViewColumn>
-    {
-        public GridViewColumn this[string uniqueName] => this.FirstOrDefault(c => c.UniqueName == uniqueName);
     }
 
     public class RadGridView : GridViewDataControl
@@ -113,10 +102,9 @@ namespace Telerik.Windows.Controls.GridView
                 foreach (var c in Columns) c.DataControl = this;
             };
             FilterDescriptors.CollectionChanged += (s, e) => ApplyFilters();
-            SortDescriptors.CollectionChanged += (s, e) => Items.SortDescriptions.Clear();
         }
 
-        public GridViewColumnCollection Columns { get; } = new GridViewColumnCollection();
+        public ObservableCollection<GridViewColumn> Columns { get; } = new ObservableCollection<GridViewColumn>();
         public FilterDescriptorCollection FilterDescriptors { get; } = new FilterDescriptorCollection();
         public SortDescriptorCollection SortDescriptors { get; } = new SortDescriptorCollection();
         public bool AutoGenerateColumns { get; set; } = true;

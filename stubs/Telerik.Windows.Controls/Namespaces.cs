@@ -9,7 +9,7 @@ namespace Telerik.Windows.Controls.TimeBar
 
 namespace Telerik.Windows.Controls.TreeListView
 {
-    public class TreeListViewRow : System.Windows.Controls.ListBoxItem
+    public class TreeListViewRow
     {
     }
 }

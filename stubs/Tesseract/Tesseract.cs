@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Tesseract
 {
-    public enum EngineMode { TesseractOnly = 0, LstmOnly = 1, TesseractAndLstm = 2, Default = 3 }
+    public enum EngineMode { Default }
 
     public class TesseractEngine : IDisposable
     {

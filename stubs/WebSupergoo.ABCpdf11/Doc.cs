@@ -35,8 +35,8 @@ namespace WebSupergoo.ABCpdf11
 
     public class XRendering
     {
-        public enum Compression { Auto, None, LZW, CCITT4, Jpeg }
-        public enum ColorSpaceType { Rgb, Gray, Bitonal, Cmyk }
+        public enum Compression { CCITT4 }
+        public enum ColorSpaceType { Bitonal }
 
         public double DotsPerInch { get; set; }
         public double DotsPerInchX { get; set; }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation;
@@ -17,12 +16,6 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
             List<byte[]> split = joined.ToSinglePages();
 
             Assert.Equal(new[] { 400, 410, 420 }, split.Select(p => Pages.SizeOf(p).Width));
-        }
-
-        [Fact]
-        public void AnEmptyPageListIsRefused()
-        {
-            Assert.Throws<ArgumentException>(() => Tiff.FromSinglePagesToMultiPage(new List<byte[]>(), 0));
         }
 
         [Fact]

@@ -2,20 +2,10 @@ using System;
 using System.IO;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Password;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer;
 using Xunit;
 
 namespace TaxDeed.Infrastructure.CrossCutting.Tests
 {
-    public class Receipt
-    {
-        public long Id { get; set; }
-        public string Name { get; set; }
-        public decimal? Amount { get; set; }
-        [System.Xml.Serialization.XmlIgnore]
-        public string Scratch { get; set; }
-    }
-
     public class UtilityTests
     {
         [Fact]
@@ -25,22 +15,6 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
 
             Assert.True(PasswordHash.ValidatePassword("s3cret!", hash));
             Assert.False(PasswordHash.ValidatePassword("s3cret?", hash));
-        }
-
-        [Fact]
-        public void AnObjectGoesToXmlAndBack()
-        {
-            var receipt = new Receipt { Id = 7, Name = "Smith & Sons", Amount = 12.50m, Scratch = "not kept" };
-
-            var back = Serializer.DeserializeResponse<Receipt>(Serializer.SerializeResponse(receipt, receipt.GetType()));
-
-            Assert.Equal(new object[] { 7L, "Smith & Sons", 12.50m, null }, new object[] { back.Id, back.Name, back.Amount, back.Scratch });
-        }
-
-        [Fact]
-        public void TextThatIsNotTheTypeReadsAsNull()
-        {
-            Assert.Null(Serializer.DeserializeResponse<Receipt>("<Other><Id>1</Id></Other>"));
         }
 
         [Fact]

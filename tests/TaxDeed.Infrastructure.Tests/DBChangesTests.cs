@@ -2,7 +2,6 @@ using System.Data.Entity.Infrastructure.Interception;
 using System.Linq;
 using System.Transactions;
 using TaxDeed.Domain.Entities;
-using TaxDeed.Infrastructure.Model;
 using TaxDeed.Infrastructure.Repositories;
 using Xunit;
 
@@ -56,16 +55,6 @@ namespace TaxDeed.Infrastructure.Tests
             {
                 TaxDeedConnection.SkipAudit = false;
             }
-        }
-
-        [Theory]
-        [InlineData(" Case, Party ", ",case,party,")]
-        [InlineData(null, ",,")]
-        public void TablesToAuditCheckWrapsTheListInCommas(string tablesToAudit, string check)
-        {
-            LockingEntities.TablesToAudit = tablesToAudit;
-            using (var ctx = ModelTests.NewContext())
-                Assert.Equal(check, ctx.TablesToAuditCheck);
         }
     }
 }

@@ -220,10 +220,10 @@ namespace TaxDeed.WPF.ImageViewer
         public ICommand RestoreOriginalCommand { get { return new DelegateCommand(RestoreOriginal); } }
         private void RestoreOriginal()
         {
-            if (!ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission(RightConstants.SecCanUnRedactDocument))
+            if (!ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission(RightConstants.RestoreOriginalImages))
             {
                 OverrideParams op = new OverrideParams();
-                op.Permissions = RightConstants.SecCanUnRedactDocument.ToString();
+                op.Permissions = RightConstants.RestoreOriginalImages.ToString();
                 op.Prompt = "Restore Original Images";
                 NavigationController.ShowOverrideWindow(op);
                 if (!op.OverrideSucceeded)
@@ -242,10 +242,10 @@ namespace TaxDeed.WPF.ImageViewer
         public ICommand RestoreAllOriginalImagesCommand { get { return new DelegateCommand(RestoreAllOriginalImages); } }
         private void RestoreAllOriginalImages()
         {
-            if (!ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission(RightConstants.SecCanUnRedactDocument))
+            if (!ServiceAgent.ServiceLocator.PermissionService.DoesHavePermission(RightConstants.RestoreOriginalImages))
             {
                 OverrideParams op = new OverrideParams();
-                op.Permissions = RightConstants.SecCanUnRedactDocument.ToString();
+                op.Permissions = RightConstants.RestoreOriginalImages.ToString();
                 op.Prompt = "Restore Original Images";
                 NavigationController.ShowOverrideWindow(op);
                 if (!op.OverrideSucceeded)
@@ -731,7 +731,7 @@ namespace TaxDeed.WPF.ImageViewer
         {
             // Adding to an empty document needs no permission; adding pages to existing ones needs
             // the add right or an override.
-            if (ImageCollection.Images.Count() > 0 && !HasPermission(RightConstants.AddImage, RightConstants.SecCanAddPage, "Append Image"))
+            if (ImageCollection.Images.Count() > 0 && !HasPermission(RightConstants.AddImage, RightConstants.AddImageWithPrompt, "Append Image"))
             {
                 HideOptions();
                 return;
@@ -840,7 +840,7 @@ namespace TaxDeed.WPF.ImageViewer
         private void ReplaceEntireDocument()
         {
             HideOptions();
-            if (!HasPermission(RightConstants.SecCanDeleteDocument, RightConstants.SecCanModifyDocument, "Replace All Pages")) return;
+            if (!HasPermission(RightConstants.DeleteAndReplaceImage, RightConstants.DeleteAndReplaceImageWithPrompt, "Replace All Pages")) return;
             _modifyImageAction = ModifyImageAction.ReplaceAll;
             AppendImages(true);
         }
@@ -849,7 +849,7 @@ namespace TaxDeed.WPF.ImageViewer
         private void ReplacePage()
         {
             HideOptions();
-            if (!HasPermission(RightConstants.SecCanDeleteDocument, RightConstants.SecCanModifyDocument, "Replace Page")) return;
+            if (!HasPermission(RightConstants.DeleteAndReplaceImage, RightConstants.DeleteAndReplaceImageWithPrompt, "Replace Page")) return;
             _modifyImageAction = ModifyImageAction.Replace;
             var ba = GetImportFile();
             ProcessReplacePage(ba);
@@ -901,7 +901,7 @@ namespace TaxDeed.WPF.ImageViewer
         private void InsertPage()
         {
             // Same rule as appending: inserting into an empty document needs no permission.
-            if (ImageCollection.Images.Count() > 0 && !HasPermission(RightConstants.AddImage, RightConstants.SecCanAddPage, "Insert Page"))
+            if (ImageCollection.Images.Count() > 0 && !HasPermission(RightConstants.AddImage, RightConstants.AddImageWithPrompt, "Insert Page"))
             {
                 HideOptions();
                 return;
@@ -1054,7 +1054,7 @@ namespace TaxDeed.WPF.ImageViewer
             if (prompt && MessageboxService.GenericMessageBoxResult.No == _messageBoxService.Show("Are you sure you want to delete the current page?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo, null))
                 return;
 
-            if (prompt && !HasPermission(RightConstants.SecCanDeleteDocument, RightConstants.SecCanModifyDocument, "Delete Page")) return;
+            if (prompt && !HasPermission(RightConstants.DeleteAndReplaceImage, RightConstants.DeleteAndReplaceImageWithPrompt, "Delete Page")) return;
 
             try
             {
@@ -1085,7 +1085,7 @@ namespace TaxDeed.WPF.ImageViewer
                 if (MessageboxService.GenericMessageBoxResult.No == _messageBoxService.Show("Are you sure you want to delete ALL pages?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo, null))
                     return;
 
-                if (!HasPermission(RightConstants.SecCanDeleteDocument, RightConstants.SecCanModifyDocument, "Delete All Pages")) return;
+                if (!HasPermission(RightConstants.DeleteAndReplaceImage, RightConstants.DeleteAndReplaceImageWithPrompt, "Delete All Pages")) return;
             }
 
             try

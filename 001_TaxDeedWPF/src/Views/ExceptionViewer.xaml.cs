@@ -5,7 +5,7 @@ namespace TaxDeed.WPF.Views
 {
     /// <summary>
     /// Shows an unhandled exception: its message, then the whole exception with inner exceptions
-    /// and stack traces, which the user can copy.
+    /// and stack traces.
     /// </summary>
     public partial class ExceptionViewer : Window
     {
@@ -15,11 +15,6 @@ namespace TaxDeed.WPF.Views
             Title = title;
             txtMessage.Text = ex.Message;
             txtDetails.Text = ex.ToString();
-        }
-
-        private void Copy_Click(object sender, RoutedEventArgs e)
-        {
-            Clipboard.SetText(txtDetails.Text);
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)

@@ -330,9 +330,7 @@ namespace TaxDeed.Domain.Entities
 			TraceLogging.LogInfo("Document.CreateNewImage");
 			DocumentImage _di = new DocumentImage();
 			_di.IsImageDirty = true;
-			// The new page goes at the end of the normal pages. The filter compares the lowercased
-			// type with the enum name, so it only counts rows when that name matches in lower
-			// case.
+			// The new page goes at the end of the normal pages.
 			_di.ImageSequence = DocumentImages.Where(t => ( t.ImageType ?? "" ).NullSafeTrimToLower() == ImageType.Normal.ToString().NullSafeTrimToLower()).Count() + 1;
 			_di.ImageType = "normal";
 			_di.HideFromWeb = false;
@@ -554,7 +552,7 @@ namespace TaxDeed.Domain.Entities
 		/// <summary>
 		/// Copies the original bytes back into the normal page, clears its Redacted flag, drops the
 		/// original row and resets the document's RedactStatus to 0. Nothing changes unless both
-		/// rows exist. These type tests need an exact case match.
+		/// rows exist.
 		/// </summary>
 		public void RestoreOriginalImage(int imageSequence, object props)
 		{

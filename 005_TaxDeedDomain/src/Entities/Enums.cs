@@ -96,13 +96,9 @@ namespace TaxDeed.Domain.Entities
         WebViewSurplus,
         // Right names written by the upgrade steps and checked by the services.
         Reader, Redactor, NewRedactor,
-        GISAdmin, SettingsCountyLogo, EditUserSignature, LookupList, DeleteReplaceImage, ViewOriginalImage, ViewHiddenImage,
-        ViewAnyImage, ViewOriginalImageFromClient, RestoreOriginalImage, NSFChecks, UnNNSFChecks, UpdateNoteTypes,
-        DeleteReplaceImageWithPrompt, InsertAppendImage, InsertAppendImageWithPrompt, CaseDocumentImageManager,
-        MoveImagesFromOneDocToAnother, MoveImagesFromOneDocToAnotherWithPrompt, ClaimStatus, CanDismissMODAppsXDaysFromApproved,
-        GlobalReportSearch, CreateDeposits,
+        CaseDocumentImageManager, GlobalReportSearch, CreateDeposits,
         Administrator, COS_DeleteDocument, COS_DeleteDocumentImages, CreateNewCase, Maintenance, Post_AntiqueAuctions, Receipt,
-        SecCanAddPage, SecCanDeleteDocument, SecCanModifyDocument, SecCanUnRedactDocument, defaultoverride, redepref, repostref,
+        defaultoverride, redepref, repostref,
         returncheckrequest, returnchk, returnreceipt, stoppaymentcheckrequest, voidchk
     }
 

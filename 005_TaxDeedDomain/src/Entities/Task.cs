@@ -21,13 +21,6 @@ namespace TaxDeed.Domain.Entities
             return "Task id=" + Id + " " + Description;
         }
 
-        public Task CopyWithoutIDs()
-        {
-            Task retVal = Copy();
-            retVal.Id = 0;
-            return retVal;
-        }
-
         /// <summary>
         /// Walks the steps of the task type's rule (TaskType.DateCalcParts) from the sale date:
         /// "+3d" adds days, "w", "m" and "y" weeks, months and years, and a weekday step such as

@@ -36,11 +36,6 @@ namespace TaxDeed.Domain.Entities
         public string Applicant { get; set; }
         public string PropertyOwners { get; set; }
 
-        public string PropertyOwnersML
-        {
-            get { return PropertyOwners.NullSafeTrim().Replace("~~", "\r\n").TrimStart('~'); }
-        }
-
         /// <summary>
         /// The summary row this task is listed under; set by TaskSearchResultSummary.GetSummaryTasks.
         /// </summary>

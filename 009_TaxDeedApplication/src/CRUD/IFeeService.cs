@@ -10,10 +10,8 @@ namespace TaxDeed.Application.CRUD
         List<Fee> GetAll();
         List<Fee> GetAllAndUpdateDBCopy();
         Fee ModifyAndUpdateDBCopy(Fee entity);
-		void Modify(Fee entity);
         void Delete(Fee entity);
         void Add(Fee entity);
-        Fee ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

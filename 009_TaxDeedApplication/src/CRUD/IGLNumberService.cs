@@ -10,7 +10,6 @@ namespace TaxDeed.Application.CRUD
         List<GLNumber> GetAll();
         List<GLNumber> GetAllAndUpdateDBCopy();
         GLNumber ModifyAndUpdateDBCopy(GLNumber entity);
-		void Modify(GLNumber entity);
         void Delete(GLNumber entity);
         void Add(GLNumber entity);
         GLNumber ById(long Id);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using TaxDeed.Domain.Entities;
 namespace TaxDeed.Application.CRUD
 {
@@ -7,13 +6,7 @@ namespace TaxDeed.Application.CRUD
 	/// </summary>
 	public interface ILogInfoService
 	{
-        List<LogInfo> GetAll();
-        List<LogInfo> GetAllAndUpdateDBCopy();
-        LogInfo ModifyAndUpdateDBCopy(LogInfo entity);
-		void Modify(LogInfo entity);
-        void Delete(LogInfo entity);
         void Add(LogInfo entity);
-        LogInfo ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -7,13 +7,10 @@ namespace TaxDeed.Application.CRUD
 	/// </summary>
 	public interface ILookupListService
 	{
-        List<LookupList> GetAll();
         List<LookupList> GetAllAndUpdateDBCopy();
         LookupList ModifyAndUpdateDBCopy(LookupList entity);
-		void Modify(LookupList entity);
         void Delete(LookupList entity);
         void Add(LookupList entity);
-        LookupList ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using TaxDeed.Domain.Entities;
 namespace TaxDeed.Application.CRUD
 {
@@ -7,13 +6,7 @@ namespace TaxDeed.Application.CRUD
 	/// </summary>
 	public interface IMailNumberService
 	{
-        List<MailNumber> GetAll();
-        List<MailNumber> GetAllAndUpdateDBCopy();
         MailNumber ModifyAndUpdateDBCopy(MailNumber entity);
-		void Modify(MailNumber entity);
-        void Delete(MailNumber entity);
-        void Add(MailNumber entity);
-        MailNumber ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -10,10 +10,8 @@ namespace TaxDeed.Application.CRUD
         List<NoteType> GetAll();
         List<NoteType> GetAllAndUpdateDBCopy();
         NoteType ModifyAndUpdateDBCopy(NoteType entity);
-		void Modify(NoteType entity);
         void Delete(NoteType entity);
         void Add(NoteType entity);
-        NoteType ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

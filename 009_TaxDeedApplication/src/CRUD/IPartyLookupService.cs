@@ -11,7 +11,6 @@ namespace TaxDeed.Application.CRUD
         List<PartyLookup> GetAll();
         List<PartyLookup> GetAllAndUpdateDBCopy();
         PartyLookup ModifyAndUpdateDBCopy(PartyLookup entity);
-		void Modify(PartyLookup entity);
         void Delete(PartyLookup entity);
         void Add(PartyLookup entity);
         PartyLookup ById(Int64 Id);

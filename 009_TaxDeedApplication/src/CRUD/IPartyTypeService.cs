@@ -11,7 +11,6 @@ namespace TaxDeed.Application.CRUD
         List<PartyType> GetAll();
         List<PartyType> GetAllAndUpdateDBCopy();
         PartyType ModifyAndUpdateDBCopy(PartyType entity);
-		void Modify(PartyType entity);
         void Delete(PartyType entity);
         void Add(PartyType entity);
         PartyType ById(Int64 Id);

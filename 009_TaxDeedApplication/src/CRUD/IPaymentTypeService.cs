@@ -11,7 +11,6 @@ namespace TaxDeed.Application.CRUD
         List<PaymentType> GetAll();
         List<PaymentType> GetAllAndUpdateDBCopy();
         PaymentType ModifyAndUpdateDBCopy(PaymentType entity);
-		void Modify(PaymentType entity);
         void Delete(PaymentType entity);
         void Add(PaymentType entity);
         PaymentType ById(Int64 Id);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using TaxDeed.Domain.Entities;
 namespace TaxDeed.Application.CRUD
 {
@@ -8,13 +7,7 @@ namespace TaxDeed.Application.CRUD
 	/// </summary>
 	public interface IReceiptPaymentService
 	{
-        List<ReceiptPayment> GetAll();
-        List<ReceiptPayment> GetAllAndUpdateDBCopy();
         ReceiptPayment ModifyAndUpdateDBCopy(ReceiptPayment entity);
-		void Modify(ReceiptPayment entity);
-        void Delete(ReceiptPayment entity);
-        void Add(ReceiptPayment entity);
-        ReceiptPayment ById(Int64 Id);
         void Init(Int64 loggedinUserId);
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using TaxDeed.Domain.Entities;
 namespace TaxDeed.Application.CRUD
 {
@@ -8,13 +7,8 @@ namespace TaxDeed.Application.CRUD
 	/// </summary>
 	public interface IReceiptService
 	{
-        List<Receipt> GetAll();
-        List<Receipt> GetAllAndUpdateDBCopy();
-        Receipt ModifyAndUpdateDBCopy(Receipt entity);
 		void Modify(Receipt entity);
         void Delete(Receipt entity);
-        void Add(Receipt entity);
-        Receipt ById(Int64 Id);
         void Init(Int64 loggedinUserId);
 	}
 }

@@ -11,7 +11,6 @@ namespace TaxDeed.Application.CRUD
         List<ReceiptType> GetAll();
         List<ReceiptType> GetAllAndUpdateDBCopy();
         ReceiptType ModifyAndUpdateDBCopy(ReceiptType entity);
-		void Modify(ReceiptType entity);
         void Delete(ReceiptType entity);
         void Add(ReceiptType entity);
         ReceiptType ById(Int64 Id);

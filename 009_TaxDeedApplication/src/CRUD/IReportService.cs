@@ -13,7 +13,6 @@ namespace TaxDeed.Application.CRUD
 		void Modify(Report entity);
         void Delete(Report entity);
         void Add(Report entity);
-        Report ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -10,10 +10,8 @@ namespace TaxDeed.Application.CRUD
         List<Right> GetAll();
         List<Right> GetAllAndUpdateDBCopy();
         Right ModifyAndUpdateDBCopy(Right entity);
-		void Modify(Right entity);
         void Delete(Right entity);
         void Add(Right entity);
-        Right ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -8,12 +8,8 @@ namespace TaxDeed.Application.CRUD
 	public interface IRoleRightService
 	{
         List<RoleRight> GetAll();
-        List<RoleRight> GetAllAndUpdateDBCopy();
-        RoleRight ModifyAndUpdateDBCopy(RoleRight entity);
-		void Modify(RoleRight entity);
         void Delete(RoleRight entity);
         void Add(RoleRight entity);
-        RoleRight ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -10,10 +10,8 @@ namespace TaxDeed.Application.CRUD
         List<Role> GetAll();
         List<Role> GetAllAndUpdateDBCopy();
         Role ModifyAndUpdateDBCopy(Role entity);
-		void Modify(Role entity);
         void Delete(Role entity);
         void Add(Role entity);
-        Role ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -8,12 +8,8 @@ namespace TaxDeed.Application.CRUD
 	public interface IRoleUserService
 	{
         List<RoleUser> GetAll();
-        List<RoleUser> GetAllAndUpdateDBCopy();
-        RoleUser ModifyAndUpdateDBCopy(RoleUser entity);
-		void Modify(RoleUser entity);
         void Delete(RoleUser entity);
         void Add(RoleUser entity);
-        RoleUser ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

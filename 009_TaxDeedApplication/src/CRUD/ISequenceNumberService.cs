@@ -7,13 +7,10 @@ namespace TaxDeed.Application.CRUD
 	/// </summary>
 	public interface ISequenceNumberService
 	{
-        List<SequenceNumber> GetAll();
         List<SequenceNumber> GetAllAndUpdateDBCopy();
         SequenceNumber ModifyAndUpdateDBCopy(SequenceNumber entity);
-		void Modify(SequenceNumber entity);
         void Delete(SequenceNumber entity);
         void Add(SequenceNumber entity);
-        SequenceNumber ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -13,7 +13,6 @@ namespace TaxDeed.Application.CRUD
 		void Modify(Setting entity);
         void Delete(Setting entity);
         void Add(Setting entity);
-        Setting ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

@@ -10,7 +10,6 @@ namespace TaxDeed.Application.CRUD
         List<Sheriff> GetAll();
         List<Sheriff> GetAllAndUpdateDBCopy();
         Sheriff ModifyAndUpdateDBCopy(Sheriff entity);
-		void Modify(Sheriff entity);
         void Delete(Sheriff entity);
         void Add(Sheriff entity);
         Sheriff ById(long Id);

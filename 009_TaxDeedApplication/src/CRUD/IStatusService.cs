@@ -10,10 +10,8 @@ namespace TaxDeed.Application.CRUD
         List<Status> GetAll();
         List<Status> GetAllAndUpdateDBCopy();
         Status ModifyAndUpdateDBCopy(Status entity);
-		void Modify(Status entity);
         void Delete(Status entity);
         void Add(Status entity);
-        Status ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

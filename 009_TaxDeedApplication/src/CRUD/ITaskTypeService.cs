@@ -10,10 +10,8 @@ namespace TaxDeed.Application.CRUD
         List<TaskType> GetAll();
         List<TaskType> GetAllAndUpdateDBCopy();
         TaskType ModifyAndUpdateDBCopy(TaskType entity);
-		void Modify(TaskType entity);
         void Delete(TaskType entity);
         void Add(TaskType entity);
-        TaskType ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

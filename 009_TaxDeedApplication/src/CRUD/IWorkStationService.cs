@@ -8,12 +8,7 @@ namespace TaxDeed.Application.CRUD
 	public interface IWorkStationService
 	{
         List<WorkStation> GetAll();
-        List<WorkStation> GetAllAndUpdateDBCopy();
-        WorkStation ModifyAndUpdateDBCopy(WorkStation entity);
 		void Modify(WorkStation entity);
-        void Delete(WorkStation entity);
-        void Add(WorkStation entity);
-        WorkStation ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

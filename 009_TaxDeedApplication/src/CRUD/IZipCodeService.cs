@@ -10,10 +10,8 @@ namespace TaxDeed.Application.CRUD
         List<ZipCode> GetAll();
         List<ZipCode> GetAllAndUpdateDBCopy();
         ZipCode ModifyAndUpdateDBCopy(ZipCode entity);
-		void Modify(ZipCode entity);
         void Delete(ZipCode entity);
         void Add(ZipCode entity);
-        ZipCode ById(long Id);
         void Init(long loggedinUserId);
 	}
 }

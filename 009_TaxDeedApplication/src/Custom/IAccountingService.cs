@@ -14,9 +14,6 @@ namespace TaxDeed.Application.Custom
         long GetCloseOutId(long cashierId, DateTime date);
         List<CloseOut> GetCloseOuts(DateTime date);
         List<CloseOutPayment> GetCloseOutPayments(CloseOut closeout);
-        void SetSystemPaymentsForCloseout(CloseOut closeout);
-        void SetSystemPaymentsForCloseout(CloseOut closeout, List<CloseOutPayment> payments);
         void SetCloseoutReconciled(CloseOut closeout, bool reconciled, bool isSupervisor);
-        bool OtherCasesExistOnReceipt(long receiptId, long caseId);
     }
 }

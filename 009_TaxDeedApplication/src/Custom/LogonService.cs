@@ -4,9 +4,9 @@ using System.Linq;
 using TaxDeed.Application.CRUD;
 using TaxDeed.Domain.Entities;
 using TaxDeed.Domain.Repositories;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.OSVersion;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Password;
-using TaxDeed.Infrastructure.CrossCutting.Utilities.OSVersion;
 
 namespace TaxDeed.Application.Custom
 {

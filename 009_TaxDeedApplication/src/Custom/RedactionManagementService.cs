@@ -11,8 +11,8 @@ using static TaxDeed.Domain.Entities.Setting;
 using TaxDeed.Domain.Repositories;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging;
-using TaxDeed.Infrastructure.Repositories.Redaction.RedactionProviders;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.OSVersion;
+using TaxDeed.Infrastructure.Repositories.Redaction.RedactionProviders;
 
 namespace TaxDeed.Application.Custom
 {

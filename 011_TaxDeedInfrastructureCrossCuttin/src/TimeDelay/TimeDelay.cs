@@ -10,7 +10,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.TimeDelay
         public static int DefaultNumberofRetries { get; set; } = 5;
 
         /// <summary>Milliseconds per attempt; attempt n waits n times this.</summary>
-        public static int DelayMilliseconds { get; set; } = 100;
+        private const int DelayMilliseconds = 100;
 
         public static void ProcessTimeDelay(int attemptNumber)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Logging;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.Password;
@@ -20,12 +21,13 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
         [Fact]
         public void ATraceLineIsWrittenToTheLogFolder()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "TaxDeedTestLogs");
+            string folder = ConfigurationManager.AppSettings["logpath"];
             string line = "trace " + Guid.NewGuid();
 
             TraceLogging.LogInfo(line);
 
-            Assert.Contains(line, File.ReadAllText(Directory.GetFiles(folder, "*applog " + DateTime.Now.ToString("yyyy-MM-dd") + ".txt", SearchOption.AllDirectories)[0]));
+            // Any day's file: the date may roll over between the write and the read.
+            Assert.Contains(Directory.GetFiles(folder, "*applog *.txt", SearchOption.AllDirectories), f => File.ReadAllText(f).Contains(line));
         }
     }
 }

@@ -16,16 +16,19 @@ public class TaxDeedLinkTests
         string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tif");
         bool mono = Type.GetType("Mono.Runtime") != null;
         string exe = Path.Combine(Bin, "TaxDeedLink.exe"), arg = "\"" + file + "#" + lookup + "\"";
-        Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arg : arg) { UseShellExecute = false }).WaitForExit();
+        using (Process p = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arg : arg) { UseShellExecute = false }))
+            Assert.True(p.WaitForExit(60000), "TaxDeedLink.exe did not end within a minute");
         return file;
     }
 
-    static void Record(string folder, int pages)
+    // Writes the pages under Records/<folder>; the build ships no Records folder, so the test removes it whole.
+    static string Record(string folder, int pages)
     {
         string dir = Path.Combine(Bin, "Records", folder);
         Directory.CreateDirectory(dir);
         for (int i = 0; i < pages; i++)
             using (Bitmap b = new Bitmap(20 + i, 20)) b.Save(Path.Combine(dir, "page" + i + ".tif"), ImageFormat.Tiff);
+        return Path.Combine(Bin, "Records");
     }
 
     [Theory]
@@ -34,10 +37,18 @@ public class TaxDeedLinkTests
     [InlineData("DR/5/6", "DR 5/6")]
     public void ExportsTheRecordedPagesAsOneTiff(string folder, string lookup)
     {
-        Record(folder, 2);
+        string records = Record(folder, 2);
         string file = Run(lookup);
-        Assert.Equal(2, Tiff.ToSinglePages(File.ReadAllBytes(file)).Count);
-        Assert.False(File.Exists(file + ".txt"));
+        try
+        {
+            Assert.Equal(2, Tiff.ToSinglePages(File.ReadAllBytes(file)).Count);
+            Assert.False(File.Exists(file + ".txt"));
+        }
+        finally
+        {
+            Directory.Delete(records, true);
+            File.Delete(file);
+        }
     }
 
     [Fact]
@@ -46,5 +57,6 @@ public class TaxDeedLinkTests
         string file = Run("1999 404");
         Assert.False(File.Exists(file));
         Assert.Equal("Document Image for InstrumentNumber: 1999 404 Not Found", File.ReadAllText(file + ".txt"));
+        File.Delete(file + ".txt");
     }
 }

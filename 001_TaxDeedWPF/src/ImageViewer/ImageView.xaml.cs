@@ -176,18 +176,6 @@ namespace TaxDeed.WPF.ImageViewer
                         }
                         ClearMarks();
                         break;
-                    case ImageViewActionEnum.ShowThumbnails:
-                        thumbnails.Visibility = Visibility.Visible;
-                        // Pages not fetched yet show the loading picture until their bytes arrive.
-                        foreach (var img in vm.CurrentImageTypeCollectionImages.Where(i => !i.ThumbnailLoaded && !i.ThumbnailLoading))
-                        {
-                            var item = img;
-                            item.StartLoadingThumbnail();
-                            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
-                                new Action(() => item.SetThumbnail(ServiceAgent.ServiceLocator.ImageManagementService.GetImage(item))));
-                        }
-                        break;
-                    case ImageViewActionEnum.HideThumbnails: thumbnails.Visibility = Visibility.Collapsed; break;
                     case ImageViewActionEnum.ScrollThumbnailIntoView:
                         if (thumbnails.SelectedItem != null)
                             thumbnails.ScrollIntoView(thumbnails.SelectedItem);
@@ -198,6 +186,20 @@ namespace TaxDeed.WPF.ImageViewer
             {
                 MessageBox.Show(ex.Message, action.Action.ToString());
             }
+        }
+
+        /// <summary>
+        /// The thumbnails list shows while the view model's ThumbnailsVisible is set; a page it shows that is not
+        /// fetched yet shows the loading picture until its bytes arrive.
+        /// </summary>
+        private void Thumbnail_Loaded(object sender, RoutedEventArgs e)
+        {
+            var item = ((FrameworkElement)sender).DataContext as Infrastructure.CrossCutting.Utilities.Imaging.IImage;
+            if (item == null || item.ThumbnailLoaded || item.ThumbnailLoading)
+                return;
+            item.StartLoadingThumbnail();
+            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
+                new Action(() => item.SetThumbnail(ServiceAgent.ServiceLocator.ImageManagementService.GetImage(item))));
         }
 
         /// <summary>Keeps the view model's SelectedThumbnails (the pages split and join move) as the list's selection.</summary>

@@ -1854,9 +1854,9 @@ namespace TaxDeed.WPF.ImageViewer
         public void ChangeThumbnailState(Boolean forceshow=false)
         {
             if (forceshow)
-                _thumbnailsVisible = true;
+                ThumbnailsVisible = true;
             else
-                _thumbnailsVisible = !_thumbnailsVisible;
+                ThumbnailsVisible = !_thumbnailsVisible;
             if (ThumbnailsVisible)
                 this.GetEvent<ImageAction>().Publish(ImageViewAction.CreateAction(ImageViewActionEnum.ShowThumbnails, this));
             else

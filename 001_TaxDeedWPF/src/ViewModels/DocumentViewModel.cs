@@ -75,8 +75,9 @@ namespace TaxDeed.WPF.ViewModels
                 {
                     PropertyChanged(this, new PropertyChangedEventArgs("SelectedDocument"));
                 }
-                // The image viewer is created if needed and always shows the current selection.
-                ImageViewModel.ImageCollection = _selectedDocument;
+                // The image viewer is created if needed and always shows the current selection, the
+                // case's first document when none is given.
+                ImageViewModel.ImageCollection = SelectedDocument;
 
             }
         }

@@ -54,6 +54,8 @@ namespace TaxDeed.WPF.ViewModels
 
                 CaseItem = _parms.CaseItem;
                 SelectedDocument = _parms.SelectedDocument;
+                // With no document given, a side shows the case's first document, as its getter offers it.
+                SelectedDocument2 = null;
             }
         }
 
@@ -87,7 +89,7 @@ namespace TaxDeed.WPF.ViewModels
                 if (PropertyChanged != null && CaseItem != null)
                     PropertyChanged(this, new PropertyChangedEventArgs("SelectedDocument"));
 
-                ImageViewModel.ImageCollection = _selectedDocument;
+                ImageViewModel.ImageCollection = SelectedDocument;
             }
         }
 
@@ -109,7 +111,7 @@ namespace TaxDeed.WPF.ViewModels
                 if (PropertyChanged != null && CaseItem != null)
                     PropertyChanged(this, new PropertyChangedEventArgs("SelectedDocument2"));
 
-                ImageViewModel2.ImageCollection = _selectedDocument2;
+                ImageViewModel2.ImageCollection = SelectedDocument2;
             }
         }
 

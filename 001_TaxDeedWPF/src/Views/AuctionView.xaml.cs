@@ -47,6 +47,14 @@ public partial class AuctionView : UserControl, IUnSubscribe
 	}
 
 	/// <summary>
+	/// Picking a sale date loads its cases.
+	/// </summary>
+	private void AuctionDates_SelectionChanged(object sender, SelectionChangedEventArgs e)
+	{
+		((AuctionViewModel)DataContext).AuctionDateChangedCommand.Execute(null);
+	}
+
+	/// <summary>
 	/// Each grid's right-click handler clears only that grid.
 	/// </summary>
 	private void MouseRightButtonUpSearchResultsGrid(object sender, MouseButtonEventArgs e)

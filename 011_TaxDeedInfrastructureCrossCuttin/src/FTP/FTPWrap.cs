@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using Renci.SshNet;
 
 namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
 {
@@ -48,8 +49,54 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
                 return reader.ReadToEnd();
         }
 
+        /// <summary>
+        /// Connects over SFTP to the Url's host (port 22 unless the Url names one) with the user and password,
+        /// trusting only the server whose host key has SSHKey's fingerprint, given as "ssh-rsa 2048 xx:xx:..."
+        /// (MD5) or with the SHA-256 fingerprint in base64; only host keys of SSHKey's type are asked for.
+        /// </summary>
+        private static SftpClient Sftp(FTPSettings settings)
+        {
+            var uri = SftpUri(settings);
+            var client = new SftpClient(uri.Host, uri.IsDefaultPort ? 22 : uri.Port, settings.User, settings.Password);
+            string[] key = settings.SSHKey.Trim().Split(' ');
+            foreach (var algorithm in client.ConnectionInfo.HostKeyAlgorithms.Keys.ToList())
+                if (key.Length > 1 && algorithm != key[0] && !(key[0] == "ssh-rsa" && algorithm.StartsWith("rsa-sha2-")))
+                    client.ConnectionInfo.HostKeyAlgorithms.Remove(algorithm);
+            client.HostKeyReceived += (sender, e) => e.CanTrust = key.Last() == e.FingerPrintMD5 || key.Last().TrimEnd('=') == e.FingerPrintSHA256;
+            client.Connect();
+            return client;
+        }
+
+        private static Uri SftpUri(FTPSettings settings)
+        {
+            return new Uri(settings.Url.Contains("://") ? settings.Url : "sftp://" + settings.Url);
+        }
+
+        /// <summary>The path below the Url's own path, relative to the user's home folder as FTP's paths are to the login folder.</summary>
+        private static string SftpPath(FTPSettings settings, string path)
+        {
+            return (SftpUri(settings).AbsolutePath.Trim('/') + "/" + path.TrimStart('/')).TrimStart('/');
+        }
+
+        /// <summary>Reads the named files whose name contains fileNameContains and whose text holds endMarker.</summary>
+        private static List<FTPFile> Read(IEnumerable<string> names, string fileNameContains, string endMarker, Func<string, string> read)
+        {
+            return names.Where(n => n.IndexOf(fileNameContains, StringComparison.OrdinalIgnoreCase) >= 0)
+                .Select(n => new FTPFile { FileName = n, Data = read(n) })
+                .Where(f => string.IsNullOrEmpty(endMarker) || f.Data.Contains(endMarker))
+                .ToList();
+        }
+
+        /// <summary>A site with an SSHKey is reached over SFTP, any other over FTP.</summary>
         public static void Upload(FTPSettings settings, string localFile, string remotePath)
         {
+            if (!string.IsNullOrEmpty(settings.SSHKey))
+            {
+                using (var client = Sftp(settings))
+                using (var file = File.OpenRead(localFile))
+                    client.UploadFile(file, SftpPath(settings, remotePath));
+                return;
+            }
             var request = Request(settings, remotePath, WebRequestMethods.Ftp.UploadFile);
             byte[] data = File.ReadAllBytes(localFile);
             using (var stream = request.GetRequestStream())
@@ -64,17 +111,24 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
         public static List<FTPFile> Download(FTPSettings settings, string remoteFolder, string fileNameContains, string endMarker)
         {
             string folder = remoteFolder.TrimEnd('/') + "/";
+            if (!string.IsNullOrEmpty(settings.SSHKey))
+                using (var client = Sftp(settings))
+                    return Read(client.ListDirectory(SftpPath(settings, folder)).Where(f => f.IsRegularFile).Select(f => f.Name),
+                        fileNameContains, endMarker, n => client.ReadAllText(SftpPath(settings, folder + n)));
             var names = ReadText(Request(settings, folder, WebRequestMethods.Ftp.ListDirectory))
                 .Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(n => Path.GetFileName(n.Trim()))
-                .Where(n => n.IndexOf(fileNameContains, StringComparison.OrdinalIgnoreCase) >= 0);
-            return names.Select(n => new FTPFile { FileName = n, Data = ReadText(Request(settings, folder + n, WebRequestMethods.Ftp.DownloadFile)) })
-                .Where(f => string.IsNullOrEmpty(endMarker) || f.Data.Contains(endMarker))
-                .ToList();
+                .Select(n => Path.GetFileName(n.Trim()));
+            return Read(names, fileNameContains, endMarker, n => ReadText(Request(settings, folder + n, WebRequestMethods.Ftp.DownloadFile)));
         }
 
         public static void Delete(FTPSettings settings, string remotePath)
         {
+            if (!string.IsNullOrEmpty(settings.SSHKey))
+            {
+                using (var client = Sftp(settings))
+                    client.DeleteFile(SftpPath(settings, remotePath));
+                return;
+            }
             Request(settings, remotePath, WebRequestMethods.Ftp.DeleteFile).GetResponse().Close();
         }
     }

@@ -20,6 +20,8 @@ namespace TaxDeed.WPF.Views.Admin
         {
             _this = this;
             InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = ((ViewModels.Admin.ActionHeadersViewModel)DataContext).Users;
         }
 
         public static ActionHeaderView GetInstance()

@@ -18,6 +18,10 @@ namespace TaxDeed.WPF.Views.Admin
         {
             _this = this;
             this.InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            var vm = (ViewModels.Admin.ApprovalLevelViewModel)DataContext;
+            CreateByUserId.ItemsSource = vm.Users;
+            CheckRequestTypeId.ItemsSource = vm.CheckRequestTypes;
         }
 
         public static ApprovalLevelView GetInstance()

@@ -18,6 +18,13 @@ namespace TaxDeed.WPF.Views.Admin
         {
             _this = this;
             this.InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            var vm = (ViewModels.Admin.EndorsementViewModel)DataContext;
+            CreateByUserId.ItemsSource = vm.Users;
+            FontName.ItemsSource = vm.FontNames;
+            TextColor.ItemsSource = vm.TextColors;
+            AnnotationTextDirection.ItemsSource = vm.TextDirections;
+            PageSideToApplyAnnotation.ItemsSource = vm.PageSides;
         }
 
         public static EndorsementView GetInstance()

@@ -21,6 +21,13 @@ namespace TaxDeed.WPF.Views.Admin
         {
             _this = this;
             InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            var vm = (ViewModels.Admin.PartyLookupsViewModel)DataContext;
+            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = vm.Users;
+            PartyTypeId.ItemsSource = vm.PartyTypes;
+            GLNumberId.ItemsSource = vm.GLNumbers;
+            State.ItemsSource = vm.States;
+            Country.ItemsSource = vm.Countries;
         }
 
         public static PartyLookupsView GetInstance()

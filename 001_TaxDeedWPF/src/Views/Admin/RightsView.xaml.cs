@@ -23,6 +23,8 @@ namespace TaxDeed.WPF.Views.Admin
             // its XAML is still being loaded.
             _this = this;
             this.InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = ((ViewModels.Admin.RightsViewModel)DataContext).Users;
         }
 
         public static RightsView GetInstance()

@@ -18,6 +18,8 @@ namespace TaxDeed.WPF.Views.Admin
         {
             _this = this;
             InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = ((ViewModels.Admin.SettingsViewModel)DataContext).Users;
         }
 
         public static SettingsView GetInstance()

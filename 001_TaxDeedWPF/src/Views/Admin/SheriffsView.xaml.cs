@@ -23,6 +23,11 @@ namespace TaxDeed.WPF.Views.Admin
             // its XAML is still being loaded.
             _this = this;
             this.InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            var vm = (ViewModels.Admin.SheriffsViewModel)DataContext;
+            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = vm.Users;
+            State.ItemsSource = vm.States;
+            GLNumberId.ItemsSource = vm.GLNumbers;
         }
 
         public static SheriffsView GetInstance()

@@ -22,6 +22,8 @@ namespace TaxDeed.WPF.Views.Admin
         {
             _this = this;
             InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = ((ViewModels.Admin.UsersViewModel)DataContext).Users;
         }
 
         public static UsersView GetInstance()

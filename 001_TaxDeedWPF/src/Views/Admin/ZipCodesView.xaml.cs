@@ -21,6 +21,8 @@ namespace TaxDeed.WPF.Views.Admin
         {
             _this = this;
             InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = ((ViewModels.Admin.ZipCodesViewModel)DataContext).Users;
         }
 
         public static ZipCodesView GetInstance()

@@ -168,7 +168,7 @@ namespace TaxDeed.WPF.ViewModels
                 #endregion Validation
 
                 var paymenttypeApplicantDisbursment = PaymentTypes.FirstOrDefault(p => p.ProgramControl.NullSafeTrimToLower() == Singleton.Setting.ApplicantPayAuctionFromFundsPaymentType.NullSafeTrimToLower());
-                if (paymenttypeApplicantDisbursment != null || (paymenttypeApplicantDisbursment.Id > 0 && SelectedCaseReceipt.Receipt.ReceiptPayments.Any(t => t.PaymentTypeId.GetValueOrDefault() == paymenttypeApplicantDisbursment.Id) == true))
+                if (paymenttypeApplicantDisbursment != null && (paymenttypeApplicantDisbursment.Id > 0 && SelectedCaseReceipt.Receipt.ReceiptPayments.Any(t => t.PaymentTypeId.GetValueOrDefault() == paymenttypeApplicantDisbursment.Id) == true))
                 {
                     bool IsReceiptTypeBuyerAuctionPayment = false;
                     var receiptType = ReceiptTypes.FirstOrDefault(t => t.Id == SelectedCaseReceipt?.Receipt?.ReceiptTypeId);

@@ -1,7 +1,11 @@
 #region
 
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using TaxDeed.Domain.Entities;
+using TaxDeed.WPF.ViewModels;
 using Telerik.Windows.Controls;
 
 #endregion
@@ -33,6 +37,17 @@ public partial class ApprovalQueueWindow : Window
 	public static ApprovalQueueWindow GetInstance()
 	{
 		return _this;
+	}
+
+	/// <summary>
+	/// The rows selected in the grid become the view model's selection, which the approve, deny,
+	/// void, un-void and combine actions work on; its buttons are then refreshed.
+	/// </summary>
+	private void SearchResultsGrid_SelectionChanged(object sender, SelectionChangeEventArgs e)
+	{
+		var vm = (ApprovalQueueViewModel)DataContext;
+		vm.SelectedSearchResults = new ObservableCollection<CheckRequestQueue>(SearchResultsGrid.SelectedItems.Cast<CheckRequestQueue>());
+		vm.UpdateSelectionCommand.Execute(null);
 	}
 
 	/// <summary>

@@ -8,6 +8,7 @@ using TaxDeed.WPF.ClientServices.Container;
 using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.ViewModels;
 using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.GridView;
 
 #endregion
 
@@ -49,6 +50,14 @@ public partial class CheckRequestView : UserControl, IUnSubscribe
 	private void MouseRightButtonUpSearchResultsGrid(object sender, MouseButtonEventArgs e)
 	{
 		ClearGridFilters(SearchResultsGrid);
+	}
+
+	/// <summary>
+	/// A finished case line brings the request's amount up to the sum of its lines.
+	/// </summary>
+	private void SearchResultsGrid_RowEditEnded(object sender, GridViewRowEditEndedEventArgs e)
+	{
+		((CheckRequestViewModel)DataContext).RowEditCompleteCommand.Execute(null);
 	}
 
 	public void ClearGridFilters(RadGridView grid)

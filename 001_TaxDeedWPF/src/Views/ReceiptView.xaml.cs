@@ -103,6 +103,23 @@ namespace TaxDeed.WPF.Views
             catch { }
         }
 
+        /// <summary>
+        /// A finished fee row updates the balances and the receipt's note.
+        /// </summary>
+        private void CaseReceiptFeesGrid_RowEditEnded(object sender, GridViewRowEditEndedEventArgs e)
+        {
+            ((ViewModels.ReceiptViewModel)DataContext).CheckReceiptFeeRowEditCompleteCommand.Execute(null);
+        }
+
+        /// <summary>
+        /// A payment type picked in the payments grid sets the payment's GL number.
+        /// </summary>
+        private void PaymentsGrid_CellEditEnded(object sender, GridViewCellEditEndedEventArgs e)
+        {
+            if (e.Cell.Column.UniqueName == "PaymentTypeId")
+                ((ViewModels.ReceiptViewModel)DataContext).PaymentTypeChangedCommand.Execute(null);
+        }
+
         #endregion
 
         private void Cancel(object sender, RoutedEventArgs e)

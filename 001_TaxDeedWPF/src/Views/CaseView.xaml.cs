@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Events;
 using TaxDeed.Domain.Entities;
@@ -223,9 +224,96 @@ namespace TaxDeed.WPF.Views
 
         void RadNumericUpDown_GotFocus(object sender, RoutedEventArgs e)
         {
-            // Every DR513 field except the first two sends focus back to Line1, so those fields
-            // cannot keep focus.
+            // Every DR513 field after Line 7 sends focus back to Line1, so those fields cannot
+            // keep focus.
             Line1.Focus();
+        }
+
+        /// <summary>
+        /// Runs a command of the case view model from a control's event.
+        /// </summary>
+        void RunCommand(Func<CaseViewModel, ICommand> command)
+        {
+            CaseViewModel vm = this.DataContext as CaseViewModel;
+            if (vm != null)
+                command(vm).Execute(null);
+        }
+
+        void CaseTabs_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The SelectedIndex binding has written TabIndex before SelectionChanged is raised, so
+            // TabChanged reads the tab being opened. Selections in the grids and combo boxes inside
+            // the tabs bubble up to here as well and are skipped.
+            if (e.OriginalSource != sender)
+                return;
+            RunCommand(vm => vm.TabChangedCommand);
+        }
+
+        // Joined to both GotFocus and SelectionChanged, so it takes their common argument type.
+        void DocumentsGrid_Focused(object sender, RoutedEventArgs e)
+        {
+            RunCommand(vm => vm.DocumentGridFocusedCommand);
+        }
+
+        // The SourceUpdated handlers run only after a value the user chose or typed has been
+        // written to the view model; showing another case, party, address, fee or payment updates
+        // the controls without raising them.
+        void Status_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.StatusChangedCommand);
+        }
+        void cboPartyType_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.UpdatePartyTypeLookupsCommand);
+        }
+        void Country_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.UpdateCountryAddressCommand);
+        }
+        void Sheriff_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.PartyAddressSheriffPostingChangedCommand);
+        }
+        void DR513Date_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.UpdateDatesCheckCommand);
+        }
+        void DR513Line_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.UpdateLine7Command);
+        }
+        void line7_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.UpdateCertifiedAmountCommand);
+        }
+        void cboFee_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            // The picked fee is checked first; FeeAmountChanged then saves when a fee formula needs
+            // saved fees and updates the case's fees and totals.
+            RunCommand(vm => vm.EditCaseFeeCommand);
+            RunCommand(vm => vm.FeeAmountChangedCommand);
+        }
+        void PaymentType_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.PaymentTypeChangedCommand);
+        }
+
+        // A check box raises Click after its IsChecked binding has written the new value.
+        void SheriffPosting_Click(object sender, RoutedEventArgs e)
+        {
+            RunCommand(vm => vm.CaseSheriffPostingChangedCommand);
+        }
+        void Mail_Click(object sender, RoutedEventArgs e)
+        {
+            RunCommand(vm => vm.MailChangedCommand);
+        }
+        void CertifiedMail_Click(object sender, RoutedEventArgs e)
+        {
+            RunCommand(vm => vm.MailChangedCertCommand);
+        }
+        void TaskCompleted_Click(object sender, RoutedEventArgs e)
+        {
+            RunCommand(vm => vm.CompleteTaskCommand);
         }
 
         void UserControl_Loaded(object sender, RoutedEventArgs e)

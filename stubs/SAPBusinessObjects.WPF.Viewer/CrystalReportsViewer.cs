@@ -1,5 +1,7 @@
 // Stand-in for the Crystal Reports WPF viewer (SAPBusinessObjects.WPF.Viewer), a report renderer: a plain
-// WPF control that holds the report source and page numbers; it draws no pages.
+// WPF control that holds the report source and page numbers; it draws no pages, and export needs the
+// renderer, which is not here, and says so.
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -49,9 +51,7 @@ namespace SAPBusinessObjects.WPF.Viewer
             if (pageNumber >= 1 && pageNumber <= TotalPageNumber) SetValue(CurrentPageNumberProperty, pageNumber);
         }
 
-        public void ExportReport()
-        {
-        }
+        public void ExportReport() => throw new NotSupportedException("The Crystal Reports renderer is not installed on this machine.");
     }
 
     public class CrystalReportsViewer : Control

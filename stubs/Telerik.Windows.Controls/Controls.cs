@@ -1,6 +1,7 @@
 // Stand-in for Telerik UI for WPF controls (Telerik.Windows.Controls): each control is the plain WPF control
 // of the nearest kind, with the properties, events and attached properties the client sets or reads.
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -98,8 +99,41 @@ namespace Telerik.Windows.Controls
         public static void SetContextMenu(DependencyObject element, RadContextMenu value) => element.SetValue(ContextMenuProperty, value);
     }
 
+    // A text box whose number is Value: what the user types, or spins with the Up and Down keys (by 1).
     public class RadNumericUpDown : TextBox
     {
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register("Value", typeof(double?), typeof(RadNumericUpDown),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((RadNumericUpDown)d).ShowValue()));
+
+        public double? Value
+        {
+            get { return (double?)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+
+        private double? TypedValue => double.TryParse(Text, NumberStyles.Any, CultureInfo.CurrentCulture, out double number) ? number : (double?)null;
+
+        private void ShowValue()
+        {
+            if (TypedValue != Value) Text = Value?.ToString(CultureInfo.CurrentCulture) ?? "";
+        }
+
+        // Text that is not a number leaves Value as it was; empty text clears it.
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (string.IsNullOrWhiteSpace(Text)) Value = null;
+            else if (TypedValue.HasValue) Value = TypedValue;
+        }
+
+        protected override void OnPreviewKeyDown(System.Windows.Input.KeyEventArgs e)
+        {
+            base.OnPreviewKeyDown(e);
+            if (e.Key != System.Windows.Input.Key.Up && e.Key != System.Windows.Input.Key.Down) return;
+            Value = (Value ?? 0) + (e.Key == System.Windows.Input.Key.Up ? 1 : -1);
+            e.Handled = true;
+        }
     }
 
     public enum MaskType { Simple }

@@ -1,8 +1,10 @@
 // Stand-in for Telerik's data layer (Telerik.Windows.Data): an equality filter descriptor that really filters,
-// a filter descriptor collection that can hold back notifications, and QueryableCollectionView over a source.
+// a filter descriptor collection that can hold back notifications, and QueryableCollectionView over a source,
+// which sorts, filters and edits as a list view does.
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Windows.Data;
@@ -55,9 +57,10 @@ namespace Telerik.Windows.Data
     {
     }
 
-    public class QueryableCollectionView : CollectionView
+    public class QueryableCollectionView : ListCollectionView
     {
-        public QueryableCollectionView(IEnumerable source) : base(source)
+        // A source that is not a list (a DataTable's rows) is read into one.
+        public QueryableCollectionView(IEnumerable source) : base(source as IList ?? source.Cast<object>().ToList())
         {
         }
     }

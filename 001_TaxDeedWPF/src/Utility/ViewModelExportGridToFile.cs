@@ -100,6 +100,9 @@ namespace ViewModelExportGridToFileFormat
         {
             if (string.IsNullOrEmpty(path) || path == ".")
                 return item;
+            // A report's rows are DataRows, whose columns the grid binds as "[column name]".
+            if (item is System.Data.DataRow row && path.StartsWith("["))
+                return row[path.Substring(1, path.Length - 2)];
             foreach (var part in path.Split('.'))
             {
                 if (item == null)

@@ -717,6 +717,11 @@ namespace TaxDeed.WPF
                             // RemoveEvents being called on it here.
                             usercontrol = new TaxDeed.WPF.Views.CaseView();
                             _currentCase = usercontrol;
+                            // New Case and Lookup By Case Number on the case screen publish events
+                            // that the case list's view model handles, so a case list is kept
+                            // under the Cases key even when that workspace was never opened.
+                            if (_controls.Find(x => x.Key == Workspace.Cases.ToString()).Value == null)
+                                _controls.Add(new KeyValuePair<string, UserControl>(Workspace.Cases.ToString(), new TaxDeed.WPF.Views.CaseListView()));
                             rightmargin = 0;
                             break;
                         }

@@ -1,8 +1,12 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism.Events;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using TaxDeed.Domain.Entities;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.EMail;
 using TaxDeed.WPF.ClientServices.Container;
 using TaxDeed.WPF.ClientServices.MessageboxService;
@@ -118,6 +122,30 @@ namespace TaxDeed.WPF.Views
             catch
             {
             }
+        }
+
+        #endregion
+
+        #region Selections
+
+        /// <summary>
+        /// The rows selected in the case grid are the cases that Change Sale Date works on.
+        /// </summary>
+        private void SearchResultsGrid_SelectionChanged(object sender, EventArgs e)
+        {
+            var vm = (SearchViewModel)DataContext;
+            vm.SelectedSearchResults = new ObservableCollection<SearchResult>(SearchResultsGrid.SelectedItems.Cast<SearchResult>());
+        }
+
+        /// <summary>
+        /// The tasks selected under the chosen summary are the ones Complete, Un-Complete and Set
+        /// Due Date work on; the current one is the task that Open Task opens.
+        /// </summary>
+        private void TasksGrid_SelectionChanged(object sender, EventArgs e)
+        {
+            var vm = (SearchViewModel)DataContext;
+            vm.SelectedTaskSearchResults = new ObservableCollection<TaskSearchResult>(TasksGrid.SelectedItems.Cast<TaskSearchResult>());
+            vm.SelectedTaskSearchResult = TasksGrid.SelectedItem as TaskSearchResult;
         }
 
         #endregion

@@ -6,7 +6,7 @@ namespace TaxDeed.WPF.Views
     public partial class ShowOverridesView
     {
         /// <summary>
-        /// Its grid binds to ListOverrides on the DataContext.
+        /// Its grid lists the override log entries (Tables) of the DataContext.
         /// </summary>
         public ShowOverridesView()
         {

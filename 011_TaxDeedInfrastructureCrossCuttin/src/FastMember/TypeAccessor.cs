@@ -41,7 +41,12 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FastMember
                     Type t = Nullable.GetUnderlyingType(member.Type) ?? member.Type;
                     if (!(t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(Guid)))
                         continue;
-                    object value = accessor[entity, member.Name];
+                    object value;
+                    // A getter that needs related records the object lacks (a copy without its
+                    // status list, say) is written empty, like a null, so the old and the new
+                    // value keep the same elements.
+                    try { value = accessor[entity, member.Name]; }
+                    catch (Exception) { value = null; }
                     xw.WriteElementString(member.Name, value == null ? "" : (value is DateTime d ? d.ToString("s") : value.ToString()));
                 }
                 xw.WriteEndElement();

@@ -359,7 +359,7 @@ namespace Telerik.Windows.Controls
 
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
         {
-            var gridViewCell = new GridViewCell { Column = Column, DataContext = dataItem };
+            var gridViewCell = new GridViewCell { Column = Column, DataContext = dataItem, Focusable = false };
             gridViewCell.Content = Column.CreateCellEditElement(gridViewCell, dataItem);
             return gridViewCell;
         }
@@ -421,8 +421,15 @@ namespace Telerik.Windows.Controls.GridView
         public FrameworkElement GetEditingElement() => Content as FrameworkElement;
     }
 
+    // A row of the grid, so that a row style targets telerik:GridViewRow as with Telerik.
+    public class GridViewRow : DataGridRow
+    {
+    }
+
     public class GridViewDataControl : DataGrid
     {
+        protected override DependencyObject GetContainerForItemOverride() => new GridViewRow();
+
         public static readonly new DependencyProperty AutoGenerateColumnsProperty =
             DependencyProperty.Register("AutoGenerateColumns", typeof(bool), typeof(GridViewDataControl),
                 new PropertyMetadata(true, (d, e) => ((GridViewDataControl)d).GenerateColumns()));
@@ -494,6 +501,14 @@ namespace Telerik.Windows.Controls.GridView
         // Raised when a cell leaves editing, its edit written to the row or cancelled.
         internal void OnCellEditEnded(GridViewCell cell) => RaiseEvent(new GridViewCellEditEndedEventArgs(CellEditEndedEvent, this) { Cell = cell });
 
+        // As in Telerik's grid, an edit is committed when the focus leaves the grid (for a button
+        // outside it, say), so what was typed reaches the row.
+        protected override void OnIsKeyboardFocusWithinChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnIsKeyboardFocusWithinChanged(e);
+            if (!(bool)e.NewValue) CommitEdit(DataGridEditingUnit.Row, true);
+        }
+
         // Raised once the DataGrid has finished the row's edit (committed or cancelled).
         protected override void OnRowEditEnding(DataGridRowEditEndingEventArgs e)
         {
@@ -524,6 +539,18 @@ namespace Telerik.Windows.Controls.GridView
                 if (at < 0) base.Columns.Insert(i, column.Cells);
                 else if (at != i) base.Columns.Move(at, i);
                 if (added) column.UpdateCells();
+            }
+        }
+
+        // The Telerik columns are logical children that the grid lists, so a later change of its
+        // DataContext reaches them too.
+        protected override IEnumerator LogicalChildren
+        {
+            get
+            {
+                var children = new ArrayList(Columns);
+                for (var items = base.LogicalChildren; items != null && items.MoveNext();) children.Add(items.Current);
+                return children.GetEnumerator();
             }
         }
 

@@ -359,6 +359,9 @@ namespace Telerik.Windows.Controls
 
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
         {
+            // A column none of whose properties is bound to the grid's DataContext has the row being edited
+            // as its DataContext until the edit ends, for a column that reads its row from there.
+            if (!IsBound()) Column.DataContext = dataItem;
             var gridViewCell = new GridViewCell { Column = Column, DataContext = dataItem, Focusable = false };
             gridViewCell.Content = Column.CreateCellEditElement(gridViewCell, dataItem);
             return gridViewCell;
@@ -388,13 +391,29 @@ namespace Telerik.Windows.Controls
             var cell = editingElement as GridViewCell;
             if (cell == null) return true;
             if (Column is GridViewBoundColumnBase bound && bound.UpdateSourceWithEditorValue(cell).Count > 0) return false;
+            EndRow();
             Column.DataControl?.OnCellEditEnded(cell);
             return true;
         }
 
         protected override void CancelCellEdit(FrameworkElement editingElement, object uneditedValue)
         {
-            if (editingElement is GridViewCell cell) Column.DataControl?.OnCellEditEnded(cell);
+            if (!(editingElement is GridViewCell cell)) return;
+            EndRow();
+            Column.DataControl?.OnCellEditEnded(cell);
+        }
+
+        private bool IsBound()
+        {
+            for (var values = Column.GetLocalValueEnumerator(); values.MoveNext();)
+                if (BindingOperations.IsDataBound(Column, values.Current.Property)) return true;
+            return false;
+        }
+
+        // The column takes the grid's DataContext again.
+        private void EndRow()
+        {
+            if (!IsBound()) Column.ClearValue(FrameworkContentElement.DataContextProperty);
         }
     }
 }

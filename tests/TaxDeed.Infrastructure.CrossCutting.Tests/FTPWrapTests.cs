@@ -18,6 +18,8 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
     public class FTPWrapTests : IDisposable
     {
         private const string Finished = "<taxdeedauction><case/></taxdeedauction>";
+        /// <summary>The key Setting.OnlineAuctionSourceFTPSSHKey gives when none is set, so the providers always pass a key.</summary>
+        private const string DefaultSSHKey = "ssh-rsa 2048 98:3c:bd:7d:ac:ae:3a:16:14:3b:3d:ce:7c:0b:05:fe";
         private const string SftpServer = @"import asyncio, sys, asyncssh
 port, root = int(sys.argv[1]), sys.argv[2]
 keys = [asyncssh.generate_private_key('ssh-ed25519'), asyncssh.generate_private_key('ssh-rsa', 2048)]
@@ -55,24 +57,24 @@ asyncio.run(main())
         }
 
         [Fact]
-        public void OverFtpUploadDownloadAndDeleteWorkOnTheSite()
+        public void AnFtpUrlIsReachedOverFtpWhateverTheSSHKey()
         {
             int port = Start("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d " + _site + " -u auction -P secret");
 
-            UploadDownloadAndDelete(FTPSettings.Create("ftp://127.0.0.1:" + port, "auction", "secret", "", false, true));
+            UploadDownloadAndDelete(FTPSettings.Create("ftp://127.0.0.1:" + port, "auction", "secret", DefaultSSHKey, false, true));
         }
 
         [Fact]
-        public void WithAnSSHKeyTheSiteIsReachedOverSftpAndOnlyAServerWithThatHostKeyIsTrusted()
+        public void AnyOtherUrlIsReachedOverSftpAndOnlyAServerWithTheSSHKeyIsTrusted()
         {
             string script = Path.Combine(_root, "sftp.py");
             File.WriteAllText(script, SftpServer);
             int port = Start(script + " {0} " + _site);
             string hostKey = _server.StandardOutput.ReadLine();
 
-            Assert.ThrowsAny<Exception>(() => FTPWrap.Delete(FTPSettings.Create("127.0.0.1:" + port, "auction", "secret", "ssh-rsa 2048 98:3c:bd:7d:ac:ae:3a:16:14:3b:3d:ce:7c:0b:05:fe", false, false), "/out/auction1.xml"));
+            Assert.ThrowsAny<Exception>(() => FTPWrap.Delete(FTPSettings.Create("sftp://127.0.0.1:" + port, "auction", "secret", DefaultSSHKey, false, false), "/out/auction1.xml"));
             Assert.True(File.Exists(Path.Combine(_site, "out", "auction1.xml")));
-            UploadDownloadAndDelete(FTPSettings.Create("sftp://127.0.0.1:" + port, "auction", "secret", hostKey, false, false));
+            UploadDownloadAndDelete(FTPSettings.Create("127.0.0.1:" + port, "auction", "secret", hostKey, false, false));
         }
 
         private void UploadDownloadAndDelete(FTPSettings settings)

@@ -38,6 +38,16 @@ namespace TaxDeed.WPF.Tests
         }
 
         [Fact]
+        public void Grid_export_reads_a_report_column_whose_name_the_grid_escaped()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Owner, [Name] ^1");
+            table.Rows.Add("Smith");
+            var pathValue = typeof(ViewModelExportGridToFile).GetMethod("PathValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            Assert.Equal("Smith", pathValue.Invoke(null, new object[] { table.Rows[0], "[Owner^, ^[Name^] ^^1]" }));
+        }
+
+        [Fact]
         public void Mask_is_not_reapplied_while_the_same_box_gets_shorter()
         {
             var props = new TextBoxProperties();

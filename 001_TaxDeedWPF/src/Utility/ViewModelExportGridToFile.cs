@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using TaxDeed.Domain.Entities;
 using Telerik.Windows.Controls;
@@ -100,9 +101,10 @@ namespace ViewModelExportGridToFileFormat
         {
             if (string.IsNullOrEmpty(path) || path == ".")
                 return item;
-            // A report's rows are DataRows, whose columns the grid binds as "[column name]".
+            // A report's rows are DataRows, whose columns the grid binds as "[column name]", with ^ before
+            // each of , [ ] ^ in the name.
             if (item is System.Data.DataRow row && path.StartsWith("["))
-                return row[path.Substring(1, path.Length - 2)];
+                return row[Regex.Replace(path.Substring(1, path.Length - 2), @"\^(.)", "$1")];
             foreach (var part in path.Split('.'))
             {
                 if (item == null)

@@ -3,6 +3,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using TaxDeed.Domain.Entities;
 using TaxDeed.WPF.ViewModels;
@@ -48,6 +49,15 @@ public partial class ApprovalQueueWindow : Window
 		var vm = (ApprovalQueueViewModel)DataContext;
 		vm.SelectedSearchResults = new ObservableCollection<CheckRequestQueue>(SearchResultsGrid.SelectedItems.Cast<CheckRequestQueue>());
 		vm.UpdateSelectionCommand.Execute(null);
+	}
+
+	/// <summary>
+	/// The menu is a focus scope of its own, so opening it leaves the focused search box unwritten;
+	/// its value is written here, before any of the menu's commands runs.
+	/// </summary>
+	private void Actions_SubmenuOpened(object sender, RoutedEventArgs e)
+	{
+		(FocusManager.GetFocusedElement(this) as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
 	}
 
 	/// <summary>

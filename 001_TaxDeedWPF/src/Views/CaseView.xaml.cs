@@ -297,6 +297,32 @@ namespace TaxDeed.WPF.Views
         {
             RunCommand(vm => vm.PaymentTypeChangedCommand);
         }
+        // A picked type marks the receipt or check request changed, so that saving keeps it, and
+        // then sets its payer and attaches the type's fees.
+        void cboReceiptType_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.MarkCaseReceiptDirtyCommand);
+            RunCommand(vm => vm.ReceiptChangedCommand);
+        }
+        void cboCheckRequestType_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            RunCommand(vm => vm.MarkCaseCheckRequestDirtyCommand);
+            RunCommand(vm => vm.CheckRequestChangedCommand);
+        }
+
+        // Raised once a row edited in the grid is finished.
+        void FeesGrid_RowEditEnded(object sender, Telerik.Windows.Controls.GridView.GridViewRowEditEndedEventArgs e)
+        {
+            RunCommand(vm => vm.FeeAmountChangedCommand);
+        }
+        void CaseReceiptFeesGrid_RowEditEnded(object sender, Telerik.Windows.Controls.GridView.GridViewRowEditEndedEventArgs e)
+        {
+            RunCommand(vm => vm.CheckReceiptFeeRowEditCompleteCommand);
+        }
+        void CaseCheckRequestFeesGrid_RowEditEnded(object sender, Telerik.Windows.Controls.GridView.GridViewRowEditEndedEventArgs e)
+        {
+            RunCommand(vm => vm.CheckRequestFeeRowEditCompleteCommand);
+        }
 
         // A check box raises Click after its IsChecked binding has written the new value.
         void SheriffPosting_Click(object sender, RoutedEventArgs e)

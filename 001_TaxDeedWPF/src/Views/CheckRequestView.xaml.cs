@@ -3,6 +3,7 @@
 using Microsoft.Practices.Prism.Events;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using TaxDeed.WPF.ClientServices.Container;
 using TaxDeed.WPF.Utility;
@@ -58,6 +59,25 @@ public partial class CheckRequestView : UserControl, IUnSubscribe
 	private void SearchResultsGrid_RowEditEnded(object sender, GridViewRowEditEndedEventArgs e)
 	{
 		((CheckRequestViewModel)DataContext).RowEditCompleteCommand.Execute(null);
+	}
+
+	/// <summary>
+	/// The menu is a focus scope of its own, so opening it leaves the focused box's value unwritten;
+	/// that value and any open grid edit are written here, before any of its commands runs.
+	/// </summary>
+	private void Actions_SubmenuOpened(object sender, RoutedEventArgs e)
+	{
+		(FocusManager.GetFocusedElement(FocusManager.GetFocusScope(this)) as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+		SearchResultsGrid.CommitEdit();
+		CaseCheckRequestFeesGrid.CommitEdit();
+	}
+
+	/// <summary>
+	/// A type the user picked decides whether the sheriff list is shown.
+	/// </summary>
+	private void CheckRequestType_SourceUpdated(object sender, DataTransferEventArgs e)
+	{
+		((CheckRequestViewModel)DataContext).RequestChangedCommand.Execute(null);
 	}
 
 	public void ClearGridFilters(RadGridView grid)

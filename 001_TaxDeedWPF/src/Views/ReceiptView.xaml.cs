@@ -120,6 +120,24 @@ namespace TaxDeed.WPF.Views
                 ((ViewModels.ReceiptViewModel)DataContext).PaymentTypeChangedCommand.Execute(null);
         }
 
+        /// <summary>
+        /// A payer picked in the case receipts grid fills the receipt's name and address.
+        /// </summary>
+        private void SearchResultsGrid_CellEditEnded(object sender, GridViewCellEditEndedEventArgs e)
+        {
+            if (e.Cell.Column.UniqueName == "PartyId")
+                ((ViewModels.ReceiptViewModel)DataContext).UpdateReceiptPartyCommand.Execute(null);
+        }
+
+        /// <summary>
+        /// A receipt type picked by the user updates what depends on it; showing another receipt
+        /// does not raise this.
+        /// </summary>
+        private void ReceiptType_SourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
+        {
+            ((ViewModels.ReceiptViewModel)DataContext).ReceiptChangedCommand.Execute(null);
+        }
+
         #endregion
 
         private void Cancel(object sender, RoutedEventArgs e)

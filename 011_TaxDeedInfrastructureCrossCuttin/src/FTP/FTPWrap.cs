@@ -87,10 +87,10 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
                 .ToList();
         }
 
-        /// <summary>A site with an SSHKey is reached over SFTP, any other over FTP.</summary>
+        /// <summary>An ftp:// Url is reached over FTP, any other Url (sftp:// or a bare host) over SFTP.</summary>
         public static void Upload(FTPSettings settings, string localFile, string remotePath)
         {
-            if (!string.IsNullOrEmpty(settings.SSHKey))
+            if (SftpUri(settings).Scheme != Uri.UriSchemeFtp)
             {
                 using (var client = Sftp(settings))
                 using (var file = File.OpenRead(localFile))
@@ -111,7 +111,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
         public static List<FTPFile> Download(FTPSettings settings, string remoteFolder, string fileNameContains, string endMarker)
         {
             string folder = remoteFolder.TrimEnd('/') + "/";
-            if (!string.IsNullOrEmpty(settings.SSHKey))
+            if (SftpUri(settings).Scheme != Uri.UriSchemeFtp)
                 using (var client = Sftp(settings))
                     return Read(client.ListDirectory(SftpPath(settings, folder)).Where(f => f.IsRegularFile).Select(f => f.Name),
                         fileNameContains, endMarker, n => client.ReadAllText(SftpPath(settings, folder + n)));
@@ -123,7 +123,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
 
         public static void Delete(FTPSettings settings, string remotePath)
         {
-            if (!string.IsNullOrEmpty(settings.SSHKey))
+            if (SftpUri(settings).Scheme != Uri.UriSchemeFtp)
             {
                 using (var client = Sftp(settings))
                     client.DeleteFile(SftpPath(settings, remotePath));

@@ -120,12 +120,20 @@ namespace TaxDeed.WPF.Views
                 ((ViewModels.ReceiptViewModel)DataContext).PaymentTypeChangedCommand.Execute(null);
         }
 
+        private long? _partyIdBeforeEdit;
+
+        private void SearchResultsGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            _partyIdBeforeEdit = ((Domain.Entities.CaseReceipt)e.Row.Item).PartyId;
+        }
+
         /// <summary>
-        /// A payer picked in the case receipts grid fills the receipt's name and address.
+        /// A payer picked in the case receipts grid fills the receipt's name and address; a party
+        /// cell left unchanged or with Escape keeps the name and address as typed.
         /// </summary>
         private void SearchResultsGrid_CellEditEnded(object sender, GridViewCellEditEndedEventArgs e)
         {
-            if (e.Cell.Column.UniqueName == "PartyId")
+            if (e.Cell.Column.UniqueName == "PartyId" && ((Domain.Entities.CaseReceipt)e.Cell.DataContext).PartyId != _partyIdBeforeEdit)
                 ((ViewModels.ReceiptViewModel)DataContext).UpdateReceiptPartyCommand.Execute(null);
         }
 

@@ -63,13 +63,12 @@ public partial class CheckRequestView : UserControl, IUnSubscribe
 
 	/// <summary>
 	/// The menu is a focus scope of its own, so opening it leaves the focused box's value unwritten;
-	/// that value and any open grid edit are written here, before any of its commands runs.
+	/// that value is written here, before any of its commands runs (an open grid edit is committed
+	/// by the grid itself when the menu takes the keyboard focus).
 	/// </summary>
 	private void Actions_SubmenuOpened(object sender, RoutedEventArgs e)
 	{
 		(FocusManager.GetFocusedElement(FocusManager.GetFocusScope(this)) as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
-		SearchResultsGrid.CommitEdit();
-		CaseCheckRequestFeesGrid.CommitEdit();
 	}
 
 	/// <summary>

@@ -67,6 +67,12 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
             return client;
         }
 
+        /// <summary>An ftp:// Url is reached over FTP, any other Url (sftp:// or a bare host) over SFTP.</summary>
+        private static bool IsSftp(FTPSettings settings)
+        {
+            return SftpUri(settings).Scheme != Uri.UriSchemeFtp;
+        }
+
         private static Uri SftpUri(FTPSettings settings)
         {
             return new Uri(settings.Url.Contains("://") ? settings.Url : "sftp://" + settings.Url);
@@ -87,10 +93,9 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
                 .ToList();
         }
 
-        /// <summary>An ftp:// Url is reached over FTP, any other Url (sftp:// or a bare host) over SFTP.</summary>
         public static void Upload(FTPSettings settings, string localFile, string remotePath)
         {
-            if (SftpUri(settings).Scheme != Uri.UriSchemeFtp)
+            if (IsSftp(settings))
             {
                 using (var client = Sftp(settings))
                 using (var file = File.OpenRead(localFile))
@@ -111,7 +116,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
         public static List<FTPFile> Download(FTPSettings settings, string remoteFolder, string fileNameContains, string endMarker)
         {
             string folder = remoteFolder.TrimEnd('/') + "/";
-            if (SftpUri(settings).Scheme != Uri.UriSchemeFtp)
+            if (IsSftp(settings))
                 using (var client = Sftp(settings))
                     return Read(client.ListDirectory(SftpPath(settings, folder)).Where(f => f.IsRegularFile).Select(f => f.Name),
                         fileNameContains, endMarker, n => client.ReadAllText(SftpPath(settings, folder + n)));
@@ -123,7 +128,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.FTP
 
         public static void Delete(FTPSettings settings, string remotePath)
         {
-            if (SftpUri(settings).Scheme != Uri.UriSchemeFtp)
+            if (IsSftp(settings))
             {
                 using (var client = Sftp(settings))
                     client.DeleteFile(SftpPath(settings, remotePath));

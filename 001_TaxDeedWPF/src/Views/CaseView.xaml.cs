@@ -324,6 +324,31 @@ namespace TaxDeed.WPF.Views
             RunCommand(vm => vm.CheckRequestFeeRowEditCompleteCommand);
         }
 
+        // The party of the receipt or check request row whose cell is being edited.
+        long? _partyIdBeforeEdit;
+
+        void ReceiptssGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            _partyIdBeforeEdit = ((CaseReceipt)e.Row.Item).PartyId;
+        }
+        // A payer picked in the grid fills the receipt's name and address; a party cell left
+        // unchanged or with Escape keeps the name and address as typed.
+        void ReceiptssGrid_CellEditEnded(object sender, Telerik.Windows.Controls.GridView.GridViewCellEditEndedEventArgs e)
+        {
+            if (e.Cell.Column.UniqueName == "PartyId" && ((CaseReceipt)e.Cell.DataContext).PartyId != _partyIdBeforeEdit)
+                RunCommand(vm => vm.UpdateReceiptPartyCommand);
+        }
+        void CheckRequestsGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            _partyIdBeforeEdit = ((CaseCheckRequest)e.Row.Item).PartyId;
+        }
+        // A payee picked in the grid fills the check's name and address, as for receipts.
+        void CheckRequestsGrid_CellEditEnded(object sender, Telerik.Windows.Controls.GridView.GridViewCellEditEndedEventArgs e)
+        {
+            if (e.Cell.Column.UniqueName == "PartyId" && ((CaseCheckRequest)e.Cell.DataContext).PartyId != _partyIdBeforeEdit)
+                RunCommand(vm => vm.UpdateCheckRequestPartyCommand);
+        }
+
         // A check box raises Click after its IsChecked binding has written the new value.
         void SheriffPosting_Click(object sender, RoutedEventArgs e)
         {

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using TaxDeed.Domain.Entities;
 using TaxDeed.WPF.ClientServices.Container;
 using TaxDeed.WPF.Utility;
 using TaxDeed.WPF.ViewModels;
@@ -59,6 +60,25 @@ public partial class CheckRequestView : UserControl, IUnSubscribe
 	private void SearchResultsGrid_RowEditEnded(object sender, GridViewRowEditEndedEventArgs e)
 	{
 		((CheckRequestViewModel)DataContext).RowEditCompleteCommand.Execute(null);
+	}
+
+	private long? _partyIdBeforeEdit;
+
+	private void SearchResultsGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+	{
+		_partyIdBeforeEdit = ((CaseCheckRequest)e.Row.Item).PartyId;
+	}
+
+	/// <summary>
+	/// A payee picked in the case lines grid fills the check's name and address; a party cell left
+	/// unchanged or with Escape keeps the name and address as typed.
+	/// </summary>
+	private void SearchResultsGrid_CellEditEnded(object sender, GridViewCellEditEndedEventArgs e)
+	{
+		if (e.Cell.Column.UniqueName == "PartyId" && ((CaseCheckRequest)e.Cell.DataContext).PartyId != _partyIdBeforeEdit)
+		{
+			((CheckRequestViewModel)DataContext).UpdateCheckRequestPartyCommand.Execute(null);
+		}
 	}
 
 	/// <summary>

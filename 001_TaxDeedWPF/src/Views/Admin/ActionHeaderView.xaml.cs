@@ -21,7 +21,9 @@ namespace TaxDeed.WPF.Views.Admin
             _this = this;
             InitializeComponent();
             // The grid columns are not in the visual tree, so their lists are handed over here.
-            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = ((ViewModels.Admin.ActionHeadersViewModel)DataContext).Users;
+            var vm = (ViewModels.Admin.ActionHeadersViewModel)DataContext;
+            CreateByUserId.ItemsSource = ModifyByUserId.ItemsSource = vm.Users;
+            FeeId.ItemsSource = vm.Fees;
         }
 
         public static ActionHeaderView GetInstance()

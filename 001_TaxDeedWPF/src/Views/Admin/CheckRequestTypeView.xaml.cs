@@ -32,6 +32,11 @@ namespace TaxDeed.WPF.Views.Admin
             // Set before InitializeComponent, so the static reference exists while the XAML loads.
             _this = this;
             InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            var vm = (ViewModels.Admin.CheckRequestTypesViewModel)DataContext;
+            PartyTypeId.ItemsSource = vm.PartyTypes;
+            FeeId.ItemsSource = vm.Fees;
+            PaymentAmountType.ItemsSource = vm.PaymentAmountTypes;
         }
 
         public static CheckRequestTypeView GetInstance()

@@ -35,6 +35,8 @@ namespace TaxDeed.WPF.Views.Admin
             // returns.
             _this = this;
             InitializeComponent();
+            // The grid columns are not in the visual tree, so their list is handed over here.
+            GLNumberId.ItemsSource = ((FeesViewModel)DataContext).GLNumbers;
         }
         #region Methods
 

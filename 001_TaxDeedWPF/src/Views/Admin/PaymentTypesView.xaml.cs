@@ -30,6 +30,10 @@ namespace TaxDeed.WPF.Views.Admin
             // can already reach this instance.
             _this = this;
             this.InitializeComponent();            
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            var vm = (ViewModels.Admin.PaymentTypesViewModel)DataContext;
+            GLNumberId.ItemsSource = vm.GLNumbers;
+            EndorsementId.ItemsSource = vm.Endorsements;
         }
 
         /// <summary>

@@ -32,6 +32,10 @@ namespace TaxDeed.WPF.Views.Admin
             // Assigned before InitializeComponent runs.
             _this = this;
             InitializeComponent();
+            // The grid columns are not in the visual tree, so their lists are handed over here.
+            var vm = (ViewModels.Admin.ReceiptTypesViewModel)DataContext;
+            PartyTypeId.ItemsSource = vm.PartyTypes;
+            FeeId.ItemsSource = vm.Fees;
         }
 
         public static ReceiptTypeView GetInstance()

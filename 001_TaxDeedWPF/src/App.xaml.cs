@@ -142,6 +142,8 @@ namespace TaxDeed.WPF
 							// The split limit of 2 keeps commas inside the value. For example
 							// "Title,a,b" gives name "Title" and value "a,b".
 							string[] tokens = sr.ReadLine().Split(new char[] { ',' }, 2);
+							if (tokens.Length < 2 || TaxDeed.WPF.Properties.Settings.Default.Properties[tokens[0]] == null)
+								continue;
 
 							switch (TaxDeed.WPF.Properties.Settings.Default.Properties[tokens[0]].PropertyType.ToString())
 							{

@@ -94,6 +94,14 @@ namespace TaxDeed.WPF.Utility
 
             FrameworkElement frameworkElementEditor = null;
 
+            var item = dataItem as ReportParameter;
+            if (item != null)
+            {
+                this.TypeOfData = item.ParameterType;
+                this.ComboList = item.ComboListData;
+                this.StringValue = item.ParamValue;
+            }
+
             // The drop-down check comes before the type switch, so a parameter with list data
             // never gets a text or date editor.
             if (ComboList != null)
@@ -108,7 +116,7 @@ namespace TaxDeed.WPF.Utility
 
                 editorControl.ItemsSource = this.GetComboListItems();
                 editorControl.SelectedValuePath = "Value";
-                // Seeds the editor from the value cached when the data context changed.
+                // Seeds the editor from the row's value.
                 editorControl.SelectedValue = this.GetString();
             }
             else
@@ -171,9 +179,8 @@ namespace TaxDeed.WPF.Utility
                         editorButton.Command = new DelegateCommand((x) =>
                         {
 
-                            // The parameter is read from the column's DataContext when the button
-                            // is clicked, not from dataItem.
-                            var rpt = (ReportParameter)this.DataContext;
+                            // The parameter is the row item passed in as dataItem.
+                            var rpt = (ReportParameter)dataItem;
                             var dialog = new SignatureWindow(rpt.Prompt);
                             dialog.ShowDialog();
                             if (dialog.DialogResult.GetValueOrDefault())

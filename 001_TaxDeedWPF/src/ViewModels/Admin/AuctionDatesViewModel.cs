@@ -195,6 +195,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void Delete()
         {
+            if (SelectedAuctionDate == null) return;
             // A missing sale date shows as 01/01/0001 in the prompt.
             if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedAuctionDate.AuctionSaleDate.GetValueOrDefault().ToString("MM/dd/yyyy") + "?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No) return;
             try
@@ -276,8 +277,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void AutoSetOneDate()
         {
-            // A missing sale date is treated as DateTime.MinValue; with a negative offset AddDays
-            // then throws ArgumentOutOfRangeException.
+            // Nothing is filled while the sale date is missing.
+            if (SelectedAuctionDate == null || !SelectedAuctionDate.AuctionSaleDate.HasValue) return;
             SelectedAuctionDate.AdvertisingDate1 = SelectedAuctionDate.AuctionSaleDate.GetValueOrDefault().AddDays(Offset);
             SelectedAuctionDate.AdvertisingDate2 = null;
             SelectedAuctionDate.AdvertisingDate3 = null;
@@ -296,6 +297,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         {
             // Four weekly dates ending at the offset; example: with sale date March 29 and Offset
             // -7, the dates are March 1, 8, 15 and 22.
+            if (SelectedAuctionDate == null || !SelectedAuctionDate.AuctionSaleDate.HasValue) return;
             SelectedAuctionDate.AdvertisingDate1 = SelectedAuctionDate.AuctionSaleDate.GetValueOrDefault().AddDays(Offset - 21);
             SelectedAuctionDate.AdvertisingDate2 = SelectedAuctionDate.AuctionSaleDate.GetValueOrDefault().AddDays(Offset - 14);
             SelectedAuctionDate.AdvertisingDate3 = SelectedAuctionDate.AuctionSaleDate.GetValueOrDefault().AddDays(Offset - 7);
@@ -348,6 +350,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         {
             // Saved first so the cases receive the dates as stored, not only as edited on screen.
             Save();
+            if (SelectedAuctionDate == null) return;
             // Sends the sale date and all four advertising dates, including nulls left by a
             // one-date fill.
             ServiceLocator.CaseManagementService.UpdateAuctionDate(SelectedAuctionDate, SelectedAuctionDate.AuctionSaleDate.GetValueOrDefault(), SelectedAuctionDate.AdvertisingDate1, SelectedAuctionDate.AdvertisingDate2, SelectedAuctionDate.AdvertisingDate3, SelectedAuctionDate.AdvertisingDate4);

@@ -442,6 +442,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         void AddChild()
         {
+            if (SelectedCheckRequestType == null)
+                return;
             var newItem = CheckRequestTypeFee.CreateNew();
             SelectedCheckRequestType.CheckRequestTypeFees.Add(newItem);
             Save();
@@ -458,6 +460,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         void DeleteChild()
         {
+            if (SelectedCheckRequestType == null)
+                return;
             var result = _messageBoxService.Show("Are you sure you want to delete this item?", "Confirm Delete",
                                                     ClientServices.MessageboxService.GenericMessageBoxButton.YesNo);
             if (result == ClientServices.MessageboxService.GenericMessageBoxResult.No)

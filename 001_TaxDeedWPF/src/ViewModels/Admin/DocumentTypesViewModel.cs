@@ -232,7 +232,11 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         private void Delete()
         {
-            // Assumes a selected document type. The confirmation text shows its Code.
+            // Nothing is deleted when no document type is selected. The confirmation text shows its Code.
+            if (SelectedDocumentType == null)
+            {
+                return;
+            }
             var messageBoxResult = _messageBoxService.Show("Are you sure you want to delete: " +
                 SelectedDocumentType.Code + "?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo);
 

@@ -287,6 +287,9 @@ namespace TaxDeed.WPF.ViewModels.Admin
         private void Delete()
         {
 
+            if (SelectedEndorsement == null)
+                return;
+
             if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedEndorsement.Code + "?", "Confirm Delete",
                 MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No) return;
 

@@ -270,6 +270,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
         /// </summary>
         private void Delete()
         {
+            if (SelectedLookupList == null)
+                return;
 
             if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedLookupList.ListName + "-" + SelectedLookupList.ListValue + "?", "Confirm Delete",
                 MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No) return;

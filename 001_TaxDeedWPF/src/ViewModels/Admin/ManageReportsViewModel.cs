@@ -290,8 +290,10 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         private void Delete()
         {
-            // Uses SelectedReport without a null check. Answering No cancels; any other result
+            // Does nothing without a selected report. Answering No cancels; any other result
             // deletes.
+            if (SelectedReport == null)
+                return;
             if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedReport.Description + "?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No)
             {
                 return;
@@ -393,6 +395,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
         /// </summary>
         private void AddCaseFieldChild()
         {
+            if (SelectedReport == null)
+                return;
             // AddChild selects the new parameter, so the settings below go to that new entry.
             AddChild();
             SelectedReportParameter.Prompt = "Case Number";
@@ -412,6 +416,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
         /// </summary>
         private void AddPartyAddressFieldChild()
         {
+            if (SelectedReport == null)
+                return;
             AddChild();
             SelectedReportParameter.Prompt = "Party Address ID";
             SelectedReportParameter.Parameter = "partyaddressid";
@@ -441,6 +447,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         private void AddChild()
         {
+            if (SelectedReport == null)
+                return;
             // New parameters default to an optional string with an empty name.
             ReportParameter selectedReportParameter = new ReportParameter();
             selectedReportParameter.Required = false;
@@ -461,6 +469,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         private void DeleteChild()
         {
+            if (SelectedReport == null)
+                return;
             if (_messageBoxService.Show("Are you sure you want to delete this item?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No)
             {
                 return;

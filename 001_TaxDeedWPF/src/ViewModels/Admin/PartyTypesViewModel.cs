@@ -100,6 +100,8 @@ namespace TaxDeed.WPF.ViewModels.Admin
 			}
 			set
 			{
+				if (_selectedPartyType != null && !ReferenceEquals(_selectedPartyType, value))
+					Save();
 				_selectedPartyType = value;
 				PropertyChanged(this, new PropertyChangedEventArgs("SelectedPartyType"));
 				if (value != null)

@@ -348,8 +348,12 @@ namespace TaxDeed.WPF.ViewModels.Admin
         private void AddChild()
         {
 
+            if (SelectedReceiptType == null)
+            {
+                return;
+            }
             ReceiptTypeFee receiptTypeFee = ReceiptTypeFee.CreateNew();
-            // With no receipt types at all the selected type is null, so this line would throw.
+            // With no receipt types at all the selected type is null and no fee is added.
             SelectedReceiptType.ReceiptTypeFees.Add(receiptTypeFee);
             Save();
             SelectedReceiptTypeFee = receiptTypeFee;
@@ -361,6 +365,10 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         private void DeleteChild()
         {
+            if (SelectedReceiptType == null)
+            {
+                return;
+            }
             if (_messageBoxService.Show("Are you sure you want to delete this item?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No)
             {
                 return;

@@ -266,8 +266,10 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         private void Delete()
         {
-            // Uses SelectedRight without a null check. Answering No cancels; any other result
+            // Does nothing when no right is selected. Answering No cancels; any other result
             // deletes.
+            if (SelectedRight == null)
+                return;
             if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedRight.RightName + "?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No)
             {
                 return;

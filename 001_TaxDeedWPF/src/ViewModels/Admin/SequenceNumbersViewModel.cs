@@ -280,8 +280,12 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void Delete()
         {
-            // SelectedSequenceNumber is dereferenced for the prompt with no null check, so this
-            // assumes a selection exists.
+            // SelectedSequenceNumber is dereferenced for the prompt, so nothing is done
+            // without a selection.
+            if (SelectedSequenceNumber == null)
+            {
+                return;
+            }
             if (_messageBoxService.Show(
                 "Are you sure you want to delete: " + SelectedSequenceNumber.Code + "?",
                 "Confirm Delete",

@@ -264,7 +264,9 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
     private void Delete()
     {
-      // SelectedSheriff is dereferenced without a null check, so Delete needs a selection.
+      // With nothing selected there is nothing to delete.
+      if (SelectedSheriff == null)
+        return;
       if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedSheriff.SheriffName + "?",
           "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No)
         return;

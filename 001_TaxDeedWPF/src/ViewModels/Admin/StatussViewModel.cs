@@ -216,7 +216,9 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
     private void Delete()
     {
-      // Assumes a status is selected; SelectedStatus is dereferenced directly.
+      // Nothing to delete when no status is selected.
+      if (SelectedStatus == null)
+        return;
       if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedStatus.Code + "?",
         "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No)
         return;

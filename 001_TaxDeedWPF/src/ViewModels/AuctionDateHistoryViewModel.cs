@@ -28,9 +28,14 @@ namespace TaxDeed.WPF.ViewModels
             set
             {
                 _parms = value;
-                PropertyChanged(this, new PropertyChangedEventArgs("Parms"));
-                PropertyChanged(this, new PropertyChangedEventArgs("SelectedDate"));
-                PropertyChanged(this, new PropertyChangedEventArgs("CanEditDate"));
+                _selectedDate = null;
+                var handler = PropertyChanged;
+                if (handler != null)
+                {
+                    handler(this, new PropertyChangedEventArgs("Parms"));
+                    handler(this, new PropertyChangedEventArgs("SelectedDate"));
+                    handler(this, new PropertyChangedEventArgs("CanEditDate"));
+                }
             }
         }
 
@@ -50,8 +55,12 @@ namespace TaxDeed.WPF.ViewModels
             set
             {
                 _selectedDate = value;
-                PropertyChanged(this, new PropertyChangedEventArgs("SelectedDate"));
-                PropertyChanged(this, new PropertyChangedEventArgs("CanEditDate"));
+                var handler = PropertyChanged;
+                if (handler != null)
+                {
+                    handler(this, new PropertyChangedEventArgs("SelectedDate"));
+                    handler(this, new PropertyChangedEventArgs("CanEditDate"));
+                }
             }
         }
 

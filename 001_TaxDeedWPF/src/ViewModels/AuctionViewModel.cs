@@ -1531,12 +1531,12 @@ namespace TaxDeed.WPF.ViewModels
             {
                 var newOwnerParty = Party.CreateNew();
                 longValue = 0;
-                // The parsed new-owner lookup id is not used below. PartyLookupId gets the
-                // "newowner" party type id instead.
+                // NewOwnerAddress2 carries the new-owner lookup id. PartyTypeId gets the
+                // "newowner" party type id.
                 long.TryParse(sr.NewOwnerAddress2, out longValue);
-                newOwnerParty.PartyLookupId = ServiceLocator.PartyTypeService.GetAll()
+                newOwnerParty.PartyLookupId = longValue;
+                newOwnerParty.PartyTypeId = ServiceLocator.PartyTypeService.GetAll()
                     .FirstOrDefault(t => t.ProgramControl.CompareValue() == "newowner").Id;
-                newOwnerParty.PartyTypeId = partyTypeId;
                 newOwnerParty.PartyName = sr.NewOwnerName;
                 newOwnerParty.Phone = sr.NewOwnerPhone;
                 newOwnerParty.Address1 = sr.NewOwnerAddress1;
@@ -1714,7 +1714,8 @@ namespace TaxDeed.WPF.ViewModels
                         {
                             if ((extraAmount - surplusClerkFeeAmount) > 0)
                             {
-                                this.AddFeeToReceipt(cr, surplusClerkFee);
+                                if (surplusClerkFee != null)
+                                    this.AddFeeToReceipt(cr, surplusClerkFee);
                                 this.AddFeeToReceipt(cr, surplusMailFee);
                                 // The clerk fee adds its pre-split amount left
                                 // (surplusClerkFeeAmount) because it is paid in full, while the
@@ -1726,11 +1727,13 @@ namespace TaxDeed.WPF.ViewModels
                 }
                 else
                 {
-                    // Reached when the extra is at least the combined surplus. Both surplus fees
-                    // are read here without a null check.
-                    this.AddFeeToReceipt(cr, surplusClerkFee);
-                    this.AddFeeToReceipt(cr, surplusMailFee);
-                    totalAmount = surplusClerkFee.AmountLeftToDisburse(true) + surplusMailFee.AmountLeftToDisburse(true);
+                    // Reached when the extra is at least the combined surplus. Either surplus fee
+                    // may be absent here.
+                    if (surplusClerkFee != null)
+                        this.AddFeeToReceipt(cr, surplusClerkFee);
+                    if (surplusMailFee != null)
+                        this.AddFeeToReceipt(cr, surplusMailFee);
+                    totalAmount = (surplusClerkFee?.AmountLeftToDisburse(true) ?? 0) + (surplusMailFee?.AmountLeftToDisburse(true) ?? 0);
                     foreach (var cf in auctionFeesToPay)
                     {
                         this.AddFeeToReceipt(cr, cf);

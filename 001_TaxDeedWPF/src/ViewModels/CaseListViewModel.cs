@@ -105,7 +105,9 @@ namespace TaxDeed.WPF.ViewModels
             set
             {
                 _isBusy = value;
-                PropertyChanged.Invoke(this, new PropertyChangedEventArgs("IsBusy"));
+                var handler = PropertyChanged;
+                if (handler != null)
+                    handler(this, new PropertyChangedEventArgs("IsBusy"));
             }
         }
 

@@ -515,17 +515,23 @@ namespace TaxDeed.WPF.ViewModels
             // posts it.
             int deposit = 10;
 
+            var clerkTypeID = ServiceLocator.PartyTypeService.GetAll().FirstOrDefault(x => x.ProgramControl.CompareValue() == "clerk").Id;
+            var clerkParty = SelectedCase.Parties.FirstOrDefault(t => t.PartyTypeId.GetValueOrDefault() == clerkTypeID);
+            if (clerkParty == null)
+            {
+                _messageBoxService.Show("There is no clerk party on this case.", "No Clerk Party");
+                return;
+            }
+
             {
                 AddCheckRequest();
-                // Requires a surplusfunds check request type, a clerk party type, and a clerk
-                // party on the case; each is read through .Id directly.
+                // Requires a surplusfunds check request type and a clerk party type, each read
+                // through .Id directly; a case with no clerk party gets no check request.
                 SelectedCaseCheckRequest.CheckRequest.CheckRequestTypeId = ServiceLocator.CheckRequestTypeService.GetAll()
                     .FirstOrDefault(t => t.ProgramControl.CompareValue() == "surplusfunds").Id;
                 SelectedCaseCheckRequest.Amount = deposit;
 
-                var clerkTypeID = ServiceLocator.PartyTypeService.GetAll().FirstOrDefault(x => x.ProgramControl.CompareValue() == "clerk").Id;
-
-                SelectedCaseCheckRequest.PartyId = SelectedCase.Parties.FirstOrDefault(t => t.PartyTypeId.GetValueOrDefault() == clerkTypeID).Id;
+                SelectedCaseCheckRequest.PartyId = clerkParty.Id;
             }
 
             UpdateCheckRequestParty();

@@ -47,16 +47,16 @@ namespace TaxDeed.WPF.ViewModels
                 return;
             }
 
-            // The unconditional break means only the first surplus fee's amount is checked; later
-            // surplus fees are not looked at here.
+            // The loop stops at the first surplus fee with a positive amount; later surplus fees
+            // are not looked at here.
             foundFee = false;
             foreach (CaseFee cf in SelectedCase.CaseFees.Where(t => t.Surplus.GetValueOrDefault()))
             {
                 if (cf.TotalAmount > 0)
                 {
                     foundFee = true;
+                    break;
                 }
-                break;
             }
             if (!foundFee)
             {
@@ -257,6 +257,8 @@ namespace TaxDeed.WPF.ViewModels
             if (newRate > 0)
             {
                 ReviseReceipt(true, false, false);
+                if (!SelectedCaseReceipt.Receipt.IsRevised())
+                    return;
                 SelectedCase.UpdateFee(pc, newRate);
                 UpdateCaseFees();
                 // Added after the fee amount changes, so any excess of the amount paid over the

@@ -176,11 +176,12 @@ public partial class CaseViewModel : ViewModelBase
 
     public ICommand AddCaseReceiptFeeCommand
     {
-        get { return new DelegateCommand(AddCaseReceiptFee); }
+        get { return new DelegateCommand(AddCaseReceiptFee, CanPost); }
     }
 
     private void AddCaseReceiptFee()
     {
+        if (SelectedCaseReceipt == null) return;
         var newCaseReceiptFee = new CaseReceiptFee();
         SelectedCaseReceipt.CaseReceiptFees.Add(newCaseReceiptFee);
         SelectedCaseReceiptFee = newCaseReceiptFee;

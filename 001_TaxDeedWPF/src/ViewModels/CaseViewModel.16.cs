@@ -412,20 +412,23 @@ namespace TaxDeed.WPF.ViewModels
 					{
 						// Snapshot of each payment's entered card, NSF and reference data, keyed
 						// by payment id, taken before ReLoad discards it. CreditInfo is cloned so
-						// that the reload cannot alter the saved copy. Duplicate payment ids would
-						// throw, and that leads to shutdown.
+						// that the reload cannot alter the saved copy. Unsaved payments (id 0)
+						// cannot be matched after the reload and are not kept.
 						Dictionary<long, PaymentInformation> oldPmtInfo = new Dictionary<long, PaymentInformation>();
 						if (receiptEntity.Receipt != null && receiptEntity.Receipt.ReceiptPayments != null)
 						{
 							foreach (var rp in receiptEntity.Receipt.ReceiptPayments)
 							{
-								oldPmtInfo.Add(rp.Id, new PaymentInformation() { NSF= rp.NSF, ProcessNSFOrUnNSFCheck = rp.ProcessNSFOrUnNSFCheck, CreditInfo = rp.CreditInfo?.Clone(), ReferenceNumber = rp.ReferenceNumber, AuthorizationCode = rp.AuthorizationCode});
+								if (rp.Id != 0)
+								{
+									oldPmtInfo.Add(rp.Id, new PaymentInformation() { NSF= rp.NSF, ProcessNSFOrUnNSFCheck = rp.ProcessNSFOrUnNSFCheck, CreditInfo = rp.CreditInfo?.Clone(), ReferenceNumber = rp.ReferenceNumber, AuthorizationCode = rp.AuthorizationCode});
+								}
 							}
 						}
 
 						long id = receiptEntity.Receipt.Id;
 						// After the reload, the saved values are written back by property name
-						// onto the payments of receiptEntity. Every PaymentInformation property
+						// onto the payments of the reloaded receipt. Every PaymentInformation property
 						// must therefore have a same-named settable property on ReceiptPayment, or
 						// the copy throws and the app shuts down.
 						ReLoad();
@@ -443,7 +446,7 @@ namespace TaxDeed.WPF.ViewModels
 						var acr = TypeAccessor.Create(typeof(PaymentInformation));
 						var acrp = TypeAccessor.Create(typeof(ReceiptPayment));
 						PropertyInfo[] pii = typeof(PaymentInformation).GetProperties();
-						foreach (var rp in receiptEntity.Receipt.ReceiptPayments)
+						foreach (var rp in p?.ReceiptPayments ?? Enumerable.Empty<ReceiptPayment>())
 						{
 							if (oldPmtInfo.ContainsKey(rp.Id))
 							{
@@ -476,7 +479,10 @@ namespace TaxDeed.WPF.ViewModels
 						{
 							foreach (var rp in receiptEntity.Receipt.ReceiptPayments)
 							{
-								oldPmtInfo.Add(rp.Id, new PaymentInformation() { NSF= rp.NSF, ProcessNSFOrUnNSFCheck = rp.ProcessNSFOrUnNSFCheck, CreditInfo = rp.CreditInfo?.Clone(), ReferenceNumber = rp.ReferenceNumber, AuthorizationCode = rp.AuthorizationCode});
+								if (rp.Id != 0)
+								{
+									oldPmtInfo.Add(rp.Id, new PaymentInformation() { NSF= rp.NSF, ProcessNSFOrUnNSFCheck = rp.ProcessNSFOrUnNSFCheck, CreditInfo = rp.CreditInfo?.Clone(), ReferenceNumber = rp.ReferenceNumber, AuthorizationCode = rp.AuthorizationCode});
+								}
 							}
 						}
 
@@ -496,7 +502,7 @@ namespace TaxDeed.WPF.ViewModels
 						var acr = TypeAccessor.Create(typeof(PaymentInformation));
 						var acrp = TypeAccessor.Create(typeof(ReceiptPayment));
 						PropertyInfo[] pii = typeof(PaymentInformation).GetProperties();
-						foreach (var rp in receiptEntity.Receipt.ReceiptPayments)
+						foreach (var rp in p?.ReceiptPayments ?? Enumerable.Empty<ReceiptPayment>())
 						{
 							if (oldPmtInfo.ContainsKey(rp.Id))
 							{

@@ -29,8 +29,8 @@ namespace TaxDeed.WPF.ViewModels
                 if (SelectedCaseCheckRequest != null && SelectedCaseCheckRequest.Id > 0)
                 {
                     // The keys are table names, and each list holds the record Ids whose changes
-                    // are shown. CheckRequest and its ReceiptGLs must be loaded here. A missing
-                    // CheckRequestId gives 0, which matches no row.
+                    // are shown. When CheckRequest is set, its ReceiptGLs must be loaded here. A
+                    // missing CheckRequestId gives 0, which matches no row.
                     var auditFilter = new Dictionary<string, List<long>>
                     {
                         {
@@ -38,7 +38,7 @@ namespace TaxDeed.WPF.ViewModels
                         },
                         {
                             "ReceiptGL",
-                            SelectedCaseCheckRequest.CheckRequest.ReceiptGLs.Select(x => x.Id).ToList()
+                            SelectedCaseCheckRequest.CheckRequest?.ReceiptGLs.Select(x => x.Id).ToList() ?? new List<long>()
                         },
                         {"CaseCheckRequest", new List<long> {SelectedCaseCheckRequest.Id}},
                         {

@@ -41,7 +41,7 @@ namespace TaxDeed.WPF.ViewModels
                     if (SelectedCaseReceipt.PartyId > 0)
                     {
                         var party = SelectedCase.Parties.FirstOrDefault(t => t.Id == SelectedCaseReceipt.PartyId);
-                        party.AgentEscrowBalanceLoaded = false;
+                        if (party != null) party.AgentEscrowBalanceLoaded = false;
                     }
 
                 }
@@ -428,7 +428,7 @@ namespace TaxDeed.WPF.ViewModels
             ServiceLocator.CaseManagementService.UpdateCheckRequestPaidByFeeLink(SelectedCase,
                                                                                  SelectedCaseCheckRequest, false, false);
             if (SelectedCaseCheckRequest.CheckRequest.CheckRequestTypeId.GetValueOrDefault() ==
-                CheckRequestTypes.FirstOrDefault(t => t.ProgramControl.NullSafeTrimToLower() == "auctionproceeds").Id)
+                CheckRequestTypes.FirstOrDefault(t => t.ProgramControl.NullSafeTrimToLower() == "auctionproceeds")?.Id)
             {
                 decimal amountUsed = 0;
 

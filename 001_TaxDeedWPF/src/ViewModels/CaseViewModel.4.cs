@@ -329,9 +329,8 @@ namespace TaxDeed.WPF.ViewModels
 				{
 					while (partyAddressCount > sheriffPostingCount)
 					{
-						// Addresses are removed from the end of the list, whichever addresses
-						// those are.
-						party.PartyAddresses.Remove(party.PartyAddresses.ElementAt(party.PartyAddresses.Count - 1));
+						// The last certified-mail address in the list is removed.
+						party.PartyAddresses.Remove(party.PartyAddresses.Last(t => t.CertifiedMail.GetValueOrDefault() == true));
 						partyAddressCount--;
 					}
 					while (partyAddressCount < sheriffPostingCount)
@@ -517,16 +516,19 @@ namespace TaxDeed.WPF.ViewModels
 				if (SelectedCase != null)
 				{
 					SelectedCase.UpdateFees();
+					// The bid amounts are copied after UpdateFees, so they reflect the recalculated
+					// fees.
+					SelectedCase.BaseBid = SelectedCase.dr513_17;
+					SelectedCase.OpeningBid = SelectedCase.OpeningBidAmount;
+					SelectedCase.BidCredit = SelectedCase.BidCreditAmount;
 				}
-				// The bid amounts are copied after UpdateFees, so they reflect the recalculated
-				// fees.
-				SelectedCase.BaseBid = SelectedCase.dr513_17;
-				SelectedCase.OpeningBid = SelectedCase.OpeningBidAmount;
-				SelectedCase.BidCredit = SelectedCase.BidCreditAmount;
 				UpdateCaseFeesTotal();
-				foreach (var caseFee in SelectedCase.CaseFees)
+				if (SelectedCase != null)
 				{
-					caseFee.OnTotalFeesPaidDisbursed();
+					foreach (var caseFee in SelectedCase.CaseFees)
+					{
+						caseFee.OnTotalFeesPaidDisbursed();
+					}
 				}
 				_updatingCaseFees = false;
 			}

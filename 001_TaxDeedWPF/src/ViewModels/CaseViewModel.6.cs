@@ -83,7 +83,8 @@ namespace TaxDeed.WPF.ViewModels
                     continue;
                 }
 
-                ServiceLocator.ERecordManagementService.CheckToReceiveDocument(erecord, document, SelectedCase);
+                Case simpleCase = ServiceLocator.ERecordManagementService.GetSimpleCaseById(document.CaseId ?? 0);
+                ServiceLocator.ERecordManagementService.CheckToReceiveDocument(erecord, document, simpleCase);
             }
         }
 

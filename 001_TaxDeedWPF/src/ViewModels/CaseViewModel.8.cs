@@ -82,6 +82,11 @@ namespace TaxDeed.WPF.ViewModels
 
         private void DeletePartyAddress()
         {
+            if (SelectedPartyAddress == null)
+            {
+                return;
+            }
+
             // Nothing is removed unless the user answers Yes; any other answer than No also goes
             // ahead.
             if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedPartyAddress.Address1 + "?",
@@ -763,6 +768,7 @@ namespace TaxDeed.WPF.ViewModels
 
             // Fees and sheriffs are recomputed below so the removed party's charges drop out.
             SelectedCase.Parties.Remove(SelectedParty);
+            SelectedParty = null;
 
 
             CheckMailFees();

@@ -612,7 +612,7 @@ namespace TaxDeed.WPF.ViewModels
             if (SelectedDocument.DocumentImages.Count > 0 && !ServiceLocator.PermissionService.DoesHavePermission(RightConstants.COS_DeleteDocumentImages))
             {
                 OverrideParams oParms = new OverrideParams();
-                oParms.Permissions = RightConstants.COS_DeleteDocument.ToString();
+                oParms.Permissions = RightConstants.COS_DeleteDocumentImages.ToString();
                 oParms.Prompt = "Delete Document";
                 oParms.CaseId = this.SelectedCase.Id;
                 oParms.DocumentId = this.SelectedDocument.Id;

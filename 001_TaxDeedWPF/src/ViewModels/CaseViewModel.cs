@@ -224,9 +224,9 @@ namespace TaxDeed.WPF.ViewModels
             SelectedDocument.Description = description;
 
             imageBytes = null;
-            // The extension match is case-sensitive: ".TIF" or ".PDF" falls through to the
-            // unsupported branch.
-            switch (Path.GetExtension(path))
+            // The extension match ignores case: ".TIF" or ".PDF" are handled like their
+            // lower-case forms.
+            switch (Path.GetExtension(path).ToLowerInvariant())
             {
                 case ".tiff":
                 case ".tif":

@@ -37,6 +37,9 @@ namespace TaxDeed.WPF.ViewModels
             }
             // The NSF flags are set on the selected payment before the entity is built, so the
             // posted revision carries the bounced-check change.
+            PaymentInformation priorPaymentFlags = null;
+            if (nsf || unnsf)
+                priorPaymentFlags = new PaymentInformation() { NSF = SelectedReceiptPayment.NSF, ProcessNSFOrUnNSFCheck = SelectedReceiptPayment.ProcessNSFOrUnNSFCheck };
             if (nsf)
             {
                 SelectedReceiptPayment.NSF = true;
@@ -60,16 +63,25 @@ namespace TaxDeed.WPF.ViewModels
 
             // Each receipt fee records its case fee's current total before posting, so the else
             // branch below can put back any total that posting or recalculation changed. A
-            // CaseFeeId with no matching case fee makes FirstOrDefault return null and throws
-            // here.
+            // receipt fee with no matching case fee is skipped.
             foreach (var crf in SelectedCaseReceipt.CaseReceiptFees)
             {
-                crf.AmountBeforeRevising = SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault()).QuantityTotal;
+                var caseFee = SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault());
+                if (caseFee != null)
+                    crf.AmountBeforeRevising = caseFee.QuantityTotal;
             }
 
-            // If the user declines to post, the method returns, but any NSF flags set above stay
-            // on the payment.
-            if (!ContinuePost(entity)) return;
+            // If the user declines to post, the method returns and any NSF flags set above are
+            // put back on the payment.
+            if (!ContinuePost(entity))
+            {
+                if (priorPaymentFlags != null)
+                {
+                    SelectedReceiptPayment.NSF = priorPaymentFlags.NSF;
+                    SelectedReceiptPayment.ProcessNSFOrUnNSFCheck = priorPaymentFlags.ProcessNSFOrUnNSFCheck;
+                }
+                return;
+            }
             try
             {
                 IsBusy = true;
@@ -165,7 +177,7 @@ namespace TaxDeed.WPF.ViewModels
             {
                 foreach (var crf in SelectedCaseReceipt.CaseReceiptFees)
                 {
-                    SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault()).MarkFeeUnOverriden();
+                    SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault())?.MarkFeeUnOverriden();
                 }
                 ServiceLocator.FeeCalculationService.UpdateCaseFees(SelectedCase);
                 UpdateCaseFeesTotal();
@@ -175,15 +187,16 @@ namespace TaxDeed.WPF.ViewModels
             {
                 foreach (var crf in SelectedCaseReceipt.CaseReceiptFees)
                 {
-                    if (SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault()).QuantityTotal != crf.AmountBeforeRevising)
-                        SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault()).QuantityTotal = crf.AmountBeforeRevising;
+                    var caseFee = SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault());
+                    if (caseFee != null && caseFee.QuantityTotal != crf.AmountBeforeRevising)
+                        caseFee.QuantityTotal = crf.AmountBeforeRevising;
                 }
             }
             // Fee-total change notifications are raised after either branch, so the view sees the
             // restored or recalculated totals.
             foreach (var crf in SelectedCaseReceipt.CaseReceiptFees)
             {
-                SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault()).OnTotalFeesChange();
+                SelectedCase.CaseFees.FirstOrDefault(t => t.Id == crf.CaseFeeId.GetValueOrDefault())?.OnTotalFeesChange();
             }
             UpdateReceiptAmount();
             FlagPartyEscrowToReload(true);

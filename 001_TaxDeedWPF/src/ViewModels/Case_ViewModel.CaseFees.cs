@@ -372,7 +372,7 @@ namespace TaxDeed.WPF.ViewModels
             // Small overpayments use the clerk-keep fee, and only when a positive cutoff is
             // configured. Example: cutoff 5 and balance -3.00 give 3.00 <= 5, so the clerk-keep
             // fee is used. A balance of -8.00 uses the ordinary overpayment fee.
-            if (amount * -1 <= cutoff && cutoff > 0) { overFee = "OVERPAYMENTFEEClerkKeep"; }
+            if (amount < 0 && amount * -1 <= cutoff && cutoff > 0) { overFee = "OVERPAYMENTFEEClerkKeep"; }
             var fee = FeeCalculation.Fees.FirstOrDefault(t => t.ProgramControl.CompareValue() == overFee.ToLower());
             //  If the person has a shortage they want to correct
             if (amount > 0 && amount > SelectedCase.AmountLeftToDisburse(overFee))

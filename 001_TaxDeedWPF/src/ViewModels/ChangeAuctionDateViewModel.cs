@@ -34,13 +34,13 @@ namespace TaxDeed.WPF.ViewModels
                     AdvertisingDate3 = _parms.AuctionDate.AdvertisingDate3;
                     AdvertisingDate4 = _parms.AuctionDate.AdvertisingDate4;
                 }
-                // PropertyChanged is raised without a null check, so a listener must be attached
-                // before Parms is set or this throws.
+                // PropertyChanged starts with an empty handler, so it can be raised before any
+                // listener is attached.
                 PropertyChanged(this, new PropertyChangedEventArgs("Parms"));
             }
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged = delegate { };
 
         public ICommand SucceedCommand
         {
@@ -175,8 +175,9 @@ namespace TaxDeed.WPF.ViewModels
 
         private void AutoSetOneDate()
         {
-            // With no sale date this starts from DateTime.MinValue, and AddDays with a negative
-            // offset throws ArgumentOutOfRangeException.
+            // With no sale date there is nothing to count back from, so nothing is set.
+            if (AuctionSaleDate.GetValueOrDefault() == DateTime.MinValue)
+                return;
             AdvertisingDate1 = AuctionSaleDate.GetValueOrDefault().AddDays(Offset);
             AdvertisingDate2 = null;
             AdvertisingDate3 = null;
@@ -197,6 +198,8 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         private void AutoSetFourDates()
         {
+            if (AuctionSaleDate.GetValueOrDefault() == DateTime.MinValue)
+                return;
             AdvertisingDate1 = AuctionSaleDate.GetValueOrDefault().AddDays(Offset - 21);
             AdvertisingDate2 = AuctionSaleDate.GetValueOrDefault().AddDays(Offset - 14);
             AdvertisingDate3 = AuctionSaleDate.GetValueOrDefault().AddDays(Offset - 7);

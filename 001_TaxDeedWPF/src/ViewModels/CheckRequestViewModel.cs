@@ -2118,7 +2118,7 @@ namespace TaxDeed.WPF.ViewModels
 
         public System.Windows.Input.ICommand AddBySearchCasesCommand
             {
-            get { return new DelegateCommand(AddBySearchCases); }
+            get { return new DelegateCommand(AddBySearchCases, IsCheckRequestSelected); }
             }
 
         private void AddBySearchCases()

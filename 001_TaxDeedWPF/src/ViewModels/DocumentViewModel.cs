@@ -59,7 +59,7 @@ namespace TaxDeed.WPF.ViewModels
                 // Documents left null or empty keep the selection null.
                 if (_selectedDocument == null && CaseItem != null && CaseItem.Documents != null && CaseItem.Documents.Count > 0)
                 {
-                    _selectedDocument = CaseItem.Documents.ElementAt(0);
+                    SelectedDocument = CaseItem.Documents.ElementAt(0);
                 }
                 return _selectedDocument;
             }

@@ -471,7 +471,7 @@ namespace TaxDeed.WPF.ViewModels
       if (colorBar == null)
         return;
 
-      if (SelectedConnection.BottomBarColor.IsEmpty())
+      if (SelectedConnection == null || SelectedConnection.BottomBarColor.IsEmpty())
       {
         colorBar.Visibility = Visibility.Hidden;
         return;

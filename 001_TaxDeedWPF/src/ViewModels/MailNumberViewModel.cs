@@ -22,7 +22,7 @@ namespace TaxDeed.WPF.ViewModels
             set
             {
                 _parms = value;
-                PropertyChanged(this, new PropertyChangedEventArgs("Parms"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Parms"));
             }
         }
 

@@ -26,7 +26,8 @@ namespace TaxDeed.WPF.ViewModels
       {
         _parms = value;
         FriendlyText = _parms.Prompt;
-        Login = ServiceLocator.UserService.GetAll().Where(t => t.Id == ConnectionSingleton.Instance.ActiveConnection.UserID).FirstOrDefault().UserName;
+        var activeUser = ServiceLocator.UserService.GetAll().Where(t => t.Id == ConnectionSingleton.Instance.ActiveConnection.UserID).FirstOrDefault();
+        Login = activeUser != null ? activeUser.UserName : "";
         PropertyChanged.Invoke(this, new PropertyChangedEventArgs("Parms"));
       }
     }

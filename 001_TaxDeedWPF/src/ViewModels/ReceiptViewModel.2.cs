@@ -80,14 +80,16 @@ namespace TaxDeed.WPF.ViewModels {
         public ICommand AddReceiptPaymentCommand => new DelegateCommand(AddReceiptPayment);
         private void AddReceiptPayment()
         {
+            if (SelectedReceipt == null)
+                return;
             var tmpReceiptPayment = ReceiptPayment.CreateNew();
-            // When a default payment type code is set, a matching payment type must exist.
-            // Otherwise FirstOrDefault returns null and reading Id throws.
+            // When a default payment type code is set, the matching payment type is used.
+            // If none matches, the payment type is left empty.
             if (!Setting.DefaultPaymentTypeCode.IsEmpty())
             {
                 tmpReceiptPayment.PaymentTypeId =
                     ServiceAgent.ServiceLocator.PaymentTypeService.GetAll().FirstOrDefault(
-                        t => t.Code.CompareValue() == Setting.DefaultPaymentTypeCode.CompareValue()).Id;
+                        t => t.Code.CompareValue() == Setting.DefaultPaymentTypeCode.CompareValue())?.Id;
             }
             SelectedReceipt.ReceiptPayments.Add(tmpReceiptPayment);
             SelectedReceiptPayment = tmpReceiptPayment;    
@@ -343,6 +345,8 @@ namespace TaxDeed.WPF.ViewModels {
         /// </summary>
         private void AdjustFeesForShortage()
         {
+            if (SelectedCaseReceipt == null)
+                return;
             decimal paidForOtherCases = 0;
             foreach (var caseReceipt in Entity.CaseReceipts)
             {

@@ -52,7 +52,7 @@ namespace TaxDeed.WPF.ViewModels
             // overpaid amount is at or below a positive cutoff. For example, with OverPay -3.50
             // and a cutoff of 5.00, 3.50 <= 5.00, so the clerk-keep fee is used. A cutoff of 0 or
             // less always selects the regular fee.
-            if ((OverPay * -1)<=clerkEarningsOnly && clerkEarningsOnly > 0)
+            if (OverPay < 0 && (OverPay * -1)<=clerkEarningsOnly && clerkEarningsOnly > 0)
             {
                 overFee = "OVERPAYMENTFEEClerkKeep";
             }

@@ -312,6 +312,10 @@ namespace TaxDeed.WPF.ViewModels
             }
             if (ContinuePost(entity) == false)
             {
+                if (isNSForUnNSF)
+                {
+                    this.SelectedReceiptPayment.NSF = unnsf;
+                }
                 return;
             }
 

@@ -515,7 +515,7 @@ namespace TaxDeed.WPF.ViewModels
         {
             get
             {
-                return new DelegateCommand(AddBySearchCases);
+                return new DelegateCommand(AddBySearchCases, IsReceiptSelected);
             }
         }
 

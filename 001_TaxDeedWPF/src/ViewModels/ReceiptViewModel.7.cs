@@ -208,7 +208,7 @@ namespace TaxDeed.WPF.ViewModels
             if (paymentType == null || paymentType.Id == 0)
                 return;
             //Determine whether there is already a payment made of this type.
-            if (SelectedCaseReceipt.Receipt.ReceiptPayments.Any(t => t.PaymentTypeId == paymentType.Id))
+            if (!SelectedCaseReceipt.Receipt.ReceiptPayments.Any(t => t.PaymentTypeId == paymentType.Id))
                 return;
             //Find Disbursement Used For Purchase Check Request.
             var crt = CheckRequestTypes.FirstOrDefault(x => x.ProgramControl.NullSafeTrimToLower() == "DisbursmentUsedForPurchase".NullSafeTrimToLower());
@@ -262,9 +262,6 @@ namespace TaxDeed.WPF.ViewModels
             pkg.GLOperation = CheckRequestGLOperation.Generic;
             pkg.SkipCaseSaves = true;
             var cr = pkg.CheckRequest;
-            // Cleared on the object being posted, before the checks below run, so the value is
-            // reset even when a check stops the post.
-            cr.EscrowBalanceBefore = 0;
             pkg.PostDateOverride = _por;
 
             if (SelectedCaseCheckRequest.PartyId == null || SelectedCaseCheckRequest.PartyId == 0)
@@ -347,6 +344,8 @@ namespace TaxDeed.WPF.ViewModels
                     return;
             }
 
+            // Cleared on the object being posted once all checks above have passed.
+            cr.EscrowBalanceBefore = 0;
             ServiceLocator.CaseManagementService.ProcessCheckRequest(pkg);
         }
 

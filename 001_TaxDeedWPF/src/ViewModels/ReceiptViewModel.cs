@@ -249,7 +249,7 @@ namespace TaxDeed.WPF.ViewModels
                 {
                     n = Entity.CaseReceipts.Count;
                 }
-                foreach (CaseReceipt cr in Entity.CaseReceipts)
+                foreach (CaseReceipt cr in Entity.CaseReceipts ?? Enumerable.Empty<CaseReceipt>())
                 {
                     i++;
                     ProcessingMessage = $"Saving {i} of {n}";
@@ -531,12 +531,11 @@ namespace TaxDeed.WPF.ViewModels
                     SelectedReceipt.ReceiptPayments.Count > 0)
                 {
                     // The first payment is picked lazily here and repaired at once. The getter
-                    // raises change events while it is being read, and unlike the setter it does
-                    // not check PropertyChanged for null.
+                    // raises change events while it is being read, when a handler is attached.
                     _selectedReceiptPayment = SelectedReceipt.ReceiptPayments.ElementAt(0);
                     CheckAndCorrectReceiptPayment();
-                    PropertyChanged(this, new PropertyChangedEventArgs("NSFVisibility"));
-                    PropertyChanged(this, new PropertyChangedEventArgs("UnNSFVisibility"));
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("NSFVisibility"));
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("UnNSFVisibility"));
                 }
                 return _selectedReceiptPayment;
             }

@@ -657,9 +657,9 @@ namespace TaxDeed.WPF.ViewModels
         #region Crystal Report Logic
         private ReportDocument _doc;
         /// <summary>
-        /// Lazily loads the Crystal document from _file and fills in formulas and data. When _doc
-        /// already exists, a document cached in Singleton replaces it and the Crystal viewer is
-        /// shown.
+        /// Lazily loads the Crystal document from _file and fills in formulas and data. When there
+        /// is no _doc and no _file, a document cached in Singleton is used and the Crystal viewer
+        /// is shown.
         /// </summary>
         public ReportDocument ReportSource
         {
@@ -677,7 +677,7 @@ namespace TaxDeed.WPF.ViewModels
                         SetDataSource(_doc, dt);
                     }
                 }
-                else if (Singleton.ReportSource != null)
+                else if (_doc == null && Singleton.ReportSource != null)
                 {
                     _doc = Singleton.ReportSource;
                     CrystalReportVisible = System.Windows.Visibility.Visible;
@@ -1397,7 +1397,7 @@ namespace TaxDeed.WPF.ViewModels
             saveFileDialog.Filter = "Text|*.txt";
             if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                if (_selectedReport == null || (_selectedReport.IsCrystalReport() && _doc == null))
+                if (_selectedReport == null || !_selectedReport.IsCrystalReport() || _doc == null)
                 {
                     return;
                 }

@@ -279,6 +279,14 @@ namespace TaxDeed.WPF.ViewModels
                 return;
             }
             
+            if (leftImageCollection == rightImageCollection && (leftImage == null || rightImage == null))
+            {
+                _messageBoxService.Show("Please select a page on the left and right", "Page Not Selected",
+                                        MessageboxService.GenericMessageBoxButton.Ok, SplitJoinDocsWindow.GetInstance());
+                _moving = false;
+                return;
+            }
+
             var leftWasPdf = false;
             var rightWasPdf = false;
             // PDF viewers are switched to image mode for the move and restored afterwards, but

@@ -87,12 +87,12 @@ namespace TaxDeed.WPF.ViewModels.Windows
 				String auditDisplay = item.CreateDate.ToString("yyyy-MM-dd HH:mm:ss") + " : " + displayHeader + item.TableId.GetValueOrDefault() + " - " + item.Action + " - " + userName;
 				// For an update, each item is keyed by an old field. If a field exists only in the
 				// new XML it is not shown, and if an old field is missing from the new XML,
-				// reading .Value throws.
+				// its new value is left null.
 				if (oldValues != null && newValues != null && oldValues.Count() > 0 && newValues.Count() > 0)
 				{
 						// The header ends with the names of all changed fields, for example "... -
 						// Status, Amount".
-						Results = oldValues.Select(x => new AuditItem { Field = x.Name.LocalName, From = x.Value, To = newValues.FirstOrDefault(y => y.Name == x.Name).Value, Id = item.TableId ?? 0, AuditDisplay = auditDisplay + " - " + string.Join(", ", oldValues.Select(y => y.Name.LocalName).ToArray()) });
+						Results = oldValues.Select(x => new AuditItem { Field = x.Name.LocalName, From = x.Value, To = newValues.FirstOrDefault(y => y.Name == x.Name)?.Value, Id = item.TableId ?? 0, AuditDisplay = auditDisplay + " - " + string.Join(", ", oldValues.Select(y => y.Name.LocalName).ToArray()) });
 				}
 				else if (oldValues != null)
 				{

@@ -128,9 +128,9 @@ namespace TaxDeed.WPF.Views
                      string fullName = card.Substring(index1 + 1, index - index1 - 1);
                         var index2 = fullName.IndexOf("/");
                         
-                        // Throws if the name field has no "/", since IndexOf then gives -1.
-                        string lastName = fullName.Substring(0, index2);
-                        string firstName = fullName.Substring(index2 + 1, fullName.Length - index2 - 1);
+                        // With no "/" in the name field, the whole field is taken as the last name.
+                        string lastName = index2 < 0 ? fullName : fullName.Substring(0, index2);
+                        string firstName = index2 < 0 ? "" : fullName.Substring(index2 + 1, fullName.Length - index2 - 1);
                         // Takes the 16 characters after "%B" and drops "^", so a shorter card
                         // number loses its tail.
                         CNumber = card.Substring(2, 16).Replace("^", "");

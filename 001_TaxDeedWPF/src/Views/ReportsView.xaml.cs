@@ -205,6 +205,8 @@ namespace TaxDeed.WPF.Views
             else
             {
                 var doc = crviewer.ViewerCore.ReportSource as ReportDocument;
+                if (doc == null)
+                    return;
                 int minPage = 1;
                 int maxPage = doc.FormatEngine.GetLastPageNumber(new CrystalDecisions.Shared.ReportPageRequestContext());
 
@@ -611,7 +613,14 @@ namespace TaxDeed.WPF.Views
                 };
                 if (dialog.ShowDialog() != true)
                     return;
-                printername = dialog.PrintQueue.Name;
+                printername = dialog.PrintQueue.FullName;
+                copies = dialog.PrintTicket.CopyCount.GetValueOrDefault(1);
+                collate = dialog.PrintTicket.Collation.GetValueOrDefault() == Collation.Collated;
+                if (dialog.PageRangeSelection == PageRangeSelection.UserPages)
+                {
+                    startpage = dialog.PageRange.PageFrom;
+                    endpage = dialog.PageRange.PageTo;
+                }
             }
             try
             {
@@ -626,12 +635,16 @@ namespace TaxDeed.WPF.Views
                 // An empty render gives no pages, so no print job is started.
                 if (m_streams == null || m_streams.Count == 0)
                     return;
+                while (endpage > 0 && m_streams.Count > endpage)
+                    m_streams.RemoveAt(m_streams.Count - 1);
                 System.Drawing.Printing.PrintDocument printDoc = new PrintDocument();
                 printDoc.PrinterSettings = SSRS.PrinterSettings;
+                printDoc.PrinterSettings.Copies = (short)(copies > 0 ? copies : 1);
+                printDoc.PrinterSettings.Collate = collate;
                 printDoc.PrintPage += new PrintPageEventHandler(PrintPage);
                 // The index must be reset before Print, or a second print starts past the end of
                 // the list.
-                m_currentPageIndex = 0;
+                m_currentPageIndex = startpage > 0 ? startpage - 1 : 0;
 
                 printDoc.Print();
             }
@@ -665,6 +678,8 @@ namespace TaxDeed.WPF.Views
                 ShowRefreshButton = false,
                 Name = "SSRS"
             };
+            SSRS.RenderingBegin += SSRS_RenderingBegin;
+            SSRS.RenderingComplete += SSRS_RenderingComplete;
             this.HolderForSSRS.Child = SSRS;
 
         }

@@ -23,7 +23,7 @@ namespace TaxDeed.WPF.Views
     {
         /// <summary>
         /// PNG bytes of the trimmed grayscale signature, set only when Accept runs; stays null if
-        /// the pad holds no points.
+        /// the pad holds no points or the canvas holds no ink.
         /// </summary>
         public byte[] Signature { get; set; }
 
@@ -136,6 +136,8 @@ namespace TaxDeed.WPF.Views
                     var bitmap = BitmapFromWriteableBitmap(writeableSignature);
                     var grayImage = GrayScale(bitmap);
                     var trimmedImage = ImageTrim(grayImage);
+                    if (trimmedImage == null)
+                        return;
 
                     MemoryStream ms = new MemoryStream();
                     trimmedImage.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
@@ -177,7 +179,7 @@ namespace TaxDeed.WPF.Views
             img.UnlockBits(imgBmp);
 
             // Starts with an inverted box so that any hit shrinks it. If nothing is found, x2 < x1
-            // and y2 < y1, giving a width and height of zero or less.
+            // and y2 < y1, and null is returned.
             int x1 = imgBmp.Width;
             int x2 = 0;
             int y1 = imgBmp.Height;
@@ -243,6 +245,9 @@ namespace TaxDeed.WPF.Views
                 }
             }
 
+            if (x2 < x1 || y2 < y1)
+                return null;
+
             // Inclusive bounds, so for a single ink pixel w = h = 1.
             var w = x2 - x1 + 1;
             var h = y2 - y1 + 1;
@@ -276,6 +281,7 @@ namespace TaxDeed.WPF.Views
             // Refreshes the pad preview every 75 ms, so strokes appear while the user signs.
             dispatcherTimer.Interval = new TimeSpan(TimeSpan.TicksPerMillisecond * 75);
             dispatcherTimer.Start();
+            this.Closed += (s, a) => dispatcherTimer.Stop();
 
             //set image size
             sigPlusNET1.SetImageXSize((int)image1.Width);
@@ -321,8 +327,12 @@ namespace TaxDeed.WPF.Views
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create((BitmapSource)writeBmp));
                 enc.Save(outStream);
-                // The Bitmap is built while the stream is open, because GDI+ reads from it lazily.
-                bmp = new Bitmap(outStream);
+                // A copy of the Bitmap is taken while the stream is open, because GDI+ reads from it lazily.
+                outStream.Position = 0;
+                using (var streamBitmap = new Bitmap(outStream))
+                {
+                    bmp = new Bitmap(streamBitmap);
+                }
 
             }
             return bmp;

@@ -196,14 +196,14 @@ namespace TaxDeedLink
 
         #region Cart
         /// <summary>
-        /// Duplicates are checked against doc.Id, but RemoveDocFromCart matches on
-        /// SearchDocumentId. Keep these two keys in mind when changing either method.
+        /// Duplicates are checked against SearchDocumentId, the same key RemoveDocFromCart
+        /// matches on. Keep these two keys in mind when changing either method.
         /// </summary>
         public void AddDocToCart(Order cart, long id)
         {
             foreach (Document doc in cart.Documents)
             {
-                if (doc.Id == id) return;
+                if (doc.SearchDocumentId == id) return;
             }
 
 

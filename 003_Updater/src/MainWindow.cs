@@ -36,8 +36,10 @@ namespace Updater
                             {
                                 File.Copy(fi.FullName, destination, true);
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                MessageBox.Show("Unable to copy " + Path.GetFileName(fi.FullName) + ": " + ex.Message, "Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                throw;
                             }
                             Application.DoEvents();
                             this.lblCopyPrefix.Text = Path.GetFileName(fi.FullName);

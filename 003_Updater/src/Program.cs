@@ -28,7 +28,7 @@ namespace Updater
             {
                 MessageBox.Show("CyveNo is already running, cannot start again.", "CyveNo Already Running", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
-                Process existing = Process.GetProcessesByName("TaxDeed.WPF").FirstOrDefault(p => p.MainModule.FileName.StartsWith(Application.StartupPath, StringComparison.InvariantCultureIgnoreCase));
+                Process existing = Process.GetProcessesByName("TaxDeed.WPF").FirstOrDefault(p => IsLocalInstance(p));
                 if(existing != null)
                 {
                     try
@@ -116,8 +116,20 @@ namespace Updater
 
         private static bool AppStillRunning()
         {
-            bool stillRunning = !(Process.GetProcessesByName("TaxDeed.WPF").FirstOrDefault(p => p.MainModule.FileName.StartsWith(Application.StartupPath, StringComparison.InvariantCultureIgnoreCase)) == null);
+            bool stillRunning = !(Process.GetProcessesByName("TaxDeed.WPF").FirstOrDefault(p => IsLocalInstance(p)) == null);
             return stillRunning;
+        }
+
+        private static bool IsLocalInstance(Process p)
+        {
+            try
+            {
+                return p.MainModule.FileName.StartsWith(Application.StartupPath, StringComparison.InvariantCultureIgnoreCase);
+            }
+            catch
+            {
+                return false;
+            }
         }
         
         private static void StartApp()

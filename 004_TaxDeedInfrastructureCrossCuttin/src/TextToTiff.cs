@@ -164,14 +164,15 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
             ImageGear.Processing.ImGearRasterProcessing.Merge((ImageGear.Core.ImGearRasterPage)newpage, (ImageGear.Core.ImGearRasterPage)tif, 0, lineCount * GetFontSize(), ImageGear.Processing.ImGearMergeModes.Copy);            
         }
 
+        private const string DefaultStampText = "CFN: 421 RECORDED IN THE RECORDS OF Jane Sample, Clerk of the Circuit Court Example County||BK: 2563  PG: 2731, 2/22/2013 10:51 AM";
+
         public static void AddAnnotation(ImageGear.ART.ImGearARTPage art, ImageGear.Core.ImGearPage tif, string text)
         {
-            // A null, empty or blank text falls back to this built-in stamp, yet callers size the
-            // page from their own text, so with blank input the page gets no added rows and the
-            // marks are drawn over the top of the image.
+            // A null, empty or blank text falls back to this built-in stamp; GetStampLines applies
+            // the same fallback, so callers size the page for it.
             if ((text ?? "").Trim() == "")
             {
-                text = "CFN: 421 RECORDED IN THE RECORDS OF Jane Sample, Clerk of the Circuit Court Example County||BK: 2563  PG: 2731, 2/22/2013 10:51 AM";
+                text = DefaultStampText;
             }
             List<string> lines = GetStampLines(text);
             // Mark is placed, set up mark color to mark object
@@ -201,6 +202,10 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
 
         private static List<string> GetStampLines(string text)
         {
+            if ((text ?? "").Trim() == "")
+            {
+                text = DefaultStampText;
+            }
             // Split("||".ToCharArray()) splits on each '|' character, not on the two-character
             // pair, so a single '|' also breaks a line; empty pieces are dropped, so "A||B" gives
             // two lines.
@@ -260,7 +265,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
                     }
                 }
             }
-            // Null gives no stamp lines, and AddAnnotation then uses its default text.
+            // Null makes GetStampLines and AddAnnotation use the default text.
             return null;
         }
 

@@ -101,8 +101,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temp file, then moves it into place. The move throws if the target already
-        /// exists, and the delete afterwards finds nothing to remove.
+        /// Writes to a temp file, then copies it over the target, replacing any existing file,
+        /// and deletes the temp file afterwards.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -110,7 +110,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
-            System.IO.File.Move(filename, file);
+            System.IO.File.Copy(filename, file, true);
             System.IO.File.Delete(filename);
         }
 
@@ -174,7 +174,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Same temp-then-move save: it fails if the target file already exists.
+        /// Same temp-file save: an existing target file is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -182,7 +182,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
-            System.IO.File.Move(filename, file);
+            System.IO.File.Copy(filename, file, true);
             System.IO.File.Delete(filename);
         }
 

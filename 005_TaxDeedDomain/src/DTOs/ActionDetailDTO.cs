@@ -73,8 +73,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temp file, then moves it into place. The move throws if the target exists,
-        /// and the delete finds nothing to remove.
+        /// Writes to a temp file, then copies it into place, replacing any existing target,
+        /// and deletes the temp file.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -82,7 +82,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
-            System.IO.File.Move(filename, file);
+            System.IO.File.Copy(filename, file, true);
             System.IO.File.Delete(filename);
         }
 
@@ -146,7 +146,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Same temp-then-move save; it fails if the target file already exists.
+        /// Same temp-then-copy save; it replaces the target file if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -154,7 +154,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
-            System.IO.File.Move(filename, file);
+            System.IO.File.Copy(filename, file, true);
             System.IO.File.Delete(filename);
         }
 

@@ -102,8 +102,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temp file, then moves it into place. The move throws if the target exists,
-        /// and the delete finds nothing to remove.
+        /// Writes to a temp file, then copies it into place, overwriting any existing target,
+        /// and deletes the temp file.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -111,7 +111,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
-            System.IO.File.Move(filename, file);
+            System.IO.File.Copy(filename, file, true);
             System.IO.File.Delete(filename);
         }
 
@@ -175,7 +175,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Same temp-then-move save; it fails if the target file already exists.
+        /// Same temp-then-copy save; an existing target file is overwritten.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -183,7 +183,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
-            System.IO.File.Move(filename, file);
+            System.IO.File.Copy(filename, file, true);
             System.IO.File.Delete(filename);
         }
 

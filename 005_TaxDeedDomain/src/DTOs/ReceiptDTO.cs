@@ -328,9 +328,9 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes the XML to a fresh temp file and then moves it into place, so the target path
-        /// only appears once the text is fully written. File.Move throws if the target already
-        /// exists or lies on an unreachable path, and in that case the temp file stays behind.
+        /// Writes the XML to a fresh temp file and then copies it over the target path, replacing
+        /// any existing file. File.Copy throws if the target lies on an unreachable path, and the
+        /// temp file is removed whether or not the copy succeeds.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -338,10 +338,15 @@ namespace TaxDeed.Domain.DTOs
 
             var tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, serializedValue);
-            File.Move(tempFile, file);
-            // After a successful move the temp path no longer exists. File.Delete does nothing for
-            // a missing file, so this line does not throw.
-            File.Delete(tempFile);
+            try
+            {
+                File.Copy(tempFile, file, true);
+            }
+            finally
+            {
+                // The temp file is no longer needed once the copy has run or failed.
+                File.Delete(tempFile);
+            }
         }
 
         /// <summary>

@@ -312,12 +312,12 @@ namespace TaxDeed.Domain.Entities
         public void SaveToXML(string file)
         {
             string xml = ToXML();
-            // Writes to a temp file first and then moves it, so the target never holds a
-            // half-written file.
+            // Writes to a temp file first and then copies it over the target, replacing any
+            // existing file.
             string temp = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(temp, xml);
-            // Move throws if the target file already exists.
-            System.IO.File.Move(temp, file);
+            // Copy overwrites the target file if it already exists.
+            System.IO.File.Copy(temp, file, true);
             System.IO.File.Delete(temp);
         }
 

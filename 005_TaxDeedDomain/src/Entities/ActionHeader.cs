@@ -321,7 +321,8 @@ namespace TaxDeed.Domain.Entities
             // half-written file.
             string temp = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(temp, xml);
-            // Move throws if the target file already exists.
+            // Move does not overwrite, so an existing target is removed first.
+            System.IO.File.Delete(file);
             System.IO.File.Move(temp, file);
             System.IO.File.Delete(temp);
         }

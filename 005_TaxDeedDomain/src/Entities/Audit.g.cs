@@ -336,7 +336,7 @@ namespace TaxDeed.Domain.Entities
             string xml = this.ToXML();
             string tempFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFile, xml);
-            System.IO.File.Move(tempFile, file);
+            System.IO.File.Copy(tempFile, file, true);
             System.IO.File.Delete(tempFile);
         }
 

@@ -533,6 +533,10 @@ namespace TaxDeed.Domain.Entities
             System.IO.File.WriteAllText(tmp, contents);
             // The temporary file is written first and then moved into place, so a partly written
             // file does not appear under the target name.
+            if (System.IO.File.Exists(file))
+            {
+                System.IO.File.Delete(file);
+            }
             System.IO.File.Move(tmp, file);
             System.IO.File.Delete(tmp);
         }
@@ -598,8 +602,11 @@ namespace TaxDeed.Domain.Entities
                     if (caseId==this.Id && documentId>0 && imageSeq>0)
                     {
                         var document = Documents.FirstOrDefault(t => t.Id == documentId);
-                        var image=document.DocumentImages.FirstOrDefault(t => t.ImageSequence.GetValueOrDefault() == imageSeq);
-                        image.Selected=true;
+                        var image=document?.DocumentImages.FirstOrDefault(t => t.ImageSequence.GetValueOrDefault() == imageSeq);
+                        if (image != null)
+                        {
+                            image.Selected=true;
+                        }
                     }
                 }
             }
@@ -820,7 +827,7 @@ namespace TaxDeed.Domain.Entities
             }
             var auctionData = TaxDeed.Domain.Entities.Custom.OnlineAuction.OnlineAuctionCaseData.GetOnlineAuctionCaseDate(this);
             var xmlcurrent = auctionData.ToXML();
-            var xmlprevious = OnlineAuctionData.ToXML();
+            var xmlprevious = OnlineAuctionData?.ToXML();
             // The XML forms are compared so that the case is flagged for sending only when the
             // outgoing data actually changed. The stored snapshot is replaced either way.
             if (xmlcurrent != xmlprevious)

@@ -588,15 +588,15 @@ namespace TaxDeed.Domain.Entities
             return result;
         }
         /// <summary>
-        /// Writes to a temp file first and then moves it into place. File.Move throws if the target
-        /// already exists.
+        /// Writes to a temp file first and then copies it into place, replacing any existing target
+        /// file.
         /// </summary>
         public void SaveToXML(string file)
         {
             var result = ToXML();
             var tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, result);
-            File.Move(tempFile, file);
+            File.Copy(tempFile, file, true);
             File.Delete(tempFile);
         }
 

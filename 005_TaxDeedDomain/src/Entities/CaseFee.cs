@@ -425,11 +425,11 @@ namespace TaxDeed.Domain.Entities
 
 
             string xml = this.ToXML();
-            // The XML is first written to a new temporary file, and that file is then moved to the
-            // target path. File.Move throws if the target file already exists.
+            // The XML is first written to a new temporary file, and that file is then copied to the
+            // target path, replacing any existing file.
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
-            File.Move(tempFile, file);
+            File.Copy(tempFile, file, true);
             File.Delete(tempFile);
 
 

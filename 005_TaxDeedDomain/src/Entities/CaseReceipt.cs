@@ -258,7 +258,7 @@ namespace TaxDeed.Domain.Entities
 
             string tempPath = Path.GetTempFileName();
             File.WriteAllText(tempPath, xml);
-            File.Move(tempPath, file);
+            File.Copy(tempPath, file, true);
             File.Delete(tempPath);
         }
 

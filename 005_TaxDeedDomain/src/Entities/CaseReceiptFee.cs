@@ -264,8 +264,7 @@ namespace TaxDeed.Domain.Entities
         }
 
         /// <summary>
-        /// The temp file is moved onto the target, and the move fails if the target already exists.
-        /// The delete that follows finds nothing at the temp path.
+        /// The temp file is copied onto the target, replacing any existing file, and then deleted.
         /// </summary>
         public void SaveToXML(String file)
         {
@@ -273,7 +272,7 @@ namespace TaxDeed.Domain.Entities
 
             string tempPath = Path.GetTempFileName();
             File.WriteAllText(tempPath, xml);
-            File.Move(tempPath, file);
+            File.Copy(tempPath, file, true);
             File.Delete(tempPath);
         }
 

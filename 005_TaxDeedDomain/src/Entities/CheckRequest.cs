@@ -783,11 +783,11 @@ namespace TaxDeed.Domain.Entities {
 		{
 			string xml = this.ToXML();
 
-			// The XML goes to a temp file first, then the file is moved into place. Move throws if
-			// the target file already exists.
+			// The XML goes to a temp file first, then the file is copied into place. An existing
+			// target file is overwritten.
 			string tmp = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tmp, xml);
-			System.IO.File.Move(tmp, file);
+			System.IO.File.Copy(tmp, file, true);
 			System.IO.File.Delete(tmp);
 		}
 

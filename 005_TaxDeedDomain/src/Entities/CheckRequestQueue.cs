@@ -661,15 +661,20 @@ namespace TaxDeed.Domain.Entities
         {
             var outxml = this.ToXML();
 
-            // The XML is written to a temp file first and then moved into place. File.Move throws
-            // if the target file already exists.
+            // The XML is written to a temp file first and then copied into place, replacing any
+            // existing target file.
             string tempPath = Path.GetTempFileName();
-            File.WriteAllText(tempPath, outxml);
+            try
+            {
+                File.WriteAllText(tempPath, outxml);
 
-            File.Move(tempPath, file);
-            // After a successful move the temp path no longer exists. File.Delete does nothing for
-            // a missing file.
-            File.Delete(tempPath);
+                File.Copy(tempPath, file, true);
+            }
+            finally
+            {
+                // The temp file is always removed, whether or not the copy succeeded.
+                File.Delete(tempPath);
+            }
 
         }
 

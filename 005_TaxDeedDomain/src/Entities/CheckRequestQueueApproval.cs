@@ -217,13 +217,21 @@ namespace TaxDeed.Domain.Entities
             string xmlData = this.ToXML();
             // GetTempFileName creates an empty file. The XML is written there in full and then
             // moved, so the target path only ever appears with complete content. File.Move throws
-            // if the target already exists.
+            // if the target already exists, so an existing target is deleted first.
             string tempFile = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllText(tempFile, xmlData);
-            System.IO.File.Move(tempFile, file);
-            // After the move the temp path no longer exists, and File.Delete does not throw for a
-            // missing file.
-            System.IO.File.Delete(tempFile);
+            try
+            {
+                System.IO.File.WriteAllText(tempFile, xmlData);
+                if (System.IO.File.Exists(file))
+                    System.IO.File.Delete(file);
+                System.IO.File.Move(tempFile, file);
+            }
+            finally
+            {
+                // After the move the temp path no longer exists, and File.Delete does not throw for a
+                // missing file.
+                System.IO.File.Delete(tempFile);
+            }
         }
 
         public static CheckRequestQueueApproval LoadXML(string xml)

@@ -269,7 +269,7 @@ namespace TaxDeed.Domain.Entities
             string xmlData = this.ToXML();
             string tempFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFile, xmlData);
-            System.IO.File.Move(tempFile, file);
+            System.IO.File.Copy(tempFile, file, true);
             System.IO.File.Delete(tempFile);
         }
 

@@ -209,14 +209,19 @@ namespace TaxDeed.Domain.Entities
         public void SaveToXML(string file)
         {
             string xmlData = this.ToXML();
-            // The XML is written to a new temp file and then moved onto the target, so a partly
-            // written target never appears. The move throws if the target exists.
+            // The XML is written to a new temp file first and then copied onto the target,
+            // replacing the target if it already exists.
             string tempFile = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllText(tempFile, xmlData);
-            System.IO.File.Move(tempFile, file);
-            // By this point the temp file has been moved, and deleting a missing path does not
-            // throw.
-            System.IO.File.Delete(tempFile);
+            try
+            {
+                System.IO.File.WriteAllText(tempFile, xmlData);
+                System.IO.File.Copy(tempFile, file, true);
+            }
+            finally
+            {
+                // The temp file is always removed, and deleting a missing path does not throw.
+                System.IO.File.Delete(tempFile);
+            }
         }
 
         public static CheckRequestTypeFee LoadXML(string xml)

@@ -299,12 +299,17 @@ namespace TaxDeed.Domain.Entities {
             // The XML is written to a temp file first and then moved into place, so the target is
             // not left holding a half-written file.
             string tempFile = Path.GetTempFileName();
-            File.WriteAllText(tempFile, result);
-            // File.Move throws if the target file already exists, so this never overwrites.
-            File.Move(tempFile, file);
-            // After a successful move the temp path no longer exists, and deleting a missing file
-            // does not throw.
-            File.Delete(tempFile);
+            try {
+                File.WriteAllText(tempFile, result);
+                // File.Move throws if the target file already exists, so an existing file is removed first.
+                if (File.Exists(file))
+                    File.Delete(file);
+                File.Move(tempFile, file);
+            } finally {
+                // After a successful move the temp path no longer exists, and deleting a missing file
+                // does not throw.
+                File.Delete(tempFile);
+            }
         }
         /// <summary>
         /// Reconstitutes a Claim from an XML string

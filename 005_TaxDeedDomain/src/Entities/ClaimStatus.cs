@@ -225,11 +225,11 @@ namespace TaxDeed.Domain.Entities {
         /// <param name="file">The XML file to save to</param>
         public void SaveToXML(string file) {
             string result = this.ToXML();
-            // The XML goes to a temp file first and is then moved onto the target. The move throws
-            // if the target already exists.
+            // The XML goes to a temp file first and is then copied onto the target, replacing any
+            // existing file.
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, result);
-            File.Move(tempFile, file);
+            File.Copy(tempFile, file, true);
             File.Delete(tempFile);
         }
         /// <summary>

@@ -78,11 +78,10 @@ namespace TaxDeed.Domain.Entities
         {
             var countries = new List<Country>();
             Country c;
-            // Rows are split on carriage return only. This relies on the literal in GetList
-            // holding CR characters at its line breaks. With LF-only line ends the text would be
-            // one row with many '|' characters, and the list would come back empty. Any '\n' and
-            // indentation left on a row are removed by the NullSafeTrim calls below.
-            var rawCountries = GetList().Split('\r');
+            // Rows are split on both carriage return and line feed, so CRLF and LF-only line
+            // ends in the literal in GetList both work. The empty rows left between a CR and LF
+            // are skipped below. Indentation left on a row is removed by the NullSafeTrim calls.
+            var rawCountries = GetList().Split(new[] { '\r', '\n' });
             foreach (string cStr in rawCountries)
             {
                 // A well-formed row is "code|name". Country names contain commas and parentheses

@@ -245,7 +245,7 @@ namespace TaxDeed.Domain.Entities
                 if (!string.IsNullOrWhiteSpace(CardNumber) && !_cardType.HasValue)
                 {
                     int first = System.Convert.ToInt32(CardNumber.Substring(0, 1));
-                    int second = System.Convert.ToInt32(CardNumber.Substring(1, 1));
+                    int second = CardNumber.Length > 1 ? System.Convert.ToInt32(CardNumber.Substring(1, 1)) : 0;
                     _cardType = (System.Enum.IsDefined(typeof(CreditCardType), first) ? (CreditCardType?)first : null);
                 }
                 return _cardType.ToString();

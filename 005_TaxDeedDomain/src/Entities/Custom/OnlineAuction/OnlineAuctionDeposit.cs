@@ -93,15 +93,21 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
         }
 
         /// <summary>
-        /// The temp file is moved onto the target. File.Move throws if the target already exists.
+        /// The temp file is copied onto the target, replacing it if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             var xml = this.ToXML();
             var tfile = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllText(tfile, xml);
-            System.IO.File.Move(tfile, file);
-            System.IO.File.Delete(tfile);
+            try
+            {
+                System.IO.File.WriteAllText(tfile, xml);
+                System.IO.File.Copy(tfile, file, true);
+            }
+            finally
+            {
+                System.IO.File.Delete(tfile);
+            }
         }
 
         /// <summary>

@@ -74,15 +74,21 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
         }
 
         /// <summary>
-        /// The temp file is moved into place. The save fails if the target exists.
+        /// The temp file is copied into place. An existing target is overwritten.
         /// </summary>
         public void SaveToXML(string file)
         {
             var xml = this.ToXML();
             var tfile = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllText(tfile, xml);
-            System.IO.File.Move(tfile, file);
-            System.IO.File.Delete(tfile);
+            try
+            {
+                System.IO.File.WriteAllText(tfile, xml);
+                System.IO.File.Copy(tfile, file, true);
+            }
+            finally
+            {
+                System.IO.File.Delete(tfile);
+            }
         }
 
         public static OnlineAuctionPaymentData LoadXML(string xml)

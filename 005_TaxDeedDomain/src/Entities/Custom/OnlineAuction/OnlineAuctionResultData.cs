@@ -77,6 +77,7 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
             System.IO.File.WriteAllText(filename, xml);
             // File.Move throws if the target file already exists, so an earlier result at the same
             // path has to be removed first.
+            System.IO.File.Delete(file);
             System.IO.File.Move(filename, file);
             // After the move nothing is left at the temp path, and File.Delete does not throw for
             // a missing file.

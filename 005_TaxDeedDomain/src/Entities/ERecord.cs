@@ -696,12 +696,20 @@ namespace TaxDeed.Domain.Entities
             string xml = ToXML();
             string tmpfilename = Path.GetTempFileName();
             File.WriteAllText(tmpfilename, xml);
-            // File.Move throws if the target file already exists, so this never overwrites an
-            // existing file.
-            File.Move(tmpfilename, file);
-            // After a successful move the temp path no longer exists, and File.Delete does not
-            // throw for a missing file.
-            File.Delete(tmpfilename);
+            try
+            {
+                // File.Move throws if the target file already exists, so an existing file is
+                // removed first.
+                if (File.Exists(file))
+                    File.Delete(file);
+                File.Move(tmpfilename, file);
+            }
+            finally
+            {
+                // After a successful move the temp path no longer exists, and File.Delete does not
+                // throw for a missing file.
+                File.Delete(tmpfilename);
+            }
         }
 
         /// <summary>

@@ -666,12 +666,20 @@ namespace TaxDeed.Domain.Entities
             // holds a half-written file.
             string tmpfilename = Path.GetTempFileName();
             File.WriteAllText(tmpfilename, xml);
-            // File.Move throws if the target file already exists, so this never overwrites an
-            // existing file.
-            File.Move(tmpfilename, file);
-            // After a successful move the temp path no longer exists, and File.Delete does not
-            // throw for a missing file.
-            File.Delete(tmpfilename);
+            // File.Move throws if the target file already exists, so an earlier save is removed
+            // first.
+            try
+            {
+                if (File.Exists(file))
+                    File.Delete(file);
+                File.Move(tmpfilename, file);
+            }
+            finally
+            {
+                // After a successful move the temp path no longer exists, and File.Delete does not
+                // throw for a missing file.
+                File.Delete(tmpfilename);
+            }
         }
 
         /// <summary>

@@ -133,10 +133,11 @@ namespace TaxDeed.Domain.Entities
                     // come after these uses.
                     var f = GetFeeFromFeeID(fee.FeeId.Value);
                     bool ok = false;
-                    // ok is never reset between disbursements, so after the first match the later
-                    // ones are not really checked.
+                    // ok is reset for each disbursement, so every one must match a definition
+                    // disbursement.
                     foreach (CaseFeeDisbursement cfd in fee.CaseFeeDisbursements)
                     {
+                        ok = false;
                         foreach (FeeDisbursement cs in f.FeeDisbursements)
                         {
                             if (cfd.FeeDisbursementId == cs.Id)
@@ -373,6 +374,29 @@ namespace TaxDeed.Domain.Entities
                 caseFee.RaisePropertyChanged("Quantity");
             }
 
+            [ThreadStatic]
+            private static HashSet<CaseFee> _feesInUpdate;
+
+            private static void UpdateReferencedCaseFee(Case caseitem, CaseFee item)
+            {
+                if (_feesInUpdate == null)
+                {
+                    _feesInUpdate = new HashSet<CaseFee>();
+                }
+                if (!_feesInUpdate.Add(item))
+                {
+                    return;
+                }
+                try
+                {
+                    UpdateCaseFee(caseitem, item);
+                }
+                finally
+                {
+                    _feesInUpdate.Remove(item);
+                }
+            }
+
 
             public static void UpdateFeeVariables(Case caseitem, CaseFee caseFee)
             {
@@ -413,7 +437,7 @@ namespace TaxDeed.Domain.Entities
                                     if (item.ProgramControl.NullSafeTrim().ToLower() == val01.ToLower())
                                     {
                                         // *** could be another fee with the same fee program control
-                                        UpdateCaseFee(caseitem, item);
+                                        UpdateReferencedCaseFee(caseitem, item);
 
                                         if (vals.Length == 3)
                                         {
@@ -477,7 +501,7 @@ namespace TaxDeed.Domain.Entities
                                         i += 1;
                                         if (i < c)
                                         {
-                                            UpdateCaseFee(caseitem, item);
+                                            UpdateReferencedCaseFee(caseitem, item);
                                             cfd.BaseValue += item.TotalAmount;
                                         }
                                     }
@@ -502,7 +526,7 @@ namespace TaxDeed.Domain.Entities
                                     if (item.ProgramControl.NullSafeTrim().ToLower() == val01.ToLower())
                                     {
                                         // *** could be another fee with the same fee program control
-                                        UpdateCaseFee(caseitem, item);
+                                        UpdateReferencedCaseFee(caseitem, item);
                                         cfd.BaseValue += item.TotalAmount;
                                         break;
                                     }
@@ -1275,7 +1299,7 @@ namespace TaxDeed.Domain.Entities
             /// </summary>
             public static void AdjustCashTenderedAmount(ReceiptPostParams entity)
             {
-          
+                decimal cashOver = CashOverpaymentAmount(entity);
 
                 foreach (ReceiptPayment pmt in entity.Receipt.ReceiptPayments)
                 {
@@ -1284,16 +1308,16 @@ namespace TaxDeed.Domain.Entities
                         if (pmt.PaymentAmount.HasValue && pmt.PaymentAmount > 0)
                         {
                             pmt.PaymentAmountTendered = pmt.PaymentAmount;
-                            // CashOverpaymentAmount is computed over all cash payments, so with
-                            // several cash lines each one is reduced by the full figure. The
-                            // entity's totals may also shift after each payment changes.
-                            decimal toProcess = pmt.PaymentAmount.Value - CashOverpaymentAmount(entity);
-                            // If the overpayment is larger than this payment, the payment is left
-                            // at its full amount and the change shows zero.
+                            // CashOverpaymentAmount is computed once over all cash payments, and
+                            // what each cash line absorbs is taken off before the next line.
+                            decimal toProcess = pmt.PaymentAmount.Value - cashOver;
+                            // If the remaining overpayment is larger than this payment, the
+                            // payment is reduced to zero and returned in full as change.
                             if (toProcess < 0)
                             {
-                                toProcess = pmt.PaymentAmount.Value;
+                                toProcess = 0;
                             }
+                            cashOver -= pmt.PaymentAmount.Value - toProcess;
                             pmt.PaymentAmount = toProcess;
                             pmt.Change = pmt.PaymentAmountTendered - pmt.PaymentAmount;
                             pmt.ReferenceNumber = "Return " + pmt.Change.Value.ToString("c") + " in change";

@@ -643,6 +643,10 @@ namespace TaxDeed.Domain.Entities
             // only appears once the full content has been written.
             string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
+            if (File.Exists(file))
+            {
+                File.Delete(file);
+            }
             File.Move(temp, file);
             File.Delete(temp);
         }

@@ -489,6 +489,7 @@ namespace TaxDeed.Domain.Entities
             // file never holds partial content.
             string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
+            File.Delete(file);
             File.Move(temp, file);
             File.Delete(temp);
         }

@@ -256,14 +256,16 @@ namespace TaxDeed.Domain.Entities
         }
 
         /// <summary>
-        /// File.Move throws if the target file already exists. Once the move succeeds the temp path
-        /// no longer exists, so the Delete call has nothing left to remove.
+        /// An existing target file is deleted first, since File.Move throws if it exists. Once the
+        /// move succeeds the temp path is gone, so the Delete call has nothing left to remove.
         /// </summary>
         public void SaveToXML(string file)
         {
             var temp = ToXML();
             var tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, temp);
+            if (File.Exists(file))
+                File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

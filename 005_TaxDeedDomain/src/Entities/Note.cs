@@ -263,9 +263,8 @@ namespace TaxDeed.Domain.Entities
             var tempfile = Path.GetTempFileName();
             File.WriteAllText(tempfile, ret_xml);
 
-            // File.Move throws if the target exists. The later Delete acts on a path that is
-            // already gone.
-            File.Move(tempfile, file);
+            // The copy overwrites any existing target. The temp file is then removed.
+            File.Copy(tempfile, file, true);
             File.Delete(tempfile);
         }
         public static Note LoadXML(string xml)

@@ -168,15 +168,14 @@ namespace TaxDeed.Domain.Entities
         }
 
         /// <summary>
-        /// File.Move throws if the target file already exists. Once the move succeeds the temp path
-        /// is gone, so the Delete call removes nothing.
+        /// The temp file is copied over the target, replacing any existing file, and then deleted.
         /// </summary>
         public void SaveToXML(string file)
         {
             var temp = ToXML();
             var tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, temp);
-            File.Move(tempFile, file);
+            File.Copy(tempFile, file, true);
             File.Delete(tempFile);
         }
 

@@ -424,8 +424,8 @@ namespace TaxDeed.Domain.Entities
     }
 
     /// <summary>
-    /// The whole XML is written to a temp file first and then moved onto the target. The target
-    /// therefore never holds a half-written document.
+    /// The whole XML is written to a temp file first and then copied over the target. The target
+    /// is therefore only opened once the document is complete.
     /// </summary>
     public void SaveToXML(string file)
     {
@@ -433,8 +433,8 @@ namespace TaxDeed.Domain.Entities
       // save first to temp file to minimize potential lock time
       string tmp = System.IO.Path.GetTempFileName();
       System.IO.File.WriteAllText(tmp, xml);
-      // now move file
-      System.IO.File.Move(tmp, file);
+      // now copy file over the target
+      System.IO.File.Copy(tmp, file, true);
       // remove temp file
       System.IO.File.Delete(tmp);
     }

@@ -290,7 +290,8 @@ namespace TaxDeed.Domain.Entities
       // save first to temp file to minimize potential lock time
       string tmp = System.IO.Path.GetTempFileName();
       System.IO.File.WriteAllText(tmp, xml);
-      // now move file
+      // now move file, replacing any existing one
+      System.IO.File.Delete(file);
       System.IO.File.Move(tmp, file);
       // remove temp file
       System.IO.File.Delete(tmp);

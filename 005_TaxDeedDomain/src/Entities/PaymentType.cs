@@ -326,7 +326,7 @@ namespace TaxDeed.Domain.Entities
     }
 
     /// <summary>
-    /// The temp file receives the full XML before it is moved to the target, so readers never see a
+    /// The temp file receives the full XML before it is copied over the target, so readers never see a
     /// truncated file.
     /// </summary>
     public void SaveToXML(string file)
@@ -335,8 +335,8 @@ namespace TaxDeed.Domain.Entities
       // save first to temp file to minimize potential lock time
       string tmp = System.IO.Path.GetTempFileName();
       System.IO.File.WriteAllText(tmp, xml);
-      // now move file
-      System.IO.File.Move(tmp, file);
+      // now copy file over the target
+      System.IO.File.Copy(tmp, file, true);
       // remove temp file
       System.IO.File.Delete(tmp);
     }

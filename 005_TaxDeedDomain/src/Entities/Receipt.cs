@@ -819,6 +819,10 @@ namespace TaxDeed.Domain.Entities
                 {
                     LogGLEntry(sourceGL, "DELETED: ",false);
                     ReceiptGLs.Remove(sourceGL);
+                    ReceiptGL undoGL = ReceiptGL.CreateNew();
+                    undoGL.CaseFeeDisbursementId = sourceGL.CaseFeeDisbursementId;
+                    undoGL.Amount = sourceGL.Amount * multiplier;
+                    UpdateFeeDisbursementAmounts(undoGL, Cases);
                 }else
                 {
                     ReceiptGL ngl = ReceiptGL.CreateNew();
@@ -1748,15 +1752,15 @@ namespace TaxDeed.Domain.Entities
             return Serializer.SerializeResponse(this,this.GetType());
         }
         /// <summary>
-        /// The XML is written to a temp file first, then moved into place. File.Move throws if the
-        /// target file already exists.
+        /// The XML is written to a temp file first, then copied into place, replacing any existing
+        /// target file.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
             string tmpFilePath = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmpFilePath,xml);
-            System.IO.File.Move(tmpFilePath, file);
+            System.IO.File.Copy(tmpFilePath, file, true);
             System.IO.File.Delete(tmpFilePath);
         }
         public static Receipt LoadXML(string xml)

@@ -551,16 +551,25 @@ namespace TaxDeed.Domain.Entities
 
 		/// <summary>
 		/// The XML is written to a temp file first, so the target path only ever receives a
-		/// complete file. File.Move throws if the target already exists. After the move the temp
-		/// path is gone, and File.Delete does not throw for a missing file.
+		/// complete file. An existing target is deleted first, since File.Move throws if the target
+		/// already exists. After the move the temp path is gone, and File.Delete does not throw for
+		/// a missing file.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
 			var xml = ToXML();
 			var tempFile = System.IO.Path.GetTempFileName();
-			System.IO.File.WriteAllText(tempFile, xml);
-			System.IO.File.Move(tempFile, file);
-			System.IO.File.Delete(tempFile);
+			try
+			{
+				System.IO.File.WriteAllText(tempFile, xml);
+				if (System.IO.File.Exists(file))
+					System.IO.File.Delete(file);
+				System.IO.File.Move(tempFile, file);
+			}
+			finally
+			{
+				System.IO.File.Delete(tempFile);
+			}
 		}
 
 		public static ReceiptGL LoadXML(string xml)

@@ -546,7 +546,7 @@ namespace TaxDeed.Domain.Entities
 
 		/// <summary>
 		/// Writes to a temp file and then moves it into place, so the target never holds partial
-		/// XML. Move throws if the target exists. The Delete after it finds nothing, and
+		/// XML. An existing target is deleted before the move. The Delete after it finds nothing, and
 		/// File.Delete does not throw for a missing path.
 		/// </summary>
 		public void SaveToXML(string file)
@@ -554,6 +554,8 @@ namespace TaxDeed.Domain.Entities
 			var xml = ToXML();
 			var tempFile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tempFile, xml);
+			if (System.IO.File.Exists(file))
+				System.IO.File.Delete(file);
 			System.IO.File.Move(tempFile, file);
 			System.IO.File.Delete(tempFile);
 		}

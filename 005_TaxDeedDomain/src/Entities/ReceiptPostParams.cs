@@ -137,8 +137,8 @@ namespace TaxDeed.Domain.Entities
                 return 0M;
             // Split the payments evenly among case receipts
             int cnt = 1;
-            // An empty CaseReceipts leaves cnt at 0, so the division below throws.
-            if (CaseReceipts != null)
+            // A null or empty CaseReceipts leaves cnt at 1.
+            if (CaseReceipts != null && CaseReceipts.Count > 0)
                     cnt = CaseReceipts.Count;
             
             return Receipt.TotalPayments() / Convert.ToDecimal(cnt);
@@ -166,8 +166,8 @@ namespace TaxDeed.Domain.Entities
         }
         public decimal EvenPaymentAmount()
         {
-            // Unlike TotalPaymentsSplitEvenlyByCaseReceipt, this has no null or empty guard.
-            return Receipt.TotalPayments() / CaseReceipts.Count;
+            // Unlike TotalPaymentsSplitEvenlyByCaseReceipt, this has no null guard; an empty collection divides by one.
+            return Receipt.TotalPayments() / Math.Max(1, CaseReceipts.Count);
         }
         public int NumberOfCasesLessThanEvenSplitAmount()
         {

@@ -301,15 +301,14 @@ public class ReceiptType: INotifyPropertyChanged, ICoreLib
     }
 
     /// <summary>
-    /// Writes to a temp file first, then moves it into place. File.Move throws if the target file
-    /// already exists.
+    /// Writes to a temp file first, then copies it into place, replacing any existing target file.
     /// </summary>
     public void SaveToXML(string file)
     {
         string xml = ToXML();
         string tempFile = Path.GetTempFileName();
         File.WriteAllText(tempFile, xml);
-        File.Move(tempFile, file);
+        File.Copy(tempFile, file, true);
         File.Delete(tempFile);
     }
 

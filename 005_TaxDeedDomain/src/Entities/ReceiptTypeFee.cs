@@ -254,7 +254,7 @@ public class ReceiptTypeFee: INotifyPropertyChanged, ICoreLib
     }
 
     /// <summary>
-    /// File.Move fails if the target exists; the write goes to a temp file first, so a failed write
+    /// An existing target is overwritten; the write goes to a temp file first, so a failed write
     /// leaves the target untouched.
     /// </summary>
     public void SaveToXML(string file)
@@ -262,7 +262,7 @@ public class ReceiptTypeFee: INotifyPropertyChanged, ICoreLib
         string xml = ToXML();
         string tempFile = Path.GetTempFileName();
         File.WriteAllText(tempFile, xml);
-        File.Move(tempFile, file);
+        File.Copy(tempFile, file, true);
         File.Delete(tempFile);
     }
 

@@ -939,17 +939,23 @@ namespace TaxDeed.Domain.Entities
             return Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(this, GetType());
         }
         /// <summary>
-        /// Writes to a temporary file first and then moves it into place. File.Move throws when the
-        /// target file already exists.
+        /// Writes to a temporary file first and then copies it into place, replacing any existing
+        /// target file. The temporary file is always removed.
         /// </summary>
         public void SaveToXML(string file)
         {
             string img = ToXML();
 
             string temp = Path.GetTempFileName();
-            File.WriteAllText(temp, img);
-            File.Move(temp, file);
-            File.Delete(temp);
+            try
+            {
+                File.WriteAllText(temp, img);
+                File.Copy(temp, file, true);
+            }
+            finally
+            {
+                File.Delete(temp);
+            }
         }
 
         public static Report LoadXML(string xml)

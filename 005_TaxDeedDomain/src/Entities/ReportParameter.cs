@@ -631,15 +631,15 @@ namespace TaxDeed.Domain.Entities
             return Serializer.SerializeResponse(this, GetType());
         }
         /// <summary>
-        /// Writes to a temp file first and then moves it onto the target path. File.Move throws if
-        /// the target already exists.
+        /// Writes to a temp file first and then copies it onto the target path, replacing any
+        /// existing file.
         /// </summary>
         public void SaveToXML(string file)
         {
             var xml = ToXML();
             var tmpFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmpFile, xml);
-            System.IO.File.Move(tmpFile, file);
+            System.IO.File.Copy(tmpFile, file, true);
             System.IO.File.Delete(tmpFile);
         }
 

@@ -183,9 +183,9 @@ namespace TaxDeed.Domain.Entities
             // path.
             System.IO.File.WriteAllText(TmpFile, xml);
 
-            // After a successful move the temporary path no longer exists, so the Delete that
-            // follows has nothing to remove.
-            System.IO.File.Move(TmpFile, file);
+            // The temporary file is copied over the target path, replacing any existing file,
+            // and the Delete that follows removes the temporary file.
+            System.IO.File.Copy(TmpFile, file, true);
             System.IO.File.Delete(TmpFile);
         }
         public static Right LoadXML(string xml)

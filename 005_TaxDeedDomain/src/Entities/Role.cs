@@ -206,6 +206,8 @@ namespace TaxDeed.Domain.Entities
             System.IO.File.WriteAllText(TmpFile, xml);
 
             // The move happens only after the whole XML has been written to the temporary file.
+            if (System.IO.File.Exists(file))
+                System.IO.File.Delete(file);
             System.IO.File.Move(TmpFile, file);
             System.IO.File.Delete(TmpFile);
         }

@@ -178,6 +178,7 @@ namespace TaxDeed.Domain.Entities
             System.IO.File.WriteAllText(TmpFile, xml);
 
             // The move runs only after the temporary file holds the whole XML.
+            if (System.IO.File.Exists(file)) System.IO.File.Delete(file);
             System.IO.File.Move(TmpFile, file);
             System.IO.File.Delete(TmpFile);
         }

@@ -176,8 +176,8 @@ namespace TaxDeed.Domain.Entities
             string TmpFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(TmpFile, xml);
 
-            // The move runs only after the temporary file holds the whole XML.
-            System.IO.File.Move(TmpFile, file);
+            // The copy runs only after the temporary file holds the whole XML.
+            System.IO.File.Copy(TmpFile, file, true);
             System.IO.File.Delete(TmpFile);
         }
         public static RoleUser LoadXML(string xml)

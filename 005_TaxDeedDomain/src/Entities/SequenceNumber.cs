@@ -31,7 +31,7 @@ namespace TaxDeed.Domain.Entities
 
 		/// <summary>
 		/// Returns the current value and advances by one. When BigSeq is null it returns 0 and
-		/// BigSeq stays null, because null + 1 is null.
+		/// BigSeq becomes 1.
 		/// </summary>
 		public decimal GetAndAdvanceLargeSequenceNumber()
 		{
@@ -42,7 +42,7 @@ namespace TaxDeed.Domain.Entities
 				val = (decimal)this.BigSeq;
 			}
 
-			this.BigSeq = this.BigSeq + 1;
+			this.BigSeq = val + 1;
 			return val;
 		}
 
@@ -60,7 +60,7 @@ namespace TaxDeed.Domain.Entities
 				val = (long)this.BigSeq;
 			}
 
-			this.BigSeq = this.BigSeq + 1;
+			this.BigSeq = val + 1;
 			return val;
 		}
 
@@ -78,7 +78,7 @@ namespace TaxDeed.Domain.Entities
 				val = (long)this.BigSeq;
 			}
 
-			this.BigSeq = this.BigSeq + cnt;
+			this.BigSeq = val + cnt;
 			return val;
 		}
 
@@ -395,12 +395,12 @@ namespace TaxDeed.Domain.Entities
         public void SaveToXML(string file)
         {
             var xml = this.ToXML();
-            // The XML is written to a temp file first and then moved into place. File.Move throws
-            // when the target file already exists.
+            // The XML is written to a temp file first and then copied into place, replacing any
+            // existing target file.
             var tmp = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmp, xml);
 
-            System.IO.File.Move(tmp, file);
+            System.IO.File.Copy(tmp, file, true);
             System.IO.File.Delete(tmp);
         }
 

@@ -508,8 +508,8 @@ namespace TaxDeed.Domain.Entities
         }
 
         /// <summary>
-        /// Writes the XML to a temp file first and then moves it into place, so the target path
-        /// never holds half-written XML. File.Move needs the target file not to exist yet.
+        /// Writes the XML to a temp file first and then copies it into place, overwriting any
+        /// existing file at the target path. The temp file is deleted afterwards.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -517,7 +517,7 @@ namespace TaxDeed.Domain.Entities
 
             string tempname = Path.GetTempFileName();
             File.WriteAllText(tempname, xml);
-            File.Move(tempname, file);
+            File.Copy(tempname, file, true);
             File.Delete(tempname);
         }
         /// <summary>

@@ -45,7 +45,7 @@ namespace TaxDeed.Domain.Entities
                 // otherwise the form is "BK: 12  PG: 45".
                 if (docimg.BookNumber.IsEmpty() || docimg.BookNumber.NullSafeTrim() == "0")
                 {
-                    stamp = stamp.Replace("{PASTPRESENTBOOKPAGE}", docimg.ImageSequence.ToString() + " OF " + doc.DocumentImagesCount(DocumentImageType.normal, false).ToString());
+                    stamp = stamp.Replace("{PASTPRESENTBOOKPAGE}", docimg.ImageSequence.ToString() + " OF " + (doc != null ? doc.DocumentImagesCount(DocumentImageType.normal, false).ToString() : ""));
                 }
                 else
                 {

@@ -81,7 +81,7 @@ namespace TaxDeed.Domain.Entities
         {
             get
             {
-                string digits = new string(DueDateCalculation.Where(c => char.IsDigit(c)).ToArray());
+                string digits = new string((DueDateCalculation ?? "").Where(c => char.IsDigit(c)).ToArray());
                 int retVal = 0;
                 Int32.TryParse(digits, out retVal);
 
@@ -499,11 +499,11 @@ namespace TaxDeed.Domain.Entities
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
-            // GetTempFileName creates an empty file. The XML is written there first and then moved
-            // to the target. File.Move throws if the target already exists.
+            // GetTempFileName creates an empty file. The XML is written there first and then copied
+            // over the target, replacing any existing file.
             string swapfile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(swapfile, xml);
-            System.IO.File.Move(swapfile, file);
+            System.IO.File.Copy(swapfile, file, true);
             System.IO.File.Delete(swapfile);
         }
         public static TaskType LoadXML(string xml)

@@ -406,11 +406,11 @@ namespace TaxDeed.Domain.Entities
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
-            // GetTempFileName creates an empty file. The XML is written there first and then moved
-            // to the target. File.Move throws if the target already exists.
+            // GetTempFileName creates an empty file. The XML is written there first and then copied
+            // to the target, replacing any existing file.
             string swapfile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(swapfile, xml);
-            System.IO.File.Move(swapfile, file);
+            System.IO.File.Copy(swapfile, file, true);
             System.IO.File.Delete(swapfile);
         }
         public static TaxCollector LoadXML(string xml)

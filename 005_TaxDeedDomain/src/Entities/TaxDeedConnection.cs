@@ -104,8 +104,8 @@ namespace TaxDeed.Domain.Entities
         }
         /// <summary>
         /// Uses SQL login when Password is non-blank, otherwise integrated security. Password must
-        /// not be null, since Trim is called on it. The check reads Password, but
-        /// ConnectionPassword is what goes into the string.
+        /// not be null, since Trim is called on it. The check reads Password, but the decrypted
+        /// connection password is what goes into the string.
         /// </summary>
         public String GetConnectionStringFull()
         {
@@ -113,7 +113,7 @@ namespace TaxDeed.Domain.Entities
             string connection = String.Format("Data Source={0};Initial Catalog={1};", ConnectionServer, ConnectionDatabase);
 
             if (Password.Trim().Length > 0)
-                ret = connection + "User Id=__userid__;Password=__password__;".Replace("__userid__", ConnectionUserID).Replace("__password__", ConnectionPassword);
+                ret = connection + "User Id=__userid__;Password=__password__;".Replace("__userid__", ConnectionUserID).Replace("__password__", ConnectionPasswordDecrypted);
             else
                 ret = connection + "Integrated Security=true;";
 
@@ -130,9 +130,8 @@ namespace TaxDeed.Domain.Entities
             var tempfile = Path.GetTempFileName();
             File.WriteAllText(tempfile, ret_xml);
 
-            // File.Move throws if the target file already exists. After the move the temp path no
-            // longer exists, so the Delete does nothing.
-            File.Move(tempfile, file);
+            // File.Copy overwrites an existing target file. The temp file is then deleted.
+            File.Copy(tempfile, file, true);
             File.Delete(tempfile);
         }
         public static TaxDeedConnection LoadXML(string xml)

@@ -167,14 +167,14 @@ namespace TaxDeed.Domain.Entities
 
         }
         /// <summary>
-        /// Throws if the target exists, because File.Move does not overwrite.
+        /// Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xmlFile = ToXML();
             string tmp = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmp, xmlFile);
-            System.IO.File.Move(tmp, file);
+            System.IO.File.Copy(tmp, file, true);
             System.IO.File.Delete(tmp);
 
         }

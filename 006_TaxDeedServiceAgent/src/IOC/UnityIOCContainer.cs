@@ -68,12 +68,12 @@ namespace TaxDeed.ServiceAgent.IOC
             // graph.
             var perResolveLifetimeManager = new PerResolveLifetimeManager();
 
-            // Only the first injector is applied, and it must be an InjectionMember or the cast
+            // Every injector is applied, and each must be an InjectionMember or the cast
             // throws InvalidCastException.
             if (injectors == null || injectors.Count() == 0)
                 _ContainersDictionary[key].RegisterType(TFrom, TTo, perResolveLifetimeManager);
             else
-                _ContainersDictionary[key].RegisterType(TFrom, TTo, perResolveLifetimeManager, (InjectionMember)injectors[0]);
+                _ContainersDictionary[key].RegisterType(TFrom, TTo, perResolveLifetimeManager, injectors.Cast<InjectionMember>().ToArray());
         }
 
         public void Register<TFrom, TTo>(string key)

@@ -28,6 +28,8 @@ namespace Dalvaza.Infrastructure.CrossCutting.Utility.OCR
                 // contains other characters.
                 engine.SetVariable("tessedit_char_whitelist", " !\"#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~");
                 string fileName = Path.GetTempFileName();
+                try
+                {
                 File.Delete(fileName);
                 File.WriteAllBytes(fileName, image);
                 // A file left over from an earlier call would make File.Move throw, so it is
@@ -45,6 +47,11 @@ namespace Dalvaza.Infrastructure.CrossCutting.Utility.OCR
                     {
                         res = page.GetText();
                     }
+                }
+                }
+                finally
+                {
+                    File.Delete(fileName);
                 }
             }
             return res;

@@ -70,12 +70,14 @@ namespace TaxDeed.Infrastructure.Repositories
 
                 //Check for any other changes to DB that occurred since the entity was loaded
                 ApprovalLevel dbVersion =entity.DBSynch;
+                ApprovalLevel oldVersion = dbVersion;
 
                 // With no snapshot, the row is loaded from the database and serves as the old
                 // value.
                 if (dbVersion == null)
                 {
                     dbVersion = _dbContext.ApprovalLevels.First(t => t.Id == entity.Id);
+                    oldVersion = _dbContext.ApprovalLevels.AsNoTracking().First(t => t.Id == entity.Id);
 
                 }
                 else if (!_dbContext.ApprovalLevels.Local.Any(e => e.Id == entity.Id))
@@ -126,9 +128,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             objAudit.ModifyByUserId = _loggedinUserId;
                             objAudit.ModifyDate = currentDateTime;
                             // The new and old values are both serialized before SetValues, so
-                            // OldValue still holds the values dbVersion had before this change.
+                            // OldValue still holds the values the row had before this change.
                             objAudit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                            objAudit.OldValue =FastSerialize.SerializeObject(dbVersion,ObjectContext.GetObjectType(dbVersion.GetType()).Name, TypeAccessor.Create(dbVersion.GetType()));
+                            objAudit.OldValue =FastSerialize.SerializeObject(oldVersion,ObjectContext.GetObjectType(oldVersion.GetType()).Name, TypeAccessor.Create(oldVersion.GetType()));
                             _dbContext.Audits.Add(objAudit);
 
 

@@ -111,7 +111,8 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = now;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(synDbEntity, ObjectContext.GetObjectType(synDbEntity.GetType()).Name, TypeAccessor.Create(synDbEntity.GetType()));
+                    var storedEntity = (CaseAuctionDate)_dbContext.Entry(synDbEntity).OriginalValues.ToObject();
+                    audit.OldValue = FastSerialize.SerializeObject(storedEntity, ObjectContext.GetObjectType(storedEntity.GetType()).Name, TypeAccessor.Create(storedEntity.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
                 

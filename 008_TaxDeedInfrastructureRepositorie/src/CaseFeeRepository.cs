@@ -179,10 +179,12 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = dtNow
                     };
-                    // The old value is taken from objectInDB before SetValues overwrites it;
+                    // The old value is taken from objectInDB (or from the copy taken at read time
+                    // when objectInDB is the edited instance itself) before SetValues overwrites it;
                     // reversing those steps would make both values the same.
                     a.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    a.OldValue = FastSerialize.SerializeObject(objectInDB, ObjectContext.GetObjectType(objectInDB.GetType()).Name, TypeAccessor.Create(objectInDB.GetType()));
+                    CaseFee oldInstance = ReferenceEquals(objectInDB, entity) && entity.DBSynch != null ? entity.DBSynch : objectInDB;
+                    a.OldValue = FastSerialize.SerializeObject(oldInstance, ObjectContext.GetObjectType(oldInstance.GetType()).Name, TypeAccessor.Create(oldInstance.GetType()));
 
                     _dbContext.Audits.Add(a);
                 }

@@ -92,6 +92,12 @@ namespace TaxDeed.Infrastructure.Repositories
                 // snapshot.
                 _CaseReceiptInDB = _dbContext.CaseReceipts.Include("CaseReceiptFees").First(t => t.Id == entity.Id);
             }
+            else
+            {
+                // A second instance with this Id cannot be attached, so the receipt the context
+                // already tracks is used as the stored row.
+                _CaseReceiptInDB = _dbContext.CaseReceipts.Local.First(e => e.Id == entity.Id);
+            }
 
 
 

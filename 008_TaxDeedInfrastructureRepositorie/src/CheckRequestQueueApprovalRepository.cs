@@ -121,7 +121,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = dtCurrentDate,
                         NewValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(((object)entity).GetType())),
-                        OldValue = FastSerialize.SerializeObject(dbEntityCopy, entityType.Name, TypeAccessor.Create(((object)dbEntityCopy).GetType()))
+                        OldValue = FastSerialize.SerializeObject(entity.DBSynch ?? dbEntityCopy, entityType.Name, TypeAccessor.Create(((object)(entity.DBSynch ?? dbEntityCopy)).GetType()))
                     };
                     _dbContext.Audits.Add(modifyAudit);
                 }

@@ -116,7 +116,8 @@ namespace TaxDeed.Infrastructure.Repositories
                         // Serialized before SetValues, so OldValue still holds the values as they
                         // were before this change.
                         audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name,TypeAccessor.Create(entity.GetType()));
-                        audit.OldValue = FastSerialize.SerializeObject(entityInDB, ObjectContext.GetObjectType(entityInDB.GetType()).Name,TypeAccessor.Create(entityInDB.GetType()));
+                        var oldEntity = ReferenceEquals(entityInDB, entity) ? (CheckRequestTypeFee)this._dbContext.Entry(entityInDB).OriginalValues.ToObject() : entityInDB;
+                        audit.OldValue = FastSerialize.SerializeObject(oldEntity, ObjectContext.GetObjectType(oldEntity.GetType()).Name,TypeAccessor.Create(oldEntity.GetType()));
                         _dbContext.Audits.Add(audit);
                     }
                     this._dbContext.Entry(entityInDB).CurrentValues.SetValues(entity);

@@ -337,7 +337,7 @@ namespace TaxDeed.Infrastructure.Repositories
         /// <summary>
         /// Gives every fee and case fee an explicit 0 in place of the NULL left by version 262. It
         /// then sets 1 on the Fee rows for the two listed program controls. The CaseFee update for
-        /// those same codes writes 0, so existing case fees stay at 0.
+        /// those same codes writes 1 as well.
         /// </summary>
         public bool UpdateToVersion263()
         {
@@ -347,7 +347,7 @@ namespace TaxDeed.Infrastructure.Repositories
                       update casefee set PaidOutofDeposit=0
 
                       update fee set PaidOutofDeposit=1 where programcontrol in ('dr513.8.2','dr513.10.2')
-                      update casefee set PaidOutofDeposit=0   where programcontrol in ('dr513.8.2','dr513.10.2')
+                      update casefee set PaidOutofDeposit=1   where programcontrol in ('dr513.8.2','dr513.10.2')
                 
                         ";
 

@@ -668,8 +668,8 @@ namespace TaxDeed.Infrastructure.Repositories
         }
 
         /// <summary>
-        /// The PagesToRecord update here runs again across all cases and sets each one back to 4,
-        /// whatever value it held before.
+        /// The PagesToRecord update here sets 4 only on cases that hold no value yet, so values
+        /// already entered stay as they are.
         /// </summary>
         public bool UpdateToVersion380()
         {
@@ -696,7 +696,7 @@ namespace TaxDeed.Infrastructure.Repositories
 
                          end
  
-            update [case] set PagesToRecord=4
+            update [case] set PagesToRecord=4 where PagesToRecord is null
 
                         ";
 

@@ -422,8 +422,8 @@ namespace TaxDeed.Infrastructure.Repositories
             // so they exist by the time the script executes.
             AddSetting("DefaultCertifiedMailApplicant", "", "Party", "false");
             AddSetting("DefaultRegularMailApplicant", "", "Party", "false");
-            string sSQL = @"update setting set SettingValue =(select settingvalue from setting where SettingKey='ApplicantUsesDefaultMailSettings') where SettingValue='DefaultCertifiedMailApplicant'
-update setting set SettingValue =(select settingvalue from setting where SettingKey='ApplicantUsesDefaultMailSettings') where SettingValue='DefaultRegularMailApplicant'";
+            string sSQL = @"update setting set SettingValue =(select settingvalue from setting where SettingKey='ApplicantUsesDefaultMailSettings') where SettingKey='DefaultCertifiedMailApplicant'
+update setting set SettingValue =(select settingvalue from setting where SettingKey='ApplicantUsesDefaultMailSettings') where SettingKey='DefaultRegularMailApplicant'";
             ExecuteSQL(sSQL);
             // This only changes the description. The old setting row stays in place, so code that
             // still reads it gets a value.

@@ -155,10 +155,10 @@ namespace TaxDeed.Infrastructure.Repositories
                 PartyTypeRepository apptypeRepo = new PartyTypeRepository(_dbContext);
                 apptypeRepo.Init(_loggedinUserId);
                 apptypeRepo.Add(newParty);
-                // After this save, accountingPartyTypeID is still 0 because it is never set from
-                // newParty. The party lookup search below then matches PartyTypeId == 0, and any
-                // lookup or check request type copied below gets PartyTypeId 0.
+                // After this save, accountingPartyTypeID is set from newParty, so the party lookup
+                // search below and any lookup or check request type copied below use the new type.
                 apptypeRepo.UnitofWork.Save();
+                accountingPartyTypeID = newParty.Id;
 
 
             }

@@ -243,6 +243,7 @@ namespace TaxDeed.Infrastructure.Repositories
                        }
                        else
                        {
+                           fd.GL = gl;
                            fd.GLNumberId = gl.Id;
                        }
                    }

@@ -497,11 +497,11 @@ namespace TaxDeed.Infrastructure.Repositories
             // referring to deleted fees.
             var sql = @"
                 delete from FeeDisbursement where feeid in(
-																(select id from fee where (isnull(active,0)=0 AND (isnull(programcontrol,'') in ('','TAX'))))
+																select id from fee where (isnull(active,0)=0 AND (isnull(programcontrol,'') in ('','TAX')))
 																)
 
                 delete from Fee where id in(
-    																(select id from fee where (isnull(active,0)=0 AND (isnull(programcontrol,'') in ('','TAX'))))
+    																select id from fee where (isnull(active,0)=0 AND (isnull(programcontrol,'') in ('','TAX')))
 	     																)
                 
                         ";

@@ -360,6 +360,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         else
                         {
                             fd1.GLNumberId = gl.Id;
+                            fd1.GL = gl;
                         }
                     }
 

@@ -206,7 +206,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.ErrorMessageField;
             }
             set {
-                this.ErrorMessageField = value.ToString();
+                this.ErrorMessageField = value;
             }
         }
     }
@@ -256,7 +256,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.BookTypeDescriptionField;
             }
             set {
-                this.BookTypeDescriptionField = value.ToString();
+                this.BookTypeDescriptionField = value;
             }
         }
         
@@ -269,7 +269,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.BookTypeKeyField;
             }
             set {
-                this.BookTypeKeyField = value.ToString();
+                this.BookTypeKeyField = value;
             }
         }
         
@@ -282,7 +282,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.DocTypeDescriptionField;
             }
             set {
-                this.DocTypeDescriptionField = value.ToString();
+                this.DocTypeDescriptionField = value;
             }
         }
         
@@ -295,7 +295,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.DocTypeKeyField;
             }
             set {
-                this.DocTypeKeyField = value.ToString();
+                this.DocTypeKeyField = value;
             }
         }
         
@@ -308,7 +308,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.ItemTypeField;
             }
             set {
-                this.ItemTypeField = value.ToString();
+                this.ItemTypeField = value;
             }
         }
         
@@ -321,7 +321,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.PriaClassificationField;
             }
             set {
-                this.PriaClassificationField = value.ToString();
+                this.PriaClassificationField = value;
             }
         }
     }
@@ -425,7 +425,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.ErrorMessageField;
             }
             set {
-                this.ErrorMessageField = value.ToString();
+                this.ErrorMessageField = value;
             }
         }
         
@@ -476,7 +476,7 @@ namespace Dalvaza.Domain.MainModule.Entitiesx {
                 return this.ErrorMessageField;
             }
             set {
-                this.ErrorMessageField = value.ToString();
+                this.ErrorMessageField = value;
             }
         }
         

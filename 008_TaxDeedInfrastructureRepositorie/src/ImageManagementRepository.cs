@@ -69,7 +69,7 @@ namespace TaxDeed.Infrastructure.Repositories
             {
                 root += Path.DirectorySeparatorChar;
             }
-            string full = Path.GetFullPath((share ?? "") + file);
+            string full = Path.GetFullPath(root + file);
             if (!full.StartsWith(root, StringComparison.OrdinalIgnoreCase))
             {
                 throw new UnauthorizedAccessException("The file path is outside of the share folder.");

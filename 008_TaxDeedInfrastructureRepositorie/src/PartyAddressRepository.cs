@@ -75,6 +75,7 @@ namespace TaxDeed.Infrastructure.Repositories
 
             // DBSynch to use for update the modified entity. Used in this method.
             PartyAddress currentCopy = entity.DBSynch;
+            PartyAddress trackedCopy = null;
 
 
 
@@ -107,10 +108,11 @@ namespace TaxDeed.Infrastructure.Repositories
                     // Reload it from the database unless resetting the DBSynch copy is suppressed.
                     if (entity.DontResetDBSynch == false)
                     {
-                        // Reloading replaces the DBSynch snapshot, so the audit's old value and
-                        // the SetValues target come from this fresh query rather than the entity's
-                        // stored copy.
-                        currentCopy = _dbContext.PartyAddresses.First<PartyAddress>(t => t.Id == entity.Id);
+                        // Reloading replaces the DBSynch snapshot, so the audit's old value comes
+                        // from this fresh query rather than the entity's stored copy, while
+                        // SetValues targets the instance the context already tracks.
+                        trackedCopy = this._dbContext.PartyAddresses.Local.First(e => e.Id == entity.Id);
+                        currentCopy = _dbContext.PartyAddresses.AsNoTracking().First<PartyAddress>(t => t.Id == entity.Id);
                     }
 
 
@@ -162,7 +164,7 @@ namespace TaxDeed.Infrastructure.Repositories
                 // Copies the entity's values onto the tracked copy, so the change is saved through
                 // currentCopy rather than by attaching the passed entity; nothing is written
                 // unless the entity was dirty.
-                _dbContext.Entry(currentCopy).CurrentValues.SetValues(entity);
+                _dbContext.Entry(trackedCopy ?? currentCopy).CurrentValues.SetValues(entity);
             }
             return;
         }

@@ -117,7 +117,8 @@ namespace TaxDeed.Infrastructure.Repositories
                 audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                 // OldValue is serialised before SetValues below, which overwrites DBsaved with the
                 // new values.
-                audit.OldValue = FastSerialize.SerializeObject(DBsaved, ObjectContext.GetObjectType(DBsaved.GetType()).Name, TypeAccessor.Create(DBsaved.GetType()));
+                PaymentType DBold = ReferenceEquals(DBsaved, entity.DBSynch) ? DBsaved : (PaymentType)_dbContext.Entry(DBsaved).OriginalValues.ToObject();
+                audit.OldValue = FastSerialize.SerializeObject(DBold, ObjectContext.GetObjectType(DBold.GetType()).Name, TypeAccessor.Create(DBold.GetType()));
                 _dbContext.Audits.Add(audit);
             }
 

@@ -78,6 +78,9 @@ namespace TaxDeed.Infrastructure.Repositories
         else if (!entity.DontResetDBSynch)
             DBsaved = _dbContext.ReceiptGLs.First(t => t.Id == entity.Id);
 
+        // A reloaded row may be the edited instance itself, so its old values come from the entry.
+        ReceiptGL DBold = DBsaved == entity.DBSynch ? DBsaved : (ReceiptGL)_dbContext.Entry(DBsaved).OriginalValues.ToObject();
+
 
         // Only Dirty entities are stamped, audited and copied.
         if (entity.Dirty)
@@ -107,7 +110,7 @@ namespace TaxDeed.Infrastructure.Repositories
                 audit.ModifyDate = currentDateTime;
                 audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                 // Taken before SetValues overwrites DBsaved.
-                audit.OldValue = FastSerialize.SerializeObject(DBsaved, ObjectContext.GetObjectType(DBsaved.GetType()).Name, TypeAccessor.Create(DBsaved.GetType()));
+                audit.OldValue = FastSerialize.SerializeObject(DBold, ObjectContext.GetObjectType(DBold.GetType()).Name, TypeAccessor.Create(DBold.GetType()));
                 _dbContext.Audits.Add(audit);
             }
 

@@ -9,6 +9,7 @@ using TaxDeed.Infrastructure.CrossCutting.Utilities;
 using System.Data;
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace TaxDeed.Infrastructure.Repositories
 {
@@ -60,15 +61,15 @@ namespace TaxDeed.Infrastructure.Repositories
                 else
                 {
                     string strFind = "'@" + rp.Parameter.ToLower();
-                    int iIndex = reportSQL.ToLower().IndexOf(strFind);
+                    int iIndex = IndexOfPlaceholder(reportSQL.ToLower(), strFind);
                     while (iIndex > -1)
                     {
                         reportSQL = reportSQL.ToLower().Left(iIndex) + "'" + rp.GetDefaultEmptyValue() + "' or 1=1 or '1'='" + reportSQL.ToLower().Substring(iIndex + strFind.Length);
-                        iIndex = reportSQL.IndexOf(strFind);
+                        iIndex = IndexOfPlaceholder(reportSQL, strFind);
                     }
 
                     strFind = "@" + rp.Parameter.ToLower();
-                    iIndex = reportSQL.ToLower().IndexOf(strFind);
+                    iIndex = IndexOfPlaceholder(reportSQL.ToLower(), strFind);
                     bool bInsideBracket = false;
                     if (iIndex > 10)
                     {
@@ -83,7 +84,7 @@ namespace TaxDeed.Infrastructure.Repositories
                     }
                     else
                     {
-                        reportSQL = reportSQL.ToLower().Replace("@" + rp.Parameter.ToLower(), rp.GetDefaultEmptyValue() + " OR 1=1 ");
+                        reportSQL = Regex.Replace(reportSQL.ToLower(), Regex.Escape("@" + rp.Parameter.ToLower()) + @"(?!\w)", m => rp.GetDefaultEmptyValue() + " OR 1=1 ");
                     }
                 }
             }
@@ -119,7 +120,9 @@ namespace TaxDeed.Infrastructure.Repositories
             int i = 0;
             while (i < sql.Length)
             {
-                if (string.CompareOrdinal(sql, i, placeholder, 0, placeholder.Length) == 0)
+                if (string.CompareOrdinal(sql, i, placeholder, 0, placeholder.Length) == 0
+                    && (i + placeholder.Length >= sql.Length
+                        || !(char.IsLetterOrDigit(sql[i + placeholder.Length]) || sql[i + placeholder.Length] == '_')))
                 {
                     result.Append(insideLiteral || IsNumericList(value) ? escaped : "'" + escaped + "'");
                     i += placeholder.Length;
@@ -131,6 +134,14 @@ namespace TaxDeed.Infrastructure.Repositories
                 i++;
             }
             return result.ToString();
+        }
+
+        // A placeholder matches only where the parameter name ends, so "@date" does not match
+        // the start of "@datefrom".
+        private static int IndexOfPlaceholder(string sql, string placeholder)
+        {
+            Match match = Regex.Match(sql, Regex.Escape(placeholder) + @"(?!\w)");
+            return match.Success ? match.Index : -1;
         }
 
         private static bool IsNumericList(string value)

@@ -151,7 +151,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     auditEntity.ModifyByUserId = _loggedinUserId;
                     auditEntity.ModifyDate = cdate;
                     auditEntity.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    auditEntity.OldValue = FastSerialize.SerializeObject(dbEntityForModificationCheck, ObjectContext.GetObjectType(dbEntityForModificationCheck.GetType()).Name, TypeAccessor.Create(dbEntityForModificationCheck.GetType()));
+                    // When the tracked row is the entity itself, its snapshot still holds the stored values.
+                    var auditOldEntity = (ReferenceEquals(dbEntityForModificationCheck, entity) && entity.DBSynch != null) ? entity.DBSynch : dbEntityForModificationCheck;
+                    auditEntity.OldValue = FastSerialize.SerializeObject(auditOldEntity, ObjectContext.GetObjectType(auditOldEntity.GetType()).Name, TypeAccessor.Create(auditOldEntity.GetType()));
                     _dbContext.Audits.Add(auditEntity);
                 }
                 // Copies the entity's values onto the tracked instance; nothing reaches the

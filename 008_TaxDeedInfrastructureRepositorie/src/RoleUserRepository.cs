@@ -151,7 +151,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     auditEntity.ModifyByUserId = _loggedinUserId;
                     auditEntity.ModifyDate = cdate;
                     auditEntity.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    auditEntity.OldValue = FastSerialize.SerializeObject(dbEntityForModificationCheck, ObjectContext.GetObjectType(dbEntityForModificationCheck.GetType()).Name, TypeAccessor.Create(dbEntityForModificationCheck.GetType()));
+                    // When the tracked row is the edited entity itself, the snapshot holds the previous values.
+                    var oldValueEntity = ReferenceEquals(dbEntityForModificationCheck, entity) && entity.DBSynch != null ? entity.DBSynch : dbEntityForModificationCheck;
+                    auditEntity.OldValue = FastSerialize.SerializeObject(oldValueEntity, ObjectContext.GetObjectType(oldValueEntity.GetType()).Name, TypeAccessor.Create(oldValueEntity.GetType()));
                     _dbContext.Audits.Add(auditEntity);
                 }
                 // Copies the entity's values onto the tracked instance; nothing reaches the

@@ -100,7 +100,7 @@ namespace TaxDeed.Infrastructure.Repositories
                                   ),1,1,''),'') as PropertyOwners
                         ";
 
-            if (searchFilter.SearchType == SearchTypeEnum.ClaimSearch)
+            if (searchFilter.SearchType == SearchTypeEnum.ClaimSearch || searchFilter.SearchType == SearchTypeEnum.Tasks)
             {
                 query = query.Replace("select Top", "select Distinct Top");
             }

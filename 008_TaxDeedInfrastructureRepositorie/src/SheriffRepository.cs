@@ -106,6 +106,9 @@ namespace TaxDeed.Infrastructure.Repositories
 				}
 			}
 
+			// When the tracked row is the edited instance itself, the snapshot holds the old values.
+			Sheriff oldEntity = (dbEntity == entity && entity.DBSynch != null) ? entity.DBSynch : dbEntity;
+
 			// Clean entities are left untouched.
 			if (entity.Dirty)
 			{
@@ -134,8 +137,8 @@ namespace TaxDeed.Infrastructure.Repositories
 					audit.ModifyDate = date;
 
 					audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-					// Serialized before SetValues, while dbEntity still holds the old values.
-					audit.OldValue = FastSerialize.SerializeObject(dbEntity, ObjectContext.GetObjectType(dbEntity.GetType()).Name, TypeAccessor.Create(dbEntity.GetType()));
+					// Serialized before SetValues, while oldEntity still holds the old values.
+					audit.OldValue = FastSerialize.SerializeObject(oldEntity, ObjectContext.GetObjectType(oldEntity.GetType()).Name, TypeAccessor.Create(oldEntity.GetType()));
 
 					_dbContext.Audits.Add(audit);
 				}

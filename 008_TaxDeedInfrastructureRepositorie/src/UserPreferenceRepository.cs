@@ -92,6 +92,8 @@ namespace TaxDeed.Infrastructure.Repositories
                 // the table's.
                 if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
                 {
+                    // When the tracked row is the edited entity itself, the snapshot holds the previous values.
+                    var oldItem = ReferenceEquals(originalItem, entity) && entity.DBSynch != null ? entity.DBSynch : originalItem;
                     var audit = new Audit()
                     {
                         TableId = entity.Id,
@@ -102,7 +104,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = currentDateTime,
                         NewValue = FastSerialize.SerializeObject(entity,ObjectContext.GetObjectType(entity.GetType()).Name,TypeAccessor.Create(entity.GetType())),
-                        OldValue =  FastSerialize.SerializeObject(originalItem,ObjectContext.GetObjectType(originalItem.GetType()).Name,TypeAccessor.Create(originalItem.GetType()))
+                        OldValue =  FastSerialize.SerializeObject(oldItem,ObjectContext.GetObjectType(oldItem.GetType()).Name,TypeAccessor.Create(oldItem.GetType()))
                     };
                     _dbContext.Audits.Add(audit);
                 }

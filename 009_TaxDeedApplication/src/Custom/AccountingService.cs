@@ -166,7 +166,7 @@ namespace TaxDeed.Application.Custom
                 DateTime? oldCashierReconcileTime = closeout.SupervisorReconciledDate;
 
                 closeout.SupervisorReconciled = reconciled;
-                closeout.SupervisorUserId = reconciled ? closeout.CashierUserId : null;
+                closeout.SupervisorUserId = reconciled ? (long?)_loggedinUserId : null;
                 closeout.SupervisorReconciledDate = reconciled ? reconcileTime : null;
 
                 if (reconciled)
@@ -262,6 +262,12 @@ namespace TaxDeed.Application.Custom
                     FeeGLId = feeGlid,
                     PaymentGLId = paymentGlid
                 };
+
+                var existingGlItem = _accountingRepository.GetDayShortGL(feeID, paymenTypeID, date);
+                if (existingGlItem != null)
+                {
+                    _receiptGLRepository.Delete(existingGlItem);
+                }
 
                 _receiptGLRepository.Add(glItem);
                 _receiptGLRepository.UnitofWork.Save();

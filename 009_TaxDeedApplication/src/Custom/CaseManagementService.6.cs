@@ -281,11 +281,12 @@ namespace TaxDeed.Application.Custom
 
             CaseReceiptFee crf = null;
 
-             // Fees are added in Sequence order, with a null Sequence sorted as 0. crf is never
-             // reset between iterations, so once any earlier fee has matched, a later
-             // StopWhenFound entry ends the loop even if that entry itself matched nothing.
+             // Fees are added in Sequence order, with a null Sequence sorted as 0. crf is reset
+             // for each entry, so a StopWhenFound entry ends the loop only when that entry itself
+             // matched a fee.
              foreach (ReceiptTypeFee rtf in receiptType.ReceiptTypeFees.Where(t => (t.FeeId ?? 0) > 0).OrderBy(t => t.Sequence ?? 0))
                 {
+                    crf = null;
                     AddFeeToReceipt(caseItem, cr, rtf.FeeId ?? 0, ref crf);
                     if ((rtf.StopWhenFound ?? false) && crf != null)
                     {

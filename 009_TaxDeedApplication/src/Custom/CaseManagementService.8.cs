@@ -14,8 +14,8 @@ namespace TaxDeed.Application.Custom
             {
                 // A fee is picked up only while it still has an amount left to send to a check
                 // request. A zero-balance fee passes only when its amount type compares equal to
-                // "basebid".
-                if (caseFee.FeeId == crFee.FeeId && (caseFee.AmountLeftToDisburseToCheckRequest(true) > 0 || crFee.PaymentAmountType.CompareValue() == "basebid"))
+                // "base bid".
+                if (caseFee.FeeId == crFee.FeeId && (caseFee.AmountLeftToDisburseToCheckRequest(true) > 0 || crFee.PaymentAmountType.CompareValue() == "base bid"))
                 {
                     // With paidFeesOnly set, unpaid fees are skipped entirely and get no row.
                     if (!paidFeesOnly || caseFee.HasBeenPaid)

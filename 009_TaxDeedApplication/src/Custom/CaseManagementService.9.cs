@@ -258,8 +258,8 @@ namespace TaxDeed.Application.Custom
 
                 //using fileparts again to set case properties
                 i = 0;
-                // Every remaining format token that is not ignore or doctypedescription is written
-                // onto the new case by property name. Tokens ending in "date" are set only when
+                // Every remaining format token that is not ignore, casenumber or doctypedescription
+                // is written onto the new case by property name. Tokens ending in "date" are set only when
                 // the value parses as a date, and other values are skipped.
                 foreach (string fp in fileParts)
                 {
@@ -268,6 +268,7 @@ namespace TaxDeed.Application.Custom
                     switch (fp.NullSafeTrimToLower().Replace("{", "").Replace("}", ""))
                     {
                         case "ignore":
+                        case "casenumber":
                             break;
                         case "doctypedescription":
                             docTypeDescription = docTypeValue;

@@ -411,6 +411,7 @@ namespace TaxDeed.Application.Custom
                 // Turning posting off only clears the fee. A sheriff party added earlier stays in
                 // the case's party list.
                 caseItem.SheriffFee = 0;
+                caseItem.UpdateFees();
             }
 
         }

@@ -455,13 +455,12 @@ namespace TaxDeed.Application.Custom
                 {
                     var counter = 0;
                     // Removes the first image existingImgCnt times, which drops the old images and
-                    // leaves the recorded ones. Because this is a do-while, one image is removed
-                    // even when existingImgCnt is 0.
-                    do
+                    // leaves the recorded ones. No image is removed when existingImgCnt is 0.
+                    while (counter < existingImgCnt)
                     {
                         counter++;
                         normalDoc.RemoveImage(normalDoc.Images.ElementAt(0));
-                    } while (counter < existingImgCnt);
+                    }
                     _documentRepository.Modify(doc);
                     _documentRepository.UnitofWork.Save();
 

@@ -167,9 +167,8 @@ namespace TaxDeed.Application.Custom
                     if (fd.GL != null)
                     {
 
-                        // Gls() is cached for the life of the service, so a GL added here is not
-                        // in the list. A second disbursement with the same new number in the same
-                        // import inserts it again.
+                        // Gls() is cached for the life of the service, so a GL added here is also
+                        // added to the list and reused by later disbursements with the same number.
                         var existingGl = Gls().SingleOrDefault(t => t.GLNumber1.CompareValue() == fd.GL.GLNumber1.CompareValue());
                         if (existingGl == null)
                         {
@@ -177,6 +176,7 @@ namespace TaxDeed.Application.Custom
                             existingGl.Id = 0;
                             _glNumberRepository.Add(existingGl);
                             _glNumberRepository.UnitofWork.Save();
+                            Gls().Add(existingGl);
 
                             fd.GLNumberId = existingGl.Id;
                         }
@@ -200,7 +200,7 @@ namespace TaxDeed.Application.Custom
         }
 
         /// <summary>
-        /// Loads GL numbers once per service instance. Later additions are not seen.
+        /// Loads GL numbers once per service instance. Later additions made elsewhere are not seen.
         /// </summary>
         public List<GLNumber> Gls()
         {

@@ -497,11 +497,11 @@ namespace TaxDeed.Application.Custom
                 {
                     TaxDeed.Domain.Entities.PaymentType pt = this.PaymentTypes.Where(x => x.Id == payment.PaymentTypeId.Value).FirstOrDefault();
 
-                    if (pt != null)
+                    if (pt != null && pt.EndorsementId.HasValue)
                     {
-                        // First() throws if the payment type's endorsement id matches no
-                        // endorsement.
-                        endorsement = this.Endorsements.First(t => t.Id == pt.EndorsementId.Value);
+                        // An endorsement id that matches no endorsement leaves the endorsement
+                        // null, so no stamp is returned.
+                        endorsement = this.Endorsements.FirstOrDefault(t => t.Id == pt.EndorsementId.Value);
                     }
                 }
             }
@@ -841,7 +841,9 @@ public TaxDeed.Domain.Entities.DocumentImageSaveProps GetSaveProps()
         {
             if (doc == null) { return null; }
             // Pages come from GetDocumentPages, which returns null when the set is empty.
-            return Tiff.FromSinglePagesToMultiPage(this.GetDocumentPages(doc,imgtype).ToList());
+            var pages = this.GetDocumentPages(doc,imgtype);
+            if (pages == null) { return null; }
+            return Tiff.FromSinglePagesToMultiPage(pages.ToList());
         }
         public byte[] GetPDF(IImages doc, TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging.ImageType imgtype)
         {

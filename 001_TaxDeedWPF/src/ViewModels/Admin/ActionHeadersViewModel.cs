@@ -246,7 +246,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void Delete()
         {
-            // Assumes a header is selected; the name is read for the prompt before any null check.
+            if (SelectedActionHeader == null) return;
             if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedActionHeader.ActionName + "?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No) return;
             try
             {
@@ -334,6 +334,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void AddChild()
         {
+            if (SelectedActionHeader == null) return;
             var child = new ActionDetail();
             SelectedActionHeader.ActionDetails.Add(child);
             Save();
@@ -347,6 +348,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void DeleteChild()
         {
+            if (SelectedActionHeader == null) return;
             if (_messageBoxService.Show("Are you sure you want to delete this item?", "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No) return;
             // Removal is not saved here; it is written on the next Save, for example when editing
             // ends or on navigation.

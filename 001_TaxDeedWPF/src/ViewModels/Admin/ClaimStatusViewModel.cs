@@ -279,7 +279,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         /// </summary>
         private void Delete()
         {
-
+            if (SelectedClaimStatus == null) return;
             if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedClaimStatus.Code + "?", "Confirm Delete",
                 MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No) return;
 

@@ -135,12 +135,12 @@ namespace TaxDeed.WPF.ViewModels.Admin
         /// <summary>
         /// Saves the current fee before copying so the copy starts from the latest stored values.
         /// Code and Description both get "Copy" appended, so "ABC" becomes "ABCCopy"; copying twice
-        /// gives "ABCCopyCopy". SelectedFee must not be null here, because CopyWithoutIDs is called
-        /// on it directly.
+        /// gives "ABCCopyCopy". Nothing is copied without a selected fee.
         /// </summary>
         private void Duplicate()
         {
             Save();
+            if (SelectedFee == null) return;
             Fee dupFee = SelectedFee.CopyWithoutIDs();
             dupFee.Code += "Copy";
             dupFee.Description += "Copy";
@@ -363,11 +363,12 @@ namespace TaxDeed.WPF.ViewModels.Admin
             get { return new SimpleDelegateCommand(this.Delete); }
         }
         /// <summary>
-        /// SelectedFee must not be null: its Code is read to build the prompt. Only an explicit No
+        /// Does nothing without a selected fee; its Code is read to build the prompt. Only an explicit No
         /// cancels; any other result goes ahead with the delete.
         /// </summary>
         private void Delete()
         {
+            if (SelectedFee == null) return;
             if (this._messageBoxService.Show("Are you sure you want to delete: " + SelectedFee.Code + "?", "Confirm Delete",
                 ClientServices.MessageboxService.GenericMessageBoxButton.YesNo, null) == ClientServices.MessageboxService.GenericMessageBoxResult.No)
             {
@@ -474,10 +475,11 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         /// <summary>
         /// The new line starts with an empty VariableName, which the variable buttons fill through
-        /// AddField. SelectedFee must not be null here.
+        /// AddField. Nothing is added without a selected fee.
         /// </summary>
         private void AddChild()
         {
+            if (SelectedFee == null) return;
             FeeDisbursement newFeeDisbursement = FeeDisbursement.CreateNew();
             newFeeDisbursement.VariableName = "";
             
@@ -491,6 +493,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         private void DeleteChild()
         {
+            if (SelectedFee == null) return;
             if (this._messageBoxService.Show("Are you sure you want to delete this item?", "Confirm Delete",
                 ClientServices.MessageboxService.GenericMessageBoxButton.YesNo, null) == ClientServices.MessageboxService.GenericMessageBoxResult.No)
             {

@@ -359,8 +359,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void Delete()
         {
-            // SelectedRole is dereferenced for the prompt text with no null check, so this assumes
-            // a role is selected.
+            if (SelectedRole == null) return;
             if (_messageBoxService.Show(
                 "Are you sure you want to delete: " + SelectedRole.RoleName + "?",
                 "Confirm Delete",
@@ -531,7 +530,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
             //  Create a new role right object
             RoleRight newRoleRight = new RoleRight();
 
-            // SelectedRole is used with no null check; this assumes a role is selected.
+            if (SelectedRole == null) return;
             SelectedRole.RoleRights.Add(newRoleRight);
 
             Save();
@@ -551,6 +550,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void DeleteChild()
         {
+            if (SelectedRole == null) return;
             if (_messageBoxService.Show(
                 "Are you sure you want to delete this item?",
                 "Confirm Delete",
@@ -603,6 +603,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
             //  Create a new role user object
             RoleUser newRoleUser = new RoleUser();
 
+            if (SelectedRole == null) return;
             SelectedRole.RoleUsers.Add(newRoleUser);
 
             Save();
@@ -622,6 +623,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
         private void DeleteRoleUserChild()
         {
+            if (SelectedRole == null) return;
             if (_messageBoxService.Show(
                 "Are you sure you want to delete this item?",
                 "Confirm Delete",

@@ -218,7 +218,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
 
     private void Delete()
     {
-      // Assumes a task type is selected; SelectedTaskType is dereferenced directly.
+      if (SelectedTaskType == null) return;
       if (_messageBoxService.Show("Are you sure you want to delete: " + SelectedTaskType.Code + "?",
         "Confirm Delete", MessageboxService.GenericMessageBoxButton.YesNo) == MessageboxService.GenericMessageBoxResult.No)
         return;

@@ -26,6 +26,8 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.OCR
             using (var engine = new TesseractEngine( path, "eng", EngineMode.Default))
             {
                 string filePath = Path.GetTempFileName();
+                try
+                {
 
                 // GetTempFileName creates an empty file; it is deleted and rewritten, then renamed
                 // so the file carries a .tif extension before loading.
@@ -39,6 +41,11 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.OCR
                 using (var page = engine.Process(pix))
                 {
                     ocrText = page.GetText();
+                }
+                }
+                finally
+                {
+                    File.Delete(filePath);
                 }
             }
 

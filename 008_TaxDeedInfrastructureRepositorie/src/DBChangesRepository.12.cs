@@ -90,7 +90,7 @@ namespace TaxDeed.Infrastructure.Repositories
 				                   ,GETDATE())
 	                end
 
-					   set @fee=(select  top 1 id FROM  [Fee] WHERE [programcontrol] = 'docstampsdeed')
+					   set @fee=(select  top 1 id FROM  [Fee] WHERE active=1 and [programcontrol] = 'docstampsdeed')
                 IF NOT EXISTS (SELECT 1 FROM  ActionDetail WHERE ActionId = @parent and [FeeId]=@fee)
                     BEGIN
 		               INSERT INTO [dbo].[ActionDetail]

@@ -605,7 +605,7 @@ IF NOT EXISTS (SELECT 1 FROM   [CheckRequestType] WHERE [Description] = 'Recordi
 				               ,GETDATE())
 	            end
 
-  set @fee=(select  top 1 id FROM  [Fee] WHERE [programcontrol] = 'DOCSTAMPSDEED')
+  set @fee=(select  top 1 id FROM  [Fee] WHERE active=1 and [programcontrol] = 'DOCSTAMPSDEED')
             IF NOT EXISTS (SELECT 1 FROM  [dbo].[CheckRequestTypeFee] WHERE [CheckRequestTypeId] = @parent and [FeeId]=@fee)
                 BEGIN
 		            INSERT INTO [dbo].[CheckRequestTypeFee]

@@ -217,7 +217,7 @@ set @fee=(select id FROM  [Fee] WHERE [programcontrol] = 'RECORDING')
 			               ,GETDATE())
 	            end
 
-set @fee=(select  top 1 id FROM  [Fee] WHERE [programcontrol] = 'DOCSTAMPSDEED')
+set @fee=(select  top 1 id FROM  [Fee] WHERE active=1 and [programcontrol] = 'DOCSTAMPSDEED')
             IF NOT EXISTS (SELECT 1 FROM  [dbo].[CheckRequestTypeFee] WHERE [CheckRequestTypeId] = @parent and [FeeId]=@fee)
                 BEGIN
 		            INSERT INTO [dbo].[CheckRequestTypeFee]
@@ -430,7 +430,7 @@ set @fee=(select id FROM  [Fee] WHERE [programcontrol] = 'RECORDING')
 			               ,GETDATE())
 	            end
 
-set @fee=(select  top 1 id FROM  [Fee] WHERE [programcontrol] = 'DOCSTAMPSDEED')
+set @fee=(select  top 1 id FROM  [Fee] WHERE active=1 and [programcontrol] = 'DOCSTAMPSDEED')
             IF NOT EXISTS (SELECT 1 FROM  [dbo].[CheckRequestTypeFee] WHERE [CheckRequestTypeId] = @parent and [FeeId]=@fee)
                 BEGIN
 		            INSERT INTO [dbo].[CheckRequestTypeFee]

@@ -82,8 +82,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temp file, then moves it into place. The move throws if the target exists,
-        /// and the delete finds nothing to remove.
+        /// Writes to a temp file, then moves it into place. An existing target is replaced, and the
+        /// delete after the move finds nothing to remove.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -91,6 +91,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(filename, file);
             System.IO.File.Delete(filename);
         }
@@ -154,7 +155,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Same temp-then-move save; it fails if the target file already exists.
+        /// Same temp-then-move save; it replaces the target file if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -162,6 +163,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(filename, file);
             System.IO.File.Delete(filename);
         }

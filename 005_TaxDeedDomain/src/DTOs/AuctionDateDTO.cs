@@ -77,8 +77,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temp file, then moves it into place. The move throws if the target already
-        /// exists, and the delete afterwards finds nothing to remove.
+        /// Writes to a temp file, then moves it into place. An existing target is replaced, and the
+        /// delete after the move finds nothing to remove.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -86,6 +86,7 @@ namespace TaxDeed.Domain.DTOs
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(filename, file);
             System.IO.File.Delete(filename);
         }

@@ -1035,8 +1035,8 @@ namespace TaxDeed.Domain.DTOs
             string s = ToXML();
             string fileTempName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(fileTempName, s);
-            // File.Move throws if the target file already exists, so an existing file at that path
-            // is never overwritten.
+            // An existing target file is deleted first.
+            System.IO.File.Delete(file);
             System.IO.File.Move(fileTempName, file);
             System.IO.File.Delete(fileTempName);
         }

@@ -67,7 +67,8 @@ namespace TaxDeed.Domain.DTOs
 			string xml = this.ToXML();
 			string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
-            // File.Move throws if file already exists.
+            // Replaces file if it already exists.
+            File.Delete(file);
             File.Move(temp,file);
 			File.Delete(temp);
 		}

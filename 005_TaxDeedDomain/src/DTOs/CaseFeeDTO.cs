@@ -201,13 +201,14 @@ namespace TaxDeed.Domain.DTOs
 		}
 		
 		/// <summary>
-		/// The target must not exist, because File.Move throws if it does.
+		/// Replaces the target if it exists.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
 			string xml = this.ToXML();
 			string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
+            File.Delete(file);
             File.Move(temp,file);
 			File.Delete(temp);
 		}

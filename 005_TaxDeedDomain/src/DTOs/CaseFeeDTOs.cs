@@ -56,13 +56,14 @@ namespace TaxDeed.Domain.DTOs
 		}
 		
 		/// <summary>
-		/// File.Move fails if the target file is already present.
+		/// Replaces the target file if it is already present.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
 			string xml = this.ToXML();
 			string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
+            File.Delete(file);
             File.Move(temp,file);
 			File.Delete(temp);
 		}

@@ -148,14 +148,15 @@ namespace TaxDeed.Domain.DTOs
 		}
 		
 		/// <summary>
-		/// Writes to a temp file and then moves it onto the target path. File.Move throws if the
-		/// target already exists, so the caller must clear it first.
+		/// Writes to a temp file and then moves it onto the target path. An existing target is
+		/// replaced.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
 			string xml = this.ToXML();
 			string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
+            File.Delete(file);
             File.Move(temp,file);
 			File.Delete(temp);
 		}

@@ -59,13 +59,14 @@ namespace TaxDeed.Domain.DTOs
 		}
 		
 		/// <summary>
-		/// A file already at the target path makes File.Move throw.
+		/// A file already at the target path is replaced.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
 			string xml = this.ToXML();
 			string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
+            File.Delete(file);
             File.Move(temp,file);
 			File.Delete(temp);
 		}

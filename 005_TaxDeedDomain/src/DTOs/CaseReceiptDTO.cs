@@ -104,13 +104,14 @@ namespace TaxDeed.Domain.DTOs
 		}
 		
 		/// <summary>
-		/// File.Move throws if the file already exists.
+		/// Replaces the file if it already exists.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
 			string xml = this.ToXML();
 			string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
+            File.Delete(file);
             File.Move(temp,file);
 			File.Delete(temp);
 		}

@@ -56,13 +56,14 @@ namespace TaxDeed.Domain.DTOs
 		}
 		
 		/// <summary>
-		/// Temp file first, then a move to file. The move throws if file exists.
+		/// Temp file first, then a move to file. Replaces file if it exists.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
 			string xml = this.ToXML();
 			string temp = Path.GetTempFileName();
             File.WriteAllText(temp, xml);
+            File.Delete(file);
             File.Move(temp,file);
 			File.Delete(temp);
 		}

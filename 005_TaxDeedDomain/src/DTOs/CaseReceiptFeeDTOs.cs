@@ -55,8 +55,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a fresh temp file first, then moves it onto the target path. File.Move throws
-        /// if the target already exists, so this cannot overwrite an existing file.
+        /// Writes to a fresh temp file first, then moves it onto the target path. An existing
+        /// target file is deleted first.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -64,6 +64,7 @@ namespace TaxDeed.Domain.DTOs
             string tmpFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmpFile, xml);
 
+            System.IO.File.Delete(file);
             System.IO.File.Move(tmpFile, file);
             // After a successful move the temp path no longer exists, and File.Delete on a missing
             // file does not throw.

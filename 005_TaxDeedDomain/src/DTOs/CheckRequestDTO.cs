@@ -308,8 +308,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Same temp file then move sequence as the list classes. It throws if the target exists,
-        /// and can leave an orphan temp file if the write fails.
+        /// Same temp file then move sequence as the list classes. It replaces the target if it
+        /// exists, and can leave an orphan temp file if the write fails.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -318,6 +318,7 @@ namespace TaxDeed.Domain.DTOs
             string tmpFile = Path.GetTempFileName();
             File.WriteAllText(tmpFile, xml);
 
+            File.Delete(file);
             File.Move(tmpFile, file);
             File.Delete(tmpFile);
         }
@@ -387,8 +388,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The move fails if the file already exists. Callers that want to replace a file must
-        /// delete it first.
+        /// Replaces the file if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -396,6 +396,7 @@ namespace TaxDeed.Domain.DTOs
             string tmpFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmpFile, xml);
 
+            System.IO.File.Delete(file);
             System.IO.File.Move(tmpFile, file);
             System.IO.File.Delete(tmpFile);
         }

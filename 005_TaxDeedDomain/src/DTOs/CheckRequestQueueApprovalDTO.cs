@@ -76,8 +76,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes through a temp file and then moves it. This throws if the target path already
-        /// exists.
+        /// Writes through a temp file and then moves it. This replaces the target file if it
+        /// already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -85,6 +85,7 @@ namespace TaxDeed.Domain.DTOs
             string tmpFile = Path.GetTempFileName();
             File.WriteAllText(tmpFile, xml);
 
+            File.Delete(file);
             File.Move(tmpFile, file);
             File.Delete(tmpFile);
         }
@@ -148,8 +149,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Same temp file and move steps as the single DTO. An existing target makes File.Move
-        /// throw.
+        /// Same temp file and move steps as the single DTO. An existing target is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -157,6 +157,7 @@ namespace TaxDeed.Domain.DTOs
             string tmpFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmpFile, xml);
 
+            System.IO.File.Delete(file);
             System.IO.File.Move(tmpFile, file);
             System.IO.File.Delete(tmpFile);
         }

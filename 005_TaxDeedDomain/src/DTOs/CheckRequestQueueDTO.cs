@@ -200,8 +200,7 @@ namespace TaxDeed.Domain.DTOs
         }
         /// <summary>
         /// Writes the XML to a fresh temp file first, then moves it to the target. The target name
-        /// only appears after all text has been written. File.Move throws if the target file
-        /// already exists, so callers must delete or choose a new path before saving again.
+        /// only appears after all text has been written. An existing target file is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -210,6 +209,7 @@ namespace TaxDeed.Domain.DTOs
             var tempf = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(tempf, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempf, file);
             // After the move the temp path no longer exists. File.Delete does not throw for a
             // missing file, so this call has no effect on a successful save.

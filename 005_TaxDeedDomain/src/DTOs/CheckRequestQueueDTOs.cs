@@ -48,7 +48,7 @@ namespace TaxDeed.Domain.DTOs
             return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(this, this.GetType());
         }
         /// <summary>
-        /// Same temp-then-move save as the single record: it fails if the target file exists.
+        /// Same temp-then-move save as the single record: it replaces the target file if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -57,6 +57,7 @@ namespace TaxDeed.Domain.DTOs
             var tempf = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(tempf, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempf, file);
             System.IO.File.Delete(tempf);
 

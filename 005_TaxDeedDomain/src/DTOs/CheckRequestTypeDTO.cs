@@ -134,7 +134,7 @@ namespace TaxDeed.Domain.DTOs
             return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(this, this.GetType());
         }
         /// <summary>
-        /// Saves through a temp file and a move. An existing target file makes File.Move throw.
+        /// Saves through a temp file and a move. An existing target file is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -143,6 +143,7 @@ namespace TaxDeed.Domain.DTOs
             var tempf = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(tempf, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempf, file);
             System.IO.File.Delete(tempf);
 

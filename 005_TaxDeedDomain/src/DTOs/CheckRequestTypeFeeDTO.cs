@@ -60,8 +60,8 @@ namespace TaxDeed.Domain.DTOs
             return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(this, this.GetType());
         }
         /// <summary>
-        /// Writes to a temp file, then moves it to the target. File.Move throws when the target
-        /// already exists.
+        /// Writes to a temp file, then moves it to the target. Replaces the target if it already
+        /// exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -70,6 +70,7 @@ namespace TaxDeed.Domain.DTOs
             var tempf = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(tempf, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempf, file);
             System.IO.File.Delete(tempf);
 

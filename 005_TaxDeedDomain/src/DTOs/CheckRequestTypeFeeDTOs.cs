@@ -46,7 +46,7 @@ namespace TaxDeed.Domain.DTOs
             return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(this, this.GetType());
         }
         /// <summary>
-        /// Same temp-file save as the other records: it fails if the target file is already
+        /// Same temp-file save as the other records: it replaces the target file if it is already
         /// present.
         /// </summary>
         public void SaveToXML(string file)
@@ -56,6 +56,7 @@ namespace TaxDeed.Domain.DTOs
             var tempf = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(tempf, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempf, file);
             System.IO.File.Delete(tempf);
 

@@ -45,7 +45,7 @@ namespace TaxDeed.Domain.DTOs
             return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(this, this.GetType());
         }
         /// <summary>
-        /// Temp-then-move save. The target file must not already exist.
+        /// Temp-then-move save. Replaces the target file if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -54,6 +54,7 @@ namespace TaxDeed.Domain.DTOs
             var tempf = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(tempf, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempf, file);
             System.IO.File.Delete(tempf);
 

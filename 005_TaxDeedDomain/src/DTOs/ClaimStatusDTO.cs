@@ -68,14 +68,15 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The XML is written to a fresh temp file and then moved into place, so the target path
-        /// must not already exist or the move throws.
+        /// The XML is written to a fresh temp file and then moved into place, replacing any
+        /// existing target file.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
             string tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             // After a successful move the temp path is gone, and deleting a missing file does not
             // throw.

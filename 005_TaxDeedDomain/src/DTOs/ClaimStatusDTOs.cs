@@ -59,13 +59,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Same temp-then-move write as the single DTO, so the target file must not already exist.
+        /// Same temp-then-move write as the single DTO, so an existing target file is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
             string tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -139,13 +139,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The target path must not exist already, because the move into place throws if it does.
+        /// Replaces the target if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
             string tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

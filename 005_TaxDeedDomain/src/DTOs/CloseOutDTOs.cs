@@ -56,13 +56,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes through a temp file and a move, so an existing target file makes the move throw.
+        /// Writes through a temp file and a move. An existing target file is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
             string tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

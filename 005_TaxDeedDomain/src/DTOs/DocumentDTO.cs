@@ -104,13 +104,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// Writes to a temp file first and moves it into place, so a partly written target is never
-        /// seen. File.Move throws if the target exists.
+        /// seen. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xmlString = ToXML();
             string tempPath = Path.GetTempFileName();
             File.WriteAllText(tempPath, xmlString);
+            File.Delete(file);
             File.Move(tempPath, file);
             // The temp file is gone after the move, and deleting a missing file does not throw.
             File.Delete(tempPath);

@@ -89,14 +89,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temp file and moves it into place. File.Move throws if the target exists, so
-        /// the target path must be free.
+        /// Writes to a temp file and moves it into place. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xmlString = ToXML();
             string tempPath = Path.GetTempFileName();
             File.WriteAllText(tempPath, xmlString);
+            File.Delete(file);
             File.Move(tempPath, file);
             // The temp file has already been moved away, so this only deletes something when the
             // move failed before this line, and the move throwing skips it anyway.

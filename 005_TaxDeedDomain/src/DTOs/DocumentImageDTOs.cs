@@ -73,13 +73,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Temp file, then move into place. File.Move throws if the target already exists.
+        /// Temp file, then move into place. Replaces the target if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xmlString = ToXML();
             string tempPath = Path.GetTempFileName();
             File.WriteAllText(tempPath, xmlString);
+            File.Delete(file);
             File.Move(tempPath, file);
             File.Delete(tempPath);
         }

@@ -81,7 +81,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Temp file, then move into place. The target must not already exist, or File.Move throws.
+        /// Temp file, then move into place. Replaces the target if it already exists.
         /// The written file includes ErecordAgentPassword.
         /// </summary>
         public void SaveToXML(string file)
@@ -89,6 +89,7 @@ namespace TaxDeed.Domain.DTOs
             string xmlString = ToXML();
             string tempPath = Path.GetTempFileName();
             File.WriteAllText(tempPath, xmlString);
+            File.Delete(file);
             File.Move(tempPath, file);
             File.Delete(tempPath);
         }

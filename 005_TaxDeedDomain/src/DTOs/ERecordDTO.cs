@@ -129,7 +129,7 @@ namespace TaxDeed.Domain.DTOs
 
 		/// <summary>
 		/// The temp file is written first and then moved, so the target never holds half-written
-		/// XML. File.Move throws if the target exists. The closing Delete acts on the already moved
+		/// XML. An existing target is deleted first. The closing Delete acts on the already moved
 		/// temp path, and File.Delete ignores missing files.
 		/// </summary>
 		public void SaveToXML(string file)
@@ -138,6 +138,7 @@ namespace TaxDeed.Domain.DTOs
 
 			string xmlTempFileName = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(xmlTempFileName, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(xmlTempFileName, file);
 			System.IO.File.Delete(xmlTempFileName);
 		}

@@ -107,9 +107,9 @@ namespace TaxDeed.Domain.DTOs
 
 		/// <summary>
 		/// Writes to a temp file first, then moves it into place, so the target path never holds
-		/// partly written XML. File.Move throws if the target already exists, so callers must clear
-		/// it first. The final Delete targets the temp path, which no longer exists after the move,
-		/// and File.Delete does not throw for a missing file.
+		/// partly written XML. An existing target is replaced. The final Delete targets the temp
+		/// path, which no longer exists after the move, and File.Delete does not throw for a
+		/// missing file.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
@@ -117,6 +117,7 @@ namespace TaxDeed.Domain.DTOs
 
 			string xmlTempFileName = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(xmlTempFileName, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(xmlTempFileName, file);
 			System.IO.File.Delete(xmlTempFileName);
 		}

@@ -306,13 +306,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The temp file is moved onto the target, which must not exist yet or the move throws.
+        /// The temp file is moved onto the target, replacing it if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
             string tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

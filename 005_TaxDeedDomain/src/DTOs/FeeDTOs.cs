@@ -52,8 +52,8 @@ namespace TaxDeed.Domain.DTOs
 		}
 
 		/// <summary>
-		/// Temp file, then move into place. File.Move throws if the target file already exists. The
-		/// temp path is gone after the move, and Delete ignores that.
+		/// Temp file, then move into place. Replaces the target file if it already exists. The temp
+		/// path is gone after the move, and Delete ignores that.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
@@ -61,6 +61,7 @@ namespace TaxDeed.Domain.DTOs
 
 			string xmlTempFileName = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(xmlTempFileName, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(xmlTempFileName, file);
 			System.IO.File.Delete(xmlTempFileName);
 		}

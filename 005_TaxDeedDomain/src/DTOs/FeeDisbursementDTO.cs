@@ -133,13 +133,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The temp file is moved into place, so the target path must be new.
+        /// The temp file is moved into place, replacing any existing target.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
             string tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

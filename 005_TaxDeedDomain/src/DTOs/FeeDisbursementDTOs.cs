@@ -54,7 +54,7 @@ namespace TaxDeed.Domain.DTOs
 		}
 
 		/// <summary>
-		/// Writes to a temp file, then moves it into place. File.Move throws if the target exists.
+		/// Writes to a temp file, then moves it into place. Replaces the target if it exists.
 		/// The trailing Delete hits a path that no longer exists, which File.Delete tolerates.
 		/// </summary>
 		public void SaveToXML(string file)
@@ -63,6 +63,7 @@ namespace TaxDeed.Domain.DTOs
 
 			string xmlTempFileName = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(xmlTempFileName, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(xmlTempFileName, file);
 			System.IO.File.Delete(xmlTempFileName);
 		}

@@ -100,8 +100,8 @@ namespace TaxDeed.Domain.DTOs
 		}
 
 		/// <summary>
-		/// Written to a temp file and moved, so the target is never partly written. File.Move
-		/// throws if the target exists. The final Delete targets the moved-away temp path, and
+		/// Written to a temp file and moved, so the target is never partly written. An existing
+		/// target is deleted first. The final Delete targets the moved-away temp path, and
 		/// File.Delete does not throw for it.
 		/// </summary>
 		public void SaveToXML(string file)
@@ -110,6 +110,7 @@ namespace TaxDeed.Domain.DTOs
 
 			string xmlTempFileName = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(xmlTempFileName, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(xmlTempFileName, file);
 			System.IO.File.Delete(xmlTempFileName);
 		}

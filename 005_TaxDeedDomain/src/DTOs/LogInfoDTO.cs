@@ -97,8 +97,8 @@ namespace TaxDeed.Domain.DTOs
 		}
 
 		/// <summary>
-		/// Temp file, then move, so the target never holds partial XML. File.Move throws if the
-		/// target exists. Delete then targets a path already moved away, which File.Delete
+		/// Temp file, then move, so the target never holds partial XML. Replaces the target if it
+		/// exists. The final Delete then targets a path already moved away, which File.Delete
 		/// tolerates.
 		/// </summary>
 		public void SaveToXML(string file)
@@ -107,6 +107,7 @@ namespace TaxDeed.Domain.DTOs
 
 			string xmlTempFileName = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(xmlTempFileName, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(xmlTempFileName, file);
 			System.IO.File.Delete(xmlTempFileName);
 		}

@@ -112,14 +112,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// The XML is written to a temporary file first and then moved to the target, so the target
-        /// path only appears once the whole text is on disk. File.Move throws IOException if the
-        /// target already exists.
+        /// path only appears once the whole text is on disk. An existing target is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

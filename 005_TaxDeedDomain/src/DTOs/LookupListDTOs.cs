@@ -76,14 +76,15 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temporary file and then moves it into place. The target file must not exist
-        /// yet, or File.Move throws.
+        /// Writes to a temporary file and then moves it into place. Replaces the target file if it
+        /// already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -130,14 +130,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// The text is fully written to a temporary file before it is moved to the target path, so
-        /// readers never see a half-written file there. File.Move throws IOException if the target
-        /// exists.
+        /// readers never see a half-written file there. An existing target is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -75,14 +75,15 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Saves through a temporary file and a move. The target file must not already exist, or
-        /// File.Move throws.
+        /// Saves through a temporary file and a move. Replaces the target file if it already
+        /// exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

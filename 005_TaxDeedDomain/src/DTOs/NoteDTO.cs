@@ -110,14 +110,15 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temporary file first and then moves it into place. File.Move throws
-        /// IOException if the target file exists.
+        /// Writes to a temporary file first and then moves it into place. Replaces the target file
+        /// if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -74,13 +74,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Saves through a temporary file and a move, so the target must not exist beforehand.
+        /// Saves through a temporary file and a move. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -98,14 +98,15 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temporary file first and then moves it to the target path. File.Move throws
-        /// if the target already exists.
+        /// Writes to a temporary file first and then moves it to the target path. Replaces the
+        /// target if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -75,14 +75,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Saves through a temporary file and a move. The target path must be free, or IOException
-        /// is thrown.
+        /// Saves through a temporary file and a move. Replaces the target file if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

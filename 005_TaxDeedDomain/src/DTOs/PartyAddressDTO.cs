@@ -141,13 +141,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// Writes the full text to a temporary file before moving it to the target, so the target
-        /// path never holds a partial address. File.Move throws IOException if the target exists.
+        /// path never holds a partial address. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -174,14 +174,14 @@ namespace TaxDeed.Domain.DTOs {
 
         /// <summary>
         /// The XML is written to a system temp file first and then moved to the target path. A
-        /// partly written file therefore never appears under the target name. File.Move throws if
-        /// the target already exists, so this never overwrites an existing file. If the write or
-        /// the move fails, the temp file stays behind.
+        /// partly written file therefore never appears under the target name. An existing target
+        /// file is deleted first. If the write or the move fails, the temp file stays behind.
         /// </summary>
         public void SaveToXML(string file) {
             string xml = ToXML();
             string tempFileName = Path.GetTempFileName();
             File.WriteAllText(tempFileName, xml);
+            File.Delete(file);
             File.Move(tempFileName, file);
             // After a successful move the temp path no longer exists. File.Delete does not throw
             // for a missing file, so this call does nothing in that case.

@@ -49,13 +49,14 @@ namespace TaxDeed.Domain.DTOs {
         }
 
         /// <summary>
-        /// Uses the same temp-file-then-move save as PartyDTO.SaveToXML. It throws if the target
-        /// file already exists.
+        /// Uses the same temp-file-then-move save as PartyDTO.SaveToXML. It replaces the target
+        /// file if it already exists.
         /// </summary>
         public void SaveToXML(string file) {
             string xml = ToXML();
             string tempFileName = Path.GetTempFileName();
             File.WriteAllText(tempFileName, xml);
+            File.Delete(file);
             File.Move(tempFileName, file);
             File.Delete(tempFileName);
         }

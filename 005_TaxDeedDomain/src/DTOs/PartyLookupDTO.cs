@@ -128,13 +128,14 @@ namespace TaxDeed.Domain.DTOs {
 
         /// <summary>
         /// The XML goes to a temp file that is then moved to the target path, so the target never
-        /// holds a partial write. File.Move throws if the target already exists. If the write or
+        /// holds a partial write. Replaces the target if it already exists. If the write or
         /// the move fails, the temp file is left behind.
         /// </summary>
         public void SaveToXML(string file) {
             string xml = ToXML();
             string tempFileName = Path.GetTempFileName();
             File.WriteAllText(tempFileName, xml);
+            File.Delete(file);
             File.Move(tempFileName, file);
             File.Delete(tempFileName);
         }

@@ -49,13 +49,14 @@ namespace TaxDeed.Domain.DTOs {
         }
 
         /// <summary>
-        /// Uses the same temp-file-then-move save as the single DTOs. An existing target file makes
-        /// File.Move throw.
+        /// Uses the same temp-file-then-move save as the single DTOs. An existing target file is
+        /// replaced.
         /// </summary>
         public void SaveToXML(string file) {
             string xml = ToXML();
             string tempFileName = Path.GetTempFileName();
             File.WriteAllText(tempFileName, xml);
+            File.Delete(file);
             File.Move(tempFileName, file);
             File.Delete(tempFileName);
         }

@@ -77,13 +77,14 @@ namespace TaxDeed.Domain.DTOs {
         }
 
         /// <summary>
-        /// Writes to a temp file and then moves it to the target path. This throws if the target
-        /// exists and leaves the temp file behind on failure.
+        /// Writes to a temp file and then moves it to the target path. This replaces the target if
+        /// it exists and leaves the temp file behind on failure.
         /// </summary>
         public void SaveToXML(string file) {
             string xml = ToXML();
             string tempFileName = Path.GetTempFileName();
             File.WriteAllText(tempFileName, xml);
+            File.Delete(file);
             File.Move(tempFileName, file);
             File.Delete(tempFileName);
         }

@@ -90,12 +90,13 @@ namespace TaxDeed.Domain.DTOs {
 
         /// <summary>
         /// The XML goes to a temp file that is then moved to the target path, so the target never
-        /// holds a partial write. File.Move throws if the target already exists.
+        /// holds a partial write. Replaces the target if it already exists.
         /// </summary>
         public void SaveToXML(string file) {
             string xml = ToXML();
             string tempFileName = Path.GetTempFileName();
             File.WriteAllText(tempFileName, xml);
+            File.Delete(file);
             File.Move(tempFileName, file);
             File.Delete(tempFileName);
         }

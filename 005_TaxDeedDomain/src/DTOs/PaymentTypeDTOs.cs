@@ -49,13 +49,14 @@ namespace TaxDeed.Domain.DTOs {
         }
 
         /// <summary>
-        /// Uses the same temp-file-then-move save as the single DTOs. It throws if the target file
-        /// already exists and leaves the temp file behind on failure.
+        /// Uses the same temp-file-then-move save as the single DTOs. It replaces the target
+        /// file if it already exists and leaves the temp file behind on failure.
         /// </summary>
         public void SaveToXML(string file) {
             string xml = ToXML();
             string tempFileName = Path.GetTempFileName();
             File.WriteAllText(tempFileName, xml);
+            File.Delete(file);
             File.Move(tempFileName, file);
             File.Delete(tempFileName);
         }

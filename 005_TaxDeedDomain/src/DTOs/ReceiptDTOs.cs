@@ -70,7 +70,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Same temp-file-then-move write as the single receipt. The target must not already exist.
+        /// Same temp-file-then-move write as the single receipt. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -78,6 +78,7 @@ namespace TaxDeed.Domain.DTOs
 
             var tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, serializedValue);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -143,8 +143,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes through a temp file and moves it to the target. The move throws if the target
-        /// exists, and leaves the temp file in place.
+        /// Writes through a temp file and moves it to the target. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -152,6 +151,7 @@ namespace TaxDeed.Domain.DTOs
 
             var tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, serializedValue);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -70,8 +70,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Temp file then move, so the target only appears fully written. An existing target makes
-        /// the move throw.
+        /// Temp file then move, so the target only appears fully written. An existing target is
+        /// replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -79,6 +79,7 @@ namespace TaxDeed.Domain.DTOs
 
             var tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, serializedValue);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -137,8 +137,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes through a temp file and moves it into place. The move throws if the target
-        /// already exists.
+        /// Writes through a temp file and moves it into place. Replaces the target if it already
+        /// exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -146,6 +146,7 @@ namespace TaxDeed.Domain.DTOs
 
             var tempFile = System.IO.Path.GetTempFileName();
             File.WriteAllText(tempFile, serializedValue);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

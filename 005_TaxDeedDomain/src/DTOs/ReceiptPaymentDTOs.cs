@@ -56,8 +56,8 @@ namespace TaxDeed.Domain.DTOs
 			// Write & Move the file to be sure the file is complete
 			string tempFile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tempFile, xml);
-			// File.Move throws if the target already exists, so any earlier file must be removed
-			// first.
+			// Any earlier file at the target is deleted first.
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempFile, file);
 			System.IO.File.Delete(tempFile);
 		}

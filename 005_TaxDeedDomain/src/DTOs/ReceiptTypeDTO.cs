@@ -120,7 +120,8 @@ namespace TaxDeed.Domain.DTOs
 			// The file is fully written under a temporary name before being moved, so readers
 			// never see partial XML.
 			System.IO.File.WriteAllText(tempFile, xml);
-			// Throws if the target file already exists.
+			// Replaces the target file if it already exists.
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempFile, file);
 			System.IO.File.Delete(tempFile);
 		}

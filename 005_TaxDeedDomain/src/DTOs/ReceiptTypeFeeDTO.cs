@@ -68,7 +68,8 @@ namespace TaxDeed.Domain.DTOs
 			// Write & Move the file to be sure the file is complete
 			string tempFile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tempFile, xml);
-			// Throws if the target already exists.
+			// Replaces the target if it already exists.
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempFile, file);
 			System.IO.File.Delete(tempFile);
 		}

@@ -138,14 +138,14 @@ namespace TaxDeed.Domain.DTOs
 
             /// <summary>
             /// Writes to a fresh temp file, then moves it into place, so the target path only ever
-            /// receives a fully written file. File.Move throws if the target already exists, so
-            /// callers must remove an old file first.
+            /// receives a fully written file. An old file at the target is replaced.
             /// </summary>
             public void SaveToXML(string file)
             {
                 string xmlString = ToXML();
                 string tempPath = Path.GetTempFileName();
                 File.WriteAllText(tempPath, xmlString);
+                File.Delete(file);
                 File.Move(tempPath, file);
                 // After the move the temp path no longer exists, and File.Delete does not throw
                 // for a missing file, so this line changes nothing when the move succeeds.

@@ -64,8 +64,8 @@ namespace TaxDeed.Domain.DTOs
 			// a fully written file.
 			string tempFile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tempFile, xml);
-			// File.Move throws if the target file already exists, so callers must clear the path
-			// before saving.
+			// An existing target file is deleted first.
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempFile, file);
 			System.IO.File.Delete(tempFile);
 		}

@@ -73,7 +73,8 @@ namespace TaxDeed.Domain.DTOs
 			// The XML is written to a temporary file first, so the target never holds a partly
 			// written document.
 			System.IO.File.WriteAllText(tempFile, xml);
-			// File.Move throws if the target file already exists.
+			// An existing target file is deleted first.
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempFile, file);
 			System.IO.File.Delete(tempFile);
 		}

@@ -60,7 +60,8 @@ namespace TaxDeed.Domain.DTOs
 			string xml = this.ToXML();
 			string tempFile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tempFile, xml);
-			// File.Move throws if the target file already exists, so the path must be free first.
+			// An existing target file is deleted first.
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempFile, file);
 			System.IO.File.Delete(tempFile);
 		}

@@ -123,8 +123,8 @@ namespace TaxDeed.Domain.DTOs
 			// written document.
 			string tempFile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tempFile, xml);
-			// File.Move throws if the target file already exists, so the path must be free before
-			// saving.
+			// An existing target file is deleted first.
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempFile, file);
 			System.IO.File.Delete(tempFile);
 		}

@@ -60,8 +60,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The XML is first written to a temp file and then moved to the target name. File.Move
-        /// fails if the target already exists, so callers must remove it first.
+        /// The XML is first written to a temp file and then moved to the target name. An existing
+        /// target is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -69,6 +69,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

@@ -88,8 +88,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The content goes to a temp file first and is then moved to the target path. The move
-        /// throws if the target file already exists.
+        /// The content goes to a temp file first and is then moved to the target path. An existing
+        /// target file is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -97,6 +97,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

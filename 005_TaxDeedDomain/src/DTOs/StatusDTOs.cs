@@ -57,8 +57,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The temp file is moved onto the target path. The move fails when that path already
-        /// exists.
+        /// The temp file is moved onto the target path, replacing any file already there.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -66,6 +65,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

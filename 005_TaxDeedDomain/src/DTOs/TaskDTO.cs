@@ -108,8 +108,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Writes to a temp file and then moves it to the target. File.Move throws if the target
-        /// already exists.
+        /// Writes to a temp file and then moves it to the target. Replaces the target if it already
+        /// exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -117,6 +117,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

@@ -58,7 +58,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The move to the target path fails if a file is already there.
+        /// Replaces the file at the target path if one is already there.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -66,6 +66,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

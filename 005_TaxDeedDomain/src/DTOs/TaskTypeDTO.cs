@@ -91,8 +91,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Serializes to a temp file and then moves it onto the target. The move throws if the
-        /// target exists.
+        /// Serializes to a temp file and then moves it onto the target. Replaces the target if it
+        /// exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -100,6 +100,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

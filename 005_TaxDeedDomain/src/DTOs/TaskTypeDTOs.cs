@@ -58,7 +58,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Temp file then move. The target path must not already exist, or File.Move throws.
+        /// Temp file then move. Replaces the target if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -66,6 +66,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

@@ -172,8 +172,8 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Written to a temp file first and then moved into place. The move throws if the target
-        /// file already exists.
+        /// Written to a temp file first and then moved into place. Replaces the target file if it
+        /// already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -181,6 +181,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

@@ -57,7 +57,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// The move fails if the destination already exists.
+        /// Replaces the destination if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -65,6 +65,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

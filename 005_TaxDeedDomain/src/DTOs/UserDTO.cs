@@ -129,7 +129,7 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Temp file then move. File.Move throws if the target exists.
+        /// Temp file then move. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -137,6 +137,7 @@ namespace TaxDeed.Domain.DTOs
 
             String tempFileName = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFileName, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFileName, file);
             System.IO.File.Delete(tempFileName);
         }

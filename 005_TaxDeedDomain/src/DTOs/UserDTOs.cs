@@ -60,14 +60,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// The XML goes to a temp file first and is then moved into place, so the target path holds
-        /// either nothing or the full text. On .NET Framework File.Move throws IOException if the
-        /// target already exists.
+        /// either nothing or the full text. An existing target is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
             string results = ToXML();
             string fileTemp = Path.GetTempFileName();
             File.WriteAllText(fileTemp, results);
+            File.Delete(file);
             File.Move(fileTemp, file);
             File.Delete(fileTemp);
         }

@@ -85,14 +85,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// Writes through a temp file and then moves it, so a failed write never leaves a
-        /// half-written target. The target must not exist already, because File.Move throws if it
-        /// does.
+        /// half-written target. Replaces the target if it already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string results = ToXML();
             string fileTemp = Path.GetTempFileName();
             File.WriteAllText(fileTemp, results);
+            File.Delete(file);
             File.Move(fileTemp, file);
             File.Delete(fileTemp);
         }

@@ -60,13 +60,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// Temp file then move, so the target never holds partial text. An existing target file
-        /// makes File.Move throw.
+        /// is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
             string results = ToXML();
             string fileTemp = Path.GetTempFileName();
             File.WriteAllText(fileTemp, results);
+            File.Delete(file);
             File.Move(fileTemp, file);
             File.Delete(fileTemp);
         }

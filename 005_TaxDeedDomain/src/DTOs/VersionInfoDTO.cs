@@ -76,14 +76,15 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Saves by writing a temp file and moving it over. The move fails if the target file
-        /// already exists.
+        /// Saves by writing a temp file and moving it over. Replaces the target file if it already
+        /// exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string results = ToXML();
             string fileTemp = Path.GetTempFileName();
             File.WriteAllText(fileTemp, results);
+            File.Delete(file);
             File.Move(fileTemp, file);
             File.Delete(fileTemp);
         }

@@ -57,14 +57,15 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Temp file then move, so a crash mid-write leaves the target untouched. The target path
-        /// must not exist yet.
+        /// Temp file then move, so a crash mid-write leaves the target untouched. Replaces the
+        /// target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string results = ToXML();
             string fileTemp = Path.GetTempFileName();
             File.WriteAllText(fileTemp, results);
+            File.Delete(file);
             File.Move(fileTemp, file);
             File.Delete(fileTemp);
         }

@@ -198,13 +198,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// The XML is written to a temp file first and then moved, so the target holds either the
-        /// old state or the full new text. File.Move throws IOException if the target exists.
+        /// old state or the full new text. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string results = ToXML();
             string fileTemp = Path.GetTempFileName();
             File.WriteAllText(fileTemp, results);
+            File.Delete(file);
             File.Move(fileTemp, file);
             File.Delete(fileTemp);
         }

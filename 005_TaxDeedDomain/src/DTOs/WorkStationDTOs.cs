@@ -56,13 +56,14 @@ namespace TaxDeed.Domain.DTOs
         }
 
         /// <summary>
-        /// Temp file then move. The target must not exist, because File.Move throws if it does.
+        /// Temp file then move. Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string results = ToXML();
             string fileTemp = Path.GetTempFileName();
             File.WriteAllText(fileTemp, results);
+            File.Delete(file);
             File.Move(fileTemp, file);
             File.Delete(fileTemp);
         }

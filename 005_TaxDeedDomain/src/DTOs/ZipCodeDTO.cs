@@ -85,13 +85,14 @@ namespace TaxDeed.Domain.DTOs
 
         /// <summary>
         /// Writes via a temp file and a move, so a failed write leaves no partial target. An
-        /// existing target makes the move throw.
+        /// existing target is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
             string results = ToXML();
             string fileTemp = Path.GetTempFileName();
             File.WriteAllText(fileTemp, results);
+            File.Delete(file);
             File.Move(fileTemp, file);
             File.Delete(fileTemp);
         }

@@ -423,7 +423,8 @@ namespace TaxDeed.Domain.Entities
             // half-written file.
             string temp = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(temp, xml);
-            // Move throws if the target file already exists.
+            // Replaces the target file if it already exists.
+            System.IO.File.Delete(file);
             System.IO.File.Move(temp, file);
             // After a successful move the temp path is already gone, so this delete has nothing
             // left to remove.

@@ -255,10 +255,10 @@ namespace TaxDeed.Domain.Entities
 		{
 			var xml = this.ToXML();
 			// The XML is written to a temp file first, so a failed write never leaves a
-			// half-written target. File.Move throws if the target already exists, so callers must
-			// remove an old file first.
+			// half-written target. An old file at the target is replaced.
 			string tempfile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tempfile, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempfile, file);
 			System.IO.File.Delete(tempfile);
 		}

@@ -207,10 +207,11 @@ namespace TaxDeed.Domain.Entities
 		public void SaveToXML(string file)
 		{
 			var xml = this.ToXML();
-			// The XML goes to a temp file and is then moved into place. File.Move throws if the
-			// target exists, so an existing file is never overwritten.
+			// The XML goes to a temp file and is then moved into place. An existing target file is
+			// deleted first.
 			string tempfile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tempfile, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tempfile, file);
 			System.IO.File.Delete(tempfile);
 		}

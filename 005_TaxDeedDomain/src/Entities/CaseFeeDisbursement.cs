@@ -526,8 +526,7 @@ namespace TaxDeed.Domain.Entities
 
         /// <summary>
         /// Writes to a temp file first and then moves it into place, so the target path never holds
-        /// a half-written file. File.Move throws if the target already exists, so this cannot
-        /// overwrite an earlier save.
+        /// a half-written file. An earlier save at the target is deleted first.
         /// </summary>
         public void SaveToXML(String file)
         {
@@ -535,6 +534,7 @@ namespace TaxDeed.Domain.Entities
 
             string tempPath = Path.GetTempFileName();
             File.WriteAllText(tempPath, xml);
+            File.Delete(file);
             File.Move(tempPath, file);
             // The move has already taken the temp file away, so this delete finds nothing at the
             // temp path.

@@ -427,10 +427,10 @@ namespace TaxDeed.Domain.Entities {
         /// <param name="file">The XML file to save to</param>
         public void SaveToXML(string file) {
             string result = this.ToXML();
-            // The move onto an existing target throws, so the caller must remove an old file
-            // first.
+            // Replaces the target if it already exists.
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, result);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

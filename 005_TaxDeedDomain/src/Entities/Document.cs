@@ -992,9 +992,10 @@ namespace TaxDeed.Domain.Entities
 			string _x = ToXML();
 
 			// The XML is written to a temp file first and then moved, so the target never holds
-			// half a write. File.Move throws if the target already exists.
+			// half a write. Replaces the target if it already exists.
 			var tmp = Path.GetTempFileName();
 			File.WriteAllText(tmp, _x);
+			File.Delete(file);
 			File.Move(tmp, file);
 			File.Delete(tmp);
 		}

@@ -1099,14 +1099,15 @@ namespace TaxDeed.Domain.Entities
 
         /// <summary>
         /// Writes to a temp file first, then moves it into place, so the target never holds partial
-        /// XML. Move throws if the target already exists. The delete afterwards finds no file and
-        /// does nothing.
+        /// XML. Replaces the target if it already exists. The delete after the move finds no file
+        /// and does nothing.
         /// </summary>
         public void SaveToXML(string file)
         {
             var xml = ToXML();
             var tmpname = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmpname, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tmpname, file);
             System.IO.File.Delete(tmpname);
         }

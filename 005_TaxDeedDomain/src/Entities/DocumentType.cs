@@ -517,11 +517,11 @@ namespace TaxDeed.Domain.Entities{
 			var xml = ToXML();
 
 			// GetTempFileName creates an empty file, which is then filled and moved to the target.
-			// File.Move throws if the target already exists, so this method cannot overwrite a
-			// file. After the move the temp path no longer exists, and Delete on a missing file
-			// does nothing.
+			// An existing target file is deleted first. After the move the temp path no longer
+			// exists, and Delete on a missing file does nothing.
 			var temp = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(temp, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(temp, file);
 			System.IO.File.Delete(temp);
 		}

@@ -561,10 +561,11 @@ namespace TaxDeed.Domain.Entities{
 		{
 			var xml = ToXML();
 
-			// File.Move throws if the target already exists, so an existing file is never
-			// overwritten. Delete does nothing once the temp file has been moved away.
+			// An existing target file is deleted first. The final Delete does nothing once the temp
+			// file has been moved away.
 			var temp = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(temp, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(temp, file);
 			System.IO.File.Delete(temp);
 		}

@@ -555,8 +555,8 @@ namespace TaxDeed.Domain.Entities
         }
 
         /// <summary>
-        /// Writes to a temp file first, then moves it onto the target. File.Move throws if the
-        /// target already exists, so this never overwrites a file.
+        /// Writes to a temp file first, then moves it onto the target. Replaces the target if it
+        /// already exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -566,6 +566,7 @@ namespace TaxDeed.Domain.Entities
 
             System.IO.File.WriteAllText(tmpfile, xml);
 
+            System.IO.File.Delete(file);
             System.IO.File.Move(tmpfile, file);
             // After a successful move the temp path no longer exists, and File.Delete on a missing
             // file does not throw.

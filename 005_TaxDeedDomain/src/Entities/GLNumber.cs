@@ -412,8 +412,7 @@ namespace TaxDeed.Domain.Entities
         }
 
         /// <summary>
-        /// Moving the temp file onto the target fails if the target exists, so existing files are
-        /// never replaced.
+        /// Moving the temp file onto the target replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -423,6 +422,7 @@ namespace TaxDeed.Domain.Entities
 
             System.IO.File.WriteAllText(tmpfile, xml);
 
+            System.IO.File.Delete(file);
             System.IO.File.Move(tmpfile, file);
             // Deleting after the move targets a path that no longer exists, which File.Delete
             // tolerates.

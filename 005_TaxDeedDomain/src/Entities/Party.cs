@@ -488,7 +488,7 @@ namespace TaxDeed.Domain.Entities
         }
 
         /// <summary>
-        /// File.Move throws if the target file already exists, so the target must not exist yet.
+        /// Replaces the target file if it already exists.
         /// The text is written to a temp file first, so the target only appears once it is fully
         /// written.
         /// </summary>
@@ -497,6 +497,7 @@ namespace TaxDeed.Domain.Entities
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

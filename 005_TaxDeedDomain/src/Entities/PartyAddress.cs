@@ -345,7 +345,7 @@ namespace TaxDeed.Domain.Entities
         }
 
         /// <summary>
-        /// File.Move throws if the target file already exists, so the target must not exist yet.
+        /// Replaces the target file if it already exists.
         /// The full text is written to a temp file before it is moved into place.
         /// </summary>
         public void SaveToXML(string file)
@@ -353,6 +353,7 @@ namespace TaxDeed.Domain.Entities
             string xml = ToXML();
             string tempFile = Path.GetTempFileName();
             File.WriteAllText(tempFile, xml);
+            File.Delete(file);
             File.Move(tempFile, file);
             File.Delete(tempFile);
         }

@@ -302,8 +302,8 @@ namespace TaxDeed.Domain.Entities
             string tempfile = Path.GetTempFileName();
 
             File.WriteAllText(tempfile, xml);
-            // File.Move throws if the target already exists, so the caller must remove any
-            // previous file.
+            // Any previous file at the target is deleted first.
+            File.Delete(file);
             File.Move(tempfile, file);
             File.Delete(tempfile);
 

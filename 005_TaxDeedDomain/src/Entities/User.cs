@@ -473,10 +473,10 @@ namespace TaxDeed.Domain.Entities
         {
             string xml = this.ToXML();
             // The XML is written to a temporary file first and then moved into place. The target
-            // is never left half-written. Move throws if the target already exists, so existing
-            // files are never overwritten.
+            // is never left half-written. An existing target file is replaced.
             string tempFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFile, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFile, file);
             // After a successful Move the temporary path no longer exists, and deleting a missing
             // file does not throw.

@@ -322,10 +322,11 @@ namespace TaxDeed.Domain.Entities
         public void SaveToXML(string file)
         {
             string xml = this.ToXML();
-            // The XML goes to a temporary file and then moves to the target. Move throws if the
-            // target already exists.
+            // The XML goes to a temporary file and then moves to the target. Replaces the target if
+            // it already exists.
             string tempFile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tempFile, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tempFile, file);
             // After a successful Move the temporary path no longer exists, and deleting a missing
             // file does not throw.

@@ -239,14 +239,15 @@ namespace TaxDeed.Domain.Entities
 		}
 	
 		/// <summary>
-		/// Writes to a temp file and then moves it into place. File.Move throws if the target
-		/// already exists, so an existing file is never overwritten.
+		/// Writes to a temp file and then moves it into place. Replaces the target if it
+		/// already exists.
 		/// </summary>
 		public void SaveToXML(string file)
 		{
 			var xml = this.ToXML();
 			var tfile = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(tfile, xml);
+			System.IO.File.Delete(file);
 			System.IO.File.Move(tfile, file);
 			System.IO.File.Delete(tfile);
 		}

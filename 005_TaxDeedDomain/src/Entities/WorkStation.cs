@@ -684,15 +684,16 @@ namespace TaxDeed.Domain.Entities
 
         }
         /// <summary>
-        /// Writes to a temp file, then moves it to the target. File.Move throws if the target
-        /// already exists, so this cannot overwrite a file. After a successful move the temp path
-        /// no longer exists, and the Delete call does nothing.
+        /// Writes to a temp file, then moves it to the target. Replaces the target if it already
+        /// exists. After a successful move the temp path no longer exists, and the final Delete
+        /// call does nothing.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xmlFile = ToXML();
             string tmp = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmp, xmlFile);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tmp, file);
             System.IO.File.Delete(tmp);
 

@@ -273,13 +273,14 @@ namespace TaxDeed.Domain.Entities
 
         }
         /// <summary>
-        /// Fails if the target file exists, because File.Move does not overwrite.
+        /// Replaces the target if it exists.
         /// </summary>
         public void SaveToXML(string file)
         {
             string xmlFile = ToXML();
             string tmp = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tmp, xmlFile);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tmp, file);
             System.IO.File.Delete(tmp);
 

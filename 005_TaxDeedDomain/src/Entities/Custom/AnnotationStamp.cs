@@ -25,14 +25,14 @@ namespace TaxDeed.Domain.Entities.Custom
         }
 
         /// <summary>
-        /// The temp file is moved onto the target. File.Move throws if the target exists, so an
-        /// existing file is not replaced.
+        /// The temp file is moved onto the target. An existing file is replaced.
         /// </summary>
         public void SaveToXML(string file)
         {
             var xml = this.ToXML();
             var tfile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tfile, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tfile, file);
             System.IO.File.Delete(tfile);
         }

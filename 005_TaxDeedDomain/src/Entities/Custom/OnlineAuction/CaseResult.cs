@@ -68,8 +68,8 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
         }
 
         /// <summary>
-        /// Same temp-then-move save as the other types: the move fails if the target already
-        /// exists, and the delete that follows never finds a file.
+        /// Same temp-then-move save as the other types: an existing target is replaced, and the
+        /// delete after the move never finds a file.
         /// </summary>
         public void SaveToXML(string file)
         {
@@ -77,6 +77,7 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
             string filename = System.IO.Path.GetTempFileName();
 
             System.IO.File.WriteAllText(filename, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(filename, file);
             System.IO.File.Delete(filename);
         }

@@ -210,7 +210,7 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
 
         /// <summary>
         /// Provider names are compared trimmed and lower-case. An unknown provider leaves xml
-        /// empty, so an empty file is written. The move throws if the file already exists.
+        /// empty, so an empty file is written. Replaces the file if it already exists.
         /// </summary>
         public void SaveToXML(string file, string onlineProvider)
         {
@@ -227,6 +227,7 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
             
             var tfile = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllText(tfile, xml);
+            System.IO.File.Delete(file);
             System.IO.File.Move(tfile, file);
             System.IO.File.Delete(tfile);
         }

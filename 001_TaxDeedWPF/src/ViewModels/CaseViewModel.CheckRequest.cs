@@ -38,7 +38,6 @@ namespace TaxDeed.WPF.ViewModels
 
                 var checkRequestParams = GetCheckRequestEntity();
                 var checkRequest = checkRequestParams.CheckRequest;
-                checkRequest.EscrowBalanceBefore = 0;
 
                 // Checks run in order and stop at the first failure, so the user sees one missing
                 // item at a time.
@@ -149,6 +148,8 @@ namespace TaxDeed.WPF.ViewModels
                 {
                     return;
                 }
+                // Cleared on the object being posted once all checks above have passed.
+                checkRequest.EscrowBalanceBefore = 0;
                
                 CheckRequestQueue queueItem = null;
                 // When the request already has queue entries, the latest one is re-read from the

@@ -21,8 +21,7 @@ namespace TaxDeed.WPF.ViewModels
             set
             {
                 _parms = value;
-                // Raised without a null check; a listener must exist before Parms is assigned.
-                PropertyChanged(this, new PropertyChangedEventArgs("Parms"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Parms"));
             }
         }
 

@@ -18,7 +18,7 @@ namespace TaxDeed.WPF.ViewModels
         private ObservableCollection<AuctionDate> _auctionDates;
         private AuctionDate _selectedDate;
         private SelectAuctionDateParams _parms;
-        public event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged = delegate { };
 
         public ObservableCollection<AuctionDate> AuctionDates
         {

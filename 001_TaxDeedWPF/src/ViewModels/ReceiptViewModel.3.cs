@@ -254,7 +254,7 @@ namespace TaxDeed.WPF.ViewModels
             {
                 // A new command is created on every get, so CanExecute is evaluated against the
                 // current selection.
-                return new DelegateCommand(AddCaseReceiptFee, IsCaseReceiptSelected);
+                return new DelegateCommand(AddCaseReceiptFee, () => IsCaseReceiptSelected() && CanPost());
             }
         }
         private void AddCaseReceiptFee()

@@ -82,7 +82,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = currentDateTime;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(dbCopy, ObjectContext.GetObjectType(dbCopy.GetType()).Name, TypeAccessor.Create(dbCopy.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    AccountingLink oldDbCopy = ReferenceEquals(dbCopy, entity) && entity.DBSynch != null ? entity.DBSynch : dbCopy;
+                    audit.OldValue = FastSerialize.SerializeObject(oldDbCopy, ObjectContext.GetObjectType(oldDbCopy.GetType()).Name, TypeAccessor.Create(oldDbCopy.GetType()));
                     _dbContext.Audits.Add(audit);
 
                 }

@@ -110,6 +110,8 @@ namespace TaxDeed.Infrastructure.Repositories
                 // from ModifyDate, which is read again above.
                 if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
                 {
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    ActionDetail oldDBsync = ReferenceEquals(DBsync, entity) && entity.DBSynch != null ? entity.DBSynch : DBsync;
                     Audit Audit = new Audit() { TableId = entity.Id,
                         TableName = ObjectContext.GetObjectType(entity.GetType()).Name,
                         Action = "Modified",
@@ -118,7 +120,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = Now,
                         NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())),
-                        OldValue = FastSerialize.SerializeObject(DBsync, ObjectContext.GetObjectType(DBsync.GetType()).Name, TypeAccessor.Create(DBsync.GetType())) };
+                        OldValue = FastSerialize.SerializeObject(oldDBsync, ObjectContext.GetObjectType(oldDBsync.GetType()).Name, TypeAccessor.Create(oldDBsync.GetType())) };
 
                     _dbContext.Audits.Add(Audit);
                 }

@@ -102,6 +102,8 @@ namespace TaxDeed.Infrastructure.Repositories
 
                 if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
                 {
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    ActionHeader oldDBsync = ReferenceEquals(DBsync, entity) && entity.DBSynch != null ? entity.DBSynch : DBsync;
                     Audit Audit = new Audit() { TableId = entity.Id,
                         TableName = ObjectContext.GetObjectType(entity.GetType()).Name,
                         Action = "Modified",
@@ -110,7 +112,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = Now,
                         NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())),
-                        OldValue = FastSerialize.SerializeObject(DBsync, ObjectContext.GetObjectType(DBsync.GetType()).Name, TypeAccessor.Create(DBsync.GetType())) };
+                        OldValue = FastSerialize.SerializeObject(oldDBsync, ObjectContext.GetObjectType(oldDBsync.GetType()).Name, TypeAccessor.Create(oldDBsync.GetType())) };
 
                     _dbContext.Audits.Add(Audit);
                 }
@@ -142,6 +144,8 @@ namespace TaxDeed.Infrastructure.Repositories
 
                         if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(ActionDetail.GetType()).Name))
                         {
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            ActionDetail oldActionDetailInDB = ReferenceEquals(ActionDetailInDB, ActionDetail) && _dbContext.Entry(ActionDetailInDB).State != EntityState.Added ? (ActionDetail)_dbContext.Entry(ActionDetailInDB).OriginalValues.ToObject() : ActionDetailInDB;
                             Audit Audit = new Audit() { TableId = ActionDetail.Id,
                                 TableName = ObjectContext.GetObjectType(ActionDetail.GetType()).Name,
                                 Action = "Modified",
@@ -150,7 +154,7 @@ namespace TaxDeed.Infrastructure.Repositories
                                 ModifyByUserId = _loggedinUserId,
                                 ModifyDate = Now,
                                 NewValue = FastSerialize.SerializeObject(ActionDetail, ObjectContext.GetObjectType(ActionDetail.GetType()).Name, TypeAccessor.Create(ActionDetail.GetType())),
-                                OldValue = FastSerialize.SerializeObject(ActionDetailInDB, ObjectContext.GetObjectType(ActionDetailInDB.GetType()).Name, TypeAccessor.Create(ActionDetailInDB.GetType())) };
+                                OldValue = FastSerialize.SerializeObject(oldActionDetailInDB, ObjectContext.GetObjectType(oldActionDetailInDB.GetType()).Name, TypeAccessor.Create(oldActionDetailInDB.GetType())) };
 
                             _dbContext.Audits.Add(Audit);
                         }

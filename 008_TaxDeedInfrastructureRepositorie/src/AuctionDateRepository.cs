@@ -126,7 +126,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             objAudit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                             // dbVersion is serialized before SetValues below. Moving SetValues
                             // above this line would make OldValue equal NewValue.
-                            objAudit.OldValue =FastSerialize.SerializeObject(dbVersion,ObjectContext.GetObjectType(dbVersion.GetType()).Name, TypeAccessor.Create(dbVersion.GetType()));
+                            // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                            AuctionDate oldDbVersion = ReferenceEquals(dbVersion, entity) && entity.DBSynch != null ? entity.DBSynch : dbVersion;
+                            objAudit.OldValue =FastSerialize.SerializeObject(oldDbVersion,ObjectContext.GetObjectType(oldDbVersion.GetType()).Name, TypeAccessor.Create(oldDbVersion.GetType()));
                             _dbContext.Audits.Add(objAudit);
 
 

@@ -123,7 +123,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             objAudit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                             // Both snapshots are taken before SetValues, so OldValue reflects the
                             // values held before this change.
-                            objAudit.OldValue =FastSerialize.SerializeObject(dbVersion,ObjectContext.GetObjectType(dbVersion.GetType()).Name, TypeAccessor.Create(dbVersion.GetType()));
+                            // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                            Audit oldDbVersion = ReferenceEquals(dbVersion, entity) && entity.DBSynch != null ? entity.DBSynch : dbVersion;
+                            objAudit.OldValue =FastSerialize.SerializeObject(oldDbVersion,ObjectContext.GetObjectType(oldDbVersion.GetType()).Name, TypeAccessor.Create(oldDbVersion.GetType()));
                             // This Audit entry is added to the same set as the entry being
                             // modified.
                             _dbContext.Audits.Add(objAudit);

@@ -111,7 +111,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = now;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(synDbEntity, ObjectContext.GetObjectType(synDbEntity.GetType()).Name, TypeAccessor.Create(synDbEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    CaseCheckRequestFee oldSynDbEntity = ReferenceEquals(synDbEntity, entity) && entity.DBSynch != null ? entity.DBSynch : synDbEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldSynDbEntity, ObjectContext.GetObjectType(oldSynDbEntity.GetType()).Name, TypeAccessor.Create(oldSynDbEntity.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
                 

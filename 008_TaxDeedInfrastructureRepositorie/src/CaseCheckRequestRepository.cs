@@ -108,6 +108,8 @@ namespace TaxDeed.Infrastructure.Repositories
                 // overwrite it with the new values.
                 if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
                 {
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    CaseCheckRequest oldCaseCheckRequestInDB = ReferenceEquals(caseCheckRequestInDB, entity) && entity.DBSynch != null ? entity.DBSynch : caseCheckRequestInDB;
                     var audit = new Audit()
                     {
                         TableId = entity.Id,
@@ -118,7 +120,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = now,
                         NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())),
-                        OldValue = FastSerialize.SerializeObject(caseCheckRequestInDB, ObjectContext.GetObjectType(caseCheckRequestInDB.GetType()).Name, TypeAccessor.Create(caseCheckRequestInDB.GetType())),
+                        OldValue = FastSerialize.SerializeObject(oldCaseCheckRequestInDB, ObjectContext.GetObjectType(oldCaseCheckRequestInDB.GetType()).Name, TypeAccessor.Create(oldCaseCheckRequestInDB.GetType())),
                     };
 
                     _dbContext.Audits.Add(audit);
@@ -157,6 +159,8 @@ namespace TaxDeed.Infrastructure.Repositories
                         CaseCheckRequestFee.Dirty = false;
                         if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(CaseCheckRequestFee.GetType()).Name))
                         {
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            CaseCheckRequestFee oldCaseCheckRequestFeeInDB = ReferenceEquals(CaseCheckRequestFeeInDB, CaseCheckRequestFee) && _dbContext.Entry(CaseCheckRequestFeeInDB).State != EntityState.Added ? (CaseCheckRequestFee)_dbContext.Entry(CaseCheckRequestFeeInDB).OriginalValues.ToObject() : CaseCheckRequestFeeInDB;
                             var audit = new Audit()
                             {
                                 TableId = CaseCheckRequestFee.Id,
@@ -167,7 +171,7 @@ namespace TaxDeed.Infrastructure.Repositories
                                 ModifyByUserId = _loggedinUserId,
                                 ModifyDate = now,
                                 NewValue = FastSerialize.SerializeObject(CaseCheckRequestFee, ObjectContext.GetObjectType(CaseCheckRequestFee.GetType()).Name, TypeAccessor.Create(CaseCheckRequestFee.GetType())),
-                                OldValue = FastSerialize.SerializeObject(CaseCheckRequestFeeInDB, ObjectContext.GetObjectType(CaseCheckRequestFeeInDB.GetType()).Name, TypeAccessor.Create(CaseCheckRequestFeeInDB.GetType())),
+                                OldValue = FastSerialize.SerializeObject(oldCaseCheckRequestFeeInDB, ObjectContext.GetObjectType(oldCaseCheckRequestFeeInDB.GetType()).Name, TypeAccessor.Create(oldCaseCheckRequestFeeInDB.GetType())),
                             };
 
                             _dbContext.Audits.Add(audit);

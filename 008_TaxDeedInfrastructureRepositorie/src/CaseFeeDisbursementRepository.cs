@@ -96,6 +96,8 @@ namespace TaxDeed.Infrastructure.Repositories
                 // The old value is serialized before SetValues overwrites the tracked row.
                 if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
                 {
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    CaseFeeDisbursement oldCaseFeeDisbursementInDB = ReferenceEquals(caseFeeDisbursementInDB, entity) && entity.DBSynch != null ? entity.DBSynch : caseFeeDisbursementInDB;
                     var audit = new Audit()
                     {
                         TableId = entity.Id,
@@ -106,7 +108,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = now,
                         NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())),
-                        OldValue = FastSerialize.SerializeObject(caseFeeDisbursementInDB, ObjectContext.GetObjectType(caseFeeDisbursementInDB.GetType()).Name, TypeAccessor.Create(caseFeeDisbursementInDB.GetType())),
+                        OldValue = FastSerialize.SerializeObject(oldCaseFeeDisbursementInDB, ObjectContext.GetObjectType(oldCaseFeeDisbursementInDB.GetType()).Name, TypeAccessor.Create(oldCaseFeeDisbursementInDB.GetType())),
                     };
 
                     _dbContext.Audits.Add(audit);

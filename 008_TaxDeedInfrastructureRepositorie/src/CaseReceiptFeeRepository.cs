@@ -148,7 +148,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     a.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                     // Serialized before SetValues below overwrites objectInDB, so the old value
                     // differs from the new one.
-                    a.OldValue = FastSerialize.SerializeObject(objectInDB, ObjectContext.GetObjectType(objectInDB.GetType()).Name, TypeAccessor.Create(objectInDB.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    CaseReceiptFee oldObjectInDB = ReferenceEquals(objectInDB, entity) && entity.DBSynch != null ? entity.DBSynch : objectInDB;
+                    a.OldValue = FastSerialize.SerializeObject(oldObjectInDB, ObjectContext.GetObjectType(oldObjectInDB.GetType()).Name, TypeAccessor.Create(oldObjectInDB.GetType()));
 
                     _dbContext.Audits.Add(a);
                 }

@@ -253,8 +253,10 @@ namespace TaxDeed.Infrastructure.Repositories
                     // OldValue has to be serialised before SetValues below overwrites dbEntity's
                     // current values. Moving it after that call would make OldValue equal
                     // NewValue.
-                    audit.OldValue = FastSerialize.SerializeObject(dbEntity, ObjectContext.GetObjectType(dbEntity.GetType()).Name,
-                        TypeAccessor.Create(dbEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Case oldDbEntity = ReferenceEquals(dbEntity, entity) && entity.DBSynch != null ? entity.DBSynch : dbEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldDbEntity, ObjectContext.GetObjectType(oldDbEntity.GetType()).Name,
+                        TypeAccessor.Create(oldDbEntity.GetType()));
                     // Modified and Deleted audits go straight into Audits because the row's Id is
                     // already known. Added audits go to NeedToSaveAudits instead.
                     _dbContext.Audits.Add(audit);
@@ -312,8 +314,10 @@ namespace TaxDeed.Infrastructure.Repositories
                                         TypeAccessor.Create(PartyAddress.GetType()));
                                     // As with the case, the database row is serialised before
                                     // SetValues replaces its values.
-                                    audit.OldValue = FastSerialize.SerializeObject(PartyAddressInDB, ObjectContext.GetObjectType(PartyAddressInDB.GetType()).Name,
-                                        TypeAccessor.Create(PartyAddressInDB.GetType()));
+                                    // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                    PartyAddress oldPartyAddressInDB = ReferenceEquals(PartyAddressInDB, PartyAddress) && _dbContext.Entry(PartyAddressInDB).State != EntityState.Added ? (PartyAddress)_dbContext.Entry(PartyAddressInDB).OriginalValues.ToObject() : PartyAddressInDB;
+                                    audit.OldValue = FastSerialize.SerializeObject(oldPartyAddressInDB, ObjectContext.GetObjectType(oldPartyAddressInDB.GetType()).Name,
+                                        TypeAccessor.Create(oldPartyAddressInDB.GetType()));
                                     _dbContext.Audits.Add(audit);
                                 }
                                 _dbContext.Entry(PartyAddressInDB).CurrentValues.SetValues(PartyAddress);
@@ -439,8 +443,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.ModifyDate = dateTime;
                             audit.NewValue = FastSerialize.SerializeObject(Party, ObjectContext.GetObjectType(Party.GetType()).Name,
                                 TypeAccessor.Create(Party.GetType()));
-                            audit.OldValue = FastSerialize.SerializeObject(PartyInDB, ObjectContext.GetObjectType(PartyInDB.GetType()).Name,
-                                TypeAccessor.Create(PartyInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            Party oldPartyInDB = ReferenceEquals(PartyInDB, Party) && _dbContext.Entry(PartyInDB).State != EntityState.Added ? (Party)_dbContext.Entry(PartyInDB).OriginalValues.ToObject() : PartyInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldPartyInDB, ObjectContext.GetObjectType(oldPartyInDB.GetType()).Name,
+                                TypeAccessor.Create(oldPartyInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         // Scalar copy only. PartyInDB.PartyAddresses keeps the result of the merge
@@ -573,8 +579,10 @@ namespace TaxDeed.Infrastructure.Repositories
                                         TypeAccessor.Create(DocumentImage.GetType()));
                                     // The old side is serialised before SetValues overwrites
                                     // DocumentImageInDB.
-                                    audit.OldValue = FastSerialize.SerializeObject(DocumentImageInDB, ObjectContext.GetObjectType(DocumentImageInDB.GetType()).Name,
-                                        TypeAccessor.Create(DocumentImageInDB.GetType()));
+                                    // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                    DocumentImage oldDocumentImageInDB = ReferenceEquals(DocumentImageInDB, DocumentImage) && _dbContext.Entry(DocumentImageInDB).State != EntityState.Added ? (DocumentImage)_dbContext.Entry(DocumentImageInDB).OriginalValues.ToObject() : DocumentImageInDB;
+                                    audit.OldValue = FastSerialize.SerializeObject(oldDocumentImageInDB, ObjectContext.GetObjectType(oldDocumentImageInDB.GetType()).Name,
+                                        TypeAccessor.Create(oldDocumentImageInDB.GetType()));
                                     _dbContext.Audits.Add(audit);
                                 }
                                 _dbContext.Entry(DocumentImageInDB).CurrentValues.SetValues(DocumentImage);
@@ -689,8 +697,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(Document, ObjectContext.GetObjectType(Document.GetType()).Name,
                                 TypeAccessor.Create(Document.GetType()));
                             // Serialised before SetValues overwrites DocumentInDB.
-                            audit.OldValue = FastSerialize.SerializeObject(DocumentInDB, ObjectContext.GetObjectType(DocumentInDB.GetType()).Name,
-                                TypeAccessor.Create(DocumentInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            Document oldDocumentInDB = ReferenceEquals(DocumentInDB, Document) && _dbContext.Entry(DocumentInDB).State != EntityState.Added ? (Document)_dbContext.Entry(DocumentInDB).OriginalValues.ToObject() : DocumentInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldDocumentInDB, ObjectContext.GetObjectType(oldDocumentInDB.GetType()).Name,
+                                TypeAccessor.Create(oldDocumentInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(DocumentInDB).CurrentValues.SetValues(Document);
@@ -808,8 +818,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(Note, ObjectContext.GetObjectType(Note.GetType()).Name,
                                 TypeAccessor.Create(Note.GetType()));
                             // Serialised before SetValues overwrites NoteInDB.
-                            audit.OldValue = FastSerialize.SerializeObject(NoteInDB, ObjectContext.GetObjectType(NoteInDB.GetType()).Name,
-                                TypeAccessor.Create(NoteInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            Note oldNoteInDB = ReferenceEquals(NoteInDB, Note) && _dbContext.Entry(NoteInDB).State != EntityState.Added ? (Note)_dbContext.Entry(NoteInDB).OriginalValues.ToObject() : NoteInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldNoteInDB, ObjectContext.GetObjectType(oldNoteInDB.GetType()).Name,
+                                TypeAccessor.Create(oldNoteInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(NoteInDB).CurrentValues.SetValues(Note);
@@ -900,8 +912,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(Task, ObjectContext.GetObjectType(Task.GetType()).Name,
                                 TypeAccessor.Create(Task.GetType()));
                             // Serialised before SetValues overwrites TaskInDB.
-                            audit.OldValue = FastSerialize.SerializeObject(TaskInDB, ObjectContext.GetObjectType(TaskInDB.GetType()).Name,
-                                TypeAccessor.Create(TaskInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            Task oldTaskInDB = ReferenceEquals(TaskInDB, Task) && _dbContext.Entry(TaskInDB).State != EntityState.Added ? (Task)_dbContext.Entry(TaskInDB).OriginalValues.ToObject() : TaskInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldTaskInDB, ObjectContext.GetObjectType(oldTaskInDB.GetType()).Name,
+                                TypeAccessor.Create(oldTaskInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(TaskInDB).CurrentValues.SetValues(Task);
@@ -1001,8 +1015,10 @@ namespace TaxDeed.Infrastructure.Repositories
                                         TypeAccessor.Create(CaseFeeDisbursement.GetType()));
                                     // Serialised before SetValues overwrites
                                     // CaseFeeDisbursementInDB.
-                                    audit.OldValue = FastSerialize.SerializeObject(CaseFeeDisbursementInDB, ObjectContext.GetObjectType(CaseFeeDisbursementInDB.GetType()).Name,
-                                        TypeAccessor.Create(CaseFeeDisbursementInDB.GetType()));
+                                    // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                    CaseFeeDisbursement oldCaseFeeDisbursementInDB = ReferenceEquals(CaseFeeDisbursementInDB, CaseFeeDisbursement) && _dbContext.Entry(CaseFeeDisbursementInDB).State != EntityState.Added ? (CaseFeeDisbursement)_dbContext.Entry(CaseFeeDisbursementInDB).OriginalValues.ToObject() : CaseFeeDisbursementInDB;
+                                    audit.OldValue = FastSerialize.SerializeObject(oldCaseFeeDisbursementInDB, ObjectContext.GetObjectType(oldCaseFeeDisbursementInDB.GetType()).Name,
+                                        TypeAccessor.Create(oldCaseFeeDisbursementInDB.GetType()));
                                     _dbContext.Audits.Add(audit);
                                 }
                                 _dbContext.Entry(CaseFeeDisbursementInDB).CurrentValues.SetValues(CaseFeeDisbursement);
@@ -1115,8 +1131,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(CaseFee, ObjectContext.GetObjectType(CaseFee.GetType()).Name,
                                 TypeAccessor.Create(CaseFee.GetType()));
                             // Serialised before SetValues overwrites CaseFeeInDB.
-                            audit.OldValue = FastSerialize.SerializeObject(CaseFeeInDB, ObjectContext.GetObjectType(CaseFeeInDB.GetType()).Name,
-                                TypeAccessor.Create(CaseFeeInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            CaseFee oldCaseFeeInDB = ReferenceEquals(CaseFeeInDB, CaseFee) && _dbContext.Entry(CaseFeeInDB).State != EntityState.Added ? (CaseFee)_dbContext.Entry(CaseFeeInDB).OriginalValues.ToObject() : CaseFeeInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldCaseFeeInDB, ObjectContext.GetObjectType(oldCaseFeeInDB.GetType()).Name,
+                                TypeAccessor.Create(oldCaseFeeInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(CaseFeeInDB).CurrentValues.SetValues(CaseFee);
@@ -1231,8 +1249,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(CaseAuctionDate, ObjectContext.GetObjectType(CaseAuctionDate.GetType()).Name,
                                 TypeAccessor.Create(CaseAuctionDate.GetType()));
                             // Serialised before SetValues overwrites CaseAuctionDateInDB.
-                            audit.OldValue = FastSerialize.SerializeObject(CaseAuctionDateInDB, ObjectContext.GetObjectType(CaseAuctionDateInDB.GetType()).Name,
-                                TypeAccessor.Create(CaseAuctionDateInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            CaseAuctionDate oldCaseAuctionDateInDB = ReferenceEquals(CaseAuctionDateInDB, CaseAuctionDate) && _dbContext.Entry(CaseAuctionDateInDB).State != EntityState.Added ? (CaseAuctionDate)_dbContext.Entry(CaseAuctionDateInDB).OriginalValues.ToObject() : CaseAuctionDateInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldCaseAuctionDateInDB, ObjectContext.GetObjectType(oldCaseAuctionDateInDB.GetType()).Name,
+                                TypeAccessor.Create(oldCaseAuctionDateInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(CaseAuctionDateInDB).CurrentValues.SetValues(CaseAuctionDate);
@@ -1329,8 +1349,10 @@ namespace TaxDeed.Infrastructure.Repositories
                                     audit.NewValue = FastSerialize.SerializeObject(CaseReceiptFee, ObjectContext.GetObjectType(CaseReceiptFee.GetType()).Name,
                                         TypeAccessor.Create(CaseReceiptFee.GetType()));
                                     // Serialised before SetValues overwrites CaseReceiptFeeInDB.
-                                    audit.OldValue = FastSerialize.SerializeObject(CaseReceiptFeeInDB, ObjectContext.GetObjectType(CaseReceiptFeeInDB.GetType()).Name,
-                                        TypeAccessor.Create(CaseReceiptFeeInDB.GetType()));
+                                    // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                    CaseReceiptFee oldCaseReceiptFeeInDB = ReferenceEquals(CaseReceiptFeeInDB, CaseReceiptFee) && _dbContext.Entry(CaseReceiptFeeInDB).State != EntityState.Added ? (CaseReceiptFee)_dbContext.Entry(CaseReceiptFeeInDB).OriginalValues.ToObject() : CaseReceiptFeeInDB;
+                                    audit.OldValue = FastSerialize.SerializeObject(oldCaseReceiptFeeInDB, ObjectContext.GetObjectType(oldCaseReceiptFeeInDB.GetType()).Name,
+                                        TypeAccessor.Create(oldCaseReceiptFeeInDB.GetType()));
                                     _dbContext.Audits.Add(audit);
                                 }
                                 _dbContext.Entry(CaseReceiptFeeInDB).CurrentValues.SetValues(CaseReceiptFee);
@@ -1443,8 +1465,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(CaseReceipt, ObjectContext.GetObjectType(CaseReceipt.GetType()).Name,
                                 TypeAccessor.Create(CaseReceipt.GetType()));
                             // Serialised before SetValues overwrites CaseReceiptInDB.
-                            audit.OldValue = FastSerialize.SerializeObject(CaseReceiptInDB, ObjectContext.GetObjectType(CaseReceiptInDB.GetType()).Name,
-                                TypeAccessor.Create(CaseReceiptInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            CaseReceipt oldCaseReceiptInDB = ReferenceEquals(CaseReceiptInDB, CaseReceipt) && _dbContext.Entry(CaseReceiptInDB).State != EntityState.Added ? (CaseReceipt)_dbContext.Entry(CaseReceiptInDB).OriginalValues.ToObject() : CaseReceiptInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldCaseReceiptInDB, ObjectContext.GetObjectType(oldCaseReceiptInDB.GetType()).Name,
+                                TypeAccessor.Create(oldCaseReceiptInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(CaseReceiptInDB).CurrentValues.SetValues(CaseReceipt);
@@ -1566,8 +1590,10 @@ namespace TaxDeed.Infrastructure.Repositories
                                         TypeAccessor.Create(CaseCheckRequestFee.GetType()));
                                     // Serialised before SetValues overwrites
                                     // CaseCheckRequestFeeInDB.
-                                    audit.OldValue = FastSerialize.SerializeObject(CaseCheckRequestFeeInDB, ObjectContext.GetObjectType(CaseCheckRequestFeeInDB.GetType()).Name,
-                                        TypeAccessor.Create(CaseCheckRequestFeeInDB.GetType()));
+                                    // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                    CaseCheckRequestFee oldCaseCheckRequestFeeInDB = ReferenceEquals(CaseCheckRequestFeeInDB, CaseCheckRequestFee) && _dbContext.Entry(CaseCheckRequestFeeInDB).State != EntityState.Added ? (CaseCheckRequestFee)_dbContext.Entry(CaseCheckRequestFeeInDB).OriginalValues.ToObject() : CaseCheckRequestFeeInDB;
+                                    audit.OldValue = FastSerialize.SerializeObject(oldCaseCheckRequestFeeInDB, ObjectContext.GetObjectType(oldCaseCheckRequestFeeInDB.GetType()).Name,
+                                        TypeAccessor.Create(oldCaseCheckRequestFeeInDB.GetType()));
                                     _dbContext.Audits.Add(audit);
                                 }
                                 _dbContext.Entry(CaseCheckRequestFeeInDB).CurrentValues.SetValues(CaseCheckRequestFee);
@@ -1680,8 +1706,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(CaseCheckRequest, ObjectContext.GetObjectType(CaseCheckRequest.GetType()).Name,
                                 TypeAccessor.Create(CaseCheckRequest.GetType()));
                             // Serialised before SetValues overwrites CaseCheckRequestInDB.
-                            audit.OldValue = FastSerialize.SerializeObject(CaseCheckRequestInDB, ObjectContext.GetObjectType(CaseCheckRequestInDB.GetType()).Name,
-                                TypeAccessor.Create(CaseCheckRequestInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            CaseCheckRequest oldCaseCheckRequestInDB = ReferenceEquals(CaseCheckRequestInDB, CaseCheckRequest) && _dbContext.Entry(CaseCheckRequestInDB).State != EntityState.Added ? (CaseCheckRequest)_dbContext.Entry(CaseCheckRequestInDB).OriginalValues.ToObject() : CaseCheckRequestInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldCaseCheckRequestInDB, ObjectContext.GetObjectType(oldCaseCheckRequestInDB.GetType()).Name,
+                                TypeAccessor.Create(oldCaseCheckRequestInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(CaseCheckRequestInDB).CurrentValues.SetValues(CaseCheckRequest);
@@ -1795,8 +1823,10 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(Claim, ObjectContext.GetObjectType(Claim.GetType()).Name,
                                 TypeAccessor.Create(Claim.GetType()));
                             // Serialised before SetValues overwrites ClaimInDB.
-                            audit.OldValue = FastSerialize.SerializeObject(ClaimInDB, ObjectContext.GetObjectType(ClaimInDB.GetType()).Name,
-                                TypeAccessor.Create(ClaimInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            Claim oldClaimInDB = ReferenceEquals(ClaimInDB, Claim) && _dbContext.Entry(ClaimInDB).State != EntityState.Added ? (Claim)_dbContext.Entry(ClaimInDB).OriginalValues.ToObject() : ClaimInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldClaimInDB, ObjectContext.GetObjectType(oldClaimInDB.GetType()).Name,
+                                TypeAccessor.Create(oldClaimInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(ClaimInDB).CurrentValues.SetValues(Claim);

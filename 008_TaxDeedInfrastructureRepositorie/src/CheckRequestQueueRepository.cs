@@ -112,6 +112,8 @@ namespace TaxDeed.Infrastructure.Repositories
 
                 if (_dbContext.NeedToAuditTable(entityType.Name))
                 {
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    CheckRequestQueue oldDbEntityCopy = ReferenceEquals(dbEntityCopy, entity) && entity.DBSynch != null ? entity.DBSynch : dbEntityCopy;
                     Audit modifyAudit = new Audit
                     {
                         TableId = entity.Id,
@@ -122,7 +124,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = dtCurrentDate,
                         NewValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(((object)entity).GetType())),
-                        OldValue = FastSerialize.SerializeObject(dbEntityCopy, entityType.Name, TypeAccessor.Create(((object)dbEntityCopy).GetType()))
+                        OldValue = FastSerialize.SerializeObject(oldDbEntityCopy, entityType.Name, TypeAccessor.Create(((object)oldDbEntityCopy).GetType()))
                     };
                     _dbContext.Audits.Add(modifyAudit);
                 }
@@ -157,6 +159,8 @@ namespace TaxDeed.Infrastructure.Repositories
                         CheckRequestQueueApprovalInformation.Dirty = false;
                         if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(CheckRequestQueueApprovalInformation.GetType()).Name))
                         {
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            CheckRequestQueueApproval oldCheckRequestQueueApprovalInDB = ReferenceEquals(CheckRequestQueueApprovalInDB, CheckRequestQueueApprovalInformation) && _dbContext.Entry(CheckRequestQueueApprovalInDB).State != EntityState.Added ? (CheckRequestQueueApproval)_dbContext.Entry(CheckRequestQueueApprovalInDB).OriginalValues.ToObject() : CheckRequestQueueApprovalInDB;
                             Audit modifyAudit = new Audit
                             {
                                 TableId = CheckRequestQueueApprovalInformation.Id,
@@ -167,7 +171,7 @@ namespace TaxDeed.Infrastructure.Repositories
                                 ModifyByUserId = _loggedinUserId,
                                 ModifyDate = dtCurrentDate,
                                 NewValue = FastSerialize.SerializeObject(CheckRequestQueueApprovalInformation, ObjectContext.GetObjectType(CheckRequestQueueApprovalInformation.GetType()).Name, TypeAccessor.Create(((object)CheckRequestQueueApprovalInformation).GetType())),
-                                OldValue = FastSerialize.SerializeObject(CheckRequestQueueApprovalInDB, ObjectContext.GetObjectType(CheckRequestQueueApprovalInDB.GetType()).Name, TypeAccessor.Create(((object)CheckRequestQueueApprovalInDB).GetType()))
+                                OldValue = FastSerialize.SerializeObject(oldCheckRequestQueueApprovalInDB, ObjectContext.GetObjectType(oldCheckRequestQueueApprovalInDB.GetType()).Name, TypeAccessor.Create(((object)oldCheckRequestQueueApprovalInDB).GetType()))
                             };
                             _dbContext.Audits.Add(modifyAudit);
                         }

@@ -116,7 +116,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     auditRecord.NewValue = FastSerialize.SerializeObject(entity, TableName, TypeAccessor.Create(entity.GetType()));
                     // OldValue must be serialized before SetValues on the next lines. Otherwise it
                     // would capture the new values.
-                    auditRecord.OldValue = FastSerialize.SerializeObject(checkRequestInDB, TableName, TypeAccessor.Create(checkRequestInDB.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    CheckRequest oldCheckRequestInDB = ReferenceEquals(checkRequestInDB, entity) && entity.DBSynch != null ? entity.DBSynch : checkRequestInDB;
+                    auditRecord.OldValue = FastSerialize.SerializeObject(oldCheckRequestInDB, TableName, TypeAccessor.Create(oldCheckRequestInDB.GetType()));
                     this._dbContext.Audits.Add(auditRecord);
                 }
                 // This copies only scalar values onto the tracked row. Child collections are
@@ -175,7 +177,9 @@ namespace TaxDeed.Infrastructure.Repositories
                                     auditRecord.ModifyByUserId = this._loggedinUserId;
                                     auditRecord.ModifyDate = now;
                                     auditRecord.NewValue = FastSerialize.SerializeObject(childTarget, TableName, TypeAccessor.Create(childTarget.GetType()));
-                                    auditRecord.OldValue = FastSerialize.SerializeObject(CheckRequestQueueApprovalInDB, TableName, TypeAccessor.Create(CheckRequestQueueApprovalInDB.GetType()));
+                                    // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                    CheckRequestQueueApproval oldCheckRequestQueueApprovalInDB = ReferenceEquals(CheckRequestQueueApprovalInDB, childTarget) && this._dbContext.Entry(CheckRequestQueueApprovalInDB).State != EntityState.Added ? (CheckRequestQueueApproval)this._dbContext.Entry(CheckRequestQueueApprovalInDB).OriginalValues.ToObject() : CheckRequestQueueApprovalInDB;
+                                    auditRecord.OldValue = FastSerialize.SerializeObject(oldCheckRequestQueueApprovalInDB, TableName, TypeAccessor.Create(oldCheckRequestQueueApprovalInDB.GetType()));
                                     this._dbContext.Audits.Add(auditRecord);
                                 }
                                 this._dbContext.Entry(CheckRequestQueueApprovalInDB).CurrentValues.SetValues(childTarget);
@@ -296,7 +300,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             auditRecord.ModifyByUserId = this._loggedinUserId;
                             auditRecord.ModifyDate = now;
                             auditRecord.NewValue = FastSerialize.SerializeObject(child, TableName, TypeAccessor.Create(child.GetType()));
-                            auditRecord.OldValue = FastSerialize.SerializeObject(CheckRequestQueueInDB, TableName, TypeAccessor.Create(CheckRequestQueueInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            CheckRequestQueue oldCheckRequestQueueInDB = ReferenceEquals(CheckRequestQueueInDB, child) && this._dbContext.Entry(CheckRequestQueueInDB).State != EntityState.Added ? (CheckRequestQueue)this._dbContext.Entry(CheckRequestQueueInDB).OriginalValues.ToObject() : CheckRequestQueueInDB;
+                            auditRecord.OldValue = FastSerialize.SerializeObject(oldCheckRequestQueueInDB, TableName, TypeAccessor.Create(oldCheckRequestQueueInDB.GetType()));
                             this._dbContext.Audits.Add(auditRecord);
                         }
                         // The queue's scalar values are copied onto the tracked queue only when

@@ -120,7 +120,9 @@ namespace TaxDeed.Infrastructure.Repositories
                         audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name,TypeAccessor.Create(entity.GetType()));
                         // Serialized before SetValues, so OldValue still records the values as
                         // they were before this change.
-                        audit.OldValue = FastSerialize.SerializeObject(entityInDB, ObjectContext.GetObjectType(entityInDB.GetType()).Name,TypeAccessor.Create(entityInDB.GetType()));
+                        // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                        CheckRequestType oldEntityInDB = ReferenceEquals(entityInDB, entity) && entity.DBSynch != null ? entity.DBSynch : entityInDB;
+                        audit.OldValue = FastSerialize.SerializeObject(oldEntityInDB, ObjectContext.GetObjectType(oldEntityInDB.GetType()).Name,TypeAccessor.Create(oldEntityInDB.GetType()));
                         _dbContext.Audits.Add(audit);
                     }
                     this._dbContext.Entry(entityInDB).CurrentValues.SetValues(entity);
@@ -160,7 +162,9 @@ namespace TaxDeed.Infrastructure.Repositories
                                 audit.ModifyByUserId = this._loggedinUserId;
                                 audit.ModifyDate = dateTime;
                                 audit.NewValue = FastSerialize.SerializeObject(CheckRequestTypeFee, ObjectContext.GetObjectType(CheckRequestTypeFee.GetType()).Name,TypeAccessor.Create(CheckRequestTypeFee.GetType()));
-                                audit.OldValue = FastSerialize.SerializeObject(CheckRequestTypeFeeInDB, ObjectContext.GetObjectType(CheckRequestTypeFeeInDB.GetType()).Name,TypeAccessor.Create(CheckRequestTypeFeeInDB.GetType()));
+                                // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                CheckRequestTypeFee oldCheckRequestTypeFeeInDB = ReferenceEquals(CheckRequestTypeFeeInDB, CheckRequestTypeFee) && this._dbContext.Entry(CheckRequestTypeFeeInDB).State != EntityState.Added ? (CheckRequestTypeFee)this._dbContext.Entry(CheckRequestTypeFeeInDB).OriginalValues.ToObject() : CheckRequestTypeFeeInDB;
+                                audit.OldValue = FastSerialize.SerializeObject(oldCheckRequestTypeFeeInDB, ObjectContext.GetObjectType(oldCheckRequestTypeFeeInDB.GetType()).Name,TypeAccessor.Create(oldCheckRequestTypeFeeInDB.GetType()));
                                 _dbContext.Audits.Add(audit);
                             }
                             this._dbContext.Entry(CheckRequestTypeFeeInDB).CurrentValues.SetValues(CheckRequestTypeFee);

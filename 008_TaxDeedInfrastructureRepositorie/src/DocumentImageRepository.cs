@@ -119,7 +119,9 @@ namespace TaxDeed.Infrastructure.Repositories
                         audit.ModifyByUserId = _loggedinUserId;
                         audit.ModifyDate = now;
                         audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                        audit.OldValue = FastSerialize.SerializeObject(original, ObjectContext.GetObjectType(original.GetType()).Name, TypeAccessor.Create(original.GetType()));
+                        // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                        DocumentImage oldOriginal = ReferenceEquals(original, entity) && entity.DBSynch != null ? entity.DBSynch : original;
+                        audit.OldValue = FastSerialize.SerializeObject(oldOriginal, ObjectContext.GetObjectType(oldOriginal.GetType()).Name, TypeAccessor.Create(oldOriginal.GetType()));
                         _dbContext.Audits.Add(audit);
                     }
 

@@ -156,7 +156,9 @@ namespace TaxDeed.Infrastructure.Repositories
                       // Both sides are serialized before SetValues runs, so OldValue still holds
                       // the database copy and not the merged values.
                       audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                      audit.OldValue = FastSerialize.SerializeObject(DBSynch, ObjectContext.GetObjectType(DBSynch.GetType()).Name, TypeAccessor.Create(DBSynch.GetType()));
+                      // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                      Document oldDBSynch = ReferenceEquals(DBSynch, entity) && entity.DBSynch != null ? entity.DBSynch : DBSynch;
+                      audit.OldValue = FastSerialize.SerializeObject(oldDBSynch, ObjectContext.GetObjectType(oldDBSynch.GetType()).Name, TypeAccessor.Create(oldDBSynch.GetType()));
                       _dbContext.Audits.Add(audit);
                   }
 
@@ -203,7 +205,9 @@ namespace TaxDeed.Infrastructure.Repositories
                                       audit.ModifyByUserId = _loggedinUserId;
                                       audit.ModifyDate = dtCurrent;
                                       audit.NewValue = FastSerialize.SerializeObject(DocumentImage, ObjectContext.GetObjectType(DocumentImage.GetType()).Name, TypeAccessor.Create(DocumentImage.GetType()));
-                                      audit.OldValue = FastSerialize.SerializeObject(DocumentImageInDB, ObjectContext.GetObjectType(DocumentImageInDB.GetType()).Name, TypeAccessor.Create(DocumentImageInDB.GetType()));
+                                      // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                      DocumentImage oldDocumentImageInDB = ReferenceEquals(DocumentImageInDB, DocumentImage) && _dbContext.Entry(DocumentImageInDB).State != EntityState.Added ? (DocumentImage)_dbContext.Entry(DocumentImageInDB).OriginalValues.ToObject() : DocumentImageInDB;
+                                      audit.OldValue = FastSerialize.SerializeObject(oldDocumentImageInDB, ObjectContext.GetObjectType(oldDocumentImageInDB.GetType()).Name, TypeAccessor.Create(oldDocumentImageInDB.GetType()));
                                       _dbContext.Audits.Add(audit);
                                   }
 

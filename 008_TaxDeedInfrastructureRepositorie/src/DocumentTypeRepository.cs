@@ -146,7 +146,9 @@ namespace TaxDeed.Infrastructure.Repositories
                       // Old and new values are serialized before SetValues overwrites the tracked
                       // copy.
                       audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                      audit.OldValue = FastSerialize.SerializeObject(DBSynch, ObjectContext.GetObjectType(DBSynch.GetType()).Name, TypeAccessor.Create(DBSynch.GetType()));
+                      // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                      DocumentType oldDBSynch = ReferenceEquals(DBSynch, entity) && entity.DBSynch != null ? entity.DBSynch : DBSynch;
+                      audit.OldValue = FastSerialize.SerializeObject(oldDBSynch, ObjectContext.GetObjectType(oldDBSynch.GetType()).Name, TypeAccessor.Create(oldDBSynch.GetType()));
                       _dbContext.Audits.Add(audit);
                   }
 

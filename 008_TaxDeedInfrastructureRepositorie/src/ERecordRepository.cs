@@ -111,7 +111,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                     // Serialized before SetValues overwrites storedEntity, so this still holds the
                     // old values.
-                    audit.OldValue = FastSerialize.SerializeObject(storedEntity, ObjectContext.GetObjectType(storedEntity.GetType()).Name, TypeAccessor.Create(storedEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    ERecord oldStoredEntity = ReferenceEquals(storedEntity, entity) && entity.DBSynch != null ? entity.DBSynch : storedEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldStoredEntity, ObjectContext.GetObjectType(oldStoredEntity.GetType()).Name, TypeAccessor.Create(oldStoredEntity.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
 

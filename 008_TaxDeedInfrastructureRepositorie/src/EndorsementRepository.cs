@@ -114,7 +114,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                     // The old value must be serialized before SetValues below overwrites
                     // storedEntity with the new values.
-                    audit.OldValue = FastSerialize.SerializeObject(storedEntity, ObjectContext.GetObjectType(storedEntity.GetType()).Name, TypeAccessor.Create(storedEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Endorsement oldStoredEntity = ReferenceEquals(storedEntity, entity) && entity.DBSynch != null ? entity.DBSynch : storedEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldStoredEntity, ObjectContext.GetObjectType(oldStoredEntity.GetType()).Name, TypeAccessor.Create(oldStoredEntity.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
 

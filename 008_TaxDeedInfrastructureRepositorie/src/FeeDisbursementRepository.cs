@@ -110,7 +110,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())); ;
                     // The old values must be serialized before SetValues below; after it, this
                     // copy would already hold the new values.
-                    audit.OldValue = FastSerialize.SerializeObject(dbVersionOfentityStay, ObjectContext.GetObjectType(dbVersionOfentityStay.GetType()).Name, TypeAccessor.Create(dbVersionOfentityStay.GetType())); ;
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    FeeDisbursement oldDbVersionOfentityStay = ReferenceEquals(dbVersionOfentityStay, entity) && entity.DBSynch != null ? entity.DBSynch : dbVersionOfentityStay;
+                    audit.OldValue = FastSerialize.SerializeObject(oldDbVersionOfentityStay, ObjectContext.GetObjectType(oldDbVersionOfentityStay.GetType()).Name, TypeAccessor.Create(oldDbVersionOfentityStay.GetType())); ;
                     _dbContext.Audits.Add(audit);
                 }                
 

@@ -120,7 +120,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())); ;
                     // Serialized before SetValues below, while this copy still holds the stored
                     // values.
-                    audit.OldValue = FastSerialize.SerializeObject(dbVersionOfentityStay, ObjectContext.GetObjectType(dbVersionOfentityStay.GetType()).Name, TypeAccessor.Create(dbVersionOfentityStay.GetType())); ;
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Fee oldDbVersionOfentityStay = ReferenceEquals(dbVersionOfentityStay, entity) && entity.DBSynch != null ? entity.DBSynch : dbVersionOfentityStay;
+                    audit.OldValue = FastSerialize.SerializeObject(oldDbVersionOfentityStay, ObjectContext.GetObjectType(oldDbVersionOfentityStay.GetType()).Name, TypeAccessor.Create(oldDbVersionOfentityStay.GetType())); ;
                     _dbContext.Audits.Add(audit);
                 }                
 
@@ -164,7 +166,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.ModifyDate = currentDateTime;
                             audit.NewValue = FastSerialize.SerializeObject(FeeDisbursements, ObjectContext.GetObjectType(FeeDisbursements.GetType()).Name, TypeAccessor.Create(FeeDisbursements.GetType())); ;
                             // The stored child is serialized before SetValues overwrites it below.
-                            audit.OldValue = FastSerialize.SerializeObject(FeeDisbursementInDB, ObjectContext.GetObjectType(FeeDisbursementInDB.GetType()).Name, TypeAccessor.Create(FeeDisbursementInDB.GetType())); ;
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            FeeDisbursement oldFeeDisbursementInDB = ReferenceEquals(FeeDisbursementInDB, FeeDisbursements) && _dbContext.Entry(FeeDisbursementInDB).State != EntityState.Added ? (FeeDisbursement)_dbContext.Entry(FeeDisbursementInDB).OriginalValues.ToObject() : FeeDisbursementInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldFeeDisbursementInDB, ObjectContext.GetObjectType(oldFeeDisbursementInDB.GetType()).Name, TypeAccessor.Create(oldFeeDisbursementInDB.GetType())); ;
                             _dbContext.Audits.Add(audit);
                         }          
                         _dbContext.Entry(FeeDisbursementInDB).CurrentValues.SetValues(FeeDisbursements);

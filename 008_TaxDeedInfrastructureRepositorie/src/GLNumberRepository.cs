@@ -107,7 +107,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyDate = currentdate;
 
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(_dbEntity, ObjectContext.GetObjectType(_dbEntity.GetType()).Name, TypeAccessor.Create(_dbEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    GLNumber oldDbEntity = ReferenceEquals(_dbEntity, entity) && entity.DBSynch != null ? entity.DBSynch : _dbEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldDbEntity, ObjectContext.GetObjectType(oldDbEntity.GetType()).Name, TypeAccessor.Create(oldDbEntity.GetType()));
 
                     _dbContext.Audits.Add(audit);
                 }

@@ -90,6 +90,8 @@ namespace TaxDeed.Infrastructure.Repositories
 
 				if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
 				{
+					// When the tracked row is the entity itself, its pre-change values live in DBSynch.
+					Note oldItem = ReferenceEquals(item, entity) && entity.DBSynch != null ? entity.DBSynch : item;
 					var auditTrail = new Audit
 					{
 						TableId = entity.Id,
@@ -100,7 +102,7 @@ namespace TaxDeed.Infrastructure.Repositories
 						ModifyByUserId = _loggedinUserId,
 						ModifyDate = now,
 						NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())),
-						OldValue = FastSerialize.SerializeObject(item, ObjectContext.GetObjectType(item.GetType()).Name, TypeAccessor.Create(item.GetType()))
+						OldValue = FastSerialize.SerializeObject(oldItem, ObjectContext.GetObjectType(oldItem.GetType()).Name, TypeAccessor.Create(oldItem.GetType()))
 					};
 					// The audit is built before SetValues so OldValue still reflects the item's
 					// values prior to copying.

@@ -107,9 +107,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     // Reload it from the database unless resetting the DBSynch copy is suppressed.
                     if (entity.DontResetDBSynch == false)
                     {
-                        // Reloading replaces the DBSynch snapshot, so the audit's old value and
-                        // the SetValues target come from this fresh query rather than the entity's
-                        // stored copy.
+                        // Reloading replaces the DBSynch snapshot as the SetValues target; when the
+                        // query returns the entity itself, the audit's old value still comes from
+                        // the entity's stored copy.
                         currentCopy = _dbContext.PartyLookups.First<PartyLookup>(t => t.Id == entity.Id);
                     }
 
@@ -154,7 +154,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     // NewValue is serialized after the stamping above, so it already holds the new
                     // ModifyDate and ModifyByUserId.
                     newAudit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    newAudit.OldValue = FastSerialize.SerializeObject(currentCopy, ObjectContext.GetObjectType(currentCopy.GetType()).Name, TypeAccessor.Create(currentCopy.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    PartyLookup oldCurrentCopy = ReferenceEquals(currentCopy, entity) && entity.DBSynch != null ? entity.DBSynch : currentCopy;
+                    newAudit.OldValue = FastSerialize.SerializeObject(oldCurrentCopy, ObjectContext.GetObjectType(oldCurrentCopy.GetType()).Name, TypeAccessor.Create(oldCurrentCopy.GetType()));
                     _dbContext.Audits.Add(newAudit);
                 }
 

@@ -142,7 +142,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = CurrentDateTime;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(currentDBEntity, ObjectContext.GetObjectType(currentDBEntity.GetType()).Name, TypeAccessor.Create(currentDBEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Party oldCurrentDBEntity = ReferenceEquals(currentDBEntity, entity) && entity.DBSynch != null ? entity.DBSynch : currentDBEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldCurrentDBEntity, ObjectContext.GetObjectType(oldCurrentDBEntity.GetType()).Name, TypeAccessor.Create(oldCurrentDBEntity.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
 
@@ -195,7 +197,9 @@ namespace TaxDeed.Infrastructure.Repositories
 									audit.ModifyByUserId = _loggedinUserId;
 									audit.ModifyDate = CurrentDateTime;
 									audit.NewValue = FastSerialize.SerializeObject(PartyAddress, ObjectContext.GetObjectType(PartyAddress.GetType()).Name, TypeAccessor.Create(PartyAddress.GetType()));
-									audit.OldValue = FastSerialize.SerializeObject(PartyAddressInDB, ObjectContext.GetObjectType(PartyAddressInDB.GetType()).Name, TypeAccessor.Create(PartyAddressInDB.GetType()));
+									// When the tracked row is the edited instance itself, its stored values come from the entry.
+									PartyAddress oldPartyAddressInDB = ReferenceEquals(PartyAddressInDB, PartyAddress) && _dbContext.Entry(PartyAddressInDB).State != EntityState.Added ? (PartyAddress)_dbContext.Entry(PartyAddressInDB).OriginalValues.ToObject() : PartyAddressInDB;
+									audit.OldValue = FastSerialize.SerializeObject(oldPartyAddressInDB, ObjectContext.GetObjectType(oldPartyAddressInDB.GetType()).Name, TypeAccessor.Create(oldPartyAddressInDB.GetType()));
 									_dbContext.Audits.Add(audit);
 								}
 								

@@ -126,7 +126,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = CurrentDateTime;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(currentDBEntity, ObjectContext.GetObjectType(currentDBEntity.GetType()).Name, TypeAccessor.Create(currentDBEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    PartyType oldCurrentDBEntity = ReferenceEquals(currentDBEntity, entity) && entity.DBSynch != null ? entity.DBSynch : currentDBEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldCurrentDBEntity, ObjectContext.GetObjectType(oldCurrentDBEntity.GetType()).Name, TypeAccessor.Create(oldCurrentDBEntity.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
 

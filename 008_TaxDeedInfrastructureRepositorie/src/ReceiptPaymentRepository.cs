@@ -94,7 +94,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     // The old value comes from origmodel. That is either the caller's DBSynch
                     // snapshot or a fresh row from the context, so what it holds depends on which
                     // branch above was taken.
-                    auditObj.OldValue = FastSerialize.SerializeObject(origmodel, ObjectContext.GetObjectType(origmodel.GetType()).Name, TypeAccessor.Create(origmodel.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    ReceiptPayment oldOrigmodel = ReferenceEquals(origmodel, entity) && entity.DBSynch != null ? entity.DBSynch : origmodel;
+                    auditObj.OldValue = FastSerialize.SerializeObject(oldOrigmodel, ObjectContext.GetObjectType(oldOrigmodel.GetType()).Name, TypeAccessor.Create(oldOrigmodel.GetType()));
                     this._dbContext.Audits.Add(auditObj);
                 }
 

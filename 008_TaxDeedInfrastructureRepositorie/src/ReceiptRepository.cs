@@ -111,7 +111,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = currentdatetime;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(receiptindb, ObjectContext.GetObjectType(receiptindb.GetType()).Name, TypeAccessor.Create(receiptindb.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Receipt oldReceiptindb = ReferenceEquals(receiptindb, entity) && entity.DBSynch != null ? entity.DBSynch : receiptindb;
+                    audit.OldValue = FastSerialize.SerializeObject(oldReceiptindb, ObjectContext.GetObjectType(oldReceiptindb.GetType()).Name, TypeAccessor.Create(oldReceiptindb.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
                 // Copies the incoming values onto the tracked row. This must stay after the audit
@@ -149,7 +151,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.ModifyByUserId = _loggedinUserId;
                             audit.ModifyDate = currentdatetime;
                             audit.NewValue = FastSerialize.SerializeObject(ReceiptGL, ObjectContext.GetObjectType(ReceiptGL.GetType()).Name, TypeAccessor.Create(ReceiptGL.GetType()));
-                            audit.OldValue = FastSerialize.SerializeObject(ReceiptGLInDB, ObjectContext.GetObjectType(ReceiptGLInDB.GetType()).Name, TypeAccessor.Create(ReceiptGLInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            ReceiptGL oldReceiptGLInDB = ReferenceEquals(ReceiptGLInDB, ReceiptGL) && _dbContext.Entry(ReceiptGLInDB).State != EntityState.Added ? (ReceiptGL)_dbContext.Entry(ReceiptGLInDB).OriginalValues.ToObject() : ReceiptGLInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldReceiptGLInDB, ObjectContext.GetObjectType(oldReceiptGLInDB.GetType()).Name, TypeAccessor.Create(oldReceiptGLInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(ReceiptGLInDB).CurrentValues.SetValues(ReceiptGL);
@@ -232,7 +236,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.ModifyByUserId = _loggedinUserId;
                             audit.ModifyDate = currentdatetime;
                             audit.NewValue = FastSerialize.SerializeObject(ReceiptPayment, ObjectContext.GetObjectType(ReceiptPayment.GetType()).Name, TypeAccessor.Create(ReceiptPayment.GetType()));
-                            audit.OldValue = FastSerialize.SerializeObject(ReceiptPaymentInDB, ObjectContext.GetObjectType(ReceiptPaymentInDB.GetType()).Name, TypeAccessor.Create(ReceiptPaymentInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            ReceiptPayment oldReceiptPaymentInDB = ReferenceEquals(ReceiptPaymentInDB, ReceiptPayment) && _dbContext.Entry(ReceiptPaymentInDB).State != EntityState.Added ? (ReceiptPayment)_dbContext.Entry(ReceiptPaymentInDB).OriginalValues.ToObject() : ReceiptPaymentInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldReceiptPaymentInDB, ObjectContext.GetObjectType(oldReceiptPaymentInDB.GetType()).Name, TypeAccessor.Create(oldReceiptPaymentInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(ReceiptPaymentInDB).CurrentValues.SetValues(ReceiptPayment);

@@ -120,7 +120,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     // The old and new snapshots are taken before SetValues, so OldValue still
                     // holds the values as they were before this edit.
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(originalEntity, ObjectContext.GetObjectType(originalEntity.GetType()).Name, TypeAccessor.Create(originalEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    ReceiptTypeFee oldOriginalEntity = ReferenceEquals(originalEntity, entity) && entity.DBSynch != null ? entity.DBSynch : originalEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldOriginalEntity, ObjectContext.GetObjectType(oldOriginalEntity.GetType()).Name, TypeAccessor.Create(oldOriginalEntity.GetType()));
 
                     _dbContext.Audits.Add(audit);
                 }

@@ -126,7 +126,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = now;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(originalEntity, ObjectContext.GetObjectType(originalEntity.GetType()).Name, TypeAccessor.Create(originalEntity.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    ReceiptType oldOriginalEntity = ReferenceEquals(originalEntity, entity) && entity.DBSynch != null ? entity.DBSynch : originalEntity;
+                    audit.OldValue = FastSerialize.SerializeObject(oldOriginalEntity, ObjectContext.GetObjectType(oldOriginalEntity.GetType()).Name, TypeAccessor.Create(oldOriginalEntity.GetType()));
 
                     _dbContext.Audits.Add(audit);
                 }
@@ -182,7 +184,9 @@ namespace TaxDeed.Infrastructure.Repositories
                                 audit.ModifyByUserId = _loggedinUserId;
                                 audit.ModifyDate = now;
                                 audit.NewValue = FastSerialize.SerializeObject(ReceiptTypeFee, ObjectContext.GetObjectType(ReceiptTypeFee.GetType()).Name, TypeAccessor.Create(ReceiptTypeFee.GetType()));
-                                audit.OldValue = FastSerialize.SerializeObject(ReceiptTypeFeeInDB, ObjectContext.GetObjectType(ReceiptTypeFeeInDB.GetType()).Name, TypeAccessor.Create(ReceiptTypeFeeInDB.GetType()));
+                                // When the tracked row is the edited instance itself, its stored values come from the entry.
+                                ReceiptTypeFee oldReceiptTypeFeeInDB = ReferenceEquals(ReceiptTypeFeeInDB, ReceiptTypeFee) && _dbContext.Entry(ReceiptTypeFeeInDB).State != EntityState.Added ? (ReceiptTypeFee)_dbContext.Entry(ReceiptTypeFeeInDB).OriginalValues.ToObject() : ReceiptTypeFeeInDB;
+                                audit.OldValue = FastSerialize.SerializeObject(oldReceiptTypeFeeInDB, ObjectContext.GetObjectType(oldReceiptTypeFeeInDB.GetType()).Name, TypeAccessor.Create(oldReceiptTypeFeeInDB.GetType()));
 
                                 _dbContext.Audits.Add(audit);
                             }

@@ -113,8 +113,10 @@ namespace TaxDeed.Infrastructure.Repositories
                                            ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                     // The old value must be serialized before SetValues below overwrites the
                     // original.
-                    audit.OldValue = FastSerialize.SerializeObject(original,
-                                           ObjectContext.GetObjectType(original.GetType()).Name, TypeAccessor.Create(original.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Redact oldOriginal = ReferenceEquals(original, entity) && entity.DBSynch != null ? entity.DBSynch : original;
+                    audit.OldValue = FastSerialize.SerializeObject(oldOriginal,
+                                           ObjectContext.GetObjectType(oldOriginal.GetType()).Name, TypeAccessor.Create(oldOriginal.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
                 // will be commited by caller

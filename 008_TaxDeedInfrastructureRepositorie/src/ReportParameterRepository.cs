@@ -140,7 +140,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = updatedDateTime;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(ReportParameterInDB, ObjectContext.GetObjectType(ReportParameterInDB.GetType()).Name, TypeAccessor.Create(ReportParameterInDB.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    ReportParameter oldReportParameterInDB = ReferenceEquals(ReportParameterInDB, entity) && entity.DBSynch != null ? entity.DBSynch : ReportParameterInDB;
+                    audit.OldValue = FastSerialize.SerializeObject(oldReportParameterInDB, ObjectContext.GetObjectType(oldReportParameterInDB.GetType()).Name, TypeAccessor.Create(oldReportParameterInDB.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
 

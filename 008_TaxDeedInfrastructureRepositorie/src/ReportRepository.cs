@@ -141,7 +141,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyDate = updatedDateTime;
                     audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
                     // Serialized before SetValues, so OldValue keeps the pre-change state.
-                    audit.OldValue = FastSerialize.SerializeObject(ReportInDB, ObjectContext.GetObjectType(ReportInDB.GetType()).Name, TypeAccessor.Create(ReportInDB.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Report oldReportInDB = ReferenceEquals(ReportInDB, entity) && entity.DBSynch != null ? entity.DBSynch : ReportInDB;
+                    audit.OldValue = FastSerialize.SerializeObject(oldReportInDB, ObjectContext.GetObjectType(oldReportInDB.GetType()).Name, TypeAccessor.Create(oldReportInDB.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
 
@@ -201,7 +203,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.NewValue = FastSerialize.SerializeObject(ReportParameter, ObjectContext.GetObjectType(ReportParameter.GetType()).Name, TypeAccessor.Create(ReportParameter.GetType()));
                             // OldValue comes from the stored child before SetValues below
                             // overwrites it.
-                            audit.OldValue = FastSerialize.SerializeObject(ReportParameterInDB, ObjectContext.GetObjectType(ReportParameterInDB.GetType()).Name, TypeAccessor.Create(ReportParameterInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            ReportParameter oldReportParameterInDB = ReferenceEquals(ReportParameterInDB, ReportParameter) && _dbContext.Entry(ReportParameterInDB).State != EntityState.Added ? (ReportParameter)_dbContext.Entry(ReportParameterInDB).OriginalValues.ToObject() : ReportParameterInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldReportParameterInDB, ObjectContext.GetObjectType(oldReportParameterInDB.GetType()).Name, TypeAccessor.Create(oldReportParameterInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
 

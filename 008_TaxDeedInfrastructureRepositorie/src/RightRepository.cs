@@ -95,7 +95,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = now;
                     audit.NewValue = FastSerialize.SerializeObject(entity, audit.TableName, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(dbCopy, audit.TableName, TypeAccessor.Create(dbCopy.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Right oldDbCopy = ReferenceEquals(dbCopy, entity) && entity.DBSynch != null ? entity.DBSynch : dbCopy;
+                    audit.OldValue = FastSerialize.SerializeObject(oldDbCopy, audit.TableName, TypeAccessor.Create(oldDbCopy.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
                 _dbContext.Entry(dbCopy).CurrentValues.SetValues(entity);

@@ -126,7 +126,9 @@ namespace TaxDeed.Infrastructure.Repositories
                     audit.ModifyByUserId = _loggedinUserId;
                     audit.ModifyDate = CurrentDateTime;
                     audit.NewValue = FastSerialize.SerializeObject(entity, entity.GetType().GetObjectType().Name, TypeAccessor.Create(entity.GetType()));
-                    audit.OldValue = FastSerialize.SerializeObject(RoleInDB, RoleInDB.GetType().GetObjectType().Name, TypeAccessor.Create(RoleInDB.GetType()));
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    Role oldRoleInDB = ReferenceEquals(RoleInDB, entity) && entity.DBSynch != null ? entity.DBSynch : RoleInDB;
+                    audit.OldValue = FastSerialize.SerializeObject(oldRoleInDB, oldRoleInDB.GetType().GetObjectType().Name, TypeAccessor.Create(oldRoleInDB.GetType()));
                     _dbContext.Audits.Add(audit);
                 }
                 // SetValues copies scalar properties only, so the child collections are reconciled
@@ -169,7 +171,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.ModifyByUserId = _loggedinUserId;
                             audit.ModifyDate = CurrentDateTime;
                             audit.NewValue = FastSerialize.SerializeObject(RoleRight, RoleRight.GetType().GetObjectType().Name, TypeAccessor.Create(RoleRight.GetType()));
-                            audit.OldValue = FastSerialize.SerializeObject(RoleRightInDB, RoleRightInDB.GetType().GetObjectType().Name, TypeAccessor.Create(RoleRightInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            RoleRight oldRoleRightInDB = ReferenceEquals(RoleRightInDB, RoleRight) && _dbContext.Entry(RoleRightInDB).State != EntityState.Added ? (RoleRight)_dbContext.Entry(RoleRightInDB).OriginalValues.ToObject() : RoleRightInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldRoleRightInDB, oldRoleRightInDB.GetType().GetObjectType().Name, TypeAccessor.Create(oldRoleRightInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(RoleRightInDB).CurrentValues.SetValues(RoleRight);
@@ -259,7 +263,9 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.ModifyByUserId = _loggedinUserId;
                             audit.ModifyDate = CurrentDateTime;
                             audit.NewValue = FastSerialize.SerializeObject(RoleUser, RoleUser.GetType().GetObjectType().Name, TypeAccessor.Create(RoleUser.GetType()));
-                            audit.OldValue = FastSerialize.SerializeObject(RoleUserInDB, RoleUserInDB.GetType().GetObjectType().Name, TypeAccessor.Create(RoleUserInDB.GetType()));
+                            // When the tracked row is the edited instance itself, its stored values come from the entry.
+                            RoleUser oldRoleUserInDB = ReferenceEquals(RoleUserInDB, RoleUser) && _dbContext.Entry(RoleUserInDB).State != EntityState.Added ? (RoleUser)_dbContext.Entry(RoleUserInDB).OriginalValues.ToObject() : RoleUserInDB;
+                            audit.OldValue = FastSerialize.SerializeObject(oldRoleUserInDB, oldRoleUserInDB.GetType().GetObjectType().Name, TypeAccessor.Create(oldRoleUserInDB.GetType()));
                             _dbContext.Audits.Add(audit);
                         }
                         _dbContext.Entry(RoleUserInDB).CurrentValues.SetValues(RoleUser);

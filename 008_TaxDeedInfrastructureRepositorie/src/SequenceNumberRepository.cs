@@ -141,7 +141,9 @@ namespace TaxDeed.Infrastructure.Repositories
 					// Serialization must run before SetValues. Afterwards dbEntity already holds
 					// the new values, and OldValue would match NewValue.
 					audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
-					audit.OldValue = FastSerialize.SerializeObject(dbEntity, ObjectContext.GetObjectType(dbEntity.GetType()).Name, TypeAccessor.Create(dbEntity.GetType()));
+					// When the tracked row is the entity itself, its pre-change values live in DBSynch.
+					SequenceNumber oldDbEntity = ReferenceEquals(dbEntity, entity) && entity.DBSynch != null ? entity.DBSynch : dbEntity;
+					audit.OldValue = FastSerialize.SerializeObject(oldDbEntity, ObjectContext.GetObjectType(oldDbEntity.GetType()).Name, TypeAccessor.Create(oldDbEntity.GetType()));
 
 					_dbContext.Audits.Add(audit);
 				}

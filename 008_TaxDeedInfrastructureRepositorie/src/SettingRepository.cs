@@ -135,7 +135,9 @@ namespace TaxDeed.Infrastructure.Repositories
 
 					audit.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
 					// Serialized before SetValues, while dbEntity still holds the old values.
-					audit.OldValue = FastSerialize.SerializeObject(dbEntity, ObjectContext.GetObjectType(dbEntity.GetType()).Name, TypeAccessor.Create(dbEntity.GetType()));
+					// When the tracked row is the entity itself, its pre-change values live in DBSynch.
+					Setting oldDbEntity = ReferenceEquals(dbEntity, entity) && entity.DBSynch != null ? entity.DBSynch : dbEntity;
+					audit.OldValue = FastSerialize.SerializeObject(oldDbEntity, ObjectContext.GetObjectType(oldDbEntity.GetType()).Name, TypeAccessor.Create(oldDbEntity.GetType()));
 
 					_dbContext.Audits.Add(audit);
 				}

@@ -103,6 +103,8 @@ namespace TaxDeed.Infrastructure.Repositories
                     // and TableName use the table's name and not the proxy's.
                     if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
                     {
+                        // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                        Status oldOriginalCopy = ReferenceEquals(originalCopy, entity) && entity.DBSynch != null ? entity.DBSynch : originalCopy;
                         Audit audit = new Audit()
                         {
                             TableId = entity.Id,
@@ -113,7 +115,7 @@ namespace TaxDeed.Infrastructure.Repositories
                             ModifyByUserId = _loggedinUserId,
                             ModifyDate = CurrentDateTime,
                             NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())),
-                            OldValue = FastSerialize.SerializeObject(originalCopy, ObjectContext.GetObjectType(originalCopy.GetType()).Name, TypeAccessor.Create(originalCopy.GetType()))
+                            OldValue = FastSerialize.SerializeObject(oldOriginalCopy, ObjectContext.GetObjectType(oldOriginalCopy.GetType()).Name, TypeAccessor.Create(oldOriginalCopy.GetType()))
                         };
                         _dbContext.Audits.Add(audit);
                     }

@@ -96,6 +96,8 @@ namespace TaxDeed.Infrastructure.Repositories
                 // matches the table and not the proxy.
                 if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
                 {
+                    // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+                    TaxCollector oldOriginalItem = ReferenceEquals(originalItem, entity) && entity.DBSynch != null ? entity.DBSynch : originalItem;
                     var audit = new Audit()
                     {
                         TableId = entity.Id,
@@ -106,7 +108,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = currentDateTime,
                         NewValue = FastSerialize.SerializeObject(entity,ObjectContext.GetObjectType(entity.GetType()).Name,TypeAccessor.Create(entity.GetType())),
-                        OldValue =  FastSerialize.SerializeObject(originalItem,ObjectContext.GetObjectType(originalItem.GetType()).Name,TypeAccessor.Create(originalItem.GetType()))
+                        OldValue =  FastSerialize.SerializeObject(oldOriginalItem,ObjectContext.GetObjectType(oldOriginalItem.GetType()).Name,TypeAccessor.Create(oldOriginalItem.GetType()))
                     };
                     _dbContext.Audits.Add(audit);
                 }

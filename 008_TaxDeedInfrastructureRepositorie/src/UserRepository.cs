@@ -145,6 +145,8 @@ namespace TaxDeed.Infrastructure.Repositories
         // values at this point.
         if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
         {
+          // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+          User oldExcistingUser = ReferenceEquals(ExcistingUser, entity) && entity.DBSynch != null ? entity.DBSynch : ExcistingUser;
           Audit audit = new Audit()
           {
             TableId = entity.Id,
@@ -155,7 +157,7 @@ namespace TaxDeed.Infrastructure.Repositories
             ModifyByUserId = _loggedinUserId,
             ModifyDate = DateNow,
             NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())),
-            OldValue = FastSerialize.SerializeObject(ExcistingUser, ObjectContext.GetObjectType(ExcistingUser.GetType()).Name, TypeAccessor.Create(ExcistingUser.GetType())),
+            OldValue = FastSerialize.SerializeObject(oldExcistingUser, ObjectContext.GetObjectType(oldExcistingUser.GetType()).Name, TypeAccessor.Create(oldExcistingUser.GetType())),
           };
 
           _dbContext.Audits.Add(audit);
@@ -205,6 +207,8 @@ namespace TaxDeed.Infrastructure.Repositories
             #region Log
             if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(UserPreferenceInModified.GetType()).Name))
             {
+              // When the tracked row is the edited instance itself, its stored values come from the entry.
+              UserPreference oldUserPreferenceInDB = ReferenceEquals(UserPreferenceInDB, UserPreferenceInModified) && _dbContext.Entry(UserPreferenceInDB).State != EntityState.Added ? (UserPreference)_dbContext.Entry(UserPreferenceInDB).OriginalValues.ToObject() : UserPreferenceInDB;
               Audit audit = new Audit()
               {
                 TableId = UserPreferenceInModified.Id,
@@ -215,7 +219,7 @@ namespace TaxDeed.Infrastructure.Repositories
                 ModifyByUserId = _loggedinUserId,
                 ModifyDate = DateNow,
                 NewValue = FastSerialize.SerializeObject(UserPreferenceInModified, ObjectContext.GetObjectType(UserPreferenceInModified.GetType()).Name, TypeAccessor.Create(UserPreferenceInModified.GetType())),
-                OldValue = FastSerialize.SerializeObject(UserPreferenceInDB, ObjectContext.GetObjectType(UserPreferenceInDB.GetType()).Name, TypeAccessor.Create(UserPreferenceInDB.GetType())),
+                OldValue = FastSerialize.SerializeObject(oldUserPreferenceInDB, ObjectContext.GetObjectType(oldUserPreferenceInDB.GetType()).Name, TypeAccessor.Create(oldUserPreferenceInDB.GetType())),
               };
 
               _dbContext.Audits.Add(audit);

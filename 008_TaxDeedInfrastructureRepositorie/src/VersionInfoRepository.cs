@@ -125,6 +125,8 @@ namespace TaxDeed.Infrastructure.Repositories
         // The old value is serialized before SetValues overwrites ExcistingVersionInfo.
         if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
         {
+          // When the tracked row is the entity itself, its pre-change values live in DBSynch.
+          VersionInfo oldExcistingVersionInfo = ReferenceEquals(ExcistingVersionInfo, entity) && entity.DBSynch != null ? entity.DBSynch : ExcistingVersionInfo;
           Audit audit = new Audit()
           {
             TableId = entity.Id,
@@ -135,7 +137,7 @@ namespace TaxDeed.Infrastructure.Repositories
             ModifyByUserId = _loggedinUserId,
             ModifyDate = DateNow,
             NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType())),
-            OldValue = FastSerialize.SerializeObject(ExcistingVersionInfo, ObjectContext.GetObjectType(ExcistingVersionInfo.GetType()).Name, TypeAccessor.Create(ExcistingVersionInfo.GetType())),
+            OldValue = FastSerialize.SerializeObject(oldExcistingVersionInfo, ObjectContext.GetObjectType(oldExcistingVersionInfo.GetType()).Name, TypeAccessor.Create(oldExcistingVersionInfo.GetType())),
           };
 
           _dbContext.Audits.Add(audit);

@@ -102,7 +102,9 @@ namespace TaxDeed.Infrastructure.Repositories
 					record.NewValue = FastSerialize.SerializeObject(entity, ObjectContext.GetObjectType(entity.GetType()).Name, TypeAccessor.Create(entity.GetType()));
 					// OldValue must be serialized before SetValues below, which overwrites dbCopy
 					// with the new values.
-					record.OldValue = FastSerialize.SerializeObject(dbCopy, ObjectContext.GetObjectType(dbCopy.GetType()).Name, TypeAccessor.Create(dbCopy.GetType()));
+					// When the tracked row is the entity itself, its pre-change values live in DBSynch.
+					ZipCode oldDbCopy = ReferenceEquals(dbCopy, entity) && entity.DBSynch != null ? entity.DBSynch : dbCopy;
+					record.OldValue = FastSerialize.SerializeObject(oldDbCopy, ObjectContext.GetObjectType(oldDbCopy.GetType()).Name, TypeAccessor.Create(oldDbCopy.GetType()));
                     _dbContext.Audits.Add(record);
 				}
 				

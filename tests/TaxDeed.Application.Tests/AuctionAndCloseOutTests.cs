@@ -32,6 +32,17 @@ namespace TaxDeed.Application.Tests
         }
 
         [Fact]
+        public void First_online_auction_check_flags_the_case_for_sending()
+        {
+            var c = new Case { Id = 5, AuctionDateId = 3, StatusId = 1, SaleDate = DateTime.Today.AddDays(30), StatusList = new List<Status>() };
+
+            c.CheckToUpdateOnlineAuction();
+
+            Assert.True(c.OnlineAuctionNeedToSend.GetValueOrDefault());
+            Assert.NotNull(c.OnlineAuctionData);
+        }
+
+        [Fact]
         public void Close_out_system_totals_add_cash_and_checks_and_save()
         {
             bool saved = false;
@@ -54,6 +65,22 @@ namespace TaxDeed.Application.Tests
             Assert.Equal(40m, closeOut.CashOverShort);
             Assert.Equal(0m, closeOut.ChecksOverShort);
             Assert.True(saved);
+        }
+
+        [Fact]
+        public void Supervisor_approval_records_the_logged_in_supervisor()
+        {
+            var unitOfWork = Fake<IUnitofWork>.Of();
+            var service = new AccountingService(
+                Fake<IAccountingRepository>.Of((n, a) => n == "GetCloseOutPayments" ? new List<CloseOutPayment>() : n == "GetCloseOuts" ? new List<CloseOut>() : null),
+                Fake<ICloseOutRepository>.Of((n, a) => n == "get_UnitofWork" ? unitOfWork : null),
+                Fake<IReceiptGLRepository>.Of(), Fake<IPaymentTypeRepository>.Of(), Fake<IFeeRepository>.Of());
+            service.Init(9);
+            var closeOut = new CloseOut { Id = 1, CashierUserId = 4, CloseoutDate = new DateTime(2026, 3, 2) };
+
+            service.SetCloseoutReconciled(closeOut, true, true);
+
+            Assert.Equal(9L, closeOut.SupervisorUserId);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TaxDeed.Domain.Entities;
 using Xunit;
 
@@ -61,6 +62,27 @@ namespace TaxDeed.Domain.Tests
             Assert.Equal(checkRefund, FeeCalculation.IsCheckRefund(post));
             Assert.Equal(cashRefund, FeeCalculation.IsCashRefund(post, false));
             Assert.Equal(shortageOutOfRange, FeeCalculation.DoesOutofRangeShortageExist(post));
+        }
+
+        [Fact]
+        public void SeveralCashLinesGiveTheOverpaymentBackAsChange()
+        {
+            FeeCalculation.PaymentTypes = new List<PaymentType> { new PaymentType { Id = 4, ProgramControl = "cash" } };
+            var c = Case.CreateNew();
+            c.CaseFees.Add(new CaseFee { Id = 1, DisburseAmount = 50m });
+            var caseReceipt = new CaseReceipt { ReceiptId = 7 };
+            caseReceipt.CaseReceiptFees.Add(new CaseReceiptFee { CaseFeeId = 1 });
+            c.CaseReceipts.Add(caseReceipt);
+            var receipt = new Receipt { Id = 7 };
+            receipt.ReceiptPayments.Add(new ReceiptPayment { PaymentTypeId = 4, PaymentAmount = 100m });
+            receipt.ReceiptPayments.Add(new ReceiptPayment { PaymentTypeId = 4, PaymentAmount = 100m });
+            var post = new ReceiptPostParams { Receipt = receipt };
+            post.Cases.Add(c);
+
+            FeeCalculation.AdjustCashTenderedAmount(post);
+
+            Assert.Equal(0m, post.OverPaymentAmount());
+            Assert.Equal(150m, receipt.ReceiptPayments.Sum(p => p.Change.Value));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using TaxDeed.Domain.Entities;
 using Xunit;
 
@@ -43,6 +44,18 @@ namespace TaxDeed.Domain.Tests
         }
 
         [Fact]
+        public void ALogRecordSavedAgainReplacesTheFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var log = new LogInfo { LogMessage = "first" };
+            log.SaveToXML(path);
+            log.LogMessage = "second";
+            log.SaveToXML(path);
+            Assert.Equal("second", LogInfo.LoadXMLFromFile(path).LogMessage);
+            File.Delete(path);
+        }
+
+        [Fact]
         public void WorkStationInfoIsGatheredAndWrittenAsXml()
         {
             var ws = WorkStation.UpdateInfo(new WorkStation());
@@ -52,6 +65,22 @@ namespace TaxDeed.Domain.Tests
             var copy = WorkStation.LoadXML(ws.ToXML());
             Assert.Equal(ws.WorkstationName, copy.WorkstationName);
             Assert.Equal(ws.InstallPath, copy.InstallPath);
+        }
+
+        [Fact]
+        public void CountryNamesResolveToTheirCalculatorLink()
+        {
+            Assert.Contains(Country.GetCountries(), c => c.CountryName == "Canada" && c.CountryCode == "10054");
+            Assert.EndsWith("country=10054&m=1&p=0&o=1", Country.GetLinkByName("canada"));
+        }
+
+        [Fact]
+        public void ACounterStoredWithoutAValueHandsOutNumbersInTurn()
+        {
+            var counter = new SequenceNumber();
+            Assert.Equal(0L, counter.GetAndAdvanceSequenceNumber());
+            Assert.Equal(1L, counter.GetAndAdvanceSequenceNumber());
+            Assert.Equal(2m, counter.GetAndAdvanceLargeSequenceNumber());
         }
     }
 }

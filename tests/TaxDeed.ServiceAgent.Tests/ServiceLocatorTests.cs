@@ -7,6 +7,7 @@ using TaxDeed.Domain.Entities;
 using TaxDeed.Infrastructure.Model;
 using TaxDeed.ServiceAgent;
 using TaxDeed.ServiceAgent.IOC;
+using Unity.Injection;
 using Xunit;
 
 namespace TaxDeed.ServiceAgent.Tests
@@ -63,6 +64,25 @@ namespace TaxDeed.ServiceAgent.Tests
             Assert.Equal("System.Data.SqlClient", entity.Provider);
             Assert.Equal(sql, entity.ProviderConnectionString);
             Assert.Contains("res://*/Model.Model1.csdl", entity.Metadata);
+        }
+
+        public class InjectedTarget
+        {
+            public InjectedTarget(string name) { Name = name; }
+            public string Name { get; private set; }
+            public int Count { get; set; }
+        }
+
+        [Fact]
+        public void Register_applies_every_injection_member()
+        {
+            var ioc = new UnityIOCContainer();
+            ioc.Register<InjectedTarget, InjectedTarget>("k", new InjectionConstructor("clerk"), new InjectionProperty("Count", 3));
+
+            var target = ioc.Resolve<InjectedTarget>("k");
+
+            Assert.Equal("clerk", target.Name);
+            Assert.Equal(3, target.Count);
         }
     }
 }

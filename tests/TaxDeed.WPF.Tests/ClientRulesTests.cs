@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Microsoft.Practices.Prism.Events;
+using TaxDeed.Domain.Entities;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.ClientServices.Container;
 using TaxDeed.WPF.Events;
@@ -54,6 +59,21 @@ namespace TaxDeed.WPF.Tests
             Assert.False(props.IsLengthGettingShorter("txtParcel", 5));
             Assert.True(props.IsLengthGettingShorter("txtParcel", 4));
             Assert.False(props.IsLengthGettingShorter("txtOther", 3));
+        }
+
+        [Fact]
+        public void Audit_window_shows_a_field_that_the_new_values_no_longer_hold()
+        {
+            var type = typeof(TaxDeed.WPF.Utility.ViewModelBase).Assembly.GetType("TaxDeed.WPF.ViewModels.Windows.ViewModelAuditWindow");
+            object vm = FormatterServices.GetUninitializedObject(type);
+            var audit = new Audit { TableName = "CaseFee", Action = "U", CreateDate = new DateTime(2026, 1, 2),
+                OldValue = "<CaseFee><Description>Recording</Description><Amount>10.00</Amount></CaseFee>",
+                NewValue = "<CaseFee><Description>Recording</Description></CaseFee>" };
+            var items = ((IEnumerable<AuditItem>)type.GetMethod("GetAuditItems", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(vm, new object[] { audit, "CaseFee", new Dictionary<long, string>() })).ToList();
+            Assert.Equal(2, items.Count);
+            Assert.Equal("10.00", items[1].From);
+            Assert.Null(items[1].To);
         }
     }
 }

@@ -431,11 +431,14 @@ namespace TaxDeed.Application.Custom
                 {
                     redact = _redactRepository.ById(doc.RedactId.GetValueOrDefault());
 
-                    // Nothing to redact, but these changes are not saved here.
+                    // Nothing to redact, so the completed status is saved here.
                     if (status.ProcessCompleteNoWorkToDo)
                     {
                         redact.RedactionStatus = doc.RedactStatus = 2;
                         redact.HasRedactions = false;
+                        _documentService.ModifyAndUpdateDBCopy(doc);
+                        _redactRepository.Modify(redact);
+                        _redactRepository.UnitofWork.Save();
                     }
                     else if (status.NeedToSaveRedactedImage)
                     {
@@ -488,7 +491,7 @@ namespace TaxDeed.Application.Custom
 
                     // Pages are matched by position, so any change in the page count makes the
                     // mapping impossible. The document is then reset for resend.
-                    if (expectedImages.Count != redactedImages.Count)
+                    if (redactedImages == null || expectedImages.Count != redactedImages.Count)
                     {
                         // The image files have changed since the images were sent
                         // we have no way to map the redacted image pages to the exsiting images
@@ -505,6 +508,7 @@ namespace TaxDeed.Application.Custom
                     FlagDocumentImagesAsRedacted(doc);
                 }
 
+                string redactKey = doc.RedactKey;
                 UpdateAndSaveCompletedRedactionItems(doc, redact, finaleStatus);
                 DeleteMultiPageTempImageFile(response.Filename);
 
@@ -512,7 +516,7 @@ namespace TaxDeed.Application.Custom
                 {
                     ProviderSettings = RedactionProviderSettings,
                     Message = finaleMessage,
-                    RedactKey = doc.RedactKey,
+                    RedactKey = redactKey,
                     Status = finaleStatus
                 });
 
@@ -529,8 +533,8 @@ namespace TaxDeed.Application.Custom
 
 
         /// <summary>
-        /// Returns null when the file is missing. The count comparison in SaveRedactedImage would
-        /// then throw a NullReferenceException.
+        /// Returns null when the file is missing. SaveRedactedImage then treats it as an integrity
+        /// failure.
         /// </summary>
         List<byte[]> GetPagesFromRedactedImageFilePath(string redactedImageFilePath)
         {

@@ -896,7 +896,7 @@ namespace ExpressMath
             #region Max(val1,val2)
             //Override
             //Max(4,10) = 10
-            funcIndex = res.IndexOf("MAX", StringComparison.CurrentCultureIgnoreCase);
+            funcIndex = IndexOfFunction(res, "MAX");
             while (funcIndex > -1)
             {
                 int leftParenIndex = -1;
@@ -942,14 +942,14 @@ namespace ExpressMath
                     }
                 }
 
-                funcIndex = res.IndexOf("MAX", StringComparison.CurrentCultureIgnoreCase);
+                funcIndex = IndexOfFunction(res, "MAX");
             }
             #endregion
 
             #region Min(val1,val2)
             //Override
             //Min(4,10) = 4
-            funcIndex = res.IndexOf("MIN", StringComparison.CurrentCultureIgnoreCase);
+            funcIndex = IndexOfFunction(res, "MIN");
             while (funcIndex > -1)
             {
                 int leftParenIndex = -1;
@@ -995,7 +995,7 @@ namespace ExpressMath
                     }
                 }
 
-                funcIndex = res.IndexOf("MIN", StringComparison.CurrentCultureIgnoreCase);
+                funcIndex = IndexOfFunction(res, "MIN");
             }
             #endregion
 
@@ -1102,7 +1102,7 @@ namespace ExpressMath
             #region Ceiling(val)
             //Override
             //Ceiling(10000.2) = 10001
-            funcIndex = res.IndexOf("CEILING", StringComparison.CurrentCultureIgnoreCase);
+            funcIndex = IndexOfFunction(res, "CEILING");
             while (funcIndex > -1)
             {
                 int leftParenIndex = -1;
@@ -1144,7 +1144,7 @@ namespace ExpressMath
                     }
                 }
 
-                funcIndex = res.IndexOf("CEILING", StringComparison.CurrentCultureIgnoreCase);
+                funcIndex = IndexOfFunction(res, "CEILING");
             }
             #endregion
 
@@ -1202,7 +1202,7 @@ namespace ExpressMath
             #region Round(val,)
             //Override
             //Round(.444) = .44
-            funcIndex = res.IndexOf("ROUND", StringComparison.CurrentCultureIgnoreCase);
+            funcIndex = IndexOfFunction(res, "ROUND");
             while (funcIndex > -1)
             {
                 int leftParenIndex = -1;
@@ -1254,7 +1254,7 @@ namespace ExpressMath
                     }
                 }
 
-                funcIndex = res.IndexOf("ROUND", StringComparison.CurrentCultureIgnoreCase);
+                funcIndex = IndexOfFunction(res, "ROUND");
             }
             #endregion
 
@@ -1357,6 +1357,18 @@ namespace ExpressMath
             #endregion
 
             return res;
+        }
+
+        private static int IndexOfFunction(string data, string name)
+        {
+            string prefix = "Math.";
+            int index = data.IndexOf(name, StringComparison.CurrentCultureIgnoreCase);
+            while (index >= prefix.Length
+                && string.Compare(data, index - prefix.Length, prefix, 0, prefix.Length, StringComparison.CurrentCultureIgnoreCase) == 0)
+            {
+                index = data.IndexOf(name, index + 1, StringComparison.CurrentCultureIgnoreCase);
+            }
+            return index;
         }
 
         private static MethodInfo GetMathMethod(string mathFunction, Type[] paramTypes)

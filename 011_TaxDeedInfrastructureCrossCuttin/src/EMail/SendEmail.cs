@@ -226,6 +226,33 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.EMail
                     }
                 }
             }
+            catch (SmtpFailedRecipientException ex)
+            {
+                // A single failed recipient is reported on its own; a busy or unavailable mailbox
+                // triggers a resend of the whole message to all recipients.
+                success = false;
+                SmtpStatusCode status = ex.StatusCode;
+                if (status == SmtpStatusCode.MailboxUnavailable || status == SmtpStatusCode.MailboxBusy)
+                {
+                    try
+                    {
+                        if (emailTryAgainOnFailure)
+                        {
+                            Thread.Sleep(emailTryAgainDelayTime);
+                            object userState = "";
+                            if (EmailSendAsync)
+                                smtp.SendAsync(Email, userState);
+                            else
+                                smtp.Send(Email);
+                            success = true;
+                        }
+                    }
+                    catch
+                    {
+                        success = false;
+                    }
+                }
+            }
 
             // Other SMTP exceptions are not caught and propagate to the caller.
             return success;

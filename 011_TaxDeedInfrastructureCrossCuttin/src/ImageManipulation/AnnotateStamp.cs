@@ -57,6 +57,23 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 		}
 
 
+		private static bool IsPicture(String base64String)
+		{
+			try
+			{
+				using (var ms = new MemoryStream(Convert.FromBase64String(base64String)))
+				using (var bitmap = new Bitmap(ms))
+				{
+					// Reading the format proves the bytes were really decoded as a picture.
+					return bitmap.RawFormat != null;
+				}
+			}
+			catch
+			{
+				return false;
+			}
+		}
+
 		public static byte[] ConvertBitMapToByteArray(Bitmap bitmap)
 		{
 			byte[] ByteArrayFromMemoryStream = null;
@@ -73,7 +90,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 		}
 
 		/// <summary>
-		/// Text that decodes as base64 is treated as a picture to stamp; anything else is rendered
+		/// Text that decodes as a base64 picture is treated as a picture to stamp; anything else is rendered
 		/// as text.
 		/// </summary>
 		public static StampImage GetStampImage(byte[] image, SortedList<string, string> settings)
@@ -86,7 +103,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 			// in other words, if someone wants to stamp the image, the base64 
 			// string will have to be in annotatestring
 
-			if (!IsBase64(Text))
+			if (!IsBase64(Text) || !IsPicture(Text))
 			{
 				stampImage = GetStampImageFromSimpleText(image, settings);
 			}

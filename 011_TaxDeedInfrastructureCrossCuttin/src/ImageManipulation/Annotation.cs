@@ -76,6 +76,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
             {
                 ms.Write(imageBytes, 0, imageBytes.Length);
+                ms.Position = 0;
                 SetImageToReceiveAnnotation(ms);
             }
 
@@ -108,6 +109,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                 // Re-encodes the caller's image in its own raw format so that this class decodes
                 // an independent copy.
                 imageToAnnotate.Save(MS, imageToAnnotate.RawFormat);
+                MS.Position = 0;
                 SetImageToReceiveAnnotation(MS);
             }
 
@@ -243,7 +245,11 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             using (System.IO.MemoryStream MS = new System.IO.MemoryStream())
             {
                 MS.Write(annotationImage, 0, annotationImage.Length);
-                AnnotationImage = System.Drawing.Image.FromStream(MS);
+                MS.Position = 0;
+                using (System.Drawing.Image decoded = System.Drawing.Image.FromStream(MS))
+                {
+                    AnnotationImage = new Bitmap(decoded);
+                }
             }
             AnnotationImagePosition = loc;
         }
@@ -253,7 +259,11 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             using (System.IO.MemoryStream MS = new System.IO.MemoryStream())
             {
                 annotationimage.Save(MS, annotationimage.RawFormat);
-                AnnotationImage = System.Drawing.Image.FromStream(MS);
+                MS.Position = 0;
+                using (System.Drawing.Image decoded = System.Drawing.Image.FromStream(MS))
+                {
+                    AnnotationImage = new Bitmap(decoded);
+                }
             }
             AnnotationImagePosition = loc;
         }
@@ -548,9 +558,11 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                                     System.Windows.Media.Imaging.TiffBitmapEncoder encoder = new System.Windows.Media.Imaging.TiffBitmapEncoder();
                                     encoder.Compression = (saveFormat == 0) ? System.Windows.Media.Imaging.TiffCompressOption.Ccitt4 : System.Windows.Media.Imaging.TiffCompressOption.Lzw;
                                     encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmapImage));
-                                    encoder.Save(MS);
-                                    MS.Position = 0;
-                                    buff = MS.ToArray();
+                                    using (System.IO.MemoryStream MSResult = new System.IO.MemoryStream())
+                                    {
+                                        encoder.Save(MSResult);
+                                        buff = MSResult.ToArray();
+                                    }
                                 }
                                 else
                                 {
@@ -1035,7 +1047,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 
                     if (this.AnnotationImage != null)
                     {
-                        stampImageAdjF = this.AnnotationImage.Height / GetAnnotationHeight(workingRec);
+                        stampImageAdjF = (decimal)GetAnnotationHeight(workingRec) / (decimal)this.AnnotationImage.Height;
                         // The logo is drawn at the full band height.
                         stampImageAdjH = GetAnnotationHeight(workingRec);
                         stampImageAdjW = Convert.ToInt32(this.AnnotationImage.Width * stampImageAdjF);

@@ -90,10 +90,9 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                         {
                             img.SetData(page);
                             imageDpi = Convert.ToInt32(Math.Round(img.VRes)); //Not sure why the dpi is fractional, but we round it                            
-                            // The extra allowance is in inches multiplied by VRes (pixels per
-                            // inch) and is then added to point limits. The two only match when
-                            // VRes is 72.
-                            modBiaHeight = Convert.ToDouble(allowPrintingWithRecordHeight) * img.VRes;
+                            // The extra allowance is in inches converted to points and is then
+                            // added to point limits.
+                            modBiaHeight = Convert.ToDouble(allowPrintingWithRecordHeight) * ConvertTifToPDF.CPointsPerInch;
                             // The Rect is set to the image size in points to decide orientation
                             // and the paper size.
                             doc.Rect.Height = ConvertTifToPDF.DimInDpi((int)img.Height, img.VRes);
@@ -502,9 +501,6 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                 }
 
                 doc.Rendering.DrawAnnotations = true;
-                // The Rect is taken from the crop box read when the document is opened, so pages
-                // with a different crop box render with the first page's Rect.
-                doc.Rect.String = doc.CropBox.String;
 
                 doc.Rendering.SaveAppend = false;
 
@@ -514,6 +510,8 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                 for (int i = 1; i <= doc.PageCount; i++)
                 {
                     doc.PageNumber = i;
+                    // The Rect is taken from the crop box of each page as it is rendered.
+                    doc.Rect.String = doc.CropBox.String;
 
                     using (System.IO.MemoryStream outputStream = new System.IO.MemoryStream())
                     {
@@ -558,10 +556,9 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                     }
 
                     doc.Rendering.DrawAnnotations = true;
-                    doc.Rect.String = doc.CropBox.String;
-
                     doc.Rendering.SaveAppend = false;
                     doc.PageNumber = i;
+                    doc.Rect.String = doc.CropBox.String;
 
                     using (System.IO.MemoryStream outputStream = new System.IO.MemoryStream())
                     {

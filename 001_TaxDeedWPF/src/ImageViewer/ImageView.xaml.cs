@@ -324,6 +324,7 @@ namespace TaxDeed.WPF.ImageViewer
                     using (var ms = new MemoryStream())
                     {
                         encoder.Save(ms);
+                        ms.Position = 0;
                         using (var signature = System.Drawing.Image.FromStream(ms))
                             g.DrawImage(signature, r);
                     }

@@ -48,6 +48,7 @@ namespace ExpressMath.Tests
         [InlineData("Round(.444)+Round(1.23456,3)", 1.675)]
         [InlineData("Math.Sqrt(16)+Math.Abs(-3)", 7)]
         [InlineData("Math.Sqrt(-1)", 0)]
+        [InlineData("Math.Ceiling(.2)+Math.Max(4,10)+Math.Min(4,10)+Math.Round(2.5)+Round(.444)", 17.44)]
         [InlineData("Max(2*3,5)+Ceiling(9/2)+Round(10/3)", 14.33)]
         public void Evaluates_functions_and_their_argument_expressions(string formula, decimal expected)
         {

@@ -192,14 +192,16 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.EMail
                     smtp.Send(Email);
                 return true;
             }
-            catch (SmtpFailedRecipientsException ex)
+            catch (SmtpFailedRecipientException ex)
             {
                 // Each failed recipient is checked on its own; a busy or unavailable mailbox
-                // triggers a resend of the whole message to all recipients.
-                for (int i = 0; i < ex.InnerExceptions.Length; i++)
+                // triggers a resend of the whole message to all recipients. A single failed
+                // recipient is thrown on its own and checked the same way.
+                SmtpFailedRecipientException[] failures = (ex as SmtpFailedRecipientsException)?.InnerExceptions ?? new[] { ex };
+                for (int i = 0; i < failures.Length; i++)
                 {
                     success = false;
-                    SmtpStatusCode status = ex.InnerExceptions[i].StatusCode;
+                    SmtpStatusCode status = failures[i].StatusCode;
                     if (status == SmtpStatusCode.MailboxUnavailable || status == SmtpStatusCode.MailboxBusy)
                     {
                         try
@@ -223,33 +225,6 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.EMail
                         {
                             success = false;
                         }
-                    }
-                }
-            }
-            catch (SmtpFailedRecipientException ex)
-            {
-                // A single failed recipient is reported on its own; a busy or unavailable mailbox
-                // triggers a resend of the whole message to all recipients.
-                success = false;
-                SmtpStatusCode status = ex.StatusCode;
-                if (status == SmtpStatusCode.MailboxUnavailable || status == SmtpStatusCode.MailboxBusy)
-                {
-                    try
-                    {
-                        if (emailTryAgainOnFailure)
-                        {
-                            Thread.Sleep(emailTryAgainDelayTime);
-                            object userState = "";
-                            if (EmailSendAsync)
-                                smtp.SendAsync(Email, userState);
-                            else
-                                smtp.Send(Email);
-                            success = true;
-                        }
-                    }
-                    catch
-                    {
-                        success = false;
                     }
                 }
             }

@@ -76,7 +76,6 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
             {
                 ms.Write(imageBytes, 0, imageBytes.Length);
-                ms.Position = 0;
                 SetImageToReceiveAnnotation(ms);
             }
 
@@ -109,7 +108,6 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                 // Re-encodes the caller's image in its own raw format so that this class decodes
                 // an independent copy.
                 imageToAnnotate.Save(MS, imageToAnnotate.RawFormat);
-                MS.Position = 0;
                 SetImageToReceiveAnnotation(MS);
             }
 
@@ -124,6 +122,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
         /// </summary>
         private void SetImageToReceiveAnnotation(System.IO.Stream imageStream)
         {
+            imageStream.Position = 0;
             OriginalImage = System.Drawing.Image.FromStream(imageStream);
             OriginalHorizontalDPI = Convert.ToInt32(OriginalImage.HorizontalResolution);
             OriginalVerticalDPI = Convert.ToInt32(OriginalImage.VerticalResolution);
@@ -259,13 +258,8 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             using (System.IO.MemoryStream MS = new System.IO.MemoryStream())
             {
                 annotationimage.Save(MS, annotationimage.RawFormat);
-                MS.Position = 0;
-                using (System.Drawing.Image decoded = System.Drawing.Image.FromStream(MS))
-                {
-                    AnnotationImage = new Bitmap(decoded);
-                }
+                AddImageToAnnotation(MS.ToArray(), loc);
             }
-            AnnotationImagePosition = loc;
         }
 
         public void AddImageToAnnotation(String fileName, ImageLocation loc)

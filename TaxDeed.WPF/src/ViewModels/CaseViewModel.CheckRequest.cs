@@ -425,9 +425,7 @@ namespace TaxDeed.WPF.ViewModels
             get
             {
                 // A missing request or check request counts as zero queue entries.
-                bool hasItem = (this.SelectedCaseCheckRequest?.CheckRequest?.CheckRequestQueues.Count ?? 0) > 0;
-
-                return hasItem;
+                return (this.SelectedCaseCheckRequest?.CheckRequest?.CheckRequestQueues.Count ?? 0) > 0;
             }
         }
 
@@ -448,8 +446,7 @@ namespace TaxDeed.WPF.ViewModels
             // when no entry is approved and valid.
             if (SelectedCaseCheckRequest.CheckRequest.CheckRequestQueues == null) return true;
             if (SelectedCaseCheckRequest.CheckRequest.CheckRequestQueues.Count == 0) return true;
-            bool allDone = SelectedCaseCheckRequest.CheckRequest.CheckRequestQueues.All(x => x.IsApprovedAndValid == false);
-            return allDone;
+            return SelectedCaseCheckRequest.CheckRequest.CheckRequestQueues.All(x => x.IsApprovedAndValid == false);
         }
 
         bool UserCanApproveRefund(CheckRequestQueue r)

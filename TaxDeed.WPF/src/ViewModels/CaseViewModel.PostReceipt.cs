@@ -204,8 +204,8 @@ namespace TaxDeed.WPF.ViewModels
 				decimal totalFees = receiptEntity.TotalFees();
 				// Balance is negated only for the comparison with zero. Any non-zero remainder,
 				// over or under, blocks the post.
-				decimal check1 = receiptEntity.Balance() * decimal.MinusOne;
-				if (check1 != 0)
+				decimal negatedBalance = receiptEntity.Balance() * decimal.MinusOne;
+				if (negatedBalance != 0)
 				{
 					_messageBoxService.Show("Cannot Post: Balance must be zero.", "Cannot Post");
 					return false;

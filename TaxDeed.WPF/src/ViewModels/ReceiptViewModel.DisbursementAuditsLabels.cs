@@ -262,7 +262,7 @@ namespace TaxDeed.WPF.ViewModels
             pkg.GLOperation = CheckRequestGLOperation.Generic;
             pkg.SkipCaseSaves = true;
             var cr = pkg.CheckRequest;
-            pkg.PostDateOverride = _por;
+            pkg.PostDateOverride = _postDateOverride;
 
             if (SelectedCaseCheckRequest.PartyId == null || SelectedCaseCheckRequest.PartyId == 0)
             {

@@ -46,13 +46,13 @@ namespace TaxDeed.WPF.ViewModels
             // Round to cents before comparing against the cutoff and zero, so fractional leftovers
             // do not pick the wrong branch.
             OverPay = ExpressionEngine.RoundData(OverPay, 2);
-            var clerkEarningsOnly = Setting.OverPaymentClerkKeepCutoff;
+            var clerkKeepCutoff = Setting.OverPaymentClerkKeepCutoff;
             string overFee = "OVERPAYMENTFEE";
             // A negative amount is an overpayment. The clerk-keep variant applies only when the
             // overpaid amount is at or below a positive cutoff. For example, with OverPay -3.50
             // and a cutoff of 5.00, 3.50 <= 5.00, so the clerk-keep fee is used. A cutoff of 0 or
             // less always selects the regular fee.
-            if (OverPay < 0 && (OverPay * -1)<=clerkEarningsOnly && clerkEarningsOnly > 0)
+            if (OverPay < 0 && (OverPay * -1)<=clerkKeepCutoff && clerkKeepCutoff > 0)
             {
                 overFee = "OVERPAYMENTFEEClerkKeep";
             }

@@ -602,7 +602,7 @@ else
             var cnt = 0;
             // This count is taken before any shortage adjustment. It marks the last under-share
             // case, which takes whatever is left.
-            var totalracktorsandbalancesMulti = Entity.CaseReceipts.Count(t => t.TotalFees < evenPaymentAmount);
+            var underShareCaseCount = Entity.CaseReceipts.Count(t => t.TotalFees < evenPaymentAmount);
             foreach (var caseReceipt in Entity.CaseReceipts.Where(t => t.TotalFees > evenPaymentAmount))
             {
                 cnt++;
@@ -621,7 +621,7 @@ else
                 // Every case before the last gets its computed share of the overage. The last one
                 // gets the remaining receipt balance, so rounding leftovers land on a single case.
                 // Example: with 100 spread across 3 cases, the last case absorbs the extra cent.
-                if (cnt < totalracktorsandbalancesMulti)
+                if (cnt < underShareCaseCount)
                 {
                     balanceAmount = Entity.OverageFromEvenPaymentAmount(caseReceipt);
                 }
@@ -653,12 +653,12 @@ else
 
             decimal evenPaymentAmount = Entity.EvenPaymentAmount();
             var cnt = 0;
-            var totalracktorsandbalancesMulti = Entity.CaseReceipts.Count(t => t.TotalFees < evenPaymentAmount);
+            var underShareCaseCount = Entity.CaseReceipts.Count(t => t.TotalFees < evenPaymentAmount);
             foreach (var caseReceipt in Entity.CaseReceipts.Where(t => t.TotalFees < evenPaymentAmount))
             {
                 cnt++;
                 SelectedCaseReceipt = caseReceipt;
-                if (cnt < totalracktorsandbalancesMulti)
+                if (cnt < underShareCaseCount)
                 {
                     // Balance is negative when there is an overpayment, so the even overage is
                     // negated to match the sign that Balance() uses.

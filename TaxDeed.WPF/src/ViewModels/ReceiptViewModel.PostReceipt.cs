@@ -234,7 +234,7 @@ namespace TaxDeed.WPF.ViewModels
                 if (ContinuePost(Parm) == false) { return; } // post receipt message
 
                 // The post date override is kept before processing runs.
-                _por = Parm.PostDateOverride;
+                _postDateOverride = Parm.PostDateOverride;
                 try
                 {
                     // This is read before Save and ProcessReceipt, so it reflects whether the

@@ -35,7 +35,7 @@ namespace TaxDeed.WPF.ViewModels
         private ObservableCollection<string> _states;
         private CaseReceiptFee _selectedCaseReceiptFee;
         private bool _postingReceipt;
-        private PostDateOverride _por;
+        private PostDateOverride _postDateOverride;
         private Case _selectedCase;
         private string _processingMessage = "Processing...";
         private ObservableCollection<CheckRequestType> _CheckRequestTypes;

@@ -678,57 +678,57 @@ namespace TaxDeed.WPF.ViewModels
             {
                 // These indexes must match the TabIndexEnum values and the tab order in the view.
                 // Reordering the tabs means changing both.
-                TabIndex = 0;
+                TabIndex = (int)TabIndexEnum.General;
                 return;
             }
             if (PartiesTabVisible)
             {
-                TabIndex = 1;
+                TabIndex = (int)TabIndexEnum.Partys;
                 return;
             }
             if (DocumentsTabVisible)
             {
-                TabIndex = 2;
+                TabIndex = (int)TabIndexEnum.Documents;
                 return;
             }
             if (NotesTabVisible)
             {
-                TabIndex = 3;
+                TabIndex = (int)TabIndexEnum.Notes;
                 return;
             }
             if (DR513TabVisible)
             {
-                TabIndex = 4;
+                TabIndex = (int)TabIndexEnum.DR513;
                 return;
             }
             if (TasksTabVisible)
             {
-                TabIndex = 5;
+                TabIndex = (int)TabIndexEnum.Tasks;
                 return;
             }
             if (FeesTabVisible)
             {
-                TabIndex = 6;
+                TabIndex = (int)TabIndexEnum.Fees;
                 return;
             }
             if (ReceiptsTabVisible)
             {
-                TabIndex = 7;
+                TabIndex = (int)TabIndexEnum.Receipts;
                 return;
             }
             if (CheckRequestsTabVisible)
             {
-                TabIndex = 8;
+                TabIndex = (int)TabIndexEnum.CheckRequest;
                 return;
             }
             if (LedgerTabVisible)
             {
-                TabIndex = 9;
+                TabIndex = (int)TabIndexEnum.Ledger;
                 return;
             }
             if (ClaimsTabVisible)
             {
-                TabIndex = 10;
+                TabIndex = (int)TabIndexEnum.Claims;
             }
         }
 

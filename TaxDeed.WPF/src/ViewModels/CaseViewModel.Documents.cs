@@ -588,7 +588,7 @@ namespace TaxDeed.WPF.ViewModels
         {
             // Scanning only happens on tab index 2 with a document selected; otherwise the command
             // does nothing.
-            if (TabIndex == 2 && (SelectedDocument != null))
+            if (TabIndex == (int)TabIndexEnum.Documents && (SelectedDocument != null))
             {
                 ImageViewModel.Scan();
             }

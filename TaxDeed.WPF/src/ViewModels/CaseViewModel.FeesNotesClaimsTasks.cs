@@ -430,7 +430,7 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         private void CreateClaimCheckRequest()
         {
-            TabIndex = 8;//go to surplus fund check request tab before create the check request
+            TabIndex = (int)TabIndexEnum.CheckRequest;//go to surplus fund check request tab before create the check request
             AddCheckRequest();
             // SelectedCaseCheckRequest is now not null
 

@@ -571,7 +571,7 @@ namespace TaxDeed.WPF.ViewModels
 		{
 			// Works only from tab index 1. The case is saved before leaving so edits are not lost
 			// on navigation.
-			if (TabIndex == 1)
+			if (TabIndex == (int)TabIndexEnum.Partys)
 			{
 				Save();
 				NavigationController.NavigateToWorkspace(Workspace.Admin_PartyLookup);
@@ -739,7 +739,7 @@ namespace TaxDeed.WPF.ViewModels
 
 		private void AddUpdatePartyLookup()
 		{
-			if (TabIndex == 1)
+			if (TabIndex == (int)TabIndexEnum.Partys)
 			{
 				if (SelectedParty == null)
 				{

@@ -148,8 +148,8 @@ namespace TaxDeed.WPF.ViewModels
                 return;
             }
 
-            // only Docs tab
-            if (TabIndex != 1)
+            // only Parties tab
+            if (TabIndex != (int)TabIndexEnum.Partys)
             {
                 return;
             }
@@ -458,7 +458,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab1()
         {
-            TabIndex = 0;
+            TabIndex = (int)TabIndexEnum.General;
         }
 
 
@@ -469,7 +469,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab2()
         {
-            TabIndex = 1;
+            TabIndex = (int)TabIndexEnum.Partys;
         }
 
         public ICommand Tab3Command
@@ -479,7 +479,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab3()
         {
-            TabIndex = 2;
+            TabIndex = (int)TabIndexEnum.Documents;
         }
 
         public ICommand Tab4Command
@@ -489,7 +489,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab4()
         {
-            TabIndex = 3;
+            TabIndex = (int)TabIndexEnum.Notes;
         }
 
         public ICommand Tab5Command
@@ -499,7 +499,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab5()
         {
-            TabIndex = 4;
+            TabIndex = (int)TabIndexEnum.DR513;
         }
 
         public ICommand Tab6Command
@@ -509,7 +509,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab6()
         {
-            TabIndex = 5;
+            TabIndex = (int)TabIndexEnum.Tasks;
         }
 
         public ICommand Tab7Command
@@ -519,7 +519,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab7()
         {
-            TabIndex = 6;
+            TabIndex = (int)TabIndexEnum.Fees;
         }
 
         public ICommand Tab8Command
@@ -529,7 +529,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab8()
         {
-            TabIndex = 7;
+            TabIndex = (int)TabIndexEnum.Receipts;
         }
 
         public ICommand Tab9Command
@@ -539,7 +539,7 @@ namespace TaxDeed.WPF.ViewModels
 
         private void Tab9()
         {
-            TabIndex = 8;
+            TabIndex = (int)TabIndexEnum.CheckRequest;
         }
 
         public ICommand Tab0Command
@@ -550,7 +550,7 @@ namespace TaxDeed.WPF.ViewModels
         private void Tab0()
         {
             // The "0" key maps to the tenth tab, index 9, following the keyboard's digit row.
-            TabIndex = 9;
+            TabIndex = (int)TabIndexEnum.Ledger;
         }
 
         public ICommand Tab11Command
@@ -561,7 +561,7 @@ namespace TaxDeed.WPF.ViewModels
         private void Tab11()
         {
             // The eleventh tab, index 10.
-            TabIndex = 10;
+            TabIndex = (int)TabIndexEnum.Claims;
         }
         #endregion
 

@@ -283,13 +283,13 @@ namespace TaxDeed.WPF.ViewModels
             // OCR text is trimmed and upper-cased before it replaces the legal description;
             // TabIndex 0 switches back to the first tab so the result is visible.
             SelectedCase.FullLegal = legal.NullSafeTrim().ToUpper();
-            TabIndex = 0;
+            TabIndex = (int)TabIndexEnum.General;
         }
 
         private void OCRParcelID(string parcelID)
         {
             SelectedCase.ParcelID = parcelID.NullSafeTrim().ToUpper();
-            TabIndex = 0;
+            TabIndex = (int)TabIndexEnum.General;
         }
 
         /// <summary>

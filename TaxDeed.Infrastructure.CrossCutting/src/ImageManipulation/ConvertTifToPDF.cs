@@ -111,7 +111,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 
                             // Pages up to 792 pt (11 in) on the long side get Letter. Example:
                             // 2550x3300 at 300 DPI is 612x792 pt, which is portrait Letter.
-                            if (MaxHeightWidthOfImageSize <= (double)(792.0 + modBiaHeight))
+                            if (MaxHeightWidthOfImageSize <= (792.0 + modBiaHeight))
                             {
                                 //8.5x11
                                 if (!Landscape)
@@ -124,7 +124,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                                 }
                                
                             }
-                            else if (MaxHeightWidthOfImageSize <= (double)(1008.0 + modBiaHeight))
+                            else if (MaxHeightWidthOfImageSize <= (1008.0 + modBiaHeight))
                             {
                                 //8.5x14
                                 if (!Landscape)

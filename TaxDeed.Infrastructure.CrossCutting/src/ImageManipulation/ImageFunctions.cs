@@ -82,7 +82,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                     MyBitmap.SetResolution(300, 300);
                     // The canvas is filled white first so that every pixel the image does not
                     // cover reads as white space.
-                    using (Graphics g = Graphics.FromImage((Image)MyBitmap))
+                    using (Graphics g = Graphics.FromImage(MyBitmap))
                     {
                         g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 
@@ -134,7 +134,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                         if (side == PageSide.BOTTOM || side == PageSide.TOP)
                         {
                             //Reduce Height
-                            Height = (int)(Height - WhiteSpaceToAddInDPI);
+                            Height = Height - WhiteSpaceToAddInDPI;
                             // ImageHeight is set from the reduced Height, so the rectangle
                             // returned to the caller reflects the squeezed size.
                             ImageHeight = Height;
@@ -147,7 +147,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                             // Width shrinks by the margin. If the margin is not smaller than the
                             // image width, the width becomes zero or negative and drawing fails
                             // into haserrors.
-                            Width = (int)(Width - WhiteSpaceToAddInDPI);
+                            Width = Width - WhiteSpaceToAddInDPI;
                             ImageWidth = Width;
                             WhiteSpaceWidth = WhiteSpaceToAddInDPI;
                             WhiteSpaceHeight = ImageHeight;
@@ -204,7 +204,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                                 DevRecLocX = NewImageWidth - ImageWidth;
                                 // The height is unchanged for LEFT, so this offset comes out as
                                 // zero.
-                                DevRecLocY = (int)((NewImageHeight - ImageHeight) / 2);
+                                DevRecLocY = (NewImageHeight - ImageHeight) / 2;
 
                                 //White Space Only
                                 WhSpRecLocX = 0;
@@ -212,14 +212,14 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                                 break;
                             case PageSide.RIGHT:
                                 DevRecLocX = 0;
-                                DevRecLocY = (int)((NewImageHeight - ImageHeight) / 2);
+                                DevRecLocY = (NewImageHeight - ImageHeight) / 2;
 
                                 //White Space Only
                                 WhSpRecLocX = ImageWidth;
                                 WhSpRecLocY = 0;
                                 break;
                             case PageSide.TOP:
-                                DevRecLocX = (int)((NewImageWidth - ImageWidth) / 2);
+                                DevRecLocX = (NewImageWidth - ImageWidth) / 2;
                                 // The image sits below the top margin, offset by the margin
                                 // height.
                                 DevRecLocY = NewImageHeight - ImageHeight;
@@ -232,7 +232,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                                 // Any other side is placed the same way as TOP, but the sizes
                                 // above were reduced along the width, so the margin strip is a
                                 // left strip.
-                                DevRecLocX = (int)((NewImageWidth - ImageWidth) / 2);
+                                DevRecLocX = (NewImageWidth - ImageWidth) / 2;
                                 DevRecLocY = NewImageHeight - ImageHeight;
 
                                 //White Space Only
@@ -277,7 +277,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                                 DevRecLocX = 0;
                                 // The image shifts down by the added height, and the strip stays
                                 // at the origin.
-                                DevRecLocY = (int)WhiteSpaceToAddInDPI;
+                                DevRecLocY = WhiteSpaceToAddInDPI;
 
                                 //White Space Only
                                 WhSpRecLocX = 0;
@@ -286,7 +286,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                             default:
                                 // With no reduction, both offsets are zero and the image sits at
                                 // the origin.
-                                DevRecLocX = (int)(((int)conOrginalWidth - ImageWidth) / 2);
+                                DevRecLocX = ((int)conOrginalWidth - ImageWidth) / 2;
                                 DevRecLocY = (int)conOrginalHeight - ImageHeight;
 
                                 //White Space Only
@@ -309,7 +309,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                     //**********************
                     Rectangle WhiteSpaceRect = new Rectangle(WhSpRecLocX, WhSpRecLocY, WhiteSpaceWidth, WhiteSpaceHeight);
 
-                    using (Graphics g = Graphics.FromImage((Image)MyBitmap))
+                    using (Graphics g = Graphics.FromImage(MyBitmap))
                     {
                         g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                         // Drawing into a rectangle scales the source to fit it, which is how the
@@ -327,7 +327,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                 }
             }
 
-            return (Image)MyBitmap;
+            return MyBitmap;
         }
         ////*****************************************
         ////
@@ -407,7 +407,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 
                 // WhiteSpaceRectangle is in destination pixels and is repainted after every
                 // quarter, so it stays white over whatever the quarters drew.
-                using (Graphics g = Graphics.FromImage((Image)Dest))
+                using (Graphics g = Graphics.FromImage(Dest))
                 {
                     g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                     g.DrawImage(Source, DestinationRect, SourceRect, GraphicsUnit.Pixel);
@@ -491,7 +491,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 
                 // A new Graphics is opened for each quarter. Drawing into Dest throws if Dest is
                 // an indexed pixel format.
-                using (Graphics g = Graphics.FromImage((Image)Dest))
+                using (Graphics g = Graphics.FromImage(Dest))
                 {
                     if (i == 1)
                     {
@@ -500,7 +500,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                         g.FillRectangle(Brushes.White, BackGround);
                     }
                     g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                    g.DrawImage((Image)Source, DestinationRect, SourceRect, GraphicsUnit.Pixel);
+                    g.DrawImage(Source, DestinationRect, SourceRect, GraphicsUnit.Pixel);
                 }
 
             }

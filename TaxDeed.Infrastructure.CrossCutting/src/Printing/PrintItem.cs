@@ -183,7 +183,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
                 // If the printer reports no vertical resolution, the horizontal one is used. This
                 // avoids dividing by zero when the height is scaled.
                 int dpiPrinter = (e.PageSettings.PrinterResolution.Y == 0) ? e.PageSettings.PrinterResolution.X : e.PageSettings.PrinterResolution.Y;
-                strWidth = (float)((float)(strWidth / (e.PageSettings.PrinterResolution.X / (double)96)));
+                strWidth = (float)(strWidth / (e.PageSettings.PrinterResolution.X / (double)96));
                 strHeight = (float)(strHeight / (dpiPrinter / (double)96));
             }
 
@@ -351,7 +351,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
                         if (IsHtml)
                         {
                             int dpiPrinter = (e.PageSettings.PrinterResolution.Y == 0) ? e.PageSettings.PrinterResolution.X : e.PageSettings.PrinterResolution.Y;
-                            width = (float)((float)(size.Width / (e.PageSettings.PrinterResolution.X / (double)96)));
+                            width = (float)(size.Width / (e.PageSettings.PrinterResolution.X / (double)96));
                             height = (float)(size.Height / (dpiPrinter / (double)96));
                         }
                         // Clamps the picture so it stays inside the printable area on the right
@@ -375,7 +375,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
             y = Convert.ToInt32(Math.Round(footNoteXAndY.Value, 0, MidpointRounding.AwayFromZero));
             // header stamp offset for the top and bottom
             px = (int)AnnotationTextDirection == 0 ? x + HOROFF : x;
-            py = ((int)AnnotationTextDirection == (int)TextDirection.BOTTOM_TO_TOP) ? (y + HOROFF) : y;
+            py = (AnnotationTextDirection == TextDirection.BOTTOM_TO_TOP) ? (y + HOROFF) : y;
 
             return size;
         }

@@ -147,12 +147,12 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                                 {
                                     if (Landscape)
                                     {
-                                        double heightCalc = ((double)doc.Rect.Height * ((double)36 * 72)) / ((double)doc.Rect.Width);
+                                        double heightCalc = ((double)doc.Rect.Height * ((double)36 * CPointsPerInch)) / ((double)doc.Rect.Width);
                                         doc.MediaBox.String = string.Format("0 0 {0} {1}", doc.Rect.Width, heightCalc);
                                     }
                                     else
                                     {
-                                        double widthCalc = ((double)doc.Rect.Width * ((double)24 * 72)) / ((double)doc.Rect.Height);
+                                        double widthCalc = ((double)doc.Rect.Width * ((double)24 * CPointsPerInch)) / ((double)doc.Rect.Height);
                                         doc.MediaBox.String = string.Format("0 0 {0} {1}", widthCalc, doc.Rect.Height);
                                     }
 
@@ -390,13 +390,13 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 
                 if (tempValue > 0)
                 {
-                    sizeHeight = tempValue * 72;
+                    sizeHeight = tempValue * CPointsPerInch;
                 }
                 double.TryParse(forceMaxPageSize.Substring(xIndex + 1), out tempValue);
 
                 if (tempValue > 0)
                 {
-                    sizeWidth = tempValue * 72;
+                    sizeWidth = tempValue * CPointsPerInch;
                 }
                 logSize = string.Format("Max TIFF Size {0}.  From {1}x{2} to {3}x{4}", forceMaxPageSize, height, width, sizeHeight, sizeWidth);
             }

@@ -374,7 +374,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
             x = Convert.ToInt32(Math.Round(footNoteXAndY.Key, 0, MidpointRounding.AwayFromZero));
             y = Convert.ToInt32(Math.Round(footNoteXAndY.Value, 0, MidpointRounding.AwayFromZero));
             // header stamp offset for the top and bottom
-            px = (int)AnnotationTextDirection == 0 ? x + HOROFF : x;
+            px = AnnotationTextDirection == TextDirection.LEFT_TO_RIGHT ? x + HOROFF : x;
             py = (AnnotationTextDirection == TextDirection.BOTTOM_TO_TOP) ? (y + HOROFF) : y;
 
             return size;

@@ -54,14 +54,12 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
             {
                 FontSize = Convert.ToInt32(settings["FontSize"]);
             }
-            int AnnotationFontSize = FontSize;
-                
             List<string> Styles = new List<string>();
-            if (AnnotationFontSize > 0)
+            if (FontSize > 0)
             {
                 // The size is scaled from 96 DPI to the page resolution. At 300 DPI, 10 becomes
                 // about 31.25 pixels.
-                Styles.Add(string.Format("font-size: {0}px", AnnotationFontSize * (img.Resolution.X / 96)));
+                Styles.Add(string.Format("font-size: {0}px", FontSize * (img.Resolution.X / 96)));
             }
             else
             {
@@ -86,8 +84,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
                 TheArtOfDev.HtmlRenderer.WPF.HtmlRender.AddFontFamily(fontFamily);
             }
 
-            BitmapFrame bitmapFrame = TheArtOfDev.HtmlRenderer.WPF.HtmlRender.RenderToImage(StyledText, new System.Windows.Size(img.Width - 10, 0), new System.Windows.Size(img.Width - 10, img.Height));
-            return bitmapFrame;
+            return TheArtOfDev.HtmlRenderer.WPF.HtmlRender.RenderToImage(StyledText, new System.Windows.Size(img.Width - 10, 0), new System.Windows.Size(img.Width - 10, img.Height));
         }
 
         public byte[] Stamp(byte[] image, SortedList<string, string> settings, bool handleBadTiff)
@@ -162,8 +159,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
                 using (var htmlImageForOverlay = AtalaImage.FromBitmap(bitmap))
                 {
                     var overlayCommandHtml = new OverlayCommand(htmlImageForOverlay, new Point(horizontalTextOffset, readableImageHeight), Color.White);
-                    var stampedImageTemp = Process(atalaImage, overlayCommandHtml);
-                    atalaImage = stampedImageTemp;
+                    atalaImage = Process(atalaImage, overlayCommandHtml);
                     readableImageHeight += (int)htmlImage.Height;
                 }
             }

@@ -282,23 +282,19 @@ namespace TaxDeedLink
         {
             if (FeeCalculation.Fees == null || FeeCalculation.Fees.Count == 0 || reload)
             {
-                List<Fee> feeList = Instance().FeeService.GetAllFees();
-                FeeCalculation.Fees = feeList;
+                FeeCalculation.Fees = Instance().FeeService.GetAllFees();
             }
             if (FeeCalculation.DocTypeFees == null || FeeCalculation.DocTypeFees.Count == 0 || reload)
             {
-                List<DocumentTypeFee> docTypeFees = Main<DocumentTypeFee>.GetAll();
-                FeeCalculation.DocTypeFees = docTypeFees;
+                FeeCalculation.DocTypeFees = Main<DocumentTypeFee>.GetAll();
             }
             if (FeeCalculation.PaymentTypes == null || FeeCalculation.PaymentTypes.Count == 0 || reload)
             {
-                List<PaymentType> paymentTypes = Main<PaymentType>.GetAll();
-                FeeCalculation.PaymentTypes = paymentTypes;
+                FeeCalculation.PaymentTypes = Main<PaymentType>.GetAll();
             }
             if (FeeCalculation.Settings == null || FeeCalculation.Settings.Count == 0 || reload)
             {
-                List<Setting> settings = Main<Setting>.GetAll();
-                FeeCalculation.Settings = settings;
+                FeeCalculation.Settings = Main<Setting>.GetAll();
             }
             if (FeeCalculation.Rates == null || FeeCalculation.Rates.Count == 0 || reload)
             {
@@ -558,8 +554,7 @@ namespace TaxDeedLink
             get
             {
                 List<Setting> settings = Main<Setting>.GetAll();
-                Setting.Retriever retriever = new Setting.Retriever(settings);
-                return retriever;
+                return new Setting.Retriever(settings);
             }
         }
         #endregion
@@ -1106,23 +1101,19 @@ namespace TaxDeedLink
             {
                 if (FeeCalculation.Fees == null || FeeCalculation.Fees.Count == 0 || reload)
                 {
-                    List<Fee> feeList = Main.Instance().FeeService.GetAllFees();
-                    FeeCalculation.Fees = feeList;
+                    FeeCalculation.Fees = Main.Instance().FeeService.GetAllFees();
                 }
                 if (FeeCalculation.DocTypeFees == null || FeeCalculation.DocTypeFees.Count == 0 || reload)
                 {
-                    List<DocumentTypeFee> docTypeFees = Main<DocumentTypeFee>.GetAll();
-                    FeeCalculation.DocTypeFees = docTypeFees;
+                    FeeCalculation.DocTypeFees = Main<DocumentTypeFee>.GetAll();
                 }
                 if (FeeCalculation.PaymentTypes == null || FeeCalculation.PaymentTypes.Count == 0 || reload)
                 {
-                    List<PaymentType> paymentTypes = Main<PaymentType>.GetAll();
-                    FeeCalculation.PaymentTypes = paymentTypes;
+                    FeeCalculation.PaymentTypes = Main<PaymentType>.GetAll();
                 }
                 if (FeeCalculation.Settings == null || FeeCalculation.Settings.Count == 0 || reload)
                 {
-                    List<Setting> settings = Main<Setting>.GetAll();
-                    FeeCalculation.Settings = settings;
+                    FeeCalculation.Settings = Main<Setting>.GetAll();
                 }
 
                 if (FeeCalculation.Rates == null || FeeCalculation.Rates.Count == 0 || reload)

@@ -116,8 +116,7 @@ namespace Updater
 
         private static bool AppStillRunning()
         {
-            bool stillRunning = !(Process.GetProcessesByName("TaxDeed.WPF").FirstOrDefault(p => IsLocalInstance(p)) == null);
-            return stillRunning;
+            return !(Process.GetProcessesByName("TaxDeed.WPF").FirstOrDefault(p => IsLocalInstance(p)) == null);
         }
 
         private static bool IsLocalInstance(Process p)

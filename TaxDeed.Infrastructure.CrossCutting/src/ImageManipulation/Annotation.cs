@@ -1206,11 +1206,9 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             }
             // Rendered at the page width with height 0, so the height follows the content. The
             // page size is the maximum.
-            var bitmapImage = TheArtOfDev.HtmlRenderer.WPF.HtmlRender.RenderToImage(textLine,
+            return TheArtOfDev.HtmlRenderer.WPF.HtmlRender.RenderToImage(textLine,
                 new System.Windows.Size(ImageToReceiveAnnotation.Width, 0),
                 new System.Windows.Size(ImageToReceiveAnnotation.Width, ImageToReceiveAnnotation.Height));
-
-            return bitmapImage;
         }
 
         /// <summary>

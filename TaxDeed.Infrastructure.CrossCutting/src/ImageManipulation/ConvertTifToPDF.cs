@@ -22,9 +22,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
         {
             // Converts pixels to PDF points. Example: 2550 px at 300 DPI gives 2550*72/300 = 612
             // pt, which is 8.5 in.
-            double pointsToReturn = (measurement * ConvertTifToPDF.CPointsPerInch) / resolution;
-
-            return pointsToReturn;
+            return (measurement * ConvertTifToPDF.CPointsPerInch) / resolution;
         }
 
         //http://www.abcpdf.com/blog/get-a-image-embedded-in-a-pdf-as-a-system-drawing-bitmap
@@ -42,8 +40,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             using (WebSupergoo.ABCpdf11.Doc doc = new WebSupergoo.ABCpdf11.Doc())
             {
                 doc.Read(path);
-                int pageCount = doc.PageCount;
-                return pageCount;
+                return doc.PageCount;
             }
         }
         public static double GetPdfDPI(string path)
@@ -54,8 +51,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                 doc.Read(path);
                 // This reads the rendering setting of the Doc, not a resolution stored in the PDF
                 // content.
-                double xdpi = doc.Rendering.DotsPerInch;
-                return xdpi;
+                return doc.Rendering.DotsPerInch;
             }
         }
 

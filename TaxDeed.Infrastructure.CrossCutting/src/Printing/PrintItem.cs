@@ -266,10 +266,8 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
             var printerDpi = e.PageSettings.PrinterResolution.Y == 0 ? e.PageSettings.PrinterResolution.X : e.PageSettings.PrinterResolution.Y;
             // The render width is the full page width in printer pixels; the height is open (0)
             // and capped at the page height.
-            var bitmapImage = TheArtOfDev.HtmlRenderer.WPF.HtmlRender.RenderToImage(html,
+            return TheArtOfDev.HtmlRenderer.WPF.HtmlRender.RenderToImage(html,
                 new System.Windows.Size((double)(e.PageBounds.Width) * (e.PageSettings.PrinterResolution.X / (double)96), 0), new System.Windows.Size(e.PageBounds.Width * (e.PageSettings.PrinterResolution.X / (double)96), e.PageBounds.Height * (printerDpi / (double)96)));
-
-            return bitmapImage;
         }
 
         /// <summary>

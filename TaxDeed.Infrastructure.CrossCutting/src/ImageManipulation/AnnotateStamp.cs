@@ -16,22 +16,22 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 
 		public byte[] Stamp(byte[] image, SortedList<String,String> settings)
 		{
-			byte[] b = null;
+			byte[] stamped = null;
 			using(Annotation annotate = new Annotation(image, settings))
 			{
-				b = annotate.ApplyAnnotation(1);
+				stamped = annotate.ApplyAnnotation(1);
 			}
-			return b;
+			return stamped;
 		}
 
         public byte[] RemoveStamp(byte[] image, SortedList<string, string> settings)
         {
-            byte[] b = null;
+            byte[] unstamped = null;
             using (Annotation annotate = new Annotation(image, settings))
             {
-                b = annotate.RemoveAnnotation();
+                unstamped = annotate.RemoveAnnotation();
             }
-            return b;
+            return unstamped;
         }
 
 		#endregion
@@ -140,17 +140,17 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 		public static StampImage GetStampImageFromBase64String(byte[] image, SortedList<string,string> settings)
 		{
             string Text = settings["Text"];
-			byte[] b = null;
+			byte[] pictureBytes = null;
 			Bitmap BitMapImage = null;
 
 			using (var ms = new MemoryStream(Convert.FromBase64String(Text)))
 			{
 				BitMapImage = new Bitmap(ms);
-				b = ConvertBitMapToByteArray(BitMapImage);
+				pictureBytes = ConvertBitMapToByteArray(BitMapImage);
 			}
             // Width and Height are read after the stream is closed; only these properties are used
             // from the bitmap.
-            return new StampImage { Image = b, Width = BitMapImage.Width, Height = BitMapImage.Height };
+            return new StampImage { Image = pictureBytes, Width = BitMapImage.Width, Height = BitMapImage.Height };
 		}
 
 

@@ -996,12 +996,12 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 
         private void RotateImage(Bitmap annoImage)
         {
-            int getRotation = GetRotation();
-            if (getRotation != 0)
+            int rotation = GetRotation();
+            if (rotation != 0)
             {
                 // RotateFlip works in place, so for LEFT and RIGHT the band's width and height are
                 // swapped afterwards. This is why SetupBitmap creates it transposed.
-                annoImage.RotateFlip(GetRoatateFlipEnum(getRotation));
+                annoImage.RotateFlip(GetRoatateFlipEnum(rotation));
             }
         }
 

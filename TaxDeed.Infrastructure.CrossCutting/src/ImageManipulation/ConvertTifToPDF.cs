@@ -328,7 +328,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             return pdfData;
         }
 
-        private static void ChangeTiffHeightWidth(string forceMaxPageSize, string forceScaling, ref string sformat, WebSupergoo.ABCpdf11.XImage img, bool isLandscape, double height, double width)
+        private static void ChangeTiffHeightWidth(string forceMaxPageSize, string forceScaling, ref string mediaBox, WebSupergoo.ABCpdf11.XImage img, bool isLandscape, double height, double width)
         {
             // Pages smaller than 600x400 pt are never resized.
             if (height < 600 || width < 400)
@@ -380,19 +380,19 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
 
             if (xIndex != -1 && img.VRes > 0 && img.HRes > 0)
             {
-                double tempValue;
+                double inches;
                 // A part that fails to parse becomes 0 and falls back to the huge value below.
-                double.TryParse(forceMaxPageSize.Substring(0, xIndex), out tempValue);
+                double.TryParse(forceMaxPageSize.Substring(0, xIndex), out inches);
 
-                if (tempValue > 0)
+                if (inches > 0)
                 {
-                    sizeHeight = tempValue * CPointsPerInch;
+                    sizeHeight = inches * CPointsPerInch;
                 }
-                double.TryParse(forceMaxPageSize.Substring(xIndex + 1), out tempValue);
+                double.TryParse(forceMaxPageSize.Substring(xIndex + 1), out inches);
 
-                if (tempValue > 0)
+                if (inches > 0)
                 {
-                    sizeWidth = tempValue * CPointsPerInch;
+                    sizeWidth = inches * CPointsPerInch;
                 }
                 logSize = string.Format("Max TIFF Size {0}.  From {1}x{2} to {3}x{4}", forceMaxPageSize, height, width, sizeHeight, sizeWidth);
             }
@@ -431,7 +431,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
             {
                 TraceLogging.LogInfo(log);
                 // Only the MediaBox changes, and the caller then stretches the image to fill it.
-                sformat = string.Format("0 0 {0} {1}", sanityWidth, sanityHeight);
+                mediaBox = string.Format("0 0 {0} {1}", sanityWidth, sanityHeight);
             }
         }
 

@@ -19,7 +19,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.PDFToTif
 
             int pageCount = doc.Pages.Count;
 
-            Resolution testRes = new Resolution(300);
+            Resolution resolution = new Resolution(300);
             TiffSettings tifSettings = new TiffSettings();
             tifSettings.Compression = CompressionType.CCITT4;
             tifSettings.Depth = ColorDepth.Format4bpp;
@@ -28,7 +28,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.PDFToTif
             // pages.
             tifSettings.SkipBlankPages = false;
 
-            TiffDevice tifDevice = new TiffDevice(testRes, tifSettings);
+            TiffDevice tifDevice = new TiffDevice(resolution, tifSettings);
             using (MemoryStream containedInTifStream = new MemoryStream())
             {
                 tifDevice.Process(doc, 1, pageCount, containedInTifStream);
@@ -49,14 +49,14 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.PDFToTif
 
             int pageCount = doc.Pages.Count;
 
-            Resolution testRes = new Resolution(300);
+            Resolution resolution = new Resolution(300);
             TiffSettings tifSettings = new TiffSettings();
             tifSettings.Compression = CompressionType.CCITT4;
             tifSettings.Depth = ColorDepth.Format4bpp;
             tifSettings.Shape = ShapeType.Landscape;
             tifSettings.SkipBlankPages = false;
 
-            TiffDevice tifDevice = new TiffDevice(testRes, tifSettings);
+            TiffDevice tifDevice = new TiffDevice(resolution, tifSettings);
             using (MemoryStream containedInTifStream = new MemoryStream())
             {
                 // Writes directly to outFile. The memory stream opened around this call is not

@@ -287,19 +287,19 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
                 using (StringFormat strFormat = new StringFormat(sFlags))
                 {
                     BitmapFrame bitmapImage = null;
-                    SizeF tempSize = new SizeF();
+                    SizeF measuredSize = new SizeF();
                     if (IsHtml)
                     {
                         // In HTML mode the rendered bitmap also gives the size, so the image is
                         // built only once per page.
-                        bitmapImage = GetSizeHtml(e, out tempSize);
+                        bitmapImage = GetSizeHtml(e, out measuredSize);
                     }
                     else
                     {
-                        tempSize = GetSize(e, myfont, annotation, strFormat);
+                        measuredSize = GetSize(e, myfont, annotation, strFormat);
                     }
                     int x, y, px, py;
-                    SizeF size = GetUpdatedSize(e, tempSize, out x, out y, out px, out py);
+                    SizeF size = GetUpdatedSize(e, measuredSize, out x, out y, out px, out py);
                     if (IsHtml)
                     {
                         DrawAnnotationHtml(myfont, e.Graphics, px, py, e, bitmapImage);
@@ -418,13 +418,13 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
                     bitmap.RotateFlip(typeImg);
                 }
 
-                int aa =(int) (bitmap.Width / (e.PageSettings.PrinterResolution.X / (double)96));
+                int width =(int) (bitmap.Width / (e.PageSettings.PrinterResolution.X / (double)96));
                 int dpiPrinter = (e.PageSettings.PrinterResolution.Y == 0) ? e.PageSettings.PrinterResolution.X : e.PageSettings.PrinterResolution.Y;
-                int bb = (int)(bitmap.Height / (dpiPrinter / (double)96));
-                var maxWidthX = x >= e.Graphics.VisibleClipBounds.Size.Width - aa ? e.Graphics.VisibleClipBounds.Size.Width - aa : x;
-                var maxHeightY =  y >= e.Graphics.VisibleClipBounds.Size.Height - bb ? e.Graphics.VisibleClipBounds.Size.Height - bb : y;
+                int height = (int)(bitmap.Height / (dpiPrinter / (double)96));
+                var maxWidthX = x >= e.Graphics.VisibleClipBounds.Size.Width - width ? e.Graphics.VisibleClipBounds.Size.Width - width : x;
+                var maxHeightY =  y >= e.Graphics.VisibleClipBounds.Size.Height - height ? e.Graphics.VisibleClipBounds.Size.Height - height : y;
 
-                g.DrawImage(bitmap, new Rectangle(new Point((int)maxWidthX, (int)maxHeightY), new Size(aa, bb)));
+                g.DrawImage(bitmap, new Rectangle(new Point((int)maxWidthX, (int)maxHeightY), new Size(width, height)));
             }
         }
 
@@ -575,21 +575,21 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
         {
             if (annotationSettings != null)
             {
-                foreach (var a in annotationSettings)
+                foreach (var setting in annotationSettings)
                 {
-                    string key = a.Key.Substring(a.Key.IndexOf("_") + 1);
+                    string key = setting.Key.Substring(setting.Key.IndexOf("_") + 1);
                     switch (key)
                     {
                         case "XLoc":
                             // int.Parse and bool.Parse throw on bad values. The IsHtml, IsBarcode
                             // and HOROFF settings fall back to false or 0 instead.
-                            XLoc = int.Parse(a.Value);
+                            XLoc = int.Parse(setting.Value);
                             break;
                         case "YLoc":
-                            YLoc = int.Parse(a.Value);
+                            YLoc = int.Parse(setting.Value);
                             break;
                         case "Text":
-                            var text = a.Value;
+                            var text = setting.Value;
                             Text = text;
                             // Splits on each '|' character, not on the two-character "||". Empty
                             // pieces are removed, so "a||b" gives ["a","b"].
@@ -597,23 +597,23 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
                             AnnotationText = sText.ToList<string>();
                             break;
                         case "FontSize":
-                            AnnotationFontSize = int.Parse(a.Value);
+                            AnnotationFontSize = int.Parse(setting.Value);
                             break;
                         case "FontName":
-                            AnnotationFontName = a.Value;
+                            AnnotationFontName = setting.Value;
                             break;
                         case "TextColor":
-                            AnnotationTextColor = a.Value;
+                            AnnotationTextColor = setting.Value;
                             break;
                         case "AddWhiteSpace":
-                            AddWhiteSpace = bool.Parse(a.Value);
+                            AddWhiteSpace = bool.Parse(setting.Value);
                             break;
                         case "PreserveOriginalImageDimensions":
-                            PreserveOriginalImageDimensions = bool.Parse(a.Value);
+                            PreserveOriginalImageDimensions = bool.Parse(setting.Value);
                             break;
                         case "PageSideToApplyAnnotation":
                             PageSide side;
-                            if (!Enum.TryParse(a.Value, out side))
+                            if (!Enum.TryParse(setting.Value, out side))
                             {
                                 PageSideToApplyAnnotation = PageSide.TOP;
                             }
@@ -627,7 +627,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
                             // An unknown direction is chosen from the page side. This depends on
                             // PageSideToApplyAnnotation being set first; the SortedList key order
                             // decides that.
-                            if (!Enum.TryParse(a.Value, out direction))
+                            if (!Enum.TryParse(setting.Value, out direction))
                             {
                                 if (PageSideToApplyAnnotation == PageSide.TOP || PageSideToApplyAnnotation == PageSide.BOTTOM)
                                 {
@@ -645,20 +645,20 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
                             break;
                         case "IsHtml":
                             bool isHtml = false;
-                            bool.TryParse(a.Value, out isHtml);
+                            bool.TryParse(setting.Value, out isHtml);
                             this.IsHtml = isHtml;
                             break;
                         case "IsBarcode":
                             bool isBarcode = false;
-                            bool.TryParse(a.Value, out isBarcode);
+                            bool.TryParse(setting.Value, out isBarcode);
                             this.IsBarcode = isBarcode;
                             break;
                         case "ImageFile":
-                            this.ImageFile = a.Value;
+                            this.ImageFile = setting.Value;
                             break;
                         case "HOROFF":
                             int offsetVal = 0;
-                            int.TryParse(a.Value, out offsetVal);
+                            int.TryParse(setting.Value, out offsetVal);
                             HOROFF = offsetVal;
                             break;
                         default:

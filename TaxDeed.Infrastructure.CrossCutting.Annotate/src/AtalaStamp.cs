@@ -109,8 +109,8 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
             var text = GetStampText(settings);
             var stampLines = GetStampLines(text);
             var stampLinesCount = stampLines.Count;
-            var readableImageHeight = 5;
-            var readableImageWidth = 5;
+            var textTop = 5;
+            var sealTop = 5;
 
             // Plain text is given 55 pixels per line (GetFontSize). Three lines give a band of 165
             // pixels. The same value moves the drawing position down by 55 per line, so both need
@@ -133,11 +133,11 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
             {
                 resizeCanvasPoint_y = 0;
                 // Bottom stamps start writing just below the original page height plus a 5 pixel
-                // margin. readableImageWidth is reused as the seal's y position, so on a bottom
+                // margin. sealTop, the seal's y position, moves with it, so on a bottom
                 // stamp the seal goes at the start of the band, and on a top stamp it goes 5
                 // pixels down.
-                readableImageHeight += img.Height;
-                readableImageWidth = readableImageHeight;
+                textTop += img.Height;
+                sealTop = textTop;
             }
 
             var horizontalTextOffset = 5;
@@ -158,20 +158,20 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
                 var bitmap = GetBitmap(htmlImage);
                 using (var htmlImageForOverlay = AtalaImage.FromBitmap(bitmap))
                 {
-                    var overlayCommandHtml = new OverlayCommand(htmlImageForOverlay, new Point(horizontalTextOffset, readableImageHeight), Color.White);
+                    var overlayCommandHtml = new OverlayCommand(htmlImageForOverlay, new Point(horizontalTextOffset, textTop), Color.White);
                     atalaImage = Process(atalaImage, overlayCommandHtml);
-                    readableImageHeight += (int)htmlImage.Height;
+                    textTop += (int)htmlImage.Height;
                 }
             }
             else
             {
                 var canvas = new Atalasoft.Imaging.Drawing.Canvas(atalaImage);
-                var f = new System.Drawing.Font("Times New Roman", 32, FontStyle.Bold);
-                foreach (var lineAux in stampLines)
+                var font = new System.Drawing.Font("Times New Roman", 32, FontStyle.Bold);
+                foreach (var line in stampLines)
                 {
                     // A "{}" placeholder is removed from each line before it is drawn.
-                    canvas.DrawText(lineAux.Replace("{}", ""), new Point(horizontalTextOffset, readableImageHeight), f, new Atalasoft.Imaging.Drawing.SolidFill(Color.Black));
-                    readableImageHeight += GetFontSize(); 
+                    canvas.DrawText(line.Replace("{}", ""), new Point(horizontalTextOffset, textTop), font, new Atalasoft.Imaging.Drawing.SolidFill(Color.Black));
+                    textTop += GetFontSize(); 
                 }
             }
 
@@ -191,9 +191,9 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
             {
                 atalaImgStamp = new AtalaImage(annotationImageFileName);
 
-                // The seal is placed at y = readableImageWidth, which is set before the text is
+                // The seal is placed at y = sealTop, which is set before the text is
                 // drawn, so the text position does not move it.
-                var overlayCommand = new OverlayCommand(atalaImgStamp, new Point(5, readableImageWidth), Color.White);
+                var overlayCommand = new OverlayCommand(atalaImgStamp, new Point(5, sealTop), Color.White);
                 atalaImgStamped = Process(atalaImage, overlayCommand);
             }
 
@@ -251,22 +251,22 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
         /// </summary>
         private static Bitmap GetBitmap(BitmapSource source)
         {
-            Bitmap btmpoff;
+            Bitmap rendered;
             using (var ms = new System.IO.MemoryStream())
             {
                 var encoder = new PngBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(source));
                 encoder.Save(ms);
-                btmpoff = new System.Drawing.Bitmap(ms);
+                rendered = new System.Drawing.Bitmap(ms);
             }
-            var pic = new Bitmap(btmpoff.Width, btmpoff.Height);
-            pic.SetResolution(btmpoff.HorizontalResolution, btmpoff.VerticalResolution);
+            var pic = new Bitmap(rendered.Width, rendered.Height);
+            pic.SetResolution(rendered.HorizontalResolution, rendered.VerticalResolution);
             using (Graphics gr = Graphics.FromImage(pic))
             {
                 gr.Clear(Color.White);
-                gr.DrawImageUnscaled(btmpoff, 0, 0);
+                gr.DrawImageUnscaled(rendered, 0, 0);
             }
-            btmpoff.Dispose();
+            rendered.Dispose();
             return pic;
         }
 

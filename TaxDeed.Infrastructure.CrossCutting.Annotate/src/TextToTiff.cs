@@ -183,12 +183,12 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
             int y0 = 5;
             int lineNumber = 0;
             int fontSize = GetFontSize();
-            foreach (string t in lines)
+            foreach (string line in lines)
             {
                 // Each mark spans the full page width and one 55-pixel row, offset 5 pixels from
                 // the top-left; line 1 covers y 60 to 115.
                 rect = new ImageGear.Core.ImGearRectangle(x0, fontSize * lineNumber + y0, tif.DIB.Width + x0, fontSize * (lineNumber + 1) + y0);
-                imartxt = new ImageGear.ART.ImGearARTText(rect, t, color);
+                imartxt = new ImageGear.ART.ImGearARTText(rect, line, color);
                 imartxt.FontName = "Times New Roman";
                 // The font size is 10 while each row is 55 pixels, so the row height sets spacing,
                 // not glyph size.
@@ -210,11 +210,11 @@ namespace TaxDeed.Infrastructure.CrossCutting.Annotate
             // pair, so a single '|' also breaks a line; empty pieces are dropped, so "A||B" gives
             // two lines.
             var lines = (text ?? "").Split("||".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            List<string> t = lines.ToList();
+            List<string> linesList = lines.ToList();
             // Lines holding only whitespace are removed too, so the returned count matches the
             // number of text marks drawn and the rows of space added.
-            t.RemoveAll(t2 => (t2 ?? "").Trim() == "");
-            return t;
+            linesList.RemoveAll(line => (line ?? "").Trim() == "");
+            return linesList;
         }
 
         public static void BurnInPage(ref ImageGear.Core.ImGearPage newPage, ImageGear.ART.ImGearARTPage art)

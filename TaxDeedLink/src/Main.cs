@@ -927,18 +927,18 @@ namespace TaxDeedLink
                         return errorMessage;
                     }
                     List<byte[]> pageBytes = new List<byte[]>();
-                    foreach (byte[] bt in imageToCombine)
+                    foreach (byte[] page in imageToCombine)
                     {
-                        pageBytes.Add(bt);
+                        pageBytes.Add(page);
                     }
 
-                    byte[] byteSinglePageFiles = Tiff.FromSinglePagesToMultiPage(pageBytes, 0);
+                    byte[] multiPageTiff = Tiff.FromSinglePagesToMultiPage(pageBytes, 0);
 
                     // The TIFF is written to a temp file first and then moved, so the target only
                     // appears once it is complete. File.Move throws if the target already exists,
                     // and that is handled as an error by the catch.
                     string temp = System.IO.Path.GetTempFileName() + ".tif";
-                    System.IO.File.WriteAllBytes(temp, byteSinglePageFiles);
+                    System.IO.File.WriteAllBytes(temp, multiPageTiff);
                     System.IO.File.Move(temp, file);
                     return file;
                 }

@@ -49,11 +49,11 @@ namespace Updater
                         }
                         else //folder
                         {
-                            string tmpLocalPath = (localPath.EndsWith("\\") ? localPath : localPath + "\\");
-                            tmpLocalPath += Path.GetFileName(fi.FullName);
+                            string localSubfolder = (localPath.EndsWith("\\") ? localPath : localPath + "\\");
+                            localSubfolder += Path.GetFileName(fi.FullName);
 
-                            Directory.CreateDirectory(tmpLocalPath);
-                            GetFiles(fi.FullName, tmpLocalPath);
+                            Directory.CreateDirectory(localSubfolder);
+                            GetFiles(fi.FullName, localSubfolder);
                         }
                     }
                     catch

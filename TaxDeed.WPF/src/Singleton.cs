@@ -678,7 +678,7 @@ namespace TaxDeed.WPF
 				{
 					if (pt.EndorsementId > 0)
 					{
-						Endorsement endorsement = (Endorsement)Endorsements.FirstOrDefault(t => t.Id == pt.EndorsementId);
+						Endorsement endorsement = Endorsements.FirstOrDefault(t => t.Id == pt.EndorsementId);
 						if (endorsement != null && endorsement.Id > 0)
 						{
 							PrintEndorsement(caseItem, receipt, payment);

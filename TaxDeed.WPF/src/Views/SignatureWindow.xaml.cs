@@ -96,8 +96,8 @@ namespace TaxDeed.WPF.Views
 
                     // The export size is forced to 500 by 100 so that trimming always starts from
                     // the same canvas, matching image1.
-                    sigPlusNET1.SetImageXSize((int)500);
-                    sigPlusNET1.SetImageYSize((int)100);
+                    sigPlusNET1.SetImageXSize(500);
+                    sigPlusNET1.SetImageYSize(100);
 
                     var imgSign = sigPlusNET1.GetSigImage();
                     if (saveToProperty)
@@ -132,7 +132,7 @@ namespace TaxDeed.WPF.Views
                 // trimming.
                 if(saveToProperty)
                 {
-                    var writeableSignature = SaveAsWriteableBitmap() as WriteableBitmap;
+                    var writeableSignature = SaveAsWriteableBitmap();
                     var bitmap = BitmapFromWriteableBitmap(writeableSignature);
                     var grayImage = GrayScale(bitmap);
                     var trimmedImage = ImageTrim(grayImage);
@@ -159,7 +159,7 @@ namespace TaxDeed.WPF.Views
                 for (int x = 0; x < bmp.Width; x++)
                 {
                     c = bmp.GetPixel(x, y);
-                    rgb = (int)((c.R + c.G + c.B) / 3);
+                    rgb = (c.R + c.G + c.B) / 3;
                     bmp.SetPixel(x, y, System.Drawing.Color.FromArgb(rgb, rgb, rgb));
                 }
             return bmp;
@@ -325,7 +325,7 @@ namespace TaxDeed.WPF.Views
             using (var outStream = new MemoryStream())
             {
                 BitmapEncoder enc = new BmpBitmapEncoder();
-                enc.Frames.Add(BitmapFrame.Create((BitmapSource)writeBmp));
+                enc.Frames.Add(BitmapFrame.Create(writeBmp));
                 enc.Save(outStream);
                 // A copy of the Bitmap is taken while the stream is open, because GDI+ reads from it lazily.
                 outStream.Position = 0;

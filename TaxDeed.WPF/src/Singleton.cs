@@ -703,8 +703,7 @@ namespace TaxDeed.WPF
 			{
 				printer = LocalPrintServer.GetDefaultPrintQueue().FullName;
 			}
-			EndorsementStampType type = EndorsementStampType.ReceiptPayment;
-			var imageStampInfo = ServiceLocator.ImageManagementService.GetClerkStamp(caseItem, null, null, type, receipt, payment, false);
+			var imageStampInfo = ServiceLocator.ImageManagementService.GetClerkStamp(caseItem, null, null, EndorsementStampType.ReceiptPayment, receipt, payment, false);
 			if (imageStampInfo != null)
 			{
 				// Split(char[]) treats "||" as a set of single '|' separators, not as one

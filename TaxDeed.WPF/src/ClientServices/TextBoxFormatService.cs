@@ -120,10 +120,8 @@ namespace TaxDeed.WPF.ClientServices
             }
 
             var newText = new StringBuilder();
-            var inputCharArray = txtBoxText;
-
             //Remove Invalid Characters
-            foreach (var c in inputCharArray)
+            foreach (var c in txtBoxText)
             {
                 // char.IsDigit and char.IsLetter accept any Unicode digit or letter, not only
                 // ASCII.

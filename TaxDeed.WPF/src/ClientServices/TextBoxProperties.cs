@@ -12,11 +12,10 @@ namespace TaxDeed.WPF.ClientServices
         public bool IsLengthGettingShorter(string name, int length)
         {
             var isGettingShorter = name == Name && length < Length;
-            var retVal = isGettingShorter;
 
             Name = name;
             Length = length;
-            return retVal;
+            return isGettingShorter;
         }
     }
 }

@@ -165,9 +165,7 @@ namespace TaxDeed.WPF.ImageViewer
             get { return _imageType; }
             set
             {
-                // imageTypeChanged is computed but not used; the collection and image are rebuilt
-                // even when the same type is set again.
-                bool imageTypeChanged = _imageType != value;
+                // The collection and image are rebuilt even when the same type is set again.
                 _imageType = value;
                 // Order matters: the image set for the new type must be rebuilt before UpdateImage
                 // looks up the current page in it.
@@ -947,7 +945,6 @@ namespace TaxDeed.WPF.ImageViewer
         /// </summary>
         private void AddImages(byte[] ba, bool insert)
         {
-            int p = _page;
             var pages = Tiff.ToSinglePages(ba);
             foreach (var page in pages)
             {
@@ -1213,8 +1210,7 @@ namespace TaxDeed.WPF.ImageViewer
             for (var i = 1; i <= CurrentImageTypeCollectionImages.Count(); i++)
             {
                 var image = CurrentImageTypeCollectionImages.Where(t => t.ImageSequence == i).FirstOrDefault();
-                byte[] src = ServiceAgent.ServiceLocator.ImageManagementService.GetImage(image);
-                result[i - 1] = src;
+                result[i - 1] = ServiceAgent.ServiceLocator.ImageManagementService.GetImage(image);
             }
             return result;
         }

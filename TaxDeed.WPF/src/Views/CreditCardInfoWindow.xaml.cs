@@ -161,7 +161,6 @@ namespace TaxDeed.WPF.Views
 
         private void DisplayCardValuesEvent(object source, System.Timers.ElapsedEventArgs e)
         {
-            string card = CNumber;
             IsCard = false;
             ClearTextBoxes();
             cardTimer.Stop();

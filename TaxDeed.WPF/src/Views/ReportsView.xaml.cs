@@ -660,8 +660,7 @@ namespace TaxDeed.WPF.Views
         {
             get
             {
-                ReportsViewModel viewModel = this.DataContext as ReportsViewModel;
-                return viewModel;
+                return this.DataContext as ReportsViewModel;
             }
         }
 

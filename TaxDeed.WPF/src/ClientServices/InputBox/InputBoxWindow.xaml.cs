@@ -25,15 +25,13 @@ namespace TaxDeed.WPF.ClientServices.InputBox
         {
             // DataContext is set before InitializeComponent so the bindings created while the XAML
             // loads already find the view model.
-            var v = new ViewModelInputBox { Title = title, Prompt = prompt, Answer = defaultvalue };
-            DataContext = v;
+            DataContext = new ViewModelInputBox { Title = title, Prompt = prompt, Answer = defaultvalue };
             InitializeComponent();
         }
 
         public InputBoxWindow(string title, string prompt)
         {
-            var v = new ViewModelInputBox { Title = title, Prompt = prompt };
-            DataContext = v;
+            DataContext = new ViewModelInputBox { Title = title, Prompt = prompt };
             InitializeComponent();
         }
 

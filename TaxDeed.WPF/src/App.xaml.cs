@@ -263,8 +263,8 @@ namespace TaxDeed.WPF
 						msg += line.Replace("must be a string or array type with a", "has").Replace("The field ", "") + "\n\n";
 				}
 
-			MessageBoxService s = new MessageBoxService();
-			s.Show(msg, "Invalid Field Lengths");
+			MessageBoxService messageBoxService = new MessageBoxService();
+			messageBoxService.Show(msg, "Invalid Field Lengths");
 		}
 
 		/// <summary>

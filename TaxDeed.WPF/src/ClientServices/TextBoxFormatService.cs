@@ -37,26 +37,26 @@ namespace TaxDeed.WPF.ClientServices
             }
 
             var sb = new StringBuilder();
-            // c indexes the cleaned input and formatPos indexes the mask; the two advance
+            // inputPos indexes the cleaned input and formatPos indexes the mask; the two advance
             // independently.
-            var c = 0;
+            var inputPos = 0;
 
             // The loop stops when input runs out, so trailing literals are not added. With mask
             // "DDD-DD", "12345" gives "123-45", but "123" stays "123", not "123-".
             for (var formatPos = 0; formatPos < formatMask.Length; formatPos++)
             {
-                if (c >= txtBoxText.Length) break;
+                if (inputPos >= txtBoxText.Length) break;
 
                 var mask = formatMask[formatPos];
                 var skipDelete = false;
 
-                var ch = txtBoxText[c];
+                var ch = txtBoxText[inputPos];
 
                 if (mask == 'B' && (char.IsDigit(ch) || char.IsLetter(ch)))
                 {
                     skipDelete = true;
                     sb.Append(ch);
-                    c++;
+                    inputPos++;
                     continue;
                 }
 
@@ -80,7 +80,7 @@ namespace TaxDeed.WPF.ClientServices
                 }
 
                 // The input character is consumed whether or not it matched.
-                c++;
+                inputPos++;
 
                 // On a mismatch the same mask position is retried with the next input character.
                 // With mask "DL", "12b" gives "1b": '2' is dropped and 'b' fills L.

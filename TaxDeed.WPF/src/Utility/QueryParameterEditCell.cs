@@ -143,28 +143,28 @@ namespace TaxDeed.WPF.Utility
                         frameworkElementEditor = new RadDatePicker();
                         this.BindingTarget = RadDateTimePicker.SelectedDateProperty;
                         frameworkElementEditor.SetBinding(RadDateTimePicker.SelectedDateProperty, valueBinding);
-                        var editorControl2 = frameworkElementEditor as RadDatePicker;
-                        editorControl2.SelectedDate = this.GetDate();
+                        var datePicker = frameworkElementEditor as RadDatePicker;
+                        datePicker.SelectedDate = this.GetDate();
                         // GetDate yields DateTime.MinValue for an empty or unparseable value. Such
                         // a cell opens on today's date instead.
-                        if (editorControl2.SelectedDate == DateTime.MinValue)
+                        if (datePicker.SelectedDate == DateTime.MinValue)
                         {
-                            editorControl2.SelectedDate = DateTime.Now.Date;
+                            datePicker.SelectedDate = DateTime.Now.Date;
                         }
-                        editorControl2.SelectionOnFocus = SelectionOnFocus.CaretToEnd;
+                        datePicker.SelectionOnFocus = SelectionOnFocus.CaretToEnd;
                         break;
                     case "datetime":
                         frameworkElementEditor = new RadDateTimePicker();
                         this.BindingTarget = RadDateTimePicker.SelectedDateProperty;
                         frameworkElementEditor.SetBinding(RadDateTimePicker.SelectedDateProperty, valueBinding);
-                        var editorControl3 = frameworkElementEditor as RadDateTimePicker;
-                        editorControl3.SelectedDate = this.GetDateTime();
+                        var dateTimePicker = frameworkElementEditor as RadDateTimePicker;
+                        dateTimePicker.SelectedDate = this.GetDateTime();
                         // Same fallback as the date case, but it keeps the current time of day.
-                        if (editorControl3.SelectedDate == DateTime.MinValue)
+                        if (dateTimePicker.SelectedDate == DateTime.MinValue)
                         {
-                            editorControl3.SelectedDate = DateTime.Now;
+                            dateTimePicker.SelectedDate = DateTime.Now;
                         }
-                        editorControl3.SelectionOnFocus = SelectionOnFocus.CaretToEnd;
+                        dateTimePicker.SelectionOnFocus = SelectionOnFocus.CaretToEnd;
                         break;
 
                         // The signature editor has no binding. The dialog writes straight to the

@@ -26,16 +26,16 @@ namespace TaxDeed.WPF.Utility
 
 
                 // This code has no real use, but it will fix the tooltip error
-                Type type = typeof(DocumentView);
+                Type documentViewType = typeof(DocumentView);
                 // Private fields are found by reflection. If any of them is absent, the lookup
                 // returns null and the step is skipped without error.
-                FieldInfo fieldInfo = type.GetField("m_tooltip", BindingFlags.NonPublic | BindingFlags.Instance);
-                if (fieldInfo != null)
+                FieldInfo tooltipField = documentViewType.GetField("m_tooltip", BindingFlags.NonPublic | BindingFlags.Instance);
+                if (tooltipField != null)
                 {
 
-                    Type type2 = typeof(ViewerCore);
-                    FieldInfo reportAlbum = type2.GetField("reportAlbum", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (reportAlbum != null)
+                    Type viewerCoreType = typeof(ViewerCore);
+                    FieldInfo reportAlbumField = viewerCoreType.GetField("reportAlbum", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (reportAlbumField != null)
                     {
 
                         // ViewCount is checked before reading ReportViews[0].
@@ -43,13 +43,13 @@ namespace TaxDeed.WPF.Utility
                         {
 
 
-                            DocumentView documentView = ((ReportAlbum)reportAlbum.GetValue(crystalReportsViewer.ViewerCore)).ReportViews[0];
+                            DocumentView documentView = ((ReportAlbum)reportAlbumField.GetValue(crystalReportsViewer.ViewerCore)).ReportViews[0];
                             // Only an empty tooltip field is filled, so an existing tooltip is
                             // kept.
-                            if (fieldInfo.GetValue(documentView) == null)
+                            if (tooltipField.GetValue(documentView) == null)
                             {
 
-                                fieldInfo.SetValue(documentView, new System.Windows.Controls.ToolTip());
+                                tooltipField.SetValue(documentView, new System.Windows.Controls.ToolTip());
 
                             }
 

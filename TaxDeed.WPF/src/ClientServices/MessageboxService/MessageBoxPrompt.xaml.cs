@@ -25,10 +25,10 @@ namespace TaxDeed.WPF.ClientServices.MessageboxService
 
         private void InitializeWindow(string message, string title, GenericMessageBoxButton buttons = GenericMessageBoxButton.Ok)
         {
-            var iconPath = new BitmapImage();
+            var icon = new BitmapImage();
             // UriSource has to be assigned between BeginInit and EndInit for the image to load
             // from it.
-            iconPath.BeginInit();
+            icon.BeginInit();
 
             switch (buttons)
             {
@@ -36,27 +36,27 @@ namespace TaxDeed.WPF.ClientServices.MessageboxService
                 // relative pack URIs resolve to resources in the TaxDeed.WPF assembly.
                 case GenericMessageBoxButton.Ok:
                     this.OkButton.Visibility = Visibility.Visible;
-                    iconPath.UriSource = new Uri("/TaxDeed.WPF;component/Images/Information.png", UriKind.Relative);
+                    icon.UriSource = new Uri("/TaxDeed.WPF;component/Images/Information.png", UriKind.Relative);
                     break;
                 case GenericMessageBoxButton.OkCancel:
                     this.OkButton.Visibility = Visibility.Visible;
                     this.CancelButton.Visibility = Visibility.Visible;
-                    iconPath.UriSource = new Uri("/TaxDeed.WPF;component/Images/Information.png", UriKind.Relative);
+                    icon.UriSource = new Uri("/TaxDeed.WPF;component/Images/Information.png", UriKind.Relative);
                     break;
                 case GenericMessageBoxButton.YesNo:
                     this.YesButton.Visibility = Visibility.Visible;
                     this.NoButton.Visibility = Visibility.Visible;
-                    iconPath.UriSource = new Uri("/TaxDeed.WPF;component/Images/Warning.png", UriKind.Relative);
+                    icon.UriSource = new Uri("/TaxDeed.WPF;component/Images/Warning.png", UriKind.Relative);
                     break;
                 default:
                     break;
             }
 
-            iconPath.EndInit();
+            icon.EndInit();
 
             this.Header = title;
             this.MessageText.Text = message;
-            this.MessageIcon.Source = iconPath;
+            this.MessageIcon.Source = icon;
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)

@@ -53,10 +53,10 @@ namespace TaxDeed.WPF
             {
                 if (_reports != null)
                 {
-                    var r = _reports as IUnSubscribe;
-                    if (r != null)
+                    var subscriber = _reports as IUnSubscribe;
+                    if (subscriber != null)
                     {
-                        r.RemoveEvents();
+                        subscriber.RemoveEvents();
                     }
                 }
                 _reports = null;
@@ -77,9 +77,9 @@ namespace TaxDeed.WPF
         {
             if (_receipts != null)
             {
-                var v = _receipts as ReceiptView;
-                var m = (ReceiptViewModel)v.DataContext;
-                m.ReLoad();
+                var view = _receipts as ReceiptView;
+                var viewModel = (ReceiptViewModel)view.DataContext;
+                viewModel.ReLoad();
             }
             // This can only be true on the first call or after Clear, because the branch above
             // never nulls the field.
@@ -97,9 +97,9 @@ namespace TaxDeed.WPF
         {
             if (_checkRequest != null)
             {
-                var v = _checkRequest as CheckRequestView;
-                var m = (CheckRequestViewModel)v.DataContext;
-                m.ReLoad();
+                var view = _checkRequest as CheckRequestView;
+                var viewModel = (CheckRequestViewModel)view.DataContext;
+                viewModel.ReLoad();
             }
             if (_checkRequest == null)
             {
@@ -115,9 +115,9 @@ namespace TaxDeed.WPF
         {
             if (_auction != null)
             {
-                var v = _auction as AuctionView;
-                var m = (AuctionViewModel)v.DataContext;
-                m.ReLoad();
+                var view = _auction as AuctionView;
+                var viewModel = (AuctionViewModel)view.DataContext;
+                viewModel.ReLoad();
             }
             if (_auction == null)
             {
@@ -133,9 +133,9 @@ namespace TaxDeed.WPF
         {
             if (_accounting != null)
             {
-                var v = _accounting as AccountingView;
-                var m = (AccountingViewModel)v.DataContext;
-                m.ReLoad();
+                var view = _accounting as AccountingView;
+                var viewModel = (AccountingViewModel)view.DataContext;
+                viewModel.ReLoad();
             }
             if (_accounting == null)
             {
@@ -153,9 +153,9 @@ namespace TaxDeed.WPF
         {
             if (Singleton.NeedToReloadCase)
             {
-                var v = _currentCase as CaseView;
-                var m = (CaseViewModel)v.DataContext;
-                m.ReLoad();
+                var view = _currentCase as CaseView;
+                var viewModel = (CaseViewModel)view.DataContext;
+                viewModel.ReLoad();
                 Singleton.NeedToReloadCase = false;
             }
             return _currentCase;
@@ -171,70 +171,70 @@ namespace TaxDeed.WPF
         {
             if (_accounting != null)
             {
-                var r = _accounting as IUnSubscribe;
-                if (r != null)
+                var subscriber = _accounting as IUnSubscribe;
+                if (subscriber != null)
                 {
-                    r.RemoveEvents();
+                    subscriber.RemoveEvents();
                 }
             }
             _accounting = null;
 
             if (_currentCase != null)
             {
-                var r = _currentCase as IUnSubscribe;
-                if (r != null)
+                var subscriber = _currentCase as IUnSubscribe;
+                if (subscriber != null)
                 {
-                    r.RemoveEvents();
+                    subscriber.RemoveEvents();
                 }
             }
             _currentCase = null;
 
             if (_reports != null)
             {
-                var r = _reports as IUnSubscribe;
-                if (r != null)
+                var subscriber = _reports as IUnSubscribe;
+                if (subscriber != null)
                 {
-                    r.RemoveEvents();
+                    subscriber.RemoveEvents();
                 }
             }
             _reports = null;
 
             if (_search != null)
             {
-                var r = _search as IUnSubscribe;
-                if (r != null)
+                var subscriber = _search as IUnSubscribe;
+                if (subscriber != null)
                 {
-                    r.RemoveEvents();
+                    subscriber.RemoveEvents();
                 }
             }
             _search = null;
 
             if (_receipts != null)
             {
-                var r = _receipts as IUnSubscribe;
-                if (r != null)
+                var subscriber = _receipts as IUnSubscribe;
+                if (subscriber != null)
                 {
-                    r.RemoveEvents();
+                    subscriber.RemoveEvents();
                 }
             }
             _receipts = null;
 
             if (_checkRequest != null)
             {
-                var r = _checkRequest as IUnSubscribe;
-                if (r != null)
+                var subscriber = _checkRequest as IUnSubscribe;
+                if (subscriber != null)
                 {
-                    r.RemoveEvents();
+                    subscriber.RemoveEvents();
                 }
             }
             _checkRequest = null;
 
             if (_auction != null)
             {
-                var r = _auction as IUnSubscribe;
-                if (r != null)
+                var subscriber = _auction as IUnSubscribe;
+                if (subscriber != null)
                 {
-                    r.RemoveEvents();
+                    subscriber.RemoveEvents();
                 }
             }
             _auction = null;
@@ -259,8 +259,8 @@ namespace TaxDeed.WPF
         /// </summary>
         public static bool HasPermission(RightConstants right,string rightDescription)
         {
-            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-            if (!user.DoesHavePermission(right))
+            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+            if (!permissionService.DoesHavePermission(right))
             {
                 var parms = new OverrideParams();
                 parms.Permissions= right.ToString();
@@ -280,7 +280,7 @@ namespace TaxDeed.WPF
         /// prompt is shown for promptPermission. The prompt text is also copied into Extra1 so that
         /// both paths log the same details.
         /// </summary>
-        public static bool HasPermission(RightConstants noPromtPermission,RightConstants promptPermission, string prompt,string extrax2="" , long caseID=0, long documentID=0)
+        public static bool HasPermission(RightConstants noPromtPermission,RightConstants promptPermission, string prompt,string extra2="" , long caseID=0, long documentID=0)
         {
             var parms = new OverrideParams();
             parms.Permissions = promptPermission.ToString();
@@ -288,9 +288,9 @@ namespace TaxDeed.WPF
             parms.CaseId = caseID;
             parms.DocumentId = documentID;
             parms.Extra1 = prompt;
-            parms.Extra2 = extrax2;
-            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-            if (!user.DoesHavePermission(noPromtPermission))
+            parms.Extra2 = extra2;
+            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+            if (!permissionService.DoesHavePermission(noPromtPermission))
             {
                 ShowOverrideWindow(parms);
                 if (!parms.OverrideSucceeded)
@@ -384,15 +384,15 @@ namespace TaxDeed.WPF
                             // Value means no earlier entry exists. Only the first match is
                             // removed, but this branch always removes before the add at the end,
                             // so at most one entry per non-cached key is present.
-                            var r = _controls.Find(x => x.Key == workspace.ToString());
-                            if (r.Value != null)
+                            var entry = _controls.Find(x => x.Key == workspace.ToString());
+                            if (entry.Value != null)
                             {
-                                var dispose = r.Value as IUnSubscribe;
-                                if (dispose != null)
+                                var subscriber = entry.Value as IUnSubscribe;
+                                if (subscriber != null)
                                 {
-                                    dispose.RemoveEvents();
+                                    subscriber.RemoveEvents();
                                 }
-                                _controls.Remove(r);
+                                _controls.Remove(entry);
                             }
                         }
                         break;
@@ -403,8 +403,8 @@ namespace TaxDeed.WPF
                 {
                     case Workspace.Accounting:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.AccountingWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.AccountingWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.AccountingWorkspace.ToString();
@@ -421,8 +421,8 @@ namespace TaxDeed.WPF
                         break;
                     case Workspace.Admin:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.AdministrationWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.AdministrationWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.AdministrationWorkspace.ToString();
@@ -700,8 +700,8 @@ namespace TaxDeed.WPF
 
                     case Workspace.CaseDetail:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.CaseWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.CaseWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.CaseWorkspace.ToString();
@@ -727,8 +727,8 @@ namespace TaxDeed.WPF
                         }
                     case Workspace.Receipt:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.ReceiptWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.ReceiptWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.ReceiptWorkspace.ToString();
@@ -745,8 +745,8 @@ namespace TaxDeed.WPF
                         }
                     case Workspace.CheckRequest:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.CheckRequestWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.CheckRequestWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.CheckRequestWorkspace.ToString();
@@ -763,8 +763,8 @@ namespace TaxDeed.WPF
                         }
                     case Workspace.Auction:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.AuctionWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.AuctionWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.AuctionWorkspace.ToString();
@@ -781,8 +781,8 @@ namespace TaxDeed.WPF
                         }
                     case Workspace.CurrentCase:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.CaseWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.CaseWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.CaseWorkspace.ToString();
@@ -807,8 +807,8 @@ namespace TaxDeed.WPF
                         }
                     case Workspace.Cases:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.CaseWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.CaseWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.CaseWorkspace.ToString();
@@ -837,8 +837,8 @@ namespace TaxDeed.WPF
                             // opens with no permission check at all.
                             if (!Singleton.AllowPreferencesView)
                             {
-                                var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                                if (!user.DoesHavePermission(RightConstants.PreferencesWorkspace))
+                                var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                                if (!permissionService.DoesHavePermission(RightConstants.PreferencesWorkspace))
                                 {
                                     var parms = new OverrideParams();
                                     parms.Permissions = RightConstants.PreferencesWorkspace.ToString();
@@ -856,8 +856,8 @@ namespace TaxDeed.WPF
                         }
                     case Workspace.Reports:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.ReportsWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.ReportsWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.ReportsWorkspace.ToString();
@@ -875,8 +875,8 @@ namespace TaxDeed.WPF
                         }
                     case Workspace.Search:
                         {
-                            var user = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
-                            if (!user.DoesHavePermission(RightConstants.SearchWorkspace))
+                            var permissionService = TaxDeed.ServiceAgent.ServiceLocator.PermissionService;
+                            if (!permissionService.DoesHavePermission(RightConstants.SearchWorkspace))
                             {
                                 var parms = new OverrideParams();
                                 parms.Permissions = RightConstants.SearchWorkspace.ToString();
@@ -917,8 +917,8 @@ namespace TaxDeed.WPF
         /// </summary>
         public static void ShowNavigationMenu()
         {
-            var cnt = (App.Current.MainWindow as TaxDeed.WPF.MainWindow).ContentHolder.Children[0] as UserControl;
-            (App.Current.MainWindow as TaxDeed.WPF.MainWindow).MainMenu.Background = cnt.Background;
+            var workspaceView = (App.Current.MainWindow as TaxDeed.WPF.MainWindow).ContentHolder.Children[0] as UserControl;
+            (App.Current.MainWindow as TaxDeed.WPF.MainWindow).MainMenu.Background = workspaceView.Background;
             ((TaxDeed.WPF.ViewModels.MainViewModel)(App.Current.MainWindow as TaxDeed.WPF.MainWindow).DataContext).MenuVisible = Visibility.Visible;
         }
 
@@ -1346,7 +1346,7 @@ namespace TaxDeed.WPF
         #region Documents
 
         static DocumentWindow _documentWindow = null;
-        static DocumentWindow _documentWindow2 = null;
+        static DocumentWindow _selectedDocumentWindow = null;
         /// <summary>
         /// Two slots exist. ShowSelected opens a modal window that replaces any earlier modal one.
         /// Otherwise a single modeless window is used. A second modeless request while one is open
@@ -1356,17 +1356,17 @@ namespace TaxDeed.WPF
         {
             if (parms.ShowSelected)
             {
-                if (_documentWindow2 != null)
+                if (_selectedDocumentWindow != null)
                 {
-                    _documentWindow2.Close();
-                    _documentWindow2 = null;
+                    _selectedDocumentWindow.Close();
+                    _selectedDocumentWindow = null;
                 }
-                _documentWindow2 = new DocumentWindow();
-                ((DocumentViewModel)_documentWindow2.DataContext).Parms = parms;
-                _documentWindow2.LoadPosition();
-                _documentWindow2.ShowThumbnails();
-                _documentWindow2.ShowSelected(parms.ShowSelected, parms.CanEditSelected);
-                _documentWindow2.ShowDialog();
+                _selectedDocumentWindow = new DocumentWindow();
+                ((DocumentViewModel)_selectedDocumentWindow.DataContext).Parms = parms;
+                _selectedDocumentWindow.LoadPosition();
+                _selectedDocumentWindow.ShowThumbnails();
+                _selectedDocumentWindow.ShowSelected(parms.ShowSelected, parms.CanEditSelected);
+                _selectedDocumentWindow.ShowDialog();
             }
             else
             {
@@ -1395,11 +1395,11 @@ namespace TaxDeed.WPF
         {
             if (showingSelected)
             {
-                if (_documentWindow2 != null)
+                if (_selectedDocumentWindow != null)
                 {
-                    _documentWindow2.Close();
+                    _selectedDocumentWindow.Close();
                 }
-                _documentWindow2 = null;
+                _selectedDocumentWindow = null;
             }
             else
             {

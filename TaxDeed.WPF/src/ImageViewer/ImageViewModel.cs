@@ -58,7 +58,7 @@ namespace TaxDeed.WPF.ImageViewer
         private byte[] _imageSource;
         private DocumentImageSaveProps _diProps;
         private string _pageInfo = "";
-        private Visibility _selectionVisible = Visibility.Collapsed;
+        private Visibility _optionsVisible = Visibility.Collapsed;
         private bool _reorderMode = false;
         private bool _isReadOnly = false;
         private bool _showPrintExportCog = false;
@@ -689,11 +689,11 @@ namespace TaxDeed.WPF.ImageViewer
         {
             get
             {
-                return _selectionVisible;
+                return _optionsVisible;
             }
             set
             {
-                _selectionVisible = value;
+                _optionsVisible = value;
                 if (PropertyChanged != null)
                 {
                     PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("OptionsVisible"));
@@ -794,13 +794,13 @@ namespace TaxDeed.WPF.ImageViewer
                                     {
                                         case 1:
                                             //([UseABCPDFToConvertPDFsToTiffs] = 1) then we process the document the ABCPDF way which breaks the document up into separate pages and then re-merges them identifying each one as CCITT4
-                                            var listBytes1 = new List<byte[]>(); // make a list to put the ByteArrays into
+                                            var listBytes = new List<byte[]>(); // make a list to put the ByteArrays into
                                             // The PDF is split into single TIFF pages which are
                                             // then merged into one multi-page TIFF.
                                             byte[][] arrBytes = ConvertTifToPDF.PDFToSeperateTiffPages(File.ReadAllBytes(ofd.FileName), 0);
                                             for (int i = 0; i < arrBytes.Length; i++) //run through new array and populate List
-                                                listBytes1.Add(arrBytes[i]);
-                                            return Tiff.FromSinglePagesToMultiPage(listBytes1);
+                                                listBytes.Add(arrBytes[i]);
+                                            return Tiff.FromSinglePagesToMultiPage(listBytes);
                                         default:
                                             //([UseABCPDFToConvertPDFsToTiffs] is null, = 0, etc.) then we process the PDF the way we currently assume, ie with the existing code
                                             return PDFConverter.GetTifFromPDF(File.ReadAllBytes(ofd.FileName));
@@ -1285,13 +1285,13 @@ namespace TaxDeed.WPF.ImageViewer
         public ICommand EmailDocumentAsPDFCommand { get { return new DelegateCommand(EmailDocumentAsPDF, ImageIsLoaded); } }
         private void EmailDocumentAsPDF()
         {
-            var tiffBytes = ServiceAgent.ServiceLocator.ImageManagementService.GetPDF(ImageCollection, ImageType);
+            var pdfBytes = ServiceAgent.ServiceLocator.ImageManagementService.GetPDF(ImageCollection, ImageType);
 
             string tempFile = System.IO.Path.GetTempPath() + String.Format("{0}.pdf", DocumentFileSafeName);
 
             if (File.Exists(tempFile)) File.Delete(tempFile);
 
-            File.WriteAllBytes(tempFile, tiffBytes);
+            File.WriteAllBytes(tempFile, pdfBytes);
 
             var files = new StringCollection(); files.Add(tempFile);
             OutlookEmail.CreateEMail(String.Empty, String.Empty, false, String.Empty, files);
@@ -1828,11 +1828,11 @@ namespace TaxDeed.WPF.ImageViewer
                     _signatureFiles = new List<string>();
                     // Signature bitmaps are found next to the executing assembly, once per view
                     // model; files added later are not picked up.
-                    string p = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                    if (!p.EndsWith(@"\"))
-                        p += @"\";
+                    string folder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    if (!folder.EndsWith(@"\"))
+                        folder += @"\";
 
-                    var files = System.IO.Directory.GetFiles(p, "*signature.bmp", System.IO.SearchOption.TopDirectoryOnly);
+                    var files = System.IO.Directory.GetFiles(folder, "*signature.bmp", System.IO.SearchOption.TopDirectoryOnly);
                     foreach (string file in files)
                         _signatureFiles.Add(file);
                 }

@@ -18,11 +18,11 @@ namespace TaxDeed.WPF.Views
         {
             // A null DataContext, or one that is not a ViewModelBase, leaves nothing to
             // unsubscribe, so it is skipped.
-            if (!(DataContext is ViewModelBase accountingVM))
+            if (!(DataContext is ViewModelBase viewModel))
             {
                 return;
             }
-            accountingVM.UnSubscribeToEvents();
+            viewModel.UnSubscribeToEvents();
         }
 
         /// <summary>

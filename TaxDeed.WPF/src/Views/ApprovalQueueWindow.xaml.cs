@@ -83,9 +83,9 @@ public partial class ApprovalQueueWindow : Window
 			// Suspending notifications lets all column filters clear with a single refresh instead
 			// of one per column.
 			grid.FilterDescriptors.SuspendNotifications();
-			foreach (var gridViewDataColumn2 in grid.Columns)
+			foreach (var gridViewDataColumn in grid.Columns)
 			{
-				gridViewDataColumn2.ClearFilters();
+				gridViewDataColumn.ClearFilters();
 			}
 
 			grid.FilterDescriptors.ResumeNotifications();

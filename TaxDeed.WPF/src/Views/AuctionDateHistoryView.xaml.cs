@@ -46,9 +46,9 @@ public partial class AuctionDateHistoryView : Window
 
 			// Filters are cleared while notifications are suspended so the grid refreshes once.
 			grid.FilterDescriptors.SuspendNotifications();
-			foreach (var gridViewDataColumn2 in grid.Columns)
+			foreach (var gridViewDataColumn in grid.Columns)
 			{
-				gridViewDataColumn2.ClearFilters();
+				gridViewDataColumn.ClearFilters();
 			}
 
 			grid.FilterDescriptors.ResumeNotifications();

@@ -82,9 +82,9 @@ public partial class AuctionView : UserControl, IUnSubscribe
 			}
 
 			grid.FilterDescriptors.SuspendNotifications();
-			foreach (var gridViewDataColumn2 in grid.Columns)
+			foreach (var gridViewDataColumn in grid.Columns)
 			{
-				gridViewDataColumn2.ClearFilters();
+				gridViewDataColumn.ClearFilters();
 			}
 
 			grid.FilterDescriptors.ResumeNotifications();

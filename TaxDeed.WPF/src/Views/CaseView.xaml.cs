@@ -485,13 +485,13 @@ namespace TaxDeed.WPF.Views
                     if (_taxCertificateGiveOnlyOneNagMessageAboutFormat.Contains(Singleton.ActiveCaseId) == true)
                         return; // bock every going back to the code..
 
-                    string s = Singleton.ActiveCaseId.ToString().NullSafeTrim();
+                    string activeCaseId = Singleton.ActiveCaseId.ToString().NullSafeTrim();
 
                     txtTaxCert.Text = txtTaxCert.Text;
 
                     // An empty active case id is treated as adding a new case; the remembered
                     // value is reset so the first value typed is not taken as a change.
-                    if (s == string.Empty) // add
+                    if (activeCaseId == string.Empty) // add
                     {
                         CaseViewModel vm = this.DataContext as CaseViewModel;
                         if (vm != null)
@@ -606,35 +606,35 @@ namespace TaxDeed.WPF.Views
             {
                 // The year is found by the position of "YYYY" in the mask. For example, with the
                 // mask "YYYY-NNNN", the text "2031-0001" reads 2031 from position 0.
-                int i = formatMask.IndexOf("YYYY");
-                if (i > -1)
+                int yearPos = formatMask.IndexOf("YYYY");
+                if (yearPos > -1)
                 {
                     int year = DateTime.Now.Year;
-                    string yearString = textbox.Text.Substring(i, 4);
+                    string yearString = textbox.Text.Substring(yearPos, 4);
 
                     int yearToCheck;
                     // Non-numeric year characters leave yearToCheck at 0, which falls below the
                     // range and warns instead of failing.
                     int.TryParse(yearString, out yearToCheck);
 
-                    string futureTest = String.Empty;
+                    string warning = String.Empty;
                     if (yearToCheck > year)
                     {
-                        futureTest = String.Format("Warning: {0}{1} contains a future year value.", Environment.NewLine, textbox.Text);
+                        warning = String.Format("Warning: {0}{1} contains a future year value.", Environment.NewLine, textbox.Text);
                     }
                     else if (yearToCheck < (year - Singleton.Setting.TaxCertificateNumberFormatRange)) // early than setup Range, and not future year
                     {
-                        futureTest = String.Format("Warning: {0}The year {1} is out of expected range of {2} to  {3}.", Environment.NewLine, textbox.Text, (year - Singleton.Setting.TaxCertificateNumberFormatRange), year);
+                        warning = String.Format("Warning: {0}The year {1} is out of expected range of {2} to  {3}.", Environment.NewLine, textbox.Text, (year - Singleton.Setting.TaxCertificateNumberFormatRange), year);
                     }
 
 
-                    if (_messageBoxService != null && futureTest != String.Empty)
+                    if (_messageBoxService != null && warning != String.Empty)
                     {
                         // The case is recorded before the box is shown, so a focus change caused
                         // by the dialog cannot show the warning twice.
                         _taxCertificateGiveOnlyOneNagMessageAboutFormat.Add(Singleton.ActiveCaseId);
-                        futureTest = futureTest + Environment.NewLine + Environment.NewLine + "This message will not be repeated during this session.";
-                        _messageBoxService.Show(futureTest, "Tax Certificate Year Date Warning", GenericMessageBoxButton.Ok);
+                        warning = warning + Environment.NewLine + Environment.NewLine + "This message will not be repeated during this session.";
+                        _messageBoxService.Show(warning, "Tax Certificate Year Date Warning", GenericMessageBoxButton.Ok);
                     }
                 }
             }

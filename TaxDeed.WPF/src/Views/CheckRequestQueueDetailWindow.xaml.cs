@@ -42,9 +42,9 @@ public partial class CheckRequestQueueDetailWindow : Window
 			}
 
 			grid.FilterDescriptors.SuspendNotifications();
-			foreach (var gridViewDataColumn2 in grid.Columns)
+			foreach (var gridViewDataColumn in grid.Columns)
 			{
-				gridViewDataColumn2.ClearFilters();
+				gridViewDataColumn.ClearFilters();
 			}
 
 			grid.FilterDescriptors.ResumeNotifications();

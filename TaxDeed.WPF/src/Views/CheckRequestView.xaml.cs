@@ -111,9 +111,9 @@ public partial class CheckRequestView : UserControl, IUnSubscribe
 
 			// Suspending notifications keeps the grid from refreshing once per cleared column.
 			grid.FilterDescriptors.SuspendNotifications();
-			foreach (var gridViewDataColumn2 in grid.Columns)
+			foreach (var gridViewDataColumn in grid.Columns)
 			{
-				gridViewDataColumn2.ClearFilters();
+				gridViewDataColumn.ClearFilters();
 			}
 
 			grid.FilterDescriptors.ResumeNotifications();

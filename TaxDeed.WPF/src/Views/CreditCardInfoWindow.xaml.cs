@@ -106,7 +106,7 @@ namespace TaxDeed.WPF.Views
         private void RadWindow_KeyDown_1(object sender, KeyEventArgs e)
         {
             string card = CreditCardNumber.Text;
-            var index = card.LastIndexOf("^");
+            var lastCaretPos = card.LastIndexOf("^");
             IsCard = false; 
             
             // Track text must be over 60 characters, start with "%B", end with "?" and contain
@@ -115,22 +115,22 @@ namespace TaxDeed.WPF.Views
             {
                 IsCard = true;
 
-                var index1 = card.IndexOf("^");
-                var cardPosition = card.IndexOf("/");
+                var firstCaretPos = card.IndexOf("^");
+                var slashPos = card.IndexOf("/");
 
                 string dateSwipe;
                 DateTime date;
 
                 // A "/" before the last "^" means a "LAST/FIRST" name field; otherwise the name is
                 // split at its last space.
-                if (index - cardPosition > 1)
+                if (lastCaretPos - slashPos > 1)
                 {
-                     string fullName = card.Substring(index1 + 1, index - index1 - 1);
-                        var index2 = fullName.IndexOf("/");
+                     string fullName = card.Substring(firstCaretPos + 1, lastCaretPos - firstCaretPos - 1);
+                        var nameSplitPos = fullName.IndexOf("/");
                         
                         // With no "/" in the name field, the whole field is taken as the last name.
-                        string lastName = index2 < 0 ? fullName : fullName.Substring(0, index2);
-                        string firstName = index2 < 0 ? "" : fullName.Substring(index2 + 1, fullName.Length - index2 - 1);
+                        string lastName = nameSplitPos < 0 ? fullName : fullName.Substring(0, nameSplitPos);
+                        string firstName = nameSplitPos < 0 ? "" : fullName.Substring(nameSplitPos + 1, fullName.Length - nameSplitPos - 1);
                         // Takes the 16 characters after "%B" and drops "^", so a shorter card
                         // number loses its tail.
                         CNumber = card.Substring(2, 16).Replace("^", "");
@@ -139,17 +139,17 @@ namespace TaxDeed.WPF.Views
                 }
                 else
                 { 
-                    string fullName = card.Substring(index1 + 1, cardPosition - index1 - 1);
-                    var index2 = fullName.LastIndexOf(" ");
+                    string fullName = card.Substring(firstCaretPos + 1, slashPos - firstCaretPos - 1);
+                    var nameSplitPos = fullName.LastIndexOf(" ");
                     // Starts at the space, so the last name keeps a leading space.
-                    string lastName = fullName.Substring(index2, fullName.Length - index2 );
-                    string firstName = fullName.Substring(0, index2);
+                    string lastName = fullName.Substring(nameSplitPos, fullName.Length - nameSplitPos );
+                    string firstName = fullName.Substring(0, nameSplitPos);
                      CNumber = card.Substring(2, 16).Replace("^", "");
                     LastName.Text = lastName;
                     FirstName.Text = firstName;
                 }
                     // The four characters after the last "^" are YYMM; "2705" becomes "05/1/2027".
-                    dateSwipe = card.Substring(index + 1, 4);
+                    dateSwipe = card.Substring(lastCaretPos + 1, 4);
                     dateSwipe = dateSwipe.Substring(2, 2) + "/1/20" + dateSwipe.Substring(0, 2);
                     // A failed parse leaves date as DateTime.MinValue, which still gets assigned.
                     DateTime.TryParse(dateSwipe, out date);

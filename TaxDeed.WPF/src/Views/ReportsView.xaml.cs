@@ -235,8 +235,8 @@ namespace TaxDeed.WPF.Views
                 bool collate = true;
                 // A missing or unknown collation reads as the enum default, which is not Collated,
                 // so printing is uncollated.
-                Collation c = dialog.PrintTicket.Collation.GetValueOrDefault();
-                if (c != Collation.Collated)
+                Collation collation = dialog.PrintTicket.Collation.GetValueOrDefault();
+                if (collation != Collation.Collated)
                     collate = false;
 
                 // If the printer name cannot be set, the error is only logged and the job still
@@ -572,9 +572,9 @@ namespace TaxDeed.WPF.Views
         private void PrintPage(object sender, PrintPageEventArgs ev)
         {
             var metafile = new Metafile(m_streams[m_currentPageIndex]);
-            Rectangle m_pageBounds = new Rectangle(ev.PageBounds.Location, ev.PageBounds.Size);
-            ev.Graphics.FillRectangle(System.Drawing.Brushes.White, m_pageBounds);
-            ev.Graphics.DrawImage(metafile, m_pageBounds);
+            Rectangle pageBounds = new Rectangle(ev.PageBounds.Location, ev.PageBounds.Size);
+            ev.Graphics.FillRectangle(System.Drawing.Brushes.White, pageBounds);
+            ev.Graphics.DrawImage(metafile, pageBounds);
 
             m_currentPageIndex++;
             ev.HasMorePages = (m_currentPageIndex < m_streams.Count);

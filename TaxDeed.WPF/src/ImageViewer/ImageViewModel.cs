@@ -1416,7 +1416,7 @@ namespace TaxDeed.WPF.ImageViewer
             var prompt = Singleton.Setting.PromptToSetRedaction;
             if (!always && prompt)
             {
-                if (ImageCollection != null && ImageCollection.RedactStatus != 2)
+                if (ImageCollection != null && ImageCollection.RedactStatus != Document.READYTOBESENTREDACTIONREVIEWED)
                 {
                     if (ImageCollection.RequiresRedaction)
                         always = _messageBoxService.Show("Do you want to change this document status to redacted?", "Set to Redacted", MessageboxService.GenericMessageBoxButton.YesNo, null) == MessageboxService.GenericMessageBoxResult.Yes;
@@ -1425,7 +1425,7 @@ namespace TaxDeed.WPF.ImageViewer
 
             if (always)
             {
-                ImageCollection.RedactStatus = 2;
+                ImageCollection.RedactStatus = Document.READYTOBESENTREDACTIONREVIEWED;
             }
         }
 

@@ -504,10 +504,10 @@ namespace TaxDeed.WPF
 				doc.RequiresRedaction = true;
 				if (doc.DocumentTypeId > 0)
 				{
-					var dt = ServiceLocator.DocumentTypeService.ById((long)doc.DocumentTypeId);
-					if (dt != null && dt.Id > 0)
+					var documentType = ServiceLocator.DocumentTypeService.ById((long)doc.DocumentTypeId);
+					if (documentType != null && documentType.Id > 0)
 					{
-						doc.RequiresRedaction = dt.Redaction.GetValueOrDefault();
+						doc.RequiresRedaction = documentType.Redaction.GetValueOrDefault();
 					}
 				}
 			}
@@ -673,12 +673,12 @@ namespace TaxDeed.WPF
 			foreach (var payment in receipt.ReceiptPayments)
 			{
 				// A null PaymentTypeId becomes 0 and is looked up as that value.
-				PaymentType pt = PaymentTypes.FirstOrDefault(t => t.Id == payment.PaymentTypeId.GetValueOrDefault());
-				if (pt != null)
+				PaymentType paymentType = PaymentTypes.FirstOrDefault(t => t.Id == payment.PaymentTypeId.GetValueOrDefault());
+				if (paymentType != null)
 				{
-					if (pt.EndorsementId > 0)
+					if (paymentType.EndorsementId > 0)
 					{
-						Endorsement endorsement = Endorsements.FirstOrDefault(t => t.Id == pt.EndorsementId);
+						Endorsement endorsement = Endorsements.FirstOrDefault(t => t.Id == paymentType.EndorsementId);
 						if (endorsement != null && endorsement.Id > 0)
 						{
 							PrintEndorsement(caseItem, receipt, payment);

@@ -120,8 +120,8 @@ namespace TaxDeed.Infrastructure.Repositories
                         CreateDate = dtCurrentDate,
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = dtCurrentDate,
-                        NewValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(((object)entity).GetType())),
-                        OldValue = FastSerialize.SerializeObject(entity.DBSynch ?? dbEntityCopy, entityType.Name, TypeAccessor.Create(((object)(entity.DBSynch ?? dbEntityCopy)).GetType()))
+                        NewValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(entity.GetType())),
+                        OldValue = FastSerialize.SerializeObject(entity.DBSynch ?? dbEntityCopy, entityType.Name, TypeAccessor.Create((entity.DBSynch ?? dbEntityCopy).GetType()))
                     };
                     _dbContext.Audits.Add(modifyAudit);
                 }
@@ -157,7 +157,7 @@ namespace TaxDeed.Infrastructure.Repositories
                     CreateDate = deleteDate,
                     ModifyByUserId = _loggedinUserId,
                     ModifyDate = deleteDate,
-                    OldValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(((object)entity).GetType())),
+                    OldValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(entity.GetType())),
                 };
                 _dbContext.Audits.Add(deleteAudit);
             }
@@ -196,7 +196,7 @@ namespace TaxDeed.Infrastructure.Repositories
                     CreateDate = dt,
                     ModifyByUserId = _loggedinUserId,
                     ModifyDate = dt,
-                    NewValue = FastSerialize.SerializeObject(entity, newEntityType.Name, TypeAccessor.Create(((object)entity).GetType())),
+                    NewValue = FastSerialize.SerializeObject(entity, newEntityType.Name, TypeAccessor.Create(entity.GetType())),
                 };
                 _dbContext.NeedToSaveAudits.Add(addAudit);
             }

@@ -123,8 +123,8 @@ namespace TaxDeed.Infrastructure.Repositories
                         CreateDate = dtCurrentDate,
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = dtCurrentDate,
-                        NewValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(((object)entity).GetType())),
-                        OldValue = FastSerialize.SerializeObject(oldDbEntityCopy, entityType.Name, TypeAccessor.Create(((object)oldDbEntityCopy).GetType()))
+                        NewValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(entity.GetType())),
+                        OldValue = FastSerialize.SerializeObject(oldDbEntityCopy, entityType.Name, TypeAccessor.Create(oldDbEntityCopy.GetType()))
                     };
                     _dbContext.Audits.Add(modifyAudit);
                 }
@@ -170,8 +170,8 @@ namespace TaxDeed.Infrastructure.Repositories
                                 CreateDate = dtCurrentDate,
                                 ModifyByUserId = _loggedinUserId,
                                 ModifyDate = dtCurrentDate,
-                                NewValue = FastSerialize.SerializeObject(CheckRequestQueueApprovalInformation, ObjectContext.GetObjectType(CheckRequestQueueApprovalInformation.GetType()).Name, TypeAccessor.Create(((object)CheckRequestQueueApprovalInformation).GetType())),
-                                OldValue = FastSerialize.SerializeObject(oldCheckRequestQueueApprovalInDB, ObjectContext.GetObjectType(oldCheckRequestQueueApprovalInDB.GetType()).Name, TypeAccessor.Create(((object)oldCheckRequestQueueApprovalInDB).GetType()))
+                                NewValue = FastSerialize.SerializeObject(CheckRequestQueueApprovalInformation, ObjectContext.GetObjectType(CheckRequestQueueApprovalInformation.GetType()).Name, TypeAccessor.Create(CheckRequestQueueApprovalInformation.GetType())),
+                                OldValue = FastSerialize.SerializeObject(oldCheckRequestQueueApprovalInDB, ObjectContext.GetObjectType(oldCheckRequestQueueApprovalInDB.GetType()).Name, TypeAccessor.Create(oldCheckRequestQueueApprovalInDB.GetType()))
                             };
                             _dbContext.Audits.Add(modifyAudit);
                         }
@@ -194,7 +194,7 @@ namespace TaxDeed.Infrastructure.Repositories
                             CreateDate = dtCurrentDate,
                             ModifyByUserId = _loggedinUserId,
                             ModifyDate = dtCurrentDate,
-                            OldValue = FastSerialize.SerializeObject(CheckRequestQueueApprovalInDB, ObjectContext.GetObjectType(CheckRequestQueueApprovalInDB.GetType()).Name, TypeAccessor.Create(((object)CheckRequestQueueApprovalInDB).GetType())),
+                            OldValue = FastSerialize.SerializeObject(CheckRequestQueueApprovalInDB, ObjectContext.GetObjectType(CheckRequestQueueApprovalInDB.GetType()).Name, TypeAccessor.Create(CheckRequestQueueApprovalInDB.GetType())),
                         };
                         _dbContext.Audits.Add(deleteAudit);
                     }
@@ -230,7 +230,7 @@ namespace TaxDeed.Infrastructure.Repositories
                             CreateDate = dtCurrentDate,
                             ModifyByUserId = _loggedinUserId,
                             ModifyDate = dtCurrentDate,
-                            NewValue = FastSerialize.SerializeObject(CheckRequestQueueApproval, approvalEntityType.Name, TypeAccessor.Create(((object)CheckRequestQueueApproval).GetType())),
+                            NewValue = FastSerialize.SerializeObject(CheckRequestQueueApproval, approvalEntityType.Name, TypeAccessor.Create(CheckRequestQueueApproval.GetType())),
                         };
                         _dbContext.NeedToSaveAudits.Add(addAudit);
                     }
@@ -263,7 +263,7 @@ namespace TaxDeed.Infrastructure.Repositories
                     CreateDate = deleteDate,
                     ModifyByUserId = _loggedinUserId,
                     ModifyDate = deleteDate,
-                    OldValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(((object)entity).GetType())),
+                    OldValue = FastSerialize.SerializeObject(entity, entityType.Name, TypeAccessor.Create(entity.GetType())),
                 };
                 _dbContext.Audits.Add(deleteAudit);
             }
@@ -309,7 +309,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         CreateDate = dt,
                         ModifyByUserId = _loggedinUserId,
                         ModifyDate = dt,
-                        NewValue = FastSerialize.SerializeObject(CheckRequestQueueApproval, CheckRequestQueueApprovalEntityType.Name, TypeAccessor.Create(((object)CheckRequestQueueApproval).GetType())),
+                        NewValue = FastSerialize.SerializeObject(CheckRequestQueueApproval, CheckRequestQueueApprovalEntityType.Name, TypeAccessor.Create(CheckRequestQueueApproval.GetType())),
                     };
                     _dbContext.NeedToSaveAudits.Add(addAudit);
                 }
@@ -331,7 +331,7 @@ namespace TaxDeed.Infrastructure.Repositories
                     CreateDate = dt,
                     ModifyByUserId = _loggedinUserId,
                     ModifyDate = dt,
-                    NewValue = FastSerialize.SerializeObject(entity, newEntityType.Name, TypeAccessor.Create(((object)entity).GetType())),
+                    NewValue = FastSerialize.SerializeObject(entity, newEntityType.Name, TypeAccessor.Create(entity.GetType())),
                 };
                 _dbContext.NeedToSaveAudits.Add(addAudit);
             }

@@ -189,7 +189,7 @@ namespace TaxDeed.Infrastructure.Repositories.ERecording.ERecordProviders
                 int i = -1;
                 foreach (var image in singleImages)
                 {
-                    DocumentImage di = (DocumentImage)(object)image;
+                    DocumentImage di = (DocumentImage)image;
                     i++;
                     string fileNameInDocFolder = string.Format(@"{0}_{1}.tif", doc.Id.ToString(), di.ImageSequence.ToString());
                     pDoc.EMBEDDED_FILE[i] = new PriaRequestv242.PRIA_EMBEDDED_FILE_Type();

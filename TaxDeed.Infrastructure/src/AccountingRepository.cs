@@ -366,8 +366,7 @@ namespace TaxDeed.Infrastructure.Repositories
         {
             string sql = @"select * from caseauctiondate where isnull(caseid,0)>0 and auctiondateid=" + auctionDateId;
             var qr = _dbContext.DataBase.SqlQuery<CaseAuctionDate>(sql);
-            var list = qr.ToList<CaseAuctionDate>();
-            return list;
+            return qr.ToList<CaseAuctionDate>();
         }
 
         /// <summary>

@@ -530,8 +530,7 @@ namespace TaxDeed.Infrastructure.Repositories
             var transaction = _dbContext.BeginTransaction(IsolationLevel.ReadUncommitted);
             try
             {
-                CheckRequest retVal = this.ById(id);
-                return retVal;
+                return this.ById(id);
             }
             catch (Exception)
             {

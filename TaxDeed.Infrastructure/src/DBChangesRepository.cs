@@ -75,38 +75,33 @@ namespace TaxDeed.Infrastructure.Repositories
         public string GetStringValue(string sql)
         {
 
-            string result = _dbContext.DataBase.SqlQuery<string>(sql).FirstOrDefault();
-            return result;
+            return _dbContext.DataBase.SqlQuery<string>(sql).FirstOrDefault();
         }
 
         public Int64 GetLongValue(string sql)
         {
 
-            Int64 result = _dbContext.DataBase.SqlQuery<Int64>(sql).FirstOrDefault();
-            return result;
+            return _dbContext.DataBase.SqlQuery<Int64>(sql).FirstOrDefault();
         }
 
 
         public Int32 GetIntValue(string sql)
         {
 
-            Int32 result = _dbContext.DataBase.SqlQuery<Int32>(sql).FirstOrDefault();
-            return result;
+            return _dbContext.DataBase.SqlQuery<Int32>(sql).FirstOrDefault();
         }
 
         public bool GetBoolValue(string sql)
         {
 
-            bool result = _dbContext.DataBase.SqlQuery<bool>(sql).FirstOrDefault();
-            return result;
+            return _dbContext.DataBase.SqlQuery<bool>(sql).FirstOrDefault();
         }
 
 
         public DateTime GetDateTimeValue(string sql)
         {
 
-            DateTime result = _dbContext.DataBase.SqlQuery<DateTime>(sql).FirstOrDefault();
-            return result;
+            return _dbContext.DataBase.SqlQuery<DateTime>(sql).FirstOrDefault();
         }
 
 
@@ -901,8 +896,7 @@ END";
 
                         ";
             
-            var result =_dbContext.DataBase.SqlQuery<string>(sql).ToList();
-            return result;
+            return _dbContext.DataBase.SqlQuery<string>(sql).ToList();
 
         }
 

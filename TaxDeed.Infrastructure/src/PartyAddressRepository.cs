@@ -276,8 +276,7 @@ namespace TaxDeed.Infrastructure.Repositories
 
             try
             {
-                var locI = ById(id);
-                return locI;
+                return ById(id);
             }
             catch (Exception)
             {

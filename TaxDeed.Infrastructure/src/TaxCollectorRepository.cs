@@ -193,8 +193,7 @@ namespace TaxDeed.Infrastructure.Repositories
             TransactionScope scope = _dbContext.BeginTransaction(IsolationLevel.ReadUncommitted);
             try
             {
-                TaxCollector model = ById(id);
-                return model;
+                return ById(id);
             }
             catch (Exception)
             {

@@ -187,8 +187,7 @@ namespace TaxDeed.Infrastructure.Repositories
             TransactionScope scope = _dbContext.BeginTransaction(IsolationLevel.ReadUncommitted);
             try
             {
-                UserPreference model = ById(id);
-                return model;
+                return ById(id);
             }
             catch (Exception)
             {

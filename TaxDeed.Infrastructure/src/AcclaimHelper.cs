@@ -28,16 +28,16 @@ namespace TaxDeed.Infrastructure.Repositories
             basicHttpBinding.OpenTimeout = new TimeSpan(0, 5, 0);
             basicHttpBinding.ReceiveTimeout = new TimeSpan(0, 5, 0);
             basicHttpBinding.SendTimeout = new TimeSpan(0, 5, 0);
-            // 2147483647 equals int.MaxValue, so size and reader quota limits are effectively
-            // removed for large recording payloads.
-            basicHttpBinding.MaxBufferPoolSize = 2147483647;
-            basicHttpBinding.MaxBufferSize = 2147483647;
-            basicHttpBinding.MaxReceivedMessageSize = 2147483647;
-            basicHttpBinding.ReaderQuotas.MaxArrayLength = 2147483647;
-            basicHttpBinding.ReaderQuotas.MaxBytesPerRead = 2147483647;
-            basicHttpBinding.ReaderQuotas.MaxDepth = 2147483647;
+            // Setting them to int.MaxValue effectively removes the size and reader quota limits
+            // for large recording payloads.
+            basicHttpBinding.MaxBufferPoolSize = int.MaxValue;
+            basicHttpBinding.MaxBufferSize = int.MaxValue;
+            basicHttpBinding.MaxReceivedMessageSize = int.MaxValue;
+            basicHttpBinding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            basicHttpBinding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+            basicHttpBinding.ReaderQuotas.MaxDepth = int.MaxValue;
             basicHttpBinding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
-            basicHttpBinding.ReaderQuotas.MaxStringContentLength = 2147483647;
+            basicHttpBinding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
 
             // The client constructor is attempted up to four times. After the fourth failure the
             // error is rethrown wrapped around the original.

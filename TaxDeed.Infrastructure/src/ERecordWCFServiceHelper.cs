@@ -28,16 +28,16 @@ namespace TaxDeed.Infrastructure.Repositories
             basicHttpBinding.OpenTimeout = new TimeSpan(0, 5, 0);
             basicHttpBinding.ReceiveTimeout = new TimeSpan(0, 5, 0);
             basicHttpBinding.SendTimeout = new TimeSpan(0, 5, 0);
-            // 2147483647 is int.MaxValue, so message size and reader quota limits are effectively
-            // lifted for large documents.
-            basicHttpBinding.MaxBufferPoolSize = 2147483647;
-            basicHttpBinding.MaxBufferSize = 2147483647;
-            basicHttpBinding.MaxReceivedMessageSize = 2147483647;
-            basicHttpBinding.ReaderQuotas.MaxArrayLength = 2147483647;
-            basicHttpBinding.ReaderQuotas.MaxBytesPerRead = 2147483647;
-            basicHttpBinding.ReaderQuotas.MaxDepth = 2147483647;
+            // Setting them to int.MaxValue effectively lifts the message size and reader quota limits
+            // for large documents.
+            basicHttpBinding.MaxBufferPoolSize = int.MaxValue;
+            basicHttpBinding.MaxBufferSize = int.MaxValue;
+            basicHttpBinding.MaxReceivedMessageSize = int.MaxValue;
+            basicHttpBinding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            basicHttpBinding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+            basicHttpBinding.ReaderQuotas.MaxDepth = int.MaxValue;
             basicHttpBinding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
-            basicHttpBinding.ReaderQuotas.MaxStringContentLength = 2147483647;
+            basicHttpBinding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
 
             // Construction is tried up to four times. The fourth failure is rethrown wrapped, with
             // the original as the inner exception.

@@ -41,7 +41,7 @@ namespace TaxDeed.Infrastructure.Repositories.Redaction
             sql.AppendLine("INNER JOIN DocumentType dt WITH(NOLOCK) ON dt.Id = d.DocumentTypeId");
             sql.AppendLine("WHERE");
 
-            if (redactStatus == 1)
+            if (redactStatus == Document.WAITINGTOBECHECKEDIFREDACTED)
             {
                 sql.AppendLine("d.RedactStatus = 1 AND d.RedactId > @ToSkip");
             }
@@ -84,13 +84,13 @@ namespace TaxDeed.Infrastructure.Repositories.Redaction
 
         public Document GetDocumentToSendToRedact(DateTime startDate, DateTime today, long toSkip, int delay)
         {
-            return GetDocumentForRedaction(startDate, today, toSkip, -delay, 0);
+            return GetDocumentForRedaction(startDate, today, toSkip, -delay, Document.NORMALWILLNEEDREDACTION);
         }
 
         public Document GetDocumentToReceiveFromRedact(DateTime startDate, DateTime today, long toSkip)
         {
             // Delay and start date play no part in the status 1 query, only toSkip.
-            return GetDocumentForRedaction(startDate, today, toSkip, 0, 1);
+            return GetDocumentForRedaction(startDate, today, toSkip, 0, Document.WAITINGTOBECHECKEDIFREDACTED);
         }
 
     }

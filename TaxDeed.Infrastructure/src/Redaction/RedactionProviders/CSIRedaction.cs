@@ -257,9 +257,9 @@ namespace TaxDeed.Infrastructure.Repositories.Redaction.RedactionProviders
                     SendTimeout = new System.TimeSpan(0, 5, 0),
                     OpenTimeout = new System.TimeSpan(0, 5, 0),
                     CloseTimeout = new System.TimeSpan(0, 5, 0),
-                    MaxReceivedMessageSize = 2147483647,
-                    MaxBufferPoolSize = 9223372036854775807,
-                    MaxBufferSize = 2147483647
+                    MaxReceivedMessageSize = int.MaxValue,
+                    MaxBufferPoolSize = long.MaxValue,
+                    MaxBufferSize = int.MaxValue
                 };
             }
 

@@ -151,8 +151,8 @@ namespace TaxDeed.Infrastructure.Repositories
 
             // Copied to a list because removing fee lines below changes the tracked collection,
             // and enumerating it directly would throw.
-            var leftover__CaseReceiptFees = _CaseReceiptInDB.CaseReceiptFees.ToList();
-            foreach (var CaseReceiptFeeInDB in leftover__CaseReceiptFees)
+            var dbCaseReceiptFees = _CaseReceiptInDB.CaseReceiptFees.ToList();
+            foreach (var CaseReceiptFeeInDB in dbCaseReceiptFees)
             {
                 // Delete CaseReceiptFee
                 var CaseReceiptFee = entity.CaseReceiptFees.SingleOrDefault(i => i.Id == CaseReceiptFeeInDB.Id);
@@ -229,7 +229,7 @@ namespace TaxDeed.Infrastructure.Repositories
             {
                 // Any fee line whose Id matches no stored line is treated as new, including every
                 // line whose Id is still zero.
-                if (leftover__CaseReceiptFees.Any(i => i.Id == CaseReceiptFee.Id) == false)
+                if (dbCaseReceiptFees.Any(i => i.Id == CaseReceiptFee.Id) == false)
                 {
                     CaseReceiptFee.ModifyByUserId = _loggedinUserId;
                     CaseReceiptFee.ModifyDate = _CurrentDate;

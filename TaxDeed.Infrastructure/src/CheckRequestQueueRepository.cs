@@ -138,8 +138,8 @@ namespace TaxDeed.Infrastructure.Repositories
 
             // A snapshot of the stored children is taken into a list, because the loop below
             // removes items from the tracked collection.
-            var zCheckRequestQueueApproval = dbEntityCopy.CheckRequestQueueApprovals.ToList();
-            foreach (var CheckRequestQueueApprovalInDB in zCheckRequestQueueApproval)
+            var dbCheckRequestQueueApprovals = dbEntityCopy.CheckRequestQueueApprovals.ToList();
+            foreach (var CheckRequestQueueApprovalInDB in dbCheckRequestQueueApprovals)
             {
                 // SingleOrDefault throws if the caller's list holds two approvals with the same
                 // Id.
@@ -204,7 +204,7 @@ namespace TaxDeed.Infrastructure.Repositories
             // Ids {4, 7} and incoming {4, 0} make the child with Id 0 an insert.
             foreach (var CheckRequestQueueApproval in entity.CheckRequestQueueApprovals)
             {
-                if (!zCheckRequestQueueApproval.Any(i => i.Id == CheckRequestQueueApproval.Id))
+                if (!dbCheckRequestQueueApprovals.Any(i => i.Id == CheckRequestQueueApproval.Id))
                 {
                     CheckRequestQueueApproval.ModifyByUserId = _loggedinUserId;
                     CheckRequestQueueApproval.ModifyDate = dtCurrentDate;

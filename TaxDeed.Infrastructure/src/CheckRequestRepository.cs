@@ -129,16 +129,16 @@ namespace TaxDeed.Infrastructure.Repositories
             //1-n child  CheckRequestQueue
 
 
-            var childrenList8 = checkRequestInDB.CheckRequestQueues.ToList();
-            foreach (var CheckRequestQueueInDB in childrenList8)
+            var dbCheckRequestQueues = checkRequestInDB.CheckRequestQueues.ToList();
+            foreach (var CheckRequestQueueInDB in dbCheckRequestQueues)
             {
                 // A child is matched by Id. If the incoming request holds two queues with the same
                 // Id, SingleOrDefault throws InvalidOperationException.
                 var child = entity.CheckRequestQueues.SingleOrDefault(i => i.Id == CheckRequestQueueInDB.Id);
                 // The approvals are snapshotted for the same reason as the queues: removals would
                 // otherwise change the collection being looped.
-                var childrenList9 = CheckRequestQueueInDB.CheckRequestQueueApprovals.ToList();
-                foreach (var CheckRequestQueueApprovalInDB in childrenList9)
+                var dbCheckRequestQueueApprovals = CheckRequestQueueInDB.CheckRequestQueueApprovals.ToList();
+                foreach (var CheckRequestQueueApprovalInDB in dbCheckRequestQueueApprovals)
                 {
                     // A queue missing from the incoming request is deleted further down. All of
                     // its stored approvals are removed and audited here first.
@@ -239,7 +239,7 @@ namespace TaxDeed.Infrastructure.Repositories
                         // Any incoming approval whose Id is not stored counts as new. Every
                         // unsaved approval (Id typically 0) therefore counts as added, and its
                         // create stamp is always set to now.
-                        if (!childrenList9.Any(i => i.Id == CheckRequestQueueApproval.Id))
+                        if (!dbCheckRequestQueueApprovals.Any(i => i.Id == CheckRequestQueueApproval.Id))
                         {
                             CheckRequestQueueApproval.ModifyByUserId = _loggedinUserId;
                             CheckRequestQueueApproval.ModifyDate = now;
@@ -336,7 +336,7 @@ namespace TaxDeed.Infrastructure.Repositories
             // stamped and audited as added.
             foreach (var CheckRequestQueue in entity.CheckRequestQueues)
             {
-                if (!childrenList8.Any(i => i.Id == CheckRequestQueue.Id))
+                if (!dbCheckRequestQueues.Any(i => i.Id == CheckRequestQueue.Id))
                 {
                     CheckRequestQueue.ModifyByUserId = _loggedinUserId;
                     CheckRequestQueue.ModifyDate = now;

@@ -127,8 +127,8 @@ namespace TaxDeed.Infrastructure.Repositories
         public void Delete(FeeDisbursement entity)
         {
             // First throws when the row is already gone, before anything is removed or audited.
-            FeeDisbursement NewEntity = _dbContext.FeeDisbursements.First(t => t.Id == entity.Id);
-            _dbContext.FeeDisbursements.Remove(NewEntity);
+            FeeDisbursement entityToRemove = _dbContext.FeeDisbursements.First(t => t.Id == entity.Id);
+            _dbContext.FeeDisbursements.Remove(entityToRemove);
             if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
             {
                 Audit audit = new Audit();

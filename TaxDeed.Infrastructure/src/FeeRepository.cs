@@ -233,8 +233,8 @@ namespace TaxDeed.Infrastructure.Repositories
         {
             // The children are loaded together with the fee, so they are tracked when the fee is
             // removed. Only the fee gets an audit record here.
-            Fee NewEntity = _dbContext.Fees.Include("FeeDisbursements").First(t => t.Id == entity.Id);
-            _dbContext.Fees.Remove(NewEntity);
+            Fee entityToRemove = _dbContext.Fees.Include("FeeDisbursements").First(t => t.Id == entity.Id);
+            _dbContext.Fees.Remove(entityToRemove);
             if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))
             {
                 Audit audit = new Audit();

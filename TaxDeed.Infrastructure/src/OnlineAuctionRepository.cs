@@ -89,8 +89,8 @@ namespace TaxDeed.Infrastructure.Repositories
 
        // startDate is passed in both cases; the unfiltered query has no {0}, so the value is
        // simply unused.
-       var raserList=_dbContext.DataBase.SqlQuery<long>(sqlCases, startDate.Date);
-       return raserList.ToList();
+       var caseIds=_dbContext.DataBase.SqlQuery<long>(sqlCases, startDate.Date);
+       return caseIds.ToList();
    }
 
 
@@ -98,8 +98,8 @@ namespace TaxDeed.Infrastructure.Repositories
    {
        // The 1=0 condition makes this always return an empty list.
        string sql=@"select ID from [case] where 1=0" ;
-       var raserList=_dbContext.DataBase.SqlQuery<long>(sql);
-       return raserList.ToList();
+       var caseIds=_dbContext.DataBase.SqlQuery<long>(sql);
+       return caseIds.ToList();
    }
 
    /// <summary>
@@ -123,12 +123,12 @@ namespace TaxDeed.Infrastructure.Repositories
                          " ;
 
        // Values go in as SQL parameters {0} and {1}, not through string formatting.
-       var raserList=_dbContext.DataBase.SqlQuery<int>(sql, bidderNumber, depositReferenceNumber);
+       var depositCounts=_dbContext.DataBase.SqlQuery<int>(sql, bidderNumber, depositReferenceNumber);
 
-      if(raserList==null || raserList.Count()==0) return false;
+      if(depositCounts==null || depositCounts.Count()==0) return false;
        
       // Count() and ElementAt each run the query again.
-      return raserList.ElementAt(0)>0;
+      return depositCounts.ElementAt(0)>0;
 
    }
 

@@ -93,8 +93,8 @@ namespace TaxDeed.Infrastructure.Repositories
             // Builds one nested CASE per id so rows come back in the order given. For ids 12,7
             // this gives "order by Case When c.Id=12 then 1 else Case When c.Id=7 then 2 end end";
             // an id seen twice keeps its first position.
-            string sqlPAthRunYet = " order by ";
-            string sqlPAthRunYetEnd = "";
+            string orderBy = " order by ";
+            string orderByEnd = "";
             int i = 0;
             foreach (string case_id in cases_ids)
             {
@@ -104,18 +104,18 @@ namespace TaxDeed.Infrastructure.Repositories
                 {
                     i++;
                     if (i > 1)
-                        sqlPAthRunYet += @" else
+                        orderBy += @" else
  ";
-                    sqlPAthRunYet += @" Case When c.Id=" + case_id + @" then " + i;
+                    orderBy += @" Case When c.Id=" + case_id + @" then " + i;
                     // One "end" is added per CASE opened, keeping the nesting balanced.
-                    sqlPAthRunYetEnd += @" end ";
+                    orderByEnd += @" end ";
 
 
                 }
             }
             sql += @"
-" + sqlPAthRunYet + @"
-" + sqlPAthRunYetEnd;
+" + orderBy + @"
+" + orderByEnd;
             // SqlQuery maps columns to properties by name, so the aliases in the SQL must keep
             // matching RecentCaseDetail.
             IEnumerable<RecentCaseDetail> recentCases = _dbContext.DataBase.SqlQuery<RecentCaseDetail>(sql);

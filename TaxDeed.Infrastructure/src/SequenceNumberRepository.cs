@@ -70,12 +70,12 @@ namespace TaxDeed.Infrastructure.Repositories
 		public List<SequenceNumber> GetAll()
 		{
 			// Loaded rows are marked clean, so Modify skips them unless the caller changes them.
-			var l = _dbContext.SequenceNumbers.ToList();
-			foreach (SequenceNumber var in l)
+			var list = _dbContext.SequenceNumbers.ToList();
+			foreach (SequenceNumber item in list)
 			{
-				var.Dirty = false;
+				item.Dirty = false;
 			}
-			return l;
+			return list;
 		}
 
 		/// <summary>

@@ -69,12 +69,12 @@ namespace TaxDeed.Infrastructure.Repositories
 		public List<Setting> GetAll()
 		{
 			// Loaded rows are marked clean, so Modify skips them unless the caller changes them.
-			var l = _dbContext.Settings.ToList();
-			foreach (Setting var in l)
+			var list = _dbContext.Settings.ToList();
+			foreach (Setting item in list)
 			{
-				var.Dirty = false;
+				item.Dirty = false;
 			}
-			return l;
+			return list;
 		}
 
 		/// <summary>

@@ -69,12 +69,12 @@ namespace TaxDeed.Infrastructure.Repositories
 		public List<Sheriff> GetAll()
 		{
 			// Loaded rows are marked clean, so Modify skips them unless the caller changes them.
-			var l = _dbContext.Sheriffs.ToList();
-			foreach (Sheriff var in l)
+			var list = _dbContext.Sheriffs.ToList();
+			foreach (Sheriff item in list)
 			{
-				var.Dirty = false;
+				item.Dirty = false;
 			}
-			return l;
+			return list;
 		}
 
 		/// <summary>

@@ -297,10 +297,10 @@ namespace TaxDeed.Infrastructure.Repositories.ERecording.ERecordProviders
                     string[] words = wcfResult.Split('|');
                     if (words != null && words.Count() > 1)
                     {
-                        long vTest = 0;
-                        if (long.TryParse(words[0], out vTest))
+                        long transactionId = 0;
+                        if (long.TryParse(words[0], out transactionId))
                         {
-                            result.TransactionID = vTest;
+                            result.TransactionID = transactionId;
                         }
                         int ix = 0;
                         wcfResult = "";

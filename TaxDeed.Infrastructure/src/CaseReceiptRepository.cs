@@ -396,7 +396,7 @@ namespace TaxDeed.Infrastructure.Repositories
         {
             // Reads at ReadUncommitted, so the receipt may include changes other transactions have
             // not committed.
-            var _transacScope = _dbContext.BeginTransaction(System.Transactions.IsolationLevel.ReadUncommitted);
+            var transactionScope = _dbContext.BeginTransaction(System.Transactions.IsolationLevel.ReadUncommitted);
 
             try
             {
@@ -404,14 +404,14 @@ namespace TaxDeed.Infrastructure.Repositories
             }
             catch (Exception)
             {
-                _dbContext.RollBackTransaction(_transacScope);
+                _dbContext.RollBackTransaction(transactionScope);
                 throw;
             }
             finally
             {
                 // The finally block also runs after a failure, so CommitTransaction follows
                 // RollBackTransaction on the same scope in that case.
-                _dbContext.CommitTransaction(_transacScope);
+                _dbContext.CommitTransaction(transactionScope);
             }
 
             

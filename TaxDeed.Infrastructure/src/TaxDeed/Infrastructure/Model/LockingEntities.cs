@@ -35,12 +35,12 @@ namespace TaxDeed.Infrastructure.Model
         /// </summary>
         public TransactionScope BeginTransaction(IsolationLevel isolationLevel = IsolationLevel.Serializable)
         {
-            var _t = new TransactionOptions();
-            _t.IsolationLevel = isolationLevel;
-            _t.Timeout = TransactionManager.MaximumTimeout;
+            var options = new TransactionOptions();
+            options.IsolationLevel = isolationLevel;
+            options.Timeout = TransactionManager.MaximumTimeout;
 
 
-            return new TransactionScope(TransactionScopeOption.Required, _t);
+            return new TransactionScope(TransactionScopeOption.Required, options);
         }
 
         public void CommitTransaction(TransactionScope trans)

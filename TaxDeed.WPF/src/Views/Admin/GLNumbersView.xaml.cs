@@ -132,10 +132,9 @@ namespace TaxDeed.WPF.Views.Admin
 
         private void ExportToCSV(object sender, RoutedEventArgs e)
         {
-            // The preview setting is compared with the Landscape enum value cast to int. When they
-            // match, this handler shows a landscape print preview, two pages wide, and skips the
+            // When the preview setting is 1, this handler shows a landscape print preview, two pages wide, and skips the
             // CSV export.
-            if (Singleton.Setting.ReportGridPrintPreview == (int)System.Printing.PageOrientation.Landscape)
+            if (Singleton.Setting.ReportGridPrintPreview == 1)
             {
                 this.GLNumbersGrid.PrintPreview(System.Printing.PageOrientation.Landscape, PrintExtensions.ZoomType.TwoWide);
                 return;

@@ -144,9 +144,9 @@ namespace TaxDeed.WPF.Views.Admin
 
         private void ExportToCSV(object sender, RoutedEventArgs e)
         {
-            // When the preview setting equals the Landscape enum value cast to int, the reports
+            // When the preview setting is 1, the reports
             // grid is print-previewed in landscape, two pages wide, instead of being exported.
-            if (Singleton.Setting.ReportGridPrintPreview == (int)System.Printing.PageOrientation.Landscape)
+            if (Singleton.Setting.ReportGridPrintPreview == 1)
             {
                 this.ReportsGrid.PrintPreview(System.Printing.PageOrientation.Landscape, PrintExtensions.ZoomType.TwoWide);
                 return;
@@ -166,7 +166,7 @@ namespace TaxDeed.WPF.Views.Admin
         /// </summary>
         private void ExportToCSV2(object sender, RoutedEventArgs e)
         {
-            if (Singleton.Setting.ReportGridPrintPreview == (int)System.Printing.PageOrientation.Landscape)
+            if (Singleton.Setting.ReportGridPrintPreview == 1)
             {
                 this.ReportParametersGrid.PrintPreview(System.Printing.PageOrientation.Landscape, PrintExtensions.ZoomType.TwoWide);
                 return;

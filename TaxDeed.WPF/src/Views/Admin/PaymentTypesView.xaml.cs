@@ -136,9 +136,9 @@ namespace TaxDeed.WPF.Views.Admin
 
         private void ExportToCSV(object sender, RoutedEventArgs e)
         {
-            // When the preview setting equals the Landscape enum value cast to int, a landscape
+            // When the preview setting is 1, a landscape
             // print preview, two pages wide, replaces the CSV export.
-            if (Singleton.Setting.ReportGridPrintPreview == (int)System.Printing.PageOrientation.Landscape)
+            if (Singleton.Setting.ReportGridPrintPreview == 1)
             {
                 this.PaymentTypesGrid.PrintPreview(System.Printing.PageOrientation.Landscape, PrintExtensions.ZoomType.TwoWide);
                 return;

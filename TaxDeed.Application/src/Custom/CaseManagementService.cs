@@ -62,7 +62,7 @@ namespace TaxDeed.Application.Custom
         private List<Report> _reports;
 
         //properties
-        // Setting is the cached retriever in CaseManagementService.6.cs.
+        // Setting is the cached retriever in CaseManagementService.ReceiptsAndCheckRequests.cs.
 
         public CaseManagementService(IPartyTypeRepository partyTypeRepository,
             IDocumentTypeRepository documentTypeRepository,

@@ -1,9 +1,0 @@
-using TaxDeed.Domain.Entities;
-using TaxDeed.Domain.Repositories;
-
-namespace TaxDeed.Application.Custom
-{
-    public partial class CaseManagementService : ICaseManagementService
-    {
-    }
-}

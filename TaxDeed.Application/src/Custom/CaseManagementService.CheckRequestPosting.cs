@@ -81,7 +81,7 @@ namespace TaxDeed.Application.Custom
             // allows up to fifteen minutes because every case may be saved inside it.
             using (var scope = new TransactionScope(TransactionScopeOption.Required, new TimeSpan(0, 15, 0)))
             {
-                decimal thechange = FeeCalculation.TotalCheckRequestEscrowAll(entity);
+                decimal escrowChange = FeeCalculation.TotalCheckRequestEscrowAll(entity);
                 decimal beforebal = 0;
 
                 PartyLookup plookup = null;
@@ -98,7 +98,7 @@ namespace TaxDeed.Application.Custom
 
                 // With no escrow change, the party is dropped so that no balance is touched. The
                 // balance read above is still kept as the before value.
-                if (thechange == 0)
+                if (escrowChange == 0)
                 {
                     plookup = null;
                 }
@@ -128,8 +128,8 @@ namespace TaxDeed.Application.Custom
                             // add it. For example, a total of 250 on a party holding 1000 leaves
                             // 750 after Create and 1250 after Void. The sign of the total itself
                             // comes from FeeCalculation.
-                            AddToEscrowBalance(plookup, thechange * -1);
-                            entity.CheckRequest.UpdateEscrowBalances(entity.Cases, beforebal, thechange * -1, plookup.EscrowBalance ?? 0, plookup.Id, plookup.PartyName.NullSafeTrim());
+                            AddToEscrowBalance(plookup, escrowChange * -1);
+                            entity.CheckRequest.UpdateEscrowBalances(entity.Cases, beforebal, escrowChange * -1, plookup.EscrowBalance ?? 0, plookup.Id, plookup.PartyName.NullSafeTrim());
                         }
 
                         break;
@@ -140,8 +140,8 @@ namespace TaxDeed.Application.Custom
 
                         if (plookup != null)
                         {
-                            AddToEscrowBalance(plookup, thechange);
-                            entity.CheckRequest.UpdateEscrowBalances(entity.Cases, beforebal, thechange, plookup.EscrowBalance ?? 0, plookup.Id, plookup.PartyName.NullSafeTrim());
+                            AddToEscrowBalance(plookup, escrowChange);
+                            entity.CheckRequest.UpdateEscrowBalances(entity.Cases, beforebal, escrowChange, plookup.EscrowBalance ?? 0, plookup.Id, plookup.PartyName.NullSafeTrim());
                         }
 
                         break;
@@ -152,8 +152,8 @@ namespace TaxDeed.Application.Custom
 
                         if (plookup != null)
                         {
-                            AddToEscrowBalance(plookup, thechange);
-                            entity.CheckRequest.UpdateEscrowBalances(entity.Cases, beforebal, thechange, plookup.EscrowBalance ?? 0, plookup.Id, plookup.PartyName.NullSafeTrim());
+                            AddToEscrowBalance(plookup, escrowChange);
+                            entity.CheckRequest.UpdateEscrowBalances(entity.Cases, beforebal, escrowChange, plookup.EscrowBalance ?? 0, plookup.Id, plookup.PartyName.NullSafeTrim());
                         }
                         break;
 
@@ -164,8 +164,8 @@ namespace TaxDeed.Application.Custom
                         // Unvoiding can change what the escrow total adds up to, so it is worked
                         // out again. If it becomes nonzero, the party is reloaded even though it
                         // was cleared above for a zero total.
-                        thechange = FeeCalculation.TotalCheckRequestEscrowAll(entity);
-                        if (thechange != 0)
+                        escrowChange = FeeCalculation.TotalCheckRequestEscrowAll(entity);
+                        if (escrowChange != 0)
                         {
                             if (entity.CheckRequest.PartyLookupId > 0)
                             {
@@ -175,8 +175,8 @@ namespace TaxDeed.Application.Custom
 
                         if (plookup != null)
                         {
-                            AddToEscrowBalance(plookup, thechange * -1);
-                            entity.CheckRequest.UpdateEscrowBalances(entity.Cases, beforebal, thechange * -1, plookup.EscrowBalance ?? 0, plookup.Id, plookup.PartyName.NullSafeTrim());
+                            AddToEscrowBalance(plookup, escrowChange * -1);
+                            entity.CheckRequest.UpdateEscrowBalances(entity.Cases, beforebal, escrowChange * -1, plookup.EscrowBalance ?? 0, plookup.Id, plookup.PartyName.NullSafeTrim());
                         }
 
                         break;
@@ -371,7 +371,7 @@ namespace TaxDeed.Application.Custom
 
             if (snObj != null)
             {
-                Exception exe = null;
+                Exception lastException = null;
                 bool success = false;
 
                 for (int countRetry = 0; countRetry < Infrastructure.CrossCutting.Utilities.TimeDelay.TimeDelay.DefaultNumberofRetries; countRetry++)
@@ -397,7 +397,7 @@ namespace TaxDeed.Application.Custom
                     }
                     catch (Exception ex)
                     {
-                        exe = ex;
+                        lastException = ex;
                     }
                 }
 
@@ -405,9 +405,9 @@ namespace TaxDeed.Application.Custom
                 // ProcessCheckRequest this aborts the surrounding transaction.
                 if (!success)
                 {
-                    if (exe != null)
+                    if (lastException != null)
                     {
-                        throw new Exception("Could not assign check request number. For this reason : " + exe.ToString(), exe);
+                        throw new Exception("Could not assign check request number. For this reason : " + lastException.ToString(), lastException);
                     }
                     else { throw new Exception("Could not assign check request number."); }
                 }

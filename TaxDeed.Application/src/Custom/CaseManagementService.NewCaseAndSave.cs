@@ -62,7 +62,7 @@ namespace TaxDeed.Application.Custom
 
                 Task newTask = null;
                 // One timestamp is read once, so every default note gets the same NoteDate.
-                DateTime dtest = _taskTypeRepository.GetCurrentDateTime();
+                DateTime noteDate = _taskTypeRepository.GetCurrentDateTime();
                 // The sorted task types are kept in a list because they are needed again below to
                 // set due dates.
                 List<TaskType> sortedtask = _taskTypeRepository.GetAll().Where(t => t.AddWithNewCase.GetValueOrDefault(false)).OrderBy(t => t.Sequence.GetValueOrDefault(0)).ToList();
@@ -84,7 +84,7 @@ namespace TaxDeed.Application.Custom
                 foreach (NoteType item in sortedNote)
                 {
                     newNote = new Note();
-                    newNote.NoteDate = dtest;
+                    newNote.NoteDate = noteDate;
                     newNote.DisplayOnWeb = false;
                     newNote.Description = item.Description;
                     newNote.NoteTypeId = item.Id;

@@ -34,12 +34,12 @@ namespace TaxDeed.Application.Custom
             TraceLogging.LogInfo("");
             TraceLogging.LogInfo($"ProcessReceipt - START {receiptType?.Description}");
 
-            DateTime SS = DateTime.Now;
+            DateTime startTime = DateTime.Now;
 
-            long j = 0;
+            long caseIndex = 0;
             // The case count is taken once and reused as the denominator for every progress
             // message, e.g. "Step 2 of 3 : Case # 4 of 10".
-            long z = entity.Cases.Count;
+            long caseCount = entity.Cases.Count;
 
             // The step count shown in progress messages is 3 only when a third pass over the cases
             // will run after the transaction: auto-disbursement for a new receipt (first posting,
@@ -61,9 +61,9 @@ namespace TaxDeed.Application.Custom
             {
                 foreach (Case case_ in entity.Cases)
                 {
-                    j++;
-                    System.Diagnostics.Debug.WriteLine($"{j.ToString()} of {z.ToString()}");
-                    entity.RaiseMessage($"Step 1 of {steps} : Case # {j.ToString()} of {z.ToString()}");
+                    caseIndex++;
+                    System.Diagnostics.Debug.WriteLine($"{caseIndex.ToString()} of {caseCount.ToString()}");
+                    entity.RaiseMessage($"Step 1 of {steps} : Case # {caseIndex.ToString()} of {caseCount.ToString()}");
                     Save(case_);
                 }
             }
@@ -165,29 +165,29 @@ namespace TaxDeed.Application.Custom
                     }
                 }
 
-                CloseOut _coitem = null;
-                bool _cashRecon = false;
+                CloseOut closeOut = null;
+                bool isReconciled = false;
                 // The reconciled flag passed to the GL methods is true if either the cashier or
                 // the supervisor flag on the chosen closeout is true; a missing closeout or null
                 // flags leave it false.
                 if (closeoutId > 0)
                 {
-                    _coitem = _closeoutRepository.ById((int)closeoutId);
-                    if (_coitem != null)
+                    closeOut = _closeoutRepository.ById((int)closeoutId);
+                    if (closeOut != null)
                     {
-                        if (_coitem.CashierReconciled.HasValue)
+                        if (closeOut.CashierReconciled.HasValue)
                         {
-                            _cashRecon = _coitem.CashierReconciled.Value;
+                            isReconciled = closeOut.CashierReconciled.Value;
                         }
                     }
 
-                    if (_cashRecon == false)
+                    if (isReconciled == false)
                     {
-                        if (_coitem != null)
+                        if (closeOut != null)
                         {
-                            if (_coitem.SupervisorReconciled.HasValue)
+                            if (closeOut.SupervisorReconciled.HasValue)
                             {
-                                _cashRecon = _coitem.SupervisorReconciled.Value;
+                                isReconciled = closeOut.SupervisorReconciled.Value;
                             }
                         }
                     }
@@ -229,12 +229,12 @@ namespace TaxDeed.Application.Custom
                             entity.Receipt.Location = entity.Location;
                             entity.Case.Location = entity.Location;
                         }
-                        if (_coitem != null)
+                        if (closeOut != null)
                         {
-                            if (StringExtensions.IsEmpty(_coitem.Location))
+                            if (StringExtensions.IsEmpty(closeOut.Location))
                             {
-                                _coitem.Location = entity.Location;
-                                _closeoutRepository.Modify(_coitem);
+                                closeOut.Location = entity.Location;
+                                _closeoutRepository.Modify(closeOut);
                             }
                         }
                         foreach (ReceiptPayment payment in entity.Receipt.ReceiptPayments)
@@ -243,16 +243,16 @@ namespace TaxDeed.Application.Custom
                             {
                                 if (payment.CloseOutId > 0)
                                 {
-                                    CloseOut closeit = _closeoutRepository.ById(payment.CloseOutId.Value);
-                                    if (closeit != null && StringExtensions.IsEmpty(closeit.Location))
+                                    CloseOut paymentCloseOut = _closeoutRepository.ById(payment.CloseOutId.Value);
+                                    if (paymentCloseOut != null && StringExtensions.IsEmpty(paymentCloseOut.Location))
                                     {
-                                        closeit.Location = entity.Location;
-                                        _closeoutRepository.Modify(closeit);
+                                        paymentCloseOut.Location = entity.Location;
+                                        _closeoutRepository.Modify(paymentCloseOut);
                                     }
                                 }
                             }
                         }
-                        entity.Receipt.PostGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), closeoutId, _cashRecon, entity.PostDateOverride);
+                        entity.Receipt.PostGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), closeoutId, isReconciled, entity.PostDateOverride);
 
                         // The receipt number is assigned and online cards are charged only on the
                         // first posting; a reposting keeps its number and is not charged again. A
@@ -292,7 +292,7 @@ namespace TaxDeed.Application.Custom
 
                         if (entity.IsNSFOrUnNSFRevision == false)
                         {
-                            entity.Receipt.ReviseGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), _cashRecon, bDeleteSameDayNonClosedGLEntries, entity.PostDateOverride, 0, false, NSFOption.Credit, ref payoutTotal);
+                            entity.Receipt.ReviseGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), isReconciled, bDeleteSameDayNonClosedGLEntries, entity.PostDateOverride, 0, false, NSFOption.Credit, ref payoutTotal);
                             if (lookup != null)
                             {
                                 // In a normal revision the escrow change is the payout total
@@ -304,7 +304,7 @@ namespace TaxDeed.Application.Custom
                         }
                         else
                         {
-                            entity.Receipt.ReviseGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), _cashRecon, bDeleteSameDayNonClosedGLEntries, entity.PostDateOverride, entity.NSFOrUnNSFRevisionPayment.Id, entity.NSFOrUnNSFRevisionPayment.NSF.GetValueOrDefault(), Setting.NSFOption, ref payoutTotal);
+                            entity.Receipt.ReviseGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), isReconciled, bDeleteSameDayNonClosedGLEntries, entity.PostDateOverride, entity.NSFOrUnNSFRevisionPayment.Id, entity.NSFOrUnNSFRevisionPayment.NSF.GetValueOrDefault(), Setting.NSFOption, ref payoutTotal);
                             if (lookup != null)
                             {
                                 AddToEscrowBalance(lookup, payoutTotal);
@@ -313,7 +313,7 @@ namespace TaxDeed.Application.Custom
                         }
                         break;
                     case ReceiptGLOperation.Void:
-                        entity.Receipt.VoidGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), _cashRecon, bDeleteSameDayNonClosedGLEntries, closeoutId, entity.PostDateOverride);
+                        entity.Receipt.VoidGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), isReconciled, bDeleteSameDayNonClosedGLEntries, closeoutId, entity.PostDateOverride);
                         if (lookup != null)
                         {
                             // Voiding gives the receipt's escrow back to the party's balance,
@@ -323,7 +323,7 @@ namespace TaxDeed.Application.Custom
                         }
                         break;
                     case ReceiptGLOperation.UnVoid:
-                        entity.Receipt.UnVoidGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), _cashRecon, bDeleteSameDayNonClosedGLEntries, closeoutId, entity.PostDateOverride);
+                        entity.Receipt.UnVoidGL(entity.Cases, dateTimeOfPost, GetUserIDForReceipt(entity), isReconciled, bDeleteSameDayNonClosedGLEntries, closeoutId, entity.PostDateOverride);
 
                         // Update Escrow
                         amountOfEscrow = FeeCalculation.TotalReceiptEscrowAll(entity);
@@ -414,12 +414,12 @@ namespace TaxDeed.Application.Custom
 
                 if (entity.SkipCaseSaves == false)
                 {
-                    j = 0;
+                    caseIndex = 0;
 
                     foreach (Case case_ in entity.Cases)
                     {
-                        j++;
-                        entity.RaiseMessage($"Step 2 of {steps} : Case # {j.ToString()} of {z.ToString()}");
+                        caseIndex++;
+                        entity.RaiseMessage($"Step 2 of {steps} : Case # {caseIndex.ToString()} of {caseCount.ToString()}");
                         Save(case_, false);
                     }
                 }
@@ -470,12 +470,12 @@ namespace TaxDeed.Application.Custom
                     // DoNotAutoDisburseCheckRequests.
                     if (!entity.Receipt.PriorCashierDate.HasValue || entity.AutoDisburseEvenIfPriorPosted)
                     {
-                        j = 0;
+                        caseIndex = 0;
                         foreach (Case case_ in entity.Cases)
                         {
-                            j++;
-                            System.Diagnostics.Debug.WriteLine($"{j.ToString()} of {z.ToString()}");
-                            entity.RaiseMessage($"Step 3 of {steps} : Case # {j.ToString()} of {z.ToString()}");
+                            caseIndex++;
+                            System.Diagnostics.Debug.WriteLine($"{caseIndex.ToString()} of {caseCount.ToString()}");
+                            entity.RaiseMessage($"Step 3 of {steps} : Case # {caseIndex.ToString()} of {caseCount.ToString()}");
                             AutoDisburseCheckRequests(case_, entity.Receipt.Id, entity.PostDateOverride);
                         }
                     }
@@ -483,26 +483,26 @@ namespace TaxDeed.Application.Custom
 
                 if (entity.GLOperation == ReceiptGLOperation.Void)
                 {
-                    j = 0;
+                    caseIndex = 0;
 
                     foreach (Case case_ in entity.Cases)
                     {
-                        j++;
-                        System.Diagnostics.Debug.WriteLine($"{j.ToString()} of {z.ToString()}");
-                        entity.RaiseMessage($"Step 3 of {steps} : Case # {j.ToString()} of {z.ToString()}");
+                        caseIndex++;
+                        System.Diagnostics.Debug.WriteLine($"{caseIndex.ToString()} of {caseCount.ToString()}");
+                        entity.RaiseMessage($"Step 3 of {steps} : Case # {caseIndex.ToString()} of {caseCount.ToString()}");
                         VoidAutoDisburseCheckRequests(case_, entity.Receipt.Id, entity.PostDateOverride);
                     }
                 }
 
                 if (entity.GLOperation == ReceiptGLOperation.UnVoid)
                 {
-                    j = 0;
+                    caseIndex = 0;
 
                     foreach (Case case_ in entity.Cases)
                     {
-                        j++;
-                        System.Diagnostics.Debug.WriteLine($"{j.ToString()} of {z.ToString()}");
-                        entity.RaiseMessage($"Step 3 of {steps} : Case # {j.ToString()} of {z.ToString()}");
+                        caseIndex++;
+                        System.Diagnostics.Debug.WriteLine($"{caseIndex.ToString()} of {caseCount.ToString()}");
+                        entity.RaiseMessage($"Step 3 of {steps} : Case # {caseIndex.ToString()} of {caseCount.ToString()}");
                         UnVoidAutoDisburseCheckRequests(case_, entity.Receipt.Id, entity.PostDateOverride);
                     }
                 }
@@ -512,9 +512,9 @@ namespace TaxDeed.Application.Custom
                 }
             }
 
-            DateTime TT = DateTime.Now;
+            DateTime endTime = DateTime.Now;
 
-            TimeSpan ts = TT.Subtract(SS);
+            TimeSpan ts = endTime.Subtract(startTime);
 
             string report = string.Format(" ProcessReceipt - Time: {1} Miliseconds  ({0} Seconds)  ({2} Minutes)", ts.TotalSeconds, ts.TotalMilliseconds, ts.TotalMinutes);
             TraceLogging.LogInfo("ProcessReceipt - END");
@@ -554,7 +554,7 @@ namespace TaxDeed.Application.Custom
         {
             TraceLogging.LogInfo("UpdatePaymentsWithOutSideCreditCardFees");
 
-            DateTime S = DateTime.Now;
+            DateTime startTime = DateTime.Now;
 
             PaymentType paymentType = null;
             string formula = "";
@@ -588,9 +588,9 @@ namespace TaxDeed.Application.Custom
                 }
             }
 
-            DateTime T = DateTime.Now;
+            DateTime endTime = DateTime.Now;
 
-            TimeSpan ts = T.Subtract(S);
+            TimeSpan ts = endTime.Subtract(startTime);
 
             var report = string.Format("  UpdatePaymentsWithOutSideCreditCardFees Time: {1} Miliseconds  ({0} Seconds)", ts.Seconds, ts.TotalMilliseconds);
             TraceLogging.LogInfo(report);

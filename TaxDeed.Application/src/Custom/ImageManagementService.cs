@@ -225,20 +225,20 @@ namespace TaxDeed.Application.Custom
             // walks all document images in sequence order.
             int total = doc.NormalImages.Count();
             int cnt = 0;
-            bool doit = (imageSequence == -1);
+            bool processImage = (imageSequence == -1);
             foreach (var docimg in doc.DocumentImages.OrderBy(t => t.ImageSequence))
             {
                 cnt++;
-                doit = imageSequence != -1 ? imageSequence == docimg.ImageSequence : true;
-                if (doit)
+                processImage = imageSequence != -1 ? imageSequence == docimg.ImageSequence : true;
+                if (processImage)
                 {
                     if (!(docimg.Endorsed.GetValueOrDefault() || docimg.AllowAddStamp))
                     {
-                        doit = false;
+                        processImage = false;
                         continue;
                     }
                 }
-                if (doit)
+                if (processImage)
                 {
                     PerformRemoveStampOnDocumentImage(tcase, doc, total, cnt, docimg);
                 }
@@ -255,7 +255,7 @@ namespace TaxDeed.Application.Custom
         {
             EndorsementStampType type = Document.GetStampType(total, docimg.ImageSequence.GetValueOrDefault());
             int ival = total;
-            TaxDeed.Domain.Entities.DocumentImageSaveProps CDBS = new DocumentImageSaveProps(Setting.Prefs);
+            TaxDeed.Domain.Entities.DocumentImageSaveProps saveProps = new DocumentImageSaveProps(Setting.Prefs);
             // floating is passed as true so FLOATING endorsements are returned here and handled by
             // the flag-only branch below.
             TaxDeed.Domain.Entities.EndorsementStamp stamp = GetClerkStamp(order, doc, docimg, type, null, null, true);
@@ -277,7 +277,7 @@ namespace TaxDeed.Application.Custom
             {
                 // The flags are cleared only when the stamper returned bytes. A null result leaves
                 // the page marked as endorsed.
-                docimg.SetImageBytes(outimage, CDBS);
+                docimg.SetImageBytes(outimage, saveProps);
                 docimg.Endorsed = false;
                 docimg.ModifyDate = DateTime.Now;
                 docimg.ReStampImage = false;
@@ -350,22 +350,22 @@ namespace TaxDeed.Application.Custom
             if (doc.Id > 0 && doc.CreateDate <= nostampdate) { return doc; }
             int total = doc.NormalImages.Count();
             int cnt = 0;
-            bool doit = (imageSequence == -1);
+            bool processImage = (imageSequence == -1);
             foreach (var docimg in doc.DocumentImages.OrderBy(t => t.ImageSequence))
             {
                 cnt++;
-                doit = imageSequence != -1 ? imageSequence == docimg.ImageSequence : true;
-                if (doit)
+                processImage = imageSequence != -1 ? imageSequence == docimg.ImageSequence : true;
+                if (processImage)
                 {
                     // An endorsed page is stamped again only when AllowAddStamp is set. Pages that
                     // are not endorsed are always stamped.
                     if (docimg.Endorsed.GetValueOrDefault() && !docimg.AllowAddStamp)
                     {
-                        doit = false;
+                        processImage = false;
                         continue;
                     }
                 }
-                if (doit)
+                if (processImage)
                 {
                     PerformStampOnDocumentImage(tcase, doc, total, cnt, docimg);
                 }
@@ -381,7 +381,7 @@ namespace TaxDeed.Application.Custom
         {
             EndorsementStampType type = Document.GetStampType(total, docimg.ImageSequence.GetValueOrDefault());
             int ival = total;
-            TaxDeed.Domain.Entities.DocumentImageSaveProps CDBS = new DocumentImageSaveProps(Setting.Prefs);
+            TaxDeed.Domain.Entities.DocumentImageSaveProps saveProps = new DocumentImageSaveProps(Setting.Prefs);
             TaxDeed.Domain.Entities.EndorsementStamp stamp = GetClerkStamp(order, doc, docimg, type, null, null, true);
             if (stamp == null)
             {
@@ -399,7 +399,7 @@ namespace TaxDeed.Application.Custom
             outimage = PerformStamp(stampimage, stamp.CreateStampSettings(SaveFormat.Tiff,this.Setting));
             if (outimage != null)
             {
-                docimg.SetImageBytes(outimage, CDBS);
+                docimg.SetImageBytes(outimage, saveProps);
                 docimg.Endorsed = true;
                 docimg.ModifyDate = DateTime.Now;
                 docimg.ReStampImage = false;

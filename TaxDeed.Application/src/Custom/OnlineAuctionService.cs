@@ -249,7 +249,7 @@ namespace TaxDeed.Application.Custom
                 return null;
             }
 
-            long misuReceiptTypeId = _receiptTypeRepository.GetAll().FirstOrDefault(t => t.ProgramControl.CompareValue() == "escrowdeposit").Id;
+            long escrowDepositReceiptTypeId = _receiptTypeRepository.GetAll().FirstOrDefault(t => t.ProgramControl.CompareValue() == "escrowdeposit").Id;
 
             // A deposit is a duplicate when the same bidder number and reference number are
             // already on file. Checking here, before any party change, keeps the case unchanged on
@@ -331,7 +331,7 @@ namespace TaxDeed.Application.Custom
             partyAddress = party.PartyAddresses.ElementAt(0);
 
             Receipt receipt = _caseManagementService.CreateReceipt();
-            receipt.ReceiptTypeId = misuReceiptTypeId;
+            receipt.ReceiptTypeId = escrowDepositReceiptTypeId;
 
             CaseReceipt cr = _caseManagementService.CreateCaseReceipt(caseInfo, receipt);
             cr.PartyId = party.Id;
@@ -629,13 +629,13 @@ namespace TaxDeed.Application.Custom
                 return null;
             }
 
-            long misuReceiptTypeId = _receiptTypeRepository.GetAll().FirstOrDefault(t => t.ProgramControl.CompareValue() == "buyerauctionpayment").Id;
+            long buyerAuctionPaymentReceiptTypeId = _receiptTypeRepository.GetAll().FirstOrDefault(t => t.ProgramControl.CompareValue() == "buyerauctionpayment").Id;
 
             // A posted payment receipt for the same bidder number means this file was already
             // applied.
             foreach (CaseReceipt existing in caseInfo.CaseReceipts)
             {
-                if (existing.Receipt.ReceiptTypeId == misuReceiptTypeId && existing.Receipt.IsPosted())
+                if (existing.Receipt.ReceiptTypeId == buyerAuctionPaymentReceiptTypeId && existing.Receipt.IsPosted())
                 {
                     Party p = caseInfo.Parties.FirstOrDefault(t => t.Id == existing.PartyId);
                     if (p != null && p.OnLineAuctionNumber.CompareValue() == paymentData.Case.BidderNumber.CompareValue())
@@ -764,7 +764,7 @@ namespace TaxDeed.Application.Custom
             }
 
             Receipt receipt = _caseManagementService.CreateReceipt();
-            receipt.ReceiptTypeId = misuReceiptTypeId;
+            receipt.ReceiptTypeId = buyerAuctionPaymentReceiptTypeId;
 
             CaseReceipt cr = _caseManagementService.CreateCaseReceipt(caseInfo, receipt);
             cr.PartyId = party.Id;
@@ -899,20 +899,20 @@ namespace TaxDeed.Application.Custom
         //get users LoginfoId they have viewed, so they won't see (or use their minute to fetch) the loginfo records they have worked on and reviewed previously
         private long UserLoginfoPref()
         {
-            long returnMe = 0;
-            string convertMe = this._userPreferenceManagementService.GetPreference("AlertID");
+            long alertId = 0;
+            string alertIdText = this._userPreferenceManagementService.GetPreference("AlertID");
             // A missing, non-numeric or negative preference counts as 0, meaning the user has
             // hidden no alerts.
-            if (!long.TryParse(convertMe, out returnMe))
+            if (!long.TryParse(alertIdText, out alertId))
             {
-                returnMe = 0;
+                alertId = 0;
             }
-            if (returnMe < 0)
+            if (alertId < 0)
             {
-                returnMe = 0;
+                alertId = 0;
             }
 
-            return returnMe;
+            return alertId;
         }
 
         private long GetIDForAuctionResults()

@@ -112,9 +112,7 @@ namespace TaxDeed.Application.CRUD
 		
 		public ActionDetail ById(long Id)
 		{
-			var entity = _repository.ById(Id);
-
-			return entity;
+			return _repository.ById(Id);
 		}
 
 	

@@ -254,7 +254,6 @@ namespace TaxDeed.Application.Custom
         private void PerformRemoveStampOnDocumentImage(Case order, Document doc, int total, int cnt, DocumentImage docimg)
         {
             EndorsementStampType type = Document.GetStampType(total, docimg.ImageSequence.GetValueOrDefault());
-            int ival = total;
             TaxDeed.Domain.Entities.DocumentImageSaveProps saveProps = new DocumentImageSaveProps(Setting.Prefs);
             // floating is passed as true so FLOATING endorsements are returned here and handled by
             // the flag-only branch below.
@@ -380,7 +379,6 @@ namespace TaxDeed.Application.Custom
         private void PerformStampOnDocumentImage(Case order, Document doc, int total, int cnt, DocumentImage docimg)
         {
             EndorsementStampType type = Document.GetStampType(total, docimg.ImageSequence.GetValueOrDefault());
-            int ival = total;
             TaxDeed.Domain.Entities.DocumentImageSaveProps saveProps = new DocumentImageSaveProps(Setting.Prefs);
             TaxDeed.Domain.Entities.EndorsementStamp stamp = GetClerkStamp(order, doc, docimg, type, null, null, true);
             if (stamp == null)
@@ -853,9 +851,7 @@ public TaxDeed.Domain.Entities.DocumentImageSaveProps GetSaveProps()
         public byte[] GetPDF(Document doc, TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging.ImageType imgtype)
         {
             if (doc == null) { return null; }
-            byte[] ba = ConvertTifToPDFOrig.Convert(GetDocumentPages(doc,imgtype));
-            
-            return ba;
+            return ConvertTifToPDFOrig.Convert(GetDocumentPages(doc,imgtype));
         }
         /// <summary>
         /// A webUser of 0 means the logged-in user. Without Reader permission the result is null.
@@ -877,16 +873,12 @@ public TaxDeed.Domain.Entities.DocumentImageSaveProps GetSaveProps()
             if (!_permissionService.DoesHavePermission(RightConstants.Reader.ToString(),useWebUser)) { return null; }
             TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging.ImageType imgtype = _permissionService.DoesHavePermission(RightConstants.Redactor.ToString(), useWebUser) ? ImageType.NonHiddenImages : ImageType.HiddenImages;
             bool showhidden=_permissionService.DoesHavePermission(RightConstants.NewRedactor.ToString(), useWebUser);
-            byte[] ba = ConvertTifToPDFOrig.Convert(showhidden ? GetDocumentPages(doc, imgtype) : GetNonHiddenDocumentPages(doc, imgtype));
-            
-            return ba;
+            return ConvertTifToPDFOrig.Convert(showhidden ? GetDocumentPages(doc, imgtype) : GetNonHiddenDocumentPages(doc, imgtype));
         }
         public byte[] GetNonHiddenPDF(Domain.Entities.Document doc, TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging.ImageType imgtype)
         {
             if (doc == null) { return null; }
-            byte[] ba = ConvertTifToPDFOrig.Convert(GetNonHiddenDocumentPages(doc, imgtype));
-
-            return ba;
+            return ConvertTifToPDFOrig.Convert(GetNonHiddenDocumentPages(doc, imgtype));
         }
 
         /// <summary>

@@ -121,8 +121,7 @@ namespace TaxDeed.Application.Custom
 
             var setts = new UserPreference.Retriever(settsList);
 
-            var userPref = setts.GetPreference(key);
-            return userPref;
+            return setts.GetPreference(key);
         }
 
 

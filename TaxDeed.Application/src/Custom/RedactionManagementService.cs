@@ -359,7 +359,7 @@ namespace TaxDeed.Application.Custom
 
             // Set some return to taxdeed values right away
             doc.RedactId = redact.Id;
-            doc.RedactStatus = redact.RedactionStatus = 0;
+            doc.RedactStatus = redact.RedactionStatus = Document.NORMALWILLNEEDREDACTION;
             WriteToTaxDeedLog($"Redact record created - Id: {redact.Id}", false, false, doc);
 
             WriteToTaxDeedLog("Submitting to redaction service", false, false, doc);
@@ -434,7 +434,7 @@ namespace TaxDeed.Application.Custom
                     // Nothing to redact, so the completed status is saved here.
                     if (status.ProcessCompleteNoWorkToDo)
                     {
-                        redact.RedactionStatus = doc.RedactStatus = 2;
+                        redact.RedactionStatus = doc.RedactStatus = Document.READYTOBESENT;
                         redact.HasRedactions = false;
                         _documentService.ModifyAndUpdateDBCopy(doc);
                         _redactRepository.Modify(redact);
@@ -550,7 +550,7 @@ namespace TaxDeed.Application.Custom
         {
             if (finaleStatus == FinaleStatus.Success)
             {
-                doc.RedactStatus = redact.RedactionStatus = 2;
+                doc.RedactStatus = redact.RedactionStatus = Document.READYTOBESENTREDACTIONREVIEWED;
             }
             else
             {

@@ -42,12 +42,12 @@ namespace TaxDeed.Application.Custom
             // written in one batch during posting instead (see step 2).
             if (!entity.SkipCaseSaves)
             {
-                foreach (Case objtemp in entity.Cases)
+                foreach (Case caseToSave in entity.Cases)
                 {
                     currentIndex++;
                     Debug.WriteLine(currentIndex.ToString() + " of " + totalCount.ToString());
                     entity.RaiseMessage("Step 1 of 2 : " + "Case" + " # " + currentIndex.ToString() + " of " + totalCount.ToString());
-                    Save(objtemp);
+                    Save(caseToSave);
                 }
             }
             else
@@ -226,11 +226,11 @@ namespace TaxDeed.Application.Custom
                 if (!entity.SkipCaseSaves)
                 {
                     currentIndex = 0;
-                    foreach (Case objitem in entity.Cases)
+                    foreach (Case caseToSave in entity.Cases)
                     {
                         currentIndex++;
                         entity.RaiseMessage("Step 2 of 2 : " + "Case" + " # " + currentIndex.ToString() + " of " + totalCount.ToString());
-                        Save(objitem, false);
+                        Save(caseToSave, false);
                     }
                 }
                 else

@@ -418,7 +418,6 @@ namespace TaxDeed.Application.Custom
         /// </summary>
         public void AutoDisburseSurplusClerkFeeCheckRequests(Case caseItem, PostDateOverride postDateOverride)
         {
-            //8/13/2014 Bug #2920
             //The system must ensure that the surplus clerk fee and the mail fee amounts were not disbursed by existing surplus claims
             //We need to check whether the case itself has surplus clerk fee or mail fee before creating them, so they are not disbursed multiple times
 

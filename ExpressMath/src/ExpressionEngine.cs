@@ -204,13 +204,12 @@ namespace ExpressMath
         private string CalculateChunk(string data, string info)
         {
             string res = data;
-            string oldData = "";
-            string leftNum = "";
-            string rightNum = "";
-            string operatorData = "";
+            string character = "";
+            string rightOperand = "";
+            string leftOperand = "";
             // Each entry stands for a whole precedence class. "*" also looks for "/" and "%", and
             // "+" also looks for "-", in the blocks below.
-            string[] opunary = new string[] { "^", "*", "+" };
+            string[] operatorClasses = new string[] { "^", "*", "+" };
             string opCurr = "";
             string opChar = "";
             int opIndex = -1;
@@ -218,12 +217,12 @@ namespace ExpressMath
             int leftNumIndex = -1;
             int rightNumIndex = -1;
             string subResString = "";
-            int oppIndex = -1;
+            int otherOpIndex = -1;
 
             // handle the operators in proper order
-            for (int i = 0; i < opunary.Length; i++)
+            for (int i = 0; i < operatorClasses.Length; i++)
             {
-                opCurr = opunary[i];
+                opCurr = operatorClasses[i];
                 opChar = opCurr;
                 opIndex = res.IndexOf(opChar);
 
@@ -237,40 +236,40 @@ namespace ExpressMath
 
 
                 #region Check for duplicate classes of operators: / and * or - and +
-                oppIndex = -1;
+                otherOpIndex = -1;
                 if (opChar == "*")
                 {
-                    oppIndex = res.IndexOf("/");
+                    otherOpIndex = res.IndexOf("/");
                     // The earlier of the two operators in a class wins, which keeps evaluation
                     // left to right. For example in "8/2*3" the "/" is found first, giving 4*3,
                     // which is 12.
-                    if (oppIndex > -1 && (oppIndex < opIndex || opIndex == -1))
+                    if (otherOpIndex > -1 && (otherOpIndex < opIndex || opIndex == -1))
                     {
                         opCurr = "/";
-                        opIndex = oppIndex;
+                        opIndex = otherOpIndex;
                     }
                 }
                 if (opChar == "*")
                 {
-                    oppIndex = res.IndexOf("%");
-                    if (oppIndex > -1 && (oppIndex < opIndex || opIndex == -1))
+                    otherOpIndex = res.IndexOf("%");
+                    if (otherOpIndex > -1 && (otherOpIndex < opIndex || opIndex == -1))
                     {
                         opCurr = "%";
-                        opIndex = oppIndex;
+                        opIndex = otherOpIndex;
                     }
                 }
                 if (opChar == "+")
                 {
-                    oppIndex = res.IndexOf("-");
+                    otherOpIndex = res.IndexOf("-");
                     // A leading "-" is a sign, so it is skipped here for the same reason as above.
-                    if (oppIndex == 0)
+                    if (otherOpIndex == 0)
                     {
-                        oppIndex = res.IndexOf("-", 1);
+                        otherOpIndex = res.IndexOf("-", 1);
                     }
-                    if (oppIndex > -1 && (oppIndex < opIndex || opIndex == -1))
+                    if (otherOpIndex > -1 && (otherOpIndex < opIndex || opIndex == -1))
                     {
                         opCurr = "-";
-                        opIndex = oppIndex;
+                        opIndex = otherOpIndex;
                     }
                 }
                 #endregion
@@ -279,28 +278,28 @@ namespace ExpressMath
                 while (opIndex > -1)
                 {
                     // this is the left exponent
-                    rightNum = "";
+                    leftOperand = "";
                     leftNumIndex = 0;
 
                     for (int i2 = opIndex - 1; i2 >= 0; i2--)
                     {
-                        oldData = res.Substring(i2, 1);
+                        character = res.Substring(i2, 1);
 
-                        if (GetTypeOfItem(oldData) == eTypeOfItem.Number)
+                        if (GetTypeOfItem(character) == eTypeOfItem.Number)
                         {
-                            rightNum = oldData + rightNum;
+                            leftOperand = character + leftOperand;
                         }
                         else
                         {
-                            if (rightNum == "") throw new Exception("Bad Formula Operator missing left: " + res);
+                            if (leftOperand == "") throw new Exception("Bad Formula Operator missing left: " + res);
 
                             // A "+" or "-" just before the left operand becomes its sign. The
                             // replacement then starts at that sign, so "2-3*4" computes -3*4 as
                             // -12.
-                            if (GetTypeOfItem(oldData) == eTypeOfItem.Add
-                            || GetTypeOfItem(oldData) == eTypeOfItem.Subtract)
+                            if (GetTypeOfItem(character) == eTypeOfItem.Add
+                            || GetTypeOfItem(character) == eTypeOfItem.Subtract)
                             {
-                                rightNum = oldData + rightNum;
+                                leftOperand = character + leftOperand;
                                 leftNumIndex = i2;
                                 break;
                             }
@@ -318,25 +317,25 @@ namespace ExpressMath
 
 
                     // this is the right exponent
-                    leftNum = "";
+                    rightOperand = "";
                     rightNumIndex = res.Length - 1;
                     for (int i2 = opIndex + 1; i2 < res.Length; i2++)
                     {
-                        oldData = res.Substring(i2, 1);
-                        if (GetTypeOfItem(oldData) == eTypeOfItem.Number)
+                        character = res.Substring(i2, 1);
+                        if (GetTypeOfItem(character) == eTypeOfItem.Number)
                         {
-                            leftNum += oldData;
+                            rightOperand += character;
                         }
                         else
                         {
                             // Only the first character after the operator may be a sign, so "2*-3"
                             // works and "2**3" throws.
-                            if (leftNum == "")
+                            if (rightOperand == "")
                             {
-                                if (GetTypeOfItem(oldData) == eTypeOfItem.Add
-                                || GetTypeOfItem(oldData) == eTypeOfItem.Subtract)
+                                if (GetTypeOfItem(character) == eTypeOfItem.Add
+                                || GetTypeOfItem(character) == eTypeOfItem.Subtract)
                                 {
-                                    leftNum = oldData;
+                                    rightOperand = character;
                                 }
                                 else
                                 {
@@ -352,22 +351,22 @@ namespace ExpressMath
                     }
 
                     // handle the bad formulas
-                    if (rightNum != "" && leftNum != "")
+                    if (leftOperand != "" && rightOperand != "")
                     {
-                        if (!IsNumeric(rightNum)) throw new Exception("Bad Formula Left Not Number: " + res);
-                        if (!IsNumeric(leftNum)) throw new Exception("Bad Formula Right Not Number: " + res);
+                        if (!IsNumeric(leftOperand)) throw new Exception("Bad Formula Left Not Number: " + res);
+                        if (!IsNumeric(rightOperand)) throw new Exception("Bad Formula Right Not Number: " + res);
 
                         switch (GetTypeOfItem(opCurr))
                         {
-                            case eTypeOfItem.Modulus: subResult = Convert.ToDecimal(rightNum) % Convert.ToDecimal(leftNum); break;
+                            case eTypeOfItem.Modulus: subResult = Convert.ToDecimal(leftOperand) % Convert.ToDecimal(rightOperand); break;
                             // Math.Pow works in double, so "^" results can lose decimal precision
                             // before they are converted back.
-                            case eTypeOfItem.Exponent: subResult = Convert.ToDecimal(Math.Pow(Convert.ToDouble(rightNum), Convert.ToDouble(leftNum))); break;
-                            case eTypeOfItem.Multiply: subResult = Convert.ToDecimal(rightNum) * Convert.ToDecimal(leftNum); break;
+                            case eTypeOfItem.Exponent: subResult = Convert.ToDecimal(Math.Pow(Convert.ToDouble(leftOperand), Convert.ToDouble(rightOperand))); break;
+                            case eTypeOfItem.Multiply: subResult = Convert.ToDecimal(leftOperand) * Convert.ToDecimal(rightOperand); break;
                             // Division by zero gives 0 instead of throwing.
-                            case eTypeOfItem.Divide: subResult = Convert.ToDouble(leftNum) == 0 ? 0.0m : Convert.ToDecimal(rightNum) / Convert.ToDecimal(leftNum); break;
-                            case eTypeOfItem.Add: subResult = Convert.ToDecimal(rightNum) + Convert.ToDecimal(leftNum); break;
-                            case eTypeOfItem.Subtract: subResult = Convert.ToDecimal(rightNum) - Convert.ToDecimal(leftNum); break;
+                            case eTypeOfItem.Divide: subResult = Convert.ToDouble(rightOperand) == 0 ? 0.0m : Convert.ToDecimal(leftOperand) / Convert.ToDecimal(rightOperand); break;
+                            case eTypeOfItem.Add: subResult = Convert.ToDecimal(leftOperand) + Convert.ToDecimal(rightOperand); break;
+                            case eTypeOfItem.Subtract: subResult = Convert.ToDecimal(leftOperand) - Convert.ToDecimal(rightOperand); break;
                             case eTypeOfItem.Unknown: throw new Exception("Bad Formula Operator Unknown: " + res);
                         }
 
@@ -379,13 +378,13 @@ namespace ExpressMath
                         }
                         else
                         {
-                            string leEx = "";
-                            leEx = res.Substring(leftNumIndex - 1, 1);
+                            string charBefore = "";
+                            charBefore = res.Substring(leftNumIndex - 1, 1);
                             // If a digit comes right before the replaced span, the span swallowed
                             // a "-" that was doing subtraction. A "+" is put back in front. For
                             // example "2-3*4" becomes "2+-12", which the "+" pass then reduces to
                             // -10.
-                            if (GetTypeOfItem(leEx) == eTypeOfItem.Number)
+                            if (GetTypeOfItem(charBefore) == eTypeOfItem.Number)
                             {
                                 subResString = "+" + subResString;
                             }
@@ -401,11 +400,11 @@ namespace ExpressMath
                     }
                     else
                     {
-                        if (rightNum != "") throw new Exception("Bad Formula Operator Right Not Found: " + res);
-                        if (leftNum != "") throw new Exception("Bad Formula Operator Left Not Found: " + res);
+                        if (leftOperand != "") throw new Exception("Bad Formula Operator Right Not Found: " + res);
+                        if (rightOperand != "") throw new Exception("Bad Formula Operator Left Not Found: " + res);
                     }
 
-                    UpdateLog(res + "  Operator: " + rightNum + opCurr + leftNum + "=" + subResString + "    " + info);
+                    UpdateLog(res + "  Operator: " + leftOperand + opCurr + rightOperand + "=" + subResString + "    " + info);
 
                     // get the new indexes
                     opCurr = opChar;
@@ -421,36 +420,36 @@ namespace ExpressMath
 
 
                     #region Check for duplicate classes of operators: / and * or - and +
-                    oppIndex = -1;
+                    otherOpIndex = -1;
                     if (opChar == "*")
                     {
-                        oppIndex = res.IndexOf("/");
-                        if (oppIndex > -1 && (oppIndex < opIndex || opIndex == -1))
+                        otherOpIndex = res.IndexOf("/");
+                        if (otherOpIndex > -1 && (otherOpIndex < opIndex || opIndex == -1))
                         {
                             opCurr = "/";
-                            opIndex = oppIndex;
+                            opIndex = otherOpIndex;
                         }
                     }
                     if (opChar == "*")
                     {
-                        oppIndex = res.IndexOf("%");
-                        if (oppIndex > -1 && (oppIndex < opIndex || opIndex == -1))
+                        otherOpIndex = res.IndexOf("%");
+                        if (otherOpIndex > -1 && (otherOpIndex < opIndex || opIndex == -1))
                         {
                             opCurr = "%";
-                            opIndex = oppIndex;
+                            opIndex = otherOpIndex;
                         }
                     }
                     if (opChar == "+")
                     {
-                        oppIndex = res.IndexOf("-");
-                        if (oppIndex == 0)
+                        otherOpIndex = res.IndexOf("-");
+                        if (otherOpIndex == 0)
                         {
-                            oppIndex = res.IndexOf("-", 1);
+                            otherOpIndex = res.IndexOf("-", 1);
                         }
-                        if (oppIndex > -1 && (oppIndex < opIndex || opIndex == -1))
+                        if (otherOpIndex > -1 && (otherOpIndex < opIndex || opIndex == -1))
                         {
                             opCurr = "-";
-                            opIndex = oppIndex;
+                            opIndex = otherOpIndex;
                         }
                     }
                     #endregion

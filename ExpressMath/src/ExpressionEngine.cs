@@ -516,7 +516,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -528,25 +528,25 @@ namespace ExpressMath
                     throw new Exception("Bad Formula DateAdd missing ): " + res);
                 }
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula DateAdd does not have 2 values: " + res);
-                if (!IsDate(func[0])) throw new Exception("Bad Formula DateAdd Date1 not valid: " + res);
-                if (!IsNumeric(func[1]))
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula DateAdd does not have 2 values: " + res);
+                if (!IsDate(arguments[0])) throw new Exception("Bad Formula DateAdd Date1 not valid: " + res);
+                if (!IsNumeric(arguments[1]))
                 {
                     // The day count may be an expression, for example "DateAdd(date,2*7)".
-                    func[1] = Calculate(func[1]).ToString();
-                    if (!IsNumeric(func[1])) throw new Exception("Bad Formula DateAdd 2nd Param not valid: " + res);
+                    arguments[1] = Calculate(arguments[1]).ToString();
+                    if (!IsNumeric(arguments[1])) throw new Exception("Bad Formula DateAdd 2nd Param not valid: " + res);
                 }
 
                 // DateTime.MinValue stands for an empty date and gives 0 instead of a date.
-                if (Convert.ToDateTime(func[0]) == DateTime.MinValue)
+                if (Convert.ToDateTime(arguments[0]) == DateTime.MinValue)
                 {
                     finalSTR = "0";
                 }
                 else
                 {
-                    DateTime newDate = (Convert.ToDateTime(func[0])).AddDays(Convert.ToDouble(func[1]));
+                    DateTime newDate = (Convert.ToDateTime(arguments[0])).AddDays(Convert.ToDouble(arguments[1]));
                     // The result is a date string. It can't be used in arithmetic and must end up
                     // inside a date function such as DateDiff.
                     finalSTR = newDate.Date.ToString();
@@ -580,7 +580,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -592,15 +592,15 @@ namespace ExpressMath
                     throw new Exception("Bad Formula DateDiff missing ): " + res);
                 }
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula DateDiff does not have 2 values: " + res);
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula DateDiff does not have 2 values: " + res);
                 // An argument that can't be read as a date counts as DateTime.MinValue, so the
                 // difference becomes 0 instead of throwing.
-                if (!IsDate(func[0])) func[0] = DateTime.MinValue.ToString();
-                if (!IsDate(func[1])) func[1] = DateTime.MinValue.ToString();
-                if (Convert.ToDateTime(func[0]) == DateTime.MinValue
-                    || Convert.ToDateTime(func[1]) == DateTime.MinValue)
+                if (!IsDate(arguments[0])) arguments[0] = DateTime.MinValue.ToString();
+                if (!IsDate(arguments[1])) arguments[1] = DateTime.MinValue.ToString();
+                if (Convert.ToDateTime(arguments[0]) == DateTime.MinValue
+                    || Convert.ToDateTime(arguments[1]) == DateTime.MinValue)
                 {
                     finalSTR = "0";
                 }
@@ -608,7 +608,7 @@ namespace ExpressMath
                 {
                     // Only whole days count, and the result is negative when the second date comes
                     // before the first.
-                    finalSTR = ((Convert.ToDateTime(func[1])).Subtract(Convert.ToDateTime(func[0]))).Days.ToString();
+                    finalSTR = ((Convert.ToDateTime(arguments[1])).Subtract(Convert.ToDateTime(arguments[0]))).Days.ToString();
                 }
 
                 if (funcIndex == 0)
@@ -639,7 +639,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -651,20 +651,20 @@ namespace ExpressMath
                     throw new Exception("Bad Formula CalendarMonths missing ): " + res);
                 }
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula CalendarMonths does not have 2 values: " + res);
-                if (!IsDate(func[0])) func[0] = DateTime.MinValue.ToString();
-                if (!IsDate(func[1])) func[1] = DateTime.MinValue.ToString();
-                if (Convert.ToDateTime(func[0]) == DateTime.MinValue
-                    || Convert.ToDateTime(func[1]) == DateTime.MinValue)
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula CalendarMonths does not have 2 values: " + res);
+                if (!IsDate(arguments[0])) arguments[0] = DateTime.MinValue.ToString();
+                if (!IsDate(arguments[1])) arguments[1] = DateTime.MinValue.ToString();
+                if (Convert.ToDateTime(arguments[0]) == DateTime.MinValue
+                    || Convert.ToDateTime(arguments[1]) == DateTime.MinValue)
                 {
                     finalSTR = "0";
                 }
                 else
                 {
                     // The result is 0 unless the second date is at least one day after the first.
-                    if (((Convert.ToDateTime(func[1])).Subtract(Convert.ToDateTime(func[0]))).Days <= 0)
+                    if (((Convert.ToDateTime(arguments[1])).Subtract(Convert.ToDateTime(arguments[0]))).Days <= 0)
                     {
                         finalSTR = "0";
                     }
@@ -672,7 +672,7 @@ namespace ExpressMath
                     {
                         // The second argument is passed first, as payDate, and the first as
                         // dueDate.
-                        finalSTR = CalendarMonthDiff(Convert.ToDateTime(func[1]), Convert.ToDateTime(func[0])).ToString();                        
+                        finalSTR = CalendarMonthDiff(Convert.ToDateTime(arguments[1]), Convert.ToDateTime(arguments[0])).ToString();                        
                     }
                 }
 
@@ -704,7 +704,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -716,13 +716,13 @@ namespace ExpressMath
                     throw new Exception("Bad Formula MonthDiff missing ): " + res);
                 }
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula MonthDiff does not have 2 values: " + res);
-                if (!IsDate(func[0])) func[0] = DateTime.MinValue.ToString();
-                if (!IsDate(func[1])) func[1] = DateTime.MinValue.ToString();
-                if (Convert.ToDateTime(func[0]) == DateTime.MinValue
-                    || Convert.ToDateTime(func[1]) == DateTime.MinValue)
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula MonthDiff does not have 2 values: " + res);
+                if (!IsDate(arguments[0])) arguments[0] = DateTime.MinValue.ToString();
+                if (!IsDate(arguments[1])) arguments[1] = DateTime.MinValue.ToString();
+                if (Convert.ToDateTime(arguments[0]) == DateTime.MinValue
+                    || Convert.ToDateTime(arguments[1]) == DateTime.MinValue)
                 {
                     finalSTR = "0";
                 }
@@ -730,9 +730,9 @@ namespace ExpressMath
                 {
                     // A value of 1753-01-01 on either side is also treated as an empty date and
                     // gives 0.
-                    if (((Convert.ToDateTime(func[1])).Subtract(Convert.ToDateTime(func[0]))).Days <= 0 
-                        || Convert.ToDateTime(func[1]) == new DateTime(1753, 01,01)
-                        || Convert.ToDateTime(func[0]) == new DateTime(1753, 01, 01))
+                    if (((Convert.ToDateTime(arguments[1])).Subtract(Convert.ToDateTime(arguments[0]))).Days <= 0 
+                        || Convert.ToDateTime(arguments[1]) == new DateTime(1753, 01,01)
+                        || Convert.ToDateTime(arguments[0]) == new DateTime(1753, 01, 01))
                     {
                         finalSTR = "0";
                     }
@@ -740,7 +740,7 @@ namespace ExpressMath
                     {
                         // The second argument is payDate and the first is dueDate, the same as in
                         // CalendarMonths.
-                        finalSTR = MonthDiff(Convert.ToDateTime(func[1]), Convert.ToDateTime(func[0])).ToString();
+                        finalSTR = MonthDiff(Convert.ToDateTime(arguments[1]), Convert.ToDateTime(arguments[0])).ToString();
                     }
                 }
 
@@ -772,7 +772,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -784,27 +784,27 @@ namespace ExpressMath
                     throw new Exception("Bad Formula MonthDayDiff missing ): " + res);
                 }
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula MonthDayDiff does not have 2 values: " + res);
-                if (!IsDate(func[0])) func[0] = DateTime.MinValue.ToString();
-                if (!IsDate(func[1])) func[1] = DateTime.MinValue.ToString();
-                if (Convert.ToDateTime(func[0]) == DateTime.MinValue
-                    || Convert.ToDateTime(func[1]) == DateTime.MinValue)
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula MonthDayDiff does not have 2 values: " + res);
+                if (!IsDate(arguments[0])) arguments[0] = DateTime.MinValue.ToString();
+                if (!IsDate(arguments[1])) arguments[1] = DateTime.MinValue.ToString();
+                if (Convert.ToDateTime(arguments[0]) == DateTime.MinValue
+                    || Convert.ToDateTime(arguments[1]) == DateTime.MinValue)
                 {
                     finalSTR = "0";
                 }
                 else
                 {
-                    if (((Convert.ToDateTime(func[1])).Subtract(Convert.ToDateTime(func[0]))).Days <= 0
-                        || Convert.ToDateTime(func[1]) == new DateTime(1753, 01, 01)
-                        || Convert.ToDateTime(func[0]) == new DateTime(1753, 01, 01))
+                    if (((Convert.ToDateTime(arguments[1])).Subtract(Convert.ToDateTime(arguments[0]))).Days <= 0
+                        || Convert.ToDateTime(arguments[1]) == new DateTime(1753, 01, 01)
+                        || Convert.ToDateTime(arguments[0]) == new DateTime(1753, 01, 01))
                     {
                         finalSTR = "0";
                     }
                     else
                     {
-                        finalSTR = MonthDayDiff(Convert.ToDateTime(func[1]), Convert.ToDateTime(func[0])).ToString();
+                        finalSTR = MonthDayDiff(Convert.ToDateTime(arguments[1]), Convert.ToDateTime(arguments[0])).ToString();
                     }
                 }
 
@@ -836,7 +836,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -848,27 +848,27 @@ namespace ExpressMath
                     throw new Exception("Bad Formula MonthDay2Diff missing ): " + res);
                 }
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula MonthDay2Diff does not have 2 values: " + res);
-                if (!IsDate(func[0])) func[0] = DateTime.MinValue.ToString();
-                if (!IsDate(func[1])) func[1] = DateTime.MinValue.ToString();
-                if (Convert.ToDateTime(func[0]) == DateTime.MinValue
-                    || Convert.ToDateTime(func[1]) == DateTime.MinValue)
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula MonthDay2Diff does not have 2 values: " + res);
+                if (!IsDate(arguments[0])) arguments[0] = DateTime.MinValue.ToString();
+                if (!IsDate(arguments[1])) arguments[1] = DateTime.MinValue.ToString();
+                if (Convert.ToDateTime(arguments[0]) == DateTime.MinValue
+                    || Convert.ToDateTime(arguments[1]) == DateTime.MinValue)
                 {
                     finalSTR = "0";
                 }
                 else
                 {
-                    if (((Convert.ToDateTime(func[1])).Subtract(Convert.ToDateTime(func[0]))).Days <= 0
-                        || Convert.ToDateTime(func[1]) == new DateTime(1753, 01, 01)
-                        || Convert.ToDateTime(func[0]) == new DateTime(1753, 01, 01))
+                    if (((Convert.ToDateTime(arguments[1])).Subtract(Convert.ToDateTime(arguments[0]))).Days <= 0
+                        || Convert.ToDateTime(arguments[1]) == new DateTime(1753, 01, 01)
+                        || Convert.ToDateTime(arguments[0]) == new DateTime(1753, 01, 01))
                     {
                         finalSTR = "0";
                     }
                     else
                     {
-                        finalSTR = MonthDay2Diff(Convert.ToDateTime(func[1]), Convert.ToDateTime(func[0])).ToString();
+                        finalSTR = MonthDay2Diff(Convert.ToDateTime(arguments[1]), Convert.ToDateTime(arguments[0])).ToString();
                     }
                 }
 
@@ -900,7 +900,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -909,21 +909,21 @@ namespace ExpressMath
                 }
                 if (rightParenIndex == -1) throw new Exception("Bad Formula Max missing ): " + res);
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula Max does not have 2 values: " + res);
-                if (!IsNumeric(func[0]))
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula Max does not have 2 values: " + res);
+                if (!IsNumeric(arguments[0]))
                 {
-                    func[0] = Calculate(func[0]).ToString();
-                    if (!IsNumeric(func[0])) throw new Exception("Bad Formula Max 1st Param not valid: " + res);
+                    arguments[0] = Calculate(arguments[0]).ToString();
+                    if (!IsNumeric(arguments[0])) throw new Exception("Bad Formula Max 1st Param not valid: " + res);
                 }
-                if (!IsNumeric(func[1]))
+                if (!IsNumeric(arguments[1]))
                 {
-                    func[1] = Calculate(func[1]).ToString();
-                    if (!IsNumeric(func[1])) throw new Exception("Bad Formula Max 2nd Param not valid: " + res);
+                    arguments[1] = Calculate(arguments[1]).ToString();
+                    if (!IsNumeric(arguments[1])) throw new Exception("Bad Formula Max 2nd Param not valid: " + res);
                 }
 
-                finalSTR = Math.Max(Convert.ToDecimal(func[0]), Convert.ToDecimal(func[1])).ToString();
+                finalSTR = Math.Max(Convert.ToDecimal(arguments[0]), Convert.ToDecimal(arguments[1])).ToString();
 
                 if (funcIndex == 0)
                 {
@@ -953,7 +953,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -962,21 +962,21 @@ namespace ExpressMath
                 }
                 if (rightParenIndex == -1) throw new Exception("Bad Formula Min missing ): " + res);
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula Min does not have 2 values: " + res);
-                if (!IsNumeric(func[0]))
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula Min does not have 2 values: " + res);
+                if (!IsNumeric(arguments[0]))
                 {
-                    func[0] = Calculate(func[0]).ToString();
-                    if (!IsNumeric(func[0])) throw new Exception("Bad Formula Min 1st Param not valid: " + res);
+                    arguments[0] = Calculate(arguments[0]).ToString();
+                    if (!IsNumeric(arguments[0])) throw new Exception("Bad Formula Min 1st Param not valid: " + res);
                 }
-                if (!IsNumeric(func[1]))
+                if (!IsNumeric(arguments[1]))
                 {
-                    func[1] = Calculate(func[1]).ToString();
-                    if (!IsNumeric(func[1])) throw new Exception("Bad Formula Min 2nd Param not valid: " + res);
+                    arguments[1] = Calculate(arguments[1]).ToString();
+                    if (!IsNumeric(arguments[1])) throw new Exception("Bad Formula Min 2nd Param not valid: " + res);
                 }
 
-                finalSTR = Math.Min(Convert.ToDecimal(func[0]), Convert.ToDecimal(func[1])).ToString();
+                finalSTR = Math.Min(Convert.ToDecimal(arguments[0]), Convert.ToDecimal(arguments[1])).ToString();
 
                 if (funcIndex == 0)
                 {
@@ -1006,7 +1006,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -1015,18 +1015,18 @@ namespace ExpressMath
                 }
                 if (rightParenIndex == -1) throw new Exception("Bad Formula Stratified missing ): " + res);
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 2) throw new Exception("Bad Formula Stratified does not have 2 values: " + res);
-                if (IsNumeric(func[0])) throw new Exception("Bad Formula Stratified 1st Param not valid: " + res);
-                if (!IsNumeric(func[1]))
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 2) throw new Exception("Bad Formula Stratified does not have 2 values: " + res);
+                if (IsNumeric(arguments[0])) throw new Exception("Bad Formula Stratified 1st Param not valid: " + res);
+                if (!IsNumeric(arguments[1]))
                 {
-                    func[1] = Calculate(func[1]).ToString();
-                    if (!IsNumeric(func[1])) throw new Exception("Bad Formula Stratified 2nd Param not valid: " + res);
+                    arguments[1] = Calculate(arguments[1]).ToString();
+                    if (!IsNumeric(arguments[1])) throw new Exception("Bad Formula Stratified 2nd Param not valid: " + res);
                 }
 
                 // If no tier range contains the amount, the result is 0.
-                finalSTR = GetStratified(func[0], Convert.ToDecimal(func[1])).ToString();
+                finalSTR = GetStratified(arguments[0], Convert.ToDecimal(arguments[1])).ToString();
 
                 if (funcIndex == 0)
                 {
@@ -1056,7 +1056,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -1065,18 +1065,18 @@ namespace ExpressMath
                 }
                 if (rightParenIndex == -1) throw new Exception("Bad Formula CeilingPer100 missing ): " + res);
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 1) throw new Exception("Bad Formula CeilingPer100 does not have 1 values " + res);
-                if (string.IsNullOrWhiteSpace(func[0])) throw new Exception("Bad Formula CeilingPer100 missing parameter: " + res);
-                if (!IsNumeric(func[0]))
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 1) throw new Exception("Bad Formula CeilingPer100 does not have 1 values " + res);
+                if (string.IsNullOrWhiteSpace(arguments[0])) throw new Exception("Bad Formula CeilingPer100 missing parameter: " + res);
+                if (!IsNumeric(arguments[0]))
                 {
-                    func[0] = Calculate(func[0]).ToString();
-                    if (!IsNumeric(func[0])) throw new Exception("Bad Formula CeilingPer100 1st Param not valid: " + res);
+                    arguments[0] = Calculate(arguments[0]).ToString();
+                    if (!IsNumeric(arguments[0])) throw new Exception("Bad Formula CeilingPer100 1st Param not valid: " + res);
                 }
 
                 // Counts started hundreds, so 10001 gives ceiling(100.01), which is 101.
-                finalSTR = Math.Ceiling(Convert.ToDecimal(func[0]) / 100m).ToString();
+                finalSTR = Math.Ceiling(Convert.ToDecimal(arguments[0]) / 100m).ToString();
 
                 if (funcIndex == 0)
                 {
@@ -1106,7 +1106,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -1115,17 +1115,17 @@ namespace ExpressMath
                 }
                 if (rightParenIndex == -1) throw new Exception("Bad Formula Ceiling missing ): " + res);
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 1) throw new Exception("Bad Formula Ceiling does not have 1 values " + res);
-                if (string.IsNullOrWhiteSpace(func[0])) throw new Exception("Bad Formula Ceiling missing parameter: " + res);
-                if (!IsNumeric(func[0]))
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 1) throw new Exception("Bad Formula Ceiling does not have 1 values " + res);
+                if (string.IsNullOrWhiteSpace(arguments[0])) throw new Exception("Bad Formula Ceiling missing parameter: " + res);
+                if (!IsNumeric(arguments[0]))
                 {
-                    func[0] = Calculate(func[0]).ToString();
-                    if (!IsNumeric(func[0])) throw new Exception("Bad Formula Ceiling 1st Param not valid: " + res);
+                    arguments[0] = Calculate(arguments[0]).ToString();
+                    if (!IsNumeric(arguments[0])) throw new Exception("Bad Formula Ceiling 1st Param not valid: " + res);
                 }
 
-                finalSTR = Math.Ceiling(Convert.ToDecimal(func[0])).ToString();
+                finalSTR = Math.Ceiling(Convert.ToDecimal(arguments[0])).ToString();
 
                 if (funcIndex == 0)
                 {
@@ -1155,7 +1155,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -1164,19 +1164,19 @@ namespace ExpressMath
                 }
                 if (rightParenIndex == -1) throw new Exception("Bad Formula Factorial missing ): " + res);
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (func.Length != 1) throw new Exception("Bad Formula Factorial does not have 1 values " + res);
-                if (string.IsNullOrWhiteSpace(func[0])) throw new Exception("Bad Formula Factorial missing parameter: " + res);
-                if (!IsNumeric(func[0]))
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (arguments.Length != 1) throw new Exception("Bad Formula Factorial does not have 1 values " + res);
+                if (string.IsNullOrWhiteSpace(arguments[0])) throw new Exception("Bad Formula Factorial missing parameter: " + res);
+                if (!IsNumeric(arguments[0]))
                 {
-                    func[0] = Calculate(func[0]).ToString();
-                    if (!IsNumeric(func[0])) throw new Exception("Bad Formula Factorial 1st Param not valid: " + res);
+                    arguments[0] = Calculate(arguments[0]).ToString();
+                    if (!IsNumeric(arguments[0])) throw new Exception("Bad Formula Factorial 1st Param not valid: " + res);
                 }
 
                 // The input is read as a whole number. A long can hold results up to 20!, which is
                 // about 2.4e18.
-                finalSTR = Factorial(Convert.ToInt64(func[0])).ToString();
+                finalSTR = Factorial(Convert.ToInt64(arguments[0])).ToString();
 
                 if (funcIndex == 0)
                 {
@@ -1206,7 +1206,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -1215,26 +1215,26 @@ namespace ExpressMath
                 }
                 if (rightParenIndex == -1) throw new Exception("Bad Formula ROUND missing ): " + res);
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
-                if (!IsNumeric(func[0])) func[0] = Calculate(func[0]).ToString();
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
+                if (!IsNumeric(arguments[0])) arguments[0] = Calculate(arguments[0]).ToString();
                 // With one argument, RoundData's default of 2 places is used. For example
                 // Round(.444) gives 0.44.
-                if (func.Length == 1)
+                if (arguments.Length == 1)
                 {
-                    if (!IsNumeric(func[0])) throw new Exception("Bad Formula ROUND 1st Param not valid: " + res);
-                    finalSTR = RoundData(Convert.ToDecimal(func[0])).ToString();
+                    if (!IsNumeric(arguments[0])) throw new Exception("Bad Formula ROUND 1st Param not valid: " + res);
+                    finalSTR = RoundData(Convert.ToDecimal(arguments[0])).ToString();
                 }
                 else
                 {
-                    if (func.Length != 2) throw new Exception("Bad Formula ROUND does not have 2 values: " + res);
-                    if (!IsNumeric(func[0])) throw new Exception("Bad Formula ROUND 1st Param not valid: " + res);
-                    if (!IsNumeric(func[1]))
+                    if (arguments.Length != 2) throw new Exception("Bad Formula ROUND does not have 2 values: " + res);
+                    if (!IsNumeric(arguments[0])) throw new Exception("Bad Formula ROUND 1st Param not valid: " + res);
+                    if (!IsNumeric(arguments[1]))
                     {
-                        func[1] = Calculate(func[1]).ToString();
-                        if (!IsNumeric(func[1])) throw new Exception("Bad Formula ROUND 2nd Param not valid: " + res);
+                        arguments[1] = Calculate(arguments[1]).ToString();
+                        if (!IsNumeric(arguments[1])) throw new Exception("Bad Formula ROUND 2nd Param not valid: " + res);
                     }
-                    finalSTR = RoundData(Convert.ToDecimal(func[0]), Convert.ToInt32(func[1])).ToString();
+                    finalSTR = RoundData(Convert.ToDecimal(arguments[0]), Convert.ToInt32(arguments[1])).ToString();
                 }
 
                 if (funcIndex == 0)
@@ -1272,7 +1272,7 @@ namespace ExpressMath
             {
                 int leftParenIndex = -1;
                 int rightParenIndex = -1;
-                string str = "";
+                string argumentText = "";
                 string finalSTR = "";
                 leftParenIndex = res.IndexOf("(", funcIndex);
                 if (leftParenIndex > -1)
@@ -1297,39 +1297,39 @@ namespace ExpressMath
                 }
                 if (string.IsNullOrWhiteSpace(funcName.Trim())) throw new Exception("Bad Formula System.Math could not find function name: " + res);
 
-                str = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
-                string[] func = str.Split(',');
+                argumentText = res.Substring(leftParenIndex + 1, rightParenIndex - leftParenIndex - 1);
+                string[] arguments = argumentText.Split(',');
 
-                Type[] tParams = new Type[func.Length];
-                object[] objParams = new object[func.Length];
+                Type[] paramTypes = new Type[arguments.Length];
+                object[] paramValues = new object[arguments.Length];
 
-                for (int i = 0; i < func.Length; i++)
+                for (int i = 0; i < arguments.Length; i++)
                 {
-                    if (!IsNumeric(func[i]))
+                    if (!IsNumeric(arguments[i]))
                     {
-                        func[i] = Calculate(func[i]).ToString();
-                        if (!IsNumeric(func[i])) throw new Exception("Bad Formula System.Math 1st Param not valid: " + res);
+                        arguments[i] = Calculate(arguments[i]).ToString();
+                        if (!IsNumeric(arguments[i])) throw new Exception("Bad Formula System.Math 1st Param not valid: " + res);
                     }
 
                     // A decimal overload of the System.Math method is tried first, and a double
                     // overload is tried only when none exists.
-                    tParams[i] = typeof(decimal);
-                    objParams[i] = Convert.ToDecimal(func[i]);
+                    paramTypes[i] = typeof(decimal);
+                    paramValues[i] = Convert.ToDecimal(arguments[i]);
                 }
 
-                MethodInfo method = GetMathMethod(funcName, tParams);
+                MethodInfo method = GetMathMethod(funcName, paramTypes);
                 if (method == null)
                 {
-                    for (int i = 0; i < tParams.Length; i++)
+                    for (int i = 0; i < paramTypes.Length; i++)
                     {
-                        tParams[i] = typeof(double);
-                        objParams[i] = Convert.ToDouble(objParams[i]);
+                        paramTypes[i] = typeof(double);
+                        paramValues[i] = Convert.ToDouble(paramValues[i]);
                     }
 
-                    method = GetMathMethod(funcName, tParams);
+                    method = GetMathMethod(funcName, paramTypes);
                 }
 
-                object o = method.Invoke((object)typeof(System.Math), objParams);
+                object o = method.Invoke((object)typeof(System.Math), paramValues);
                 finalSTR = o.ToString();
                 // A NaN result, for example from the square root of a negative number, is turned
                 // into 0 so the formula can go on.

@@ -1461,10 +1461,10 @@ namespace ExpressMath
 
         private static bool IsNumeric(string data)
         {
-            decimal intCheck;
+            decimal number;
             // This uses decimal.TryParse with the current culture, so group separators and a
             // leading sign are accepted.
-            return decimal.TryParse(data, out intCheck);
+            return decimal.TryParse(data, out number);
         }
         private static bool IsDate(string date)
         {

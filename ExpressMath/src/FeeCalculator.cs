@@ -11,14 +11,14 @@ namespace ExpressMath
     {
         public static void Calculate(IFeeHeader fee)
         {
-            ExpressionEngine oCalculate = new ExpressionEngine();
+            ExpressionEngine engine = new ExpressionEngine();
             decimal lBaseValue = 0;
 
             fee.CalcLogBuilder.Clear();
 
             // Lines are grouped by upper-cased name so the engine can look up duplicate names as
             // one variable; a null VariableName throws here.
-            oCalculate.Variables = fee.FeeDetailLines
+            engine.Variables = fee.FeeDetailLines
             .GroupBy(x => x.VariableName.ToUpper())
             .ToDictionary(x => x.Key, x => x.ToList());
 
@@ -30,7 +30,7 @@ namespace ExpressMath
                 if ((x.FormulaFunction ?? "").Trim() != "")
                 {
                     // FORMULA SETUP
-                    x.CalculatedAmount = oCalculate.Calculate(x.FormulaFunction, x.Disburse);
+                    x.CalculatedAmount = engine.Calculate(x.FormulaFunction, x.Disburse);
                     // Overridden lines keep their caller-set amount; only CalculatedAmount is
                     // refreshed.
                     if (x.Overriden == false) x.OverridenAmount = x.CalculatedAmount;
@@ -38,8 +38,8 @@ namespace ExpressMath
                     x.CalculationDetailBuilder.Clear();
                     // The engine log is per call, so it is copied and cleared before the next line
                     // reuses the engine.
-                    x.CalculationDetailBuilder.Append(x.VariableName + ":\n\r" + oCalculate.Log + "\n\r\n\r");
-                    oCalculate.ClearLog();
+                    x.CalculationDetailBuilder.Append(x.VariableName + ":\n\r" + engine.Log + "\n\r\n\r");
+                    engine.ClearLog();
                 }
                 else
                 {
@@ -171,10 +171,10 @@ namespace ExpressMath
             // Throws when no disbursed line outside the total exists to absorb the difference.
             if (lDifference != 0)
             {
-                string sName = "Fee Setup Issue, unable to balance extra penneies = " + lDifference.ToString("c");
-                sName += Environment.NewLine;
-                sName += "A possible cause is the disburse checkbox has not been checked in the total entry.";
-                throw new Exception(sName);
+                string message = "Fee Setup Issue, unable to balance extra penneies = " + lDifference.ToString("c");
+                message += Environment.NewLine;
+                message += "A possible cause is the disburse checkbox has not been checked in the total entry.";
+                throw new Exception(message);
             }
         }
 
@@ -211,34 +211,34 @@ namespace ExpressMath
         /// </summary>
         private static void UpdateTotalAmount(IFeeHeader fee)
         {
-            decimal l = 0;
+            decimal sum = 0;
             foreach (var x in fee.FeeDetailLines)
             {
-                if (x.AddToTotal) l = l + x.OverridenAmount;
+                if (x.AddToTotal) sum = sum + x.OverridenAmount;
             }
-            fee.TotalAmount = l;
+            fee.TotalAmount = sum;
         }
 
         private static void UpdateDisburseAmount(IFeeHeader fee)
         {
-            decimal l = 0;
+            decimal sum = 0;
 
             foreach (var x in fee.FeeDetailLines)
             {
-                if (x.Disburse) l = l + x.OverridenAmount;
+                if (x.Disburse) sum = sum + x.OverridenAmount;
             }
-            fee.DisburseAmount = l;
+            fee.DisburseAmount = sum;
         }
 
         private static void UpdateReceiptAmount(IFeeHeader fee)
         {
-            decimal l = 0;
+            decimal sum = 0;
 
             foreach (var x in fee.FeeDetailLines)
             {
-                if (x.ShowToUser) l = l + x.OverridenAmount;
+                if (x.ShowToUser) sum = sum + x.OverridenAmount;
             }
-            fee.ReceiptAmount = l;
+            fee.ReceiptAmount = sum;
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace ExpressMath
         /// </summary>
         private static decimal CalcOnFeeAmount(IFeeHeader fee, string psCalcOn, bool pbOverride, IFeeDetail calledFrom)
         {
-            decimal l = 0;
+            decimal sum = 0;
 
             foreach (var x in fee.FeeDetailLines)
             {
@@ -258,16 +258,16 @@ namespace ExpressMath
                     {
                         if (pbOverride)
                         {
-                            l = l + x.OverridenAmount;
+                            sum = sum + x.OverridenAmount;
                         }
                         else
                         {
-                            l = l + x.CalculatedAmount;
+                            sum = sum + x.CalculatedAmount;
                         }
                     }
                 }
             }
-            return l;
+            return sum;
         }
     }
 }

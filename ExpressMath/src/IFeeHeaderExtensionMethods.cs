@@ -12,62 +12,62 @@ namespace ExpressMath
         /// </summary>
         public static List<string> TotalAmountVariables(this IFeeHeader fee)
         {
-            List<string> sReturn = new List<string>();
+            List<string> names = new List<string>();
 
             foreach (IFeeDetail x in fee.FeeDetailLines)
             {
                 if (x.AddToTotal)
                 {
-                    if (!sReturn.Contains((x.VariableName ?? "").Trim()))
+                    if (!names.Contains((x.VariableName ?? "").Trim()))
                     {
-                        sReturn.Add((x.VariableName ?? "").Trim());
+                        names.Add((x.VariableName ?? "").Trim());
                     }
                 }
             }
 
-            return sReturn;
+            return names;
         }
 
         public static List<string> DisburseAmountVariables(this IFeeHeader fee)
         {
-            List<string> sReturn = new List<string>();
+            List<string> names = new List<string>();
 
             foreach (IFeeDetail x in fee.FeeDetailLines)
             {
                 if (x.Disburse)
                 {
-                    if (!sReturn.Contains((x.VariableName ?? "").Trim()))
+                    if (!names.Contains((x.VariableName ?? "").Trim()))
                     {
-                        sReturn.Add((x.VariableName ?? "").Trim());
+                        names.Add((x.VariableName ?? "").Trim());
                     }
                 }
             }
 
-            return sReturn;
+            return names;
         }
 
         public static List<string> ReceiptAmountVariables(this IFeeHeader fee) // ShowToUser
         {
-            List<string> sReturn = new List<string>();
+            List<string> names = new List<string>();
 
             // Receipt names come in DisplayOrder order, unlike the total and disburse lists.
             foreach (IFeeDetail x in fee.FeeDetailLines.OrderBy(t => t.DisplayOrder))
             {
                 if (x.ShowToUser)
                 {
-                    if (!sReturn.Contains((x.VariableName ?? "").Trim()))
+                    if (!names.Contains((x.VariableName ?? "").Trim()))
                     {
-                        sReturn.Add((x.VariableName ?? "").Trim());
+                        names.Add((x.VariableName ?? "").Trim());
                     }
                 }
             }
 
-            return sReturn;
+            return names;
         }
 
         public static decimal TotalAmountPerVariable(this IFeeHeader fee, string variableName)
         {
-            decimal l = 0;
+            decimal sum = 0;
 
             foreach (IFeeDetail x in fee.FeeDetailLines)
             {
@@ -75,17 +75,17 @@ namespace ExpressMath
                 {
                     if (x.AddToTotal)
                     {
-                        l = l + x.OverridenAmount;
+                        sum = sum + x.OverridenAmount;
                     }
                 }
             }
 
-            return l;
+            return sum;
         }
 
         public static decimal DisburseAmountPerVariable(this IFeeHeader fee, string variableName)
         {
-            decimal l = 0;
+            decimal sum = 0;
 
             foreach (IFeeDetail x in fee.FeeDetailLines)
             {
@@ -93,17 +93,17 @@ namespace ExpressMath
                 {
                     if (x.Disburse)
                     {
-                        l = l + x.OverridenAmount;
+                        sum = sum + x.OverridenAmount;
                     }
                 }
             }
 
-            return l;
+            return sum;
         }
 
         public static decimal ReceiptAmountPerVariable(this IFeeHeader fee, string variableName) //showtouser
         {
-            decimal l = 0;
+            decimal sum = 0;
 
             foreach (IFeeDetail x in fee.FeeDetailLines)
             {
@@ -111,12 +111,12 @@ namespace ExpressMath
                 {
                     if (x.ShowToUser)
                     {
-                        l = l + x.OverridenAmount;
+                        sum = sum + x.OverridenAmount;
                     }
                 }
             }
 
-            return l;
+            return sum;
         }
 
         public static void CalcFee(this IFeeHeader fee)

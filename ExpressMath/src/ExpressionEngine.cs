@@ -1329,8 +1329,7 @@ namespace ExpressMath
                     method = GetMathMethod(funcName, paramTypes);
                 }
 
-                object o = method.Invoke((object)typeof(System.Math), paramValues);
-                finalSTR = o.ToString();
+                finalSTR = method.Invoke(typeof(System.Math), paramValues).ToString();
                 // A NaN result, for example from the square root of a negative number, is turned
                 // into 0 so the formula can go on.
                 if (finalSTR.Trim() == "NaN") finalSTR = "0";
@@ -1548,8 +1547,7 @@ namespace ExpressMath
                     {
                         // Disburse controls whether the formula result is rounded to
                         // DefaultRoundingDecimalPlaces.
-                        decimal value = Calculate(fd.FormulaFunction, fd.Disburse);
-                        return value.ToString();
+                        return Calculate(fd.FormulaFunction, fd.Disburse).ToString();
                     }
                     else if (fd.VariableType == FeeVariableType.DateVariable)
                     {
@@ -1561,8 +1559,7 @@ namespace ExpressMath
                     }
                     else
                     {
-                        decimal value = fd.BaseValue;
-                        return value.ToString();
+                        return fd.BaseValue.ToString();
                     }
                 }
             }
@@ -1663,13 +1660,13 @@ namespace ExpressMath
             // Caps the number of places at 4, and a negative count is treated as positive.
             if (decPlace > 4) decPlace = 4;
 
-            decBefore = Convert.ToDecimal(value);
+            decBefore = value;
             decAfter = Math.Abs(decBefore);
 
-            decAfter = Convert.ToDecimal(decAfter * Convert.ToDecimal(Math.Pow(10, Convert.ToDouble(decPlace))));
+            decAfter = decAfter * Convert.ToDecimal(Math.Pow(10, decPlace));
             decAfter = decAfter + 0.5M;
             decAfter = Math.Sign(decBefore) * Convert.ToInt32(decAfter);
-            return Convert.ToDecimal(decAfter / Convert.ToDecimal(Math.Pow(10, decPlace)));
+            return decAfter / Convert.ToDecimal(Math.Pow(10, decPlace));
         }
         #endregion
 

@@ -50,14 +50,14 @@ namespace ExpressMath
                         // Percentage of other lines: sums CalculatedAmount of every other line
                         // with that name, e.g. BaseValue 0.05 * 200.00 = 10.00.
                         lBaseValue = CalcOnFeeAmount(fee, x.CalcBasedOn, false, x);
-                        x.CalculatedAmount = ExpressionEngine.RoundData(Convert.ToDecimal(x.BaseValue) * lBaseValue,2);
+                        x.CalculatedAmount = ExpressionEngine.RoundData(x.BaseValue * lBaseValue,2);
                         if (x.Overriden == false)
                         {
                             // The override pass uses the referenced lines' OverridenAmount
                             // instead, so overrides flow into dependent lines; the log below then
                             // shows this second base.
                             lBaseValue = CalcOnFeeAmount(fee, x.CalcBasedOn, true, x);
-                            x.OverridenAmount = ExpressionEngine.RoundData(Convert.ToDecimal(x.BaseValue) * lBaseValue,2);
+                            x.OverridenAmount = ExpressionEngine.RoundData(x.BaseValue * lBaseValue,2);
                         }
 
                         x.CalculationDetailBuilder.Clear();
@@ -68,7 +68,7 @@ namespace ExpressMath
                     else
                     {
                         // BASE VALUE SETUP
-                        x.CalculatedAmount = Convert.ToDecimal(x.BaseValue);
+                        x.CalculatedAmount = x.BaseValue;
                         if (x.Overriden == false)  x.OverridenAmount = x.CalculatedAmount;
 
                         x.CalculationDetailBuilder.Clear();

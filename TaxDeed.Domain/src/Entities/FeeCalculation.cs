@@ -409,23 +409,23 @@ namespace TaxDeed.Domain.Entities
                     // them.
                     if (cfd.FormulaFunction.IsEmpty() && !cfd.Overriden && !cfd.VariableName.IsEmpty())
                     {
-                        string mytext = cfd.VariableName.NullSafeTrim();
+                        string variableName = cfd.VariableName.NullSafeTrim();
                         object val = null;
                         // Prefixes are checked by exact length, so a name like "feeabl:X" never
                         // matches "fee:" ("fee:" needs a colon as its fourth character). The
                         // longer prefixes therefore can't be caught by the shorter ones.
-                        if (mytext.Left(4).ToLower() == "fee:")
+                        if (variableName.Left(4).ToLower() == "fee:")
                         {
-                            string[] vals = mytext.Split(':');
-                            string val01 = "";
+                            string[] vals = variableName.Split(':');
+                            string programControl = "";
                             // "fee:PC" adds the total of every case fee with that program control.
                             // "fee:PC:Var" adds the OverridenAmount of matching disbursements
                             // instead. Any other number of parts leaves the base value untouched.
                             if (vals != null && (vals.Length == 2 || vals.Length == 3))
                             {
-                                val01 = vals[1].NullSafeTrim();
+                                programControl = vals[1].NullSafeTrim();
                             }
-                            if (!val01.IsEmpty())
+                            if (!programControl.IsEmpty())
                             {
 
                                 // The base value is reset only once the name parses, so a bad
@@ -434,7 +434,7 @@ namespace TaxDeed.Domain.Entities
 
                                 foreach (CaseFee item in caseitem.CaseFees)
                                 {
-                                    if (item.ProgramControl.NullSafeTrim().ToLower() == val01.ToLower())
+                                    if (item.ProgramControl.NullSafeTrim().ToLower() == programControl.ToLower())
                                     {
                                         // *** could be another fee with the same fee program control
                                         UpdateReferencedCaseFee(caseitem, item);
@@ -443,18 +443,18 @@ namespace TaxDeed.Domain.Entities
                                         {
 
                                             
-                                            string fdVar = "";
+                                            string disbursementVariable = "";
                                             if (vals != null)
                                             {
-                                                fdVar = vals[2].NullSafeTrim();
+                                                disbursementVariable = vals[2].NullSafeTrim();
                                             }
-                                            if (!fdVar.IsEmpty())
+                                            if (!disbursementVariable.IsEmpty())
                                             {
-                                                foreach (var fdvar in item.CaseFeeDisbursements)
+                                                foreach (var disbursement in item.CaseFeeDisbursements)
                                                 {
-                                                    if (fdvar.VariableName.NullSafeTrimToLower() == fdVar.NullSafeTrimToLower())
+                                                    if (disbursement.VariableName.NullSafeTrimToLower() == disbursementVariable.NullSafeTrimToLower())
                                                     {
-                                                        cfd.BaseValue += fdvar.OverridenAmount;
+                                                        cfd.BaseValue += disbursement.OverridenAmount;
 
                                                     }
 
@@ -474,15 +474,15 @@ namespace TaxDeed.Domain.Entities
 
                             }
                         }
-                        else if (mytext.Left(7).ToLower() == "feeabl:")
+                        else if (variableName.Left(7).ToLower() == "feeabl:")
                         {
-                            string[] vals = mytext.Split(':');
-                            string feeVar = "";
+                            string[] vals = variableName.Split(':');
+                            string programControl = "";
                             if (vals != null && vals.Length == 2)
                             {
-                                feeVar = vals[1].NullSafeTrim();
+                                programControl = vals[1].NullSafeTrim();
                             }
-                            if (!feeVar.IsEmpty())
+                            if (!programControl.IsEmpty())
                             {
 
                                 /// add together every version of this fee 
@@ -491,11 +491,11 @@ namespace TaxDeed.Domain.Entities
                                 // feeabl sums every matching fee except the newest by Id. Example:
                                 // 3 matching fees give the totals of the two lowest Ids; 1
                                 // matching fee gives 0.
-                                int c = caseitem.CaseFees.Count(t => t.ProgramControl.NullSafeTrim().ToLower() == feeVar.ToLower());
+                                int c = caseitem.CaseFees.Count(t => t.ProgramControl.NullSafeTrim().ToLower() == programControl.ToLower());
                                 int i = 0;
                                 foreach (CaseFee item in caseitem.CaseFees.OrderBy(t => t.Id))
                                 {
-                                    if (item.ProgramControl.NullSafeTrim().ToLower() == feeVar.ToLower())
+                                    if (item.ProgramControl.NullSafeTrim().ToLower() == programControl.ToLower())
                                     {
                                         // *** could be another fee with the same fee program control
                                         i += 1;
@@ -508,22 +508,22 @@ namespace TaxDeed.Domain.Entities
                                 }
                             }
                         }
-                        else if (mytext.Left(5).ToLower() == "feel:")
+                        else if (variableName.Left(5).ToLower() == "feel:")
                         {
-                            string[] vals = mytext.Split(':');
-                            string val01 = "";
+                            string[] vals = variableName.Split(':');
+                            string programControl = "";
                             if (vals != null && vals.Length == 2)
                             {
-                                val01 = vals[1].NullSafeTrim();
+                                programControl = vals[1].NullSafeTrim();
                             }
-                            if (!val01.IsEmpty())
+                            if (!programControl.IsEmpty())
                             {
                                 // update the latest fee only
                                 cfd.BaseValue = 0;
                                 // feel takes only the highest-Id matching fee.
                                 foreach (CaseFee item in caseitem.CaseFees.OrderByDescending(t => t.Id))
                                 {
-                                    if (item.ProgramControl.NullSafeTrim().ToLower() == val01.ToLower())
+                                    if (item.ProgramControl.NullSafeTrim().ToLower() == programControl.ToLower())
                                     {
                                         // *** could be another fee with the same fee program control
                                         UpdateReferencedCaseFee(caseitem, item);
@@ -534,68 +534,68 @@ namespace TaxDeed.Domain.Entities
 
                             }
                         }
-                        else if (mytext.Left(5).ToLower() == "feei:")
+                        else if (variableName.Left(5).ToLower() == "feei:")
                         {
                             // * fee on interest
-                            string[] vals = mytext.Split(':');
-                            string val01 = "";
+                            string[] vals = variableName.Split(':');
+                            string programControl = "";
                             if (vals != null && vals.Length == 2)
                             {
-                                val01 = vals[1].NullSafeTrim();
+                                programControl = vals[1].NullSafeTrim();
                             }
-                            if (!val01.IsEmpty())
+                            if (!programControl.IsEmpty())
                             {
                                 cfd.BaseValue = 0;
-                                cfd.BaseValue += caseitem.SaleInterestAmount(val01);
+                                cfd.BaseValue += caseitem.SaleInterestAmount(programControl);
                             }
 
                         }
-                        else if (mytext.Left(6).ToLower() == "feeri:")
+                        else if (variableName.Left(6).ToLower() == "feeri:")
                         {
                             // * fee on interest
-                            string[] vals = mytext.Split(':');
-                            string val01 = "";
+                            string[] vals = variableName.Split(':');
+                            string programControl = "";
                             if (vals != null && vals.Length == 2)
                             {
-                                val01 = vals[1].NullSafeTrim();
+                                programControl = vals[1].NullSafeTrim();
                             }
-                            if (!val01.IsEmpty())
+                            if (!programControl.IsEmpty())
                             {
                                 cfd.BaseValue = 0;
                                 // The two flags select the plain, "abl" and "l" variants of
                                 // redemption interest; their meaning lives in
                                 // RedemptionInterestAmount.
-                                cfd.BaseValue += caseitem.RedemptionInterestAmount(val01, false,false);
+                                cfd.BaseValue += caseitem.RedemptionInterestAmount(programControl, false,false);
                             }
                         }
-                        else if (mytext.Left(9).ToLower() == "feeriabl:")
+                        else if (variableName.Left(9).ToLower() == "feeriabl:")
                         {
                             // * fee on interest
-                            string[] vals = mytext.Split(':');
-                            string val01 = "";
+                            string[] vals = variableName.Split(':');
+                            string programControl = "";
                             if (vals != null && vals.Length == 2)
                             {
-                                val01 = vals[1].NullSafeTrim();
+                                programControl = vals[1].NullSafeTrim();
                             }
-                            if (!val01.IsEmpty())
+                            if (!programControl.IsEmpty())
                             {
                                 cfd.BaseValue = 0;
-                                cfd.BaseValue += caseitem.RedemptionInterestAmount(val01, true, false);
+                                cfd.BaseValue += caseitem.RedemptionInterestAmount(programControl, true, false);
                             }
                         }
-                        else if (mytext.Left(7).ToLower() == "feeril:")
+                        else if (variableName.Left(7).ToLower() == "feeril:")
                         {
                             // * fee on interest
-                            string[] vals = mytext.Split(':');
-                            string val01 = "";
+                            string[] vals = variableName.Split(':');
+                            string programControl = "";
                             if (vals != null && vals.Length == 2)
                             {
-                                val01 = vals[1].NullSafeTrim();
+                                programControl = vals[1].NullSafeTrim();
                             }
-                            if (!val01.IsEmpty())
+                            if (!programControl.IsEmpty())
                             {
                                 cfd.BaseValue = 0;
-                                cfd.BaseValue += caseitem.RedemptionInterestAmount(val01, false, true);
+                                cfd.BaseValue += caseitem.RedemptionInterestAmount(programControl, false, true);
                             }
                         }
                         else
@@ -605,7 +605,7 @@ namespace TaxDeed.Domain.Entities
             
                             // FeeDate is read from the case fee, not the case, and is matched
                             // case-sensitively, unlike the prefixes.
-                            if (mytext == "FeeDate")
+                            if (variableName == "FeeDate")
                             {
                                 cfd.DateVariable = Convert.ToDateTime(caseFee.FeeDate.GetValueOrDefault());
                                 // Dates before 2000-01-01, including the default from a missing
@@ -619,24 +619,24 @@ namespace TaxDeed.Domain.Entities
                             else
                             {
                                 //Reflection
-                                PropertyInfo[] caseitems = typeof(Case).GetProperties();
-                                foreach (PropertyInfo caseitem01 in caseitems)
+                                PropertyInfo[] caseProperties = typeof(Case).GetProperties();
+                                foreach (PropertyInfo property in caseProperties)
                                 {
 
                                     // Property names are matched exactly and case-sensitively. A
                                     // name with no matching Case property leaves the disbursement
                                     // unchanged.
-                                    if (caseitem01.Name.NullSafeTrim() == mytext)
+                                    if (property.Name.NullSafeTrim() == variableName)
                                     {
 
 
-                                        val = caseitem01.GetValue(caseitem, null);
+                                        val = property.GetValue(caseitem, null);
                                         // VariableType 0 means a numeric base value; any other
                                         // value is read as a date.
                                         if (cfd.VariableType == 0)
                                         {
 
-                                            if (mytext == "TotalCertified")
+                                            if (variableName == "TotalCertified")
                                             {
                                                 // When the setting is on, any positive fee
                                                 // adjustment makes the certified base zero. Zero or
@@ -904,8 +904,8 @@ namespace TaxDeed.Domain.Entities
 
             public static bool IsShortagePaymentMissing()
             {
-                PaymentType cp = GetShortagePayment();
-                if (cp == null)
+                PaymentType paymentType = GetShortagePayment();
+                if (paymentType == null)
                 {
                     return true;
                 }
@@ -914,8 +914,8 @@ namespace TaxDeed.Domain.Entities
 
             public static bool IsCashRefundPaymentMissing()
             {
-                PaymentType cp = GetCashRefundPayment();
-                if (cp == null)
+                PaymentType paymentType = GetCashRefundPayment();
+                if (paymentType == null)
                 {
                     return true;
                 }
@@ -927,8 +927,8 @@ namespace TaxDeed.Domain.Entities
 
             public static bool IsCheckRefundFeeMissing()
             {
-                Fee cp = GetCheckRefundFee();
-                if (cp == null)
+                Fee fee = GetCheckRefundFee();
+                if (fee == null)
                 {
                     return true;
                 }
@@ -937,8 +937,8 @@ namespace TaxDeed.Domain.Entities
 
             public static bool IsCheckRefundWritingFeeMissing()
             {
-                Fee cp = GetCheckRefundWritingFee();
-                if (cp == null)
+                Fee fee = GetCheckRefundWritingFee();
+                if (fee == null)
                 {
                     return true;
                 }
@@ -948,8 +948,8 @@ namespace TaxDeed.Domain.Entities
 
             public static bool IsOverPaymentFeeMissing()
             {
-                Fee cp = GetOverPaymentFee();
-                if (cp == null)
+                Fee fee = GetOverPaymentFee();
+                if (fee == null)
                 {
                     return true;
                 }
@@ -958,8 +958,8 @@ namespace TaxDeed.Domain.Entities
 
             public static bool IsCashRefundFeeMissing()
             {
-                Fee cp = GetCashRefundFee();
-                if (cp == null)
+                Fee fee = GetCashRefundFee();
+                if (fee == null)
                 {
                     return true;
                 }
@@ -1038,11 +1038,11 @@ namespace TaxDeed.Domain.Entities
                 decimal retVal = 0;
 
 
-                foreach (ReceiptPayment rp01 in entity.Receipt.ReceiptPayments)
+                foreach (ReceiptPayment payment in entity.Receipt.ReceiptPayments)
                 {
-                    if (rp01.PaymentAmount.HasValue && IsPaymentCheck(rp01))
+                    if (payment.PaymentAmount.HasValue && IsPaymentCheck(payment))
                     {
-                        retVal += rp01.PaymentAmount.Value;
+                        retVal += payment.PaymentAmount.Value;
                     }
 
                 }
@@ -1052,11 +1052,11 @@ namespace TaxDeed.Domain.Entities
             public static decimal TotalReceiptCashPayments(ReceiptPostParams entity)
             {
                 decimal retVal = 0;
-                foreach (ReceiptPayment rp01 in entity.Receipt.ReceiptPayments)
+                foreach (ReceiptPayment payment in entity.Receipt.ReceiptPayments)
                 {
-                    if (rp01.PaymentAmount.HasValue && IsPaymentCash(rp01))
+                    if (payment.PaymentAmount.HasValue && IsPaymentCash(payment))
                     {
-                        retVal += rp01.PaymentAmount.Value;
+                        retVal += payment.PaymentAmount.Value;
                     }
                 }
                 return retVal;
@@ -1096,14 +1096,14 @@ namespace TaxDeed.Domain.Entities
             /// </summary>
             public static bool CheckFeeType(long feeTypeId, string feeType)
             {
-                Fee ft = null;
+                Fee fee = null;
                 if (feeTypeId > 0)
                 {
-                    ft = GetFeeFromFeeID(feeTypeId);
+                    fee = GetFeeFromFeeID(feeTypeId);
                 }
                 
 
-                if (ft != null && ft.ProgramControl.NullSafeTrim().ToLower() == feeType.NullSafeTrim().ToLower())
+                if (fee != null && fee.ProgramControl.NullSafeTrim().ToLower() == feeType.NullSafeTrim().ToLower())
                 {
                     return true;
                 }
@@ -1177,11 +1177,11 @@ namespace TaxDeed.Domain.Entities
             public static decimal TotalReceiptEscrowPayments(ReceiptPostParams entity)
             {
                 decimal retVal = 0;
-                foreach (ReceiptPayment rp01 in entity.Receipt.ReceiptPayments)
+                foreach (ReceiptPayment payment in entity.Receipt.ReceiptPayments)
                 {
-                    if (rp01.PaymentAmount.HasValue && IsPaymentEscrow(rp01))
+                    if (payment.PaymentAmount.HasValue && IsPaymentEscrow(payment))
                     {
-                        retVal += rp01.PaymentAmount.Value;
+                        retVal += payment.PaymentAmount.Value;
                     }
                 }
                 return retVal;
@@ -1190,11 +1190,11 @@ namespace TaxDeed.Domain.Entities
             public static decimal TotalReceiptDeferredPayments(ReceiptPostParams entity)
             {
                 decimal retVal = 0;
-                foreach (ReceiptPayment rp01 in entity.Receipt.ReceiptPayments)
+                foreach (ReceiptPayment payment in entity.Receipt.ReceiptPayments)
                 {
-                    if (rp01.PaymentAmount.HasValue && IsPaymentDeferred(rp01))
+                    if (payment.PaymentAmount.HasValue && IsPaymentDeferred(payment))
                     {
-                        retVal += rp01.PaymentAmount.Value;
+                        retVal += payment.PaymentAmount.Value;
                     }
                 }
                 return retVal;
@@ -1260,12 +1260,12 @@ namespace TaxDeed.Domain.Entities
             public static decimal CashOverpaymentAmount(ReceiptPostParams entity)
             {
                 //2/25/2018
-                decimal tcp = TotalReceiptCashPayments(entity);
+                decimal cashTotal = TotalReceiptCashPayments(entity);
                 // If the overpayment is at least the cash total, the cash total is returned, e.g.
                 // 25 cash with 40 over gives 25.
-                if (entity.OverPaymentAmount() >= tcp)
+                if (entity.OverPaymentAmount() >= cashTotal)
                 {
-                    return tcp;
+                    return cashTotal;
                 } else
                 {
                     return entity.OverPaymentAmount();
@@ -1281,10 +1281,10 @@ namespace TaxDeed.Domain.Entities
             public static decimal EscrowOverpaymentAmount(ReceiptPostParams entity)
             {
                 //2/25/2018
-                decimal tcp = TotalReceiptEscrowPayments(entity);
-                if (entity.OverPaymentAmount() >= tcp)
+                decimal escrowTotal = TotalReceiptEscrowPayments(entity);
+                if (entity.OverPaymentAmount() >= escrowTotal)
                 {
-                    return tcp;
+                    return escrowTotal;
                 } else
                 {
                     return entity.OverPaymentAmount();
@@ -1345,12 +1345,12 @@ namespace TaxDeed.Domain.Entities
                     {
                         if (pmt.PaymentAmount.HasValue && pmt.PaymentAmount > 0)
                         {
-                            decimal toProcess2 = pmt.PaymentAmount.Value - EscrowOverpaymentAmount(entity);
-                            if (toProcess2 < 0)
+                            decimal toProcess = pmt.PaymentAmount.Value - EscrowOverpaymentAmount(entity);
+                            if (toProcess < 0)
                             {
-                                toProcess2 = pmt.PaymentAmount.Value;
+                                toProcess = pmt.PaymentAmount.Value;
                             }
-                            pmt.PaymentAmount = toProcess2;
+                            pmt.PaymentAmount = toProcess;
                         }
                     }
 
@@ -1426,13 +1426,13 @@ namespace TaxDeed.Domain.Entities
                 //shortage
                 if (ShortageInRange(entity.ShortageAmount()))
                 {
-                    PaymentType ctp = GetShortagePayment();
-                    if (ctp == null)
+                    PaymentType paymentType = GetShortagePayment();
+                    if (paymentType == null)
                     {
                         throw new Exception("Shortage Payment Missing");
                     }
 
-                    entity.Receipt.AddPayment(ctp, entity.ShortageAmount(), "");
+                    entity.Receipt.AddPayment(paymentType, entity.ShortageAmount(), "");
                 }
                 else
                 {
@@ -1476,8 +1476,8 @@ namespace TaxDeed.Domain.Entities
             public static void ProcessCashRefund(ReceiptPostParams entity)
             {
                 //cash refund payment
-                PaymentType ctp = GetCashRefundPayment();
-                if (ctp == null)
+                PaymentType paymentType = GetCashRefundPayment();
+                if (paymentType == null)
                 {
                     throw new Exception("Cash Refund Payment Missing");
                 }
@@ -1485,7 +1485,7 @@ namespace TaxDeed.Domain.Entities
                 //*** add cash refund payment for amount of overpayment amount
                 decimal cashRefund = entity.OverPaymentAmount();
                     
-                    entity.Receipt.AddPayment(ctp, -1 * entity.OverPaymentAmount(), "");
+                    entity.Receipt.AddPayment(paymentType, -1 * entity.OverPaymentAmount(), "");
 
                 Fee overPaymentFee = GetOverPaymentFee();
                 Fee cashRefundFee = GetCashRefundFee();
@@ -1514,16 +1514,16 @@ namespace TaxDeed.Domain.Entities
             public static void ProcessEscrowRefund(ReceiptPostParams entity)
             {
                 //escrow refund payment
-                PaymentType ctp = GetEscrowRefundPayment();
-                if (ctp == null)
+                PaymentType paymentType = GetEscrowRefundPayment();
+                if (paymentType == null)
                 {
                     throw new Exception("Escrow Payment Missing");
                 }
 
                 // Captured before the negative escrow payment is added, for the same reason as in
                 // the cash refund; the fees below use this figure, not a value read again.
-                decimal cashRefund = entity.OverPaymentAmount();
-                entity.Receipt.AddPayment(ctp, -1 * entity.OverPaymentAmount(), $"Escrow Deposit: { entity.OverPaymentAmount().ToString("c")}");
+                decimal escrowRefund = entity.OverPaymentAmount();
+                entity.Receipt.AddPayment(paymentType, -1 * entity.OverPaymentAmount(), $"Escrow Deposit: { entity.OverPaymentAmount().ToString("c")}");
 
                 Fee overPaymentFee = GetOverPaymentFee();
                 Fee escrowDepositRefundFee = GetEscrowRefundFee();
@@ -1537,12 +1537,12 @@ namespace TaxDeed.Domain.Entities
                     throw new Exception("EscrowDepositRefundFee missing");
                 }
 
-                overPaymentFee.ChangeFee(cashRefund, true);
+                overPaymentFee.ChangeFee(escrowRefund, true);
                 entity.AddFee(overPaymentFee);
 
                 // Same rule as the cash refund: the first disbursement carries the negated refund
                 // amount, so the escrow deposit refund fee needs at least one disbursement.
-                escrowDepositRefundFee.FeeDisbursements.ElementAt(0).BaseValue = -1 * cashRefund;
+                escrowDepositRefundFee.FeeDisbursements.ElementAt(0).BaseValue = -1 * escrowRefund;
                 entity.AddFee(escrowDepositRefundFee);
             }
 

@@ -51,34 +51,34 @@ namespace TaxDeed.Domain.DTOs
 			dto.ModifyByUserId = item.ModifyByUserId;
 			dto.ModifyDate = item.ModifyDate;
 			
-			RoleRightDTO childDTO1;
-			RoleUserDTO childDTO2;
+			RoleRightDTO roleRightDTO;
+			RoleUserDTO roleUserDTO;
 			
 			// Child rows are copied field by field into new DTOs. Later changes to the DTO lists
 			// do not alter the entity's collections.
-			foreach (var childItem1 in item.RoleRights)
+			foreach (var roleRight in item.RoleRights)
 			{
-				childDTO1 = new RoleRightDTO();
-				childDTO1.Id = childItem1.Id;
-				childDTO1.RoleId = childItem1.RoleId;
-				childDTO1.RightId = childItem1.RightId;
-				childDTO1.CreateByUserId = childItem1.CreateByUserId;
-				childDTO1.CreateDate = childItem1.CreateDate;
-				childDTO1.ModifyByUserId = childItem1.ModifyByUserId;
-				childDTO1.ModifyDate = childItem1.ModifyDate;	
-				dto.RoleRights.Add(childDTO1);			
+				roleRightDTO = new RoleRightDTO();
+				roleRightDTO.Id = roleRight.Id;
+				roleRightDTO.RoleId = roleRight.RoleId;
+				roleRightDTO.RightId = roleRight.RightId;
+				roleRightDTO.CreateByUserId = roleRight.CreateByUserId;
+				roleRightDTO.CreateDate = roleRight.CreateDate;
+				roleRightDTO.ModifyByUserId = roleRight.ModifyByUserId;
+				roleRightDTO.ModifyDate = roleRight.ModifyDate;	
+				dto.RoleRights.Add(roleRightDTO);			
 			}			
-			foreach (var childItem2 in item.RoleUsers)
+			foreach (var roleUser in item.RoleUsers)
 			{
-				childDTO2 = new RoleUserDTO();
-				childDTO2.Id = childItem2.Id;
-				childDTO2.RoleId = childItem2.RoleId;
-				childDTO2.UserId = childItem2.UserId;
-				childDTO2.CreateByUserId = childItem2.CreateByUserId;
-				childDTO2.CreateDate = childItem2.CreateDate;
-				childDTO2.ModifyByUserId = childItem2.ModifyByUserId;
-				childDTO2.ModifyDate = childItem2.ModifyDate;	
-				dto.RoleUsers.Add(childDTO2);			
+				roleUserDTO = new RoleUserDTO();
+				roleUserDTO.Id = roleUser.Id;
+				roleUserDTO.RoleId = roleUser.RoleId;
+				roleUserDTO.UserId = roleUser.UserId;
+				roleUserDTO.CreateByUserId = roleUser.CreateByUserId;
+				roleUserDTO.CreateDate = roleUser.CreateDate;
+				roleUserDTO.ModifyByUserId = roleUser.ModifyByUserId;
+				roleUserDTO.ModifyDate = roleUser.ModifyDate;	
+				dto.RoleUsers.Add(roleUserDTO);			
 			}
 			
 			return dto;
@@ -100,36 +100,36 @@ namespace TaxDeed.Domain.DTOs
 			entity.ModifyByUserId = item.ModifyByUserId;
 			entity.ModifyDate = item.ModifyDate;
 			
-			RoleRight childEntity1;
-			RoleUser childEntity2;
+			RoleRight roleRightEntity;
+			RoleUser roleUserEntity;
 					
 			// The loops add to entity.RoleRights and entity.RoleUsers without creating them, so
 			// the Role constructor must initialise both collections.
-			foreach (var childItem1 in item.RoleRights)
+			foreach (var roleRight in item.RoleRights)
 			{
-				childEntity1 = new RoleRight();
-				childEntity1.Id = childItem1.Id;
-				childEntity1.RoleId = childItem1.RoleId;
-				childEntity1.RightId = childItem1.RightId;
-				childEntity1.CreateByUserId = childItem1.CreateByUserId;
-				childEntity1.CreateDate = childItem1.CreateDate;
-				childEntity1.ModifyByUserId = childItem1.ModifyByUserId;
-				childEntity1.ModifyDate = childItem1.ModifyDate;
+				roleRightEntity = new RoleRight();
+				roleRightEntity.Id = roleRight.Id;
+				roleRightEntity.RoleId = roleRight.RoleId;
+				roleRightEntity.RightId = roleRight.RightId;
+				roleRightEntity.CreateByUserId = roleRight.CreateByUserId;
+				roleRightEntity.CreateDate = roleRight.CreateDate;
+				roleRightEntity.ModifyByUserId = roleRight.ModifyByUserId;
+				roleRightEntity.ModifyDate = roleRight.ModifyDate;
 				// Each child keeps the RoleId it carried in the DTO. Nothing here makes it match
 				// entity.Id.
-				entity.RoleRights.Add(childEntity1);
+				entity.RoleRights.Add(roleRightEntity);
 			}			
-			foreach (var childItem2 in item.RoleUsers)
+			foreach (var roleUser in item.RoleUsers)
 			{
-				childEntity2 = new RoleUser();
-				childEntity2.Id = childItem2.Id;
-				childEntity2.RoleId = childItem2.RoleId;
-				childEntity2.UserId = childItem2.UserId;
-				childEntity2.CreateByUserId = childItem2.CreateByUserId;
-				childEntity2.CreateDate = childItem2.CreateDate;
-				childEntity2.ModifyByUserId = childItem2.ModifyByUserId;
-				childEntity2.ModifyDate = childItem2.ModifyDate;
-				entity.RoleUsers.Add(childEntity2);
+				roleUserEntity = new RoleUser();
+				roleUserEntity.Id = roleUser.Id;
+				roleUserEntity.RoleId = roleUser.RoleId;
+				roleUserEntity.UserId = roleUser.UserId;
+				roleUserEntity.CreateByUserId = roleUser.CreateByUserId;
+				roleUserEntity.CreateDate = roleUser.CreateDate;
+				roleUserEntity.ModifyByUserId = roleUser.ModifyByUserId;
+				roleUserEntity.ModifyDate = roleUser.ModifyDate;
+				entity.RoleUsers.Add(roleUserEntity);
 			}
 			
 			return entity;

@@ -380,16 +380,16 @@ namespace TaxDeed.Domain.Entities
                     oddSum += PIC[i];
                 }
                 int total = evenX3 + oddSum;
-                int x = 0;
+                int checkDigit = 0;
                 for (int i =0; i <10;  i++)
                 {
                     if ((total+i)%10 == 0)
                     {
-                        x = i;
+                        checkDigit = i;
                         break;
                     }
                 }
-                return x;
+                return checkDigit;
             }
         }
 

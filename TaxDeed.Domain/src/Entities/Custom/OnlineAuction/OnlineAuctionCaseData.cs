@@ -60,25 +60,25 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
 
             // A party whose type matches both the applicant and the owner type is added twice,
             // once with each title.
-            foreach (var pi in caseInfo.Parties)
+            foreach (var party in caseInfo.Parties)
             {
-                if (pi.PartyTypeId == caseInfo.PartyTypeForApplicant)
+                if (party.PartyTypeId == caseInfo.PartyTypeForApplicant)
                 {
-                    var op1 = new OnlineAuctionPartyInfo();
-                    op1.FullName = pi.PartyName;
+                    var partyInfo = new OnlineAuctionPartyInfo();
+                    partyInfo.FullName = party.PartyName;
                     // This exact text is later rewritten to a code in the Grant Street output, so
                     // it must match.
-                    op1.Title = "Certificate Holder";
-                    op1.TaxID = pi.TaxNumber;
-                    ret.PartyInfo.Add(op1);
+                    partyInfo.Title = "Certificate Holder";
+                    partyInfo.TaxID = party.TaxNumber;
+                    ret.PartyInfo.Add(partyInfo);
                 }
-                if (pi.PartyTypeId == caseInfo.PartyTypeForOwner)
+                if (party.PartyTypeId == caseInfo.PartyTypeForOwner)
                 {
-                    var op1 = new OnlineAuctionPartyInfo();
-                    op1.FullName = pi.PartyName;
-                    op1.Title = "Property Owner";
-                    op1.TaxID = pi.TaxNumber;
-                    ret.PartyInfo.Add(op1);
+                    var partyInfo = new OnlineAuctionPartyInfo();
+                    partyInfo.FullName = party.PartyName;
+                    partyInfo.Title = "Property Owner";
+                    partyInfo.TaxID = party.TaxNumber;
+                    ret.PartyInfo.Add(partyInfo);
                 }
             }
 

@@ -412,8 +412,7 @@ namespace TaxDeed.Domain.Entities
         /// </summary>
         public DateTime GetValidDateForApprovalQueue()
         {
-            var d = DateTime.Now;
-            return d.AddDays((double)ApprovalDays.GetValueOrDefault());
+            return DateTime.Now.AddDays(ApprovalDays.GetValueOrDefault());
         }
 
     }

@@ -607,7 +607,7 @@ namespace TaxDeed.Domain.Entities
                             // case-sensitively, unlike the prefixes.
                             if (variableName == "FeeDate")
                             {
-                                cfd.DateVariable = Convert.ToDateTime(caseFee.FeeDate.GetValueOrDefault());
+                                cfd.DateVariable = caseFee.FeeDate.GetValueOrDefault();
                                 // Dates before 2000-01-01, including the default from a missing
                                 // FeeDate, are raised to that floor.
                                 if (cfd.DateVariable < new DateTime(2000, 1, 1))

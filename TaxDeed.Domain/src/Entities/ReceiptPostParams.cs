@@ -141,7 +141,7 @@ namespace TaxDeed.Domain.Entities
             if (CaseReceipts != null && CaseReceipts.Count > 0)
                     cnt = CaseReceipts.Count;
             
-            return Receipt.TotalPayments() / Convert.ToDecimal(cnt);
+            return Receipt.TotalPayments() / cnt;
         }
         /// <summary>
         /// A positive result means the case receipt is short of its even share of payments. A

@@ -106,8 +106,7 @@ namespace TaxDeed.Domain.DTOs
         public string ToXML()
         {
             var dto = this;
-            string xml = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
-            return xml;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
         }
 
         /// <summary>
@@ -130,8 +129,7 @@ namespace TaxDeed.Domain.DTOs
         /// </summary>
         public static LookupListDTO LoadXML(string xml)
         {
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<LookupListDTO>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<LookupListDTO>(xml);
         }
 
         /// <summary>
@@ -141,8 +139,7 @@ namespace TaxDeed.Domain.DTOs
         public static LookupListDTO LoadXMLFromFile(string file)
         {
             string xml = File.ReadAllText(file);
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<LookupListDTO>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<LookupListDTO>(xml);
         }
 
         #endregion

@@ -71,8 +71,7 @@ namespace TaxDeed.Domain.DTOs
         public string ToXML()
         {
             var dto = this;
-            string xml = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
-            return xml;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
         }
 
         /// <summary>
@@ -94,15 +93,13 @@ namespace TaxDeed.Domain.DTOs
         /// </summary>
         public static LookupListDTOs LoadXML(string xml)
         {
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<LookupListDTOs>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<LookupListDTOs>(xml);
         }
 
         public static LookupListDTOs LoadXMLFromFile(string file)
         {
             string xml = File.ReadAllText(file);
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<LookupListDTOs>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<LookupListDTOs>(xml);
         }
 
         #endregion

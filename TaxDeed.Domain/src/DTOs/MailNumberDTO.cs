@@ -124,8 +124,7 @@ namespace TaxDeed.Domain.DTOs
         public string ToXML()
         {
             var dto = this;
-            string xml = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
-            return xml;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
         }
 
         /// <summary>
@@ -148,8 +147,7 @@ namespace TaxDeed.Domain.DTOs
         /// </summary>
         public static MailNumberDTO LoadXML(string xml)
         {
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<MailNumberDTO>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<MailNumberDTO>(xml);
         }
 
         /// <summary>
@@ -158,8 +156,7 @@ namespace TaxDeed.Domain.DTOs
         public static MailNumberDTO LoadXMLFromFile(string file)
         {
             string xml = File.ReadAllText(file);
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<MailNumberDTO>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<MailNumberDTO>(xml);
         }
 
         #endregion

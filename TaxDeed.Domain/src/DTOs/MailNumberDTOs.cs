@@ -70,8 +70,7 @@ namespace TaxDeed.Domain.DTOs
         public string ToXML()
         {
             var dto = this;
-            string xml = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
-            return xml;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
         }
 
         /// <summary>
@@ -93,15 +92,13 @@ namespace TaxDeed.Domain.DTOs
         /// </summary>
         public static MailNumberDTOs LoadXML(string xml)
         {
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<MailNumberDTOs>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<MailNumberDTOs>(xml);
         }
 
         public static MailNumberDTOs LoadXMLFromFile(string file)
         {
             string xml = File.ReadAllText(file);
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<MailNumberDTOs>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<MailNumberDTOs>(xml);
         }
 
         #endregion

@@ -105,8 +105,7 @@ namespace TaxDeed.Domain.DTOs
         public string ToXML()
         {
             var dto = this;
-            string xml = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
-            return xml;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.SerializeResponse(dto, dto.GetType());
         }
 
         /// <summary>
@@ -129,15 +128,13 @@ namespace TaxDeed.Domain.DTOs
         /// </summary>
         public static NoteDTO LoadXML(string xml)
         {
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<NoteDTO>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<NoteDTO>(xml);
         }
 
         public static NoteDTO LoadXMLFromFile(string file)
         {
             string xml = File.ReadAllText(file);
-            var currentObject = TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<NoteDTO>(xml);
-            return currentObject;
+            return TaxDeed.Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<NoteDTO>(xml);
         }
 
         #endregion

@@ -355,8 +355,7 @@ namespace TaxDeed.Domain.DTOs
         /// </summary>
         public static ReceiptDTO LoadXML(string xml)
         {
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptDTO>(xml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptDTO>(xml);
         }
 
         /// <summary>
@@ -367,8 +366,7 @@ namespace TaxDeed.Domain.DTOs
         {
             var loaadedXml = File.ReadAllText(file);
 
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptDTO>(loaadedXml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptDTO>(loaadedXml);
         }
       }
         

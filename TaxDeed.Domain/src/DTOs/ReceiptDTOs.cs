@@ -85,16 +85,14 @@ namespace TaxDeed.Domain.DTOs
 
         public static ReceiptDTOs LoadXML(string xml)
         {
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptDTOs>(xml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptDTOs>(xml);
         }
 
         public static ReceiptDTOs LoadXMLFromFile(string file)
         {
             var loaadedXml = File.ReadAllText(file);
 
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptDTOs>(loaadedXml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptDTOs>(loaadedXml);
         }
       }
         

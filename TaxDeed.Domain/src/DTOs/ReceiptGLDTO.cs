@@ -158,8 +158,7 @@ namespace TaxDeed.Domain.DTOs
 
         public static ReceiptGLDTO LoadXML(string xml)
         {
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptGLDTO>(xml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptGLDTO>(xml);
         }
 
         /// <summary>
@@ -170,8 +169,7 @@ namespace TaxDeed.Domain.DTOs
         {
             var loaadedXml = File.ReadAllText(file);
 
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptGLDTO>(loaadedXml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptGLDTO>(loaadedXml);
         }
       }
         

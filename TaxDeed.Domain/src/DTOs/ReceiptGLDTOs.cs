@@ -86,16 +86,14 @@ namespace TaxDeed.Domain.DTOs
 
         public static ReceiptGLDTOs LoadXML(string xml)
         {
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptGLDTOs>(xml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptGLDTOs>(xml);
         }
 
         public static ReceiptGLDTOs LoadXMLFromFile(string file)
         {
             var loaadedXml = File.ReadAllText(file);
 
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptGLDTOs>(loaadedXml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptGLDTOs>(loaadedXml);
         }
       }
         

@@ -153,8 +153,7 @@ namespace TaxDeed.Domain.DTOs
 
         public static ReceiptPaymentDTO LoadXML(string xml)
         {
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptPaymentDTO>(xml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptPaymentDTO>(xml);
         }
 
         /// <summary>
@@ -164,8 +163,7 @@ namespace TaxDeed.Domain.DTOs
         {
             var loaadedXml = File.ReadAllText(file);
 
-            var deserializedResponse = Serializer.DeserializeResponse<ReceiptPaymentDTO>(loaadedXml);
-            return deserializedResponse;
+            return Serializer.DeserializeResponse<ReceiptPaymentDTO>(loaadedXml);
         }
       }
         

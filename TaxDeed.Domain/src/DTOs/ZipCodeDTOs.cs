@@ -51,8 +51,7 @@ namespace TaxDeed.Domain.DTOs
 
         public string ToXML()
         {
-            string xml = Serializer.SerializeResponse(this, this.GetType());
-            return xml;
+            return Serializer.SerializeResponse(this, this.GetType());
         }
 
         /// <summary>

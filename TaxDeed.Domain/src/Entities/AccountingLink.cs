@@ -154,8 +154,7 @@ namespace TaxDeed.Domain.Entities
             // Round-trips through the DTO, so the copy holds only what the DTO maps, and its
             // constructor gives it a new InstanceID.
             AccountingLinkDTO dto = AccountingLinkDTO.GetDTOFromDomainEntity(this);
-            AccountingLink e = AccountingLinkDTO.GetDomainEntityFromDTO(dto);
-            return e;
+            return AccountingLinkDTO.GetDomainEntityFromDTO(dto);
         }
         #endregion
 
@@ -434,16 +433,14 @@ namespace TaxDeed.Domain.Entities
         //xml is serialized entire object in xml format
         public static AccountingLink LoadXML(string xml)
         {
-            AccountingLink val = Serializer.DeserializeResponse<AccountingLink>(xml);
-            return val;
+            return Serializer.DeserializeResponse<AccountingLink>(xml);
         }
 
         //file
         public static AccountingLink LoadXMLFromFile(string file)
         {
             // Reads the whole file into memory before deserializing.
-            AccountingLink val = Serializer.DeserializeResponse<AccountingLink>(System.IO.File.ReadAllText(file));
-            return val;
+            return Serializer.DeserializeResponse<AccountingLink>(System.IO.File.ReadAllText(file));
         }
         #endregion
 

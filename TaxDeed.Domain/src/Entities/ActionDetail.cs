@@ -143,8 +143,7 @@ namespace TaxDeed.Domain.Entities
             // The DTO round-trip decides what is copied, including whether the ActionHeader
             // reference is carried over.
             ActionDetailDTO dto = ActionDetailDTO.GetDTOFromDomainEntity(this);
-            ActionDetail e = ActionDetailDTO.GetDomainEntityFromDTO(dto);
-            return e;
+            return ActionDetailDTO.GetDomainEntityFromDTO(dto);
         }
         #endregion
 
@@ -324,16 +323,14 @@ namespace TaxDeed.Domain.Entities
         //xml is serialized entire object in xml format
         public static ActionDetail LoadXML(string xml)
         {
-            ActionDetail val = Serializer.DeserializeResponse<ActionDetail>(xml);
-            return val;
+            return Serializer.DeserializeResponse<ActionDetail>(xml);
         }
 
         //file
         public static ActionDetail LoadXMLFromFile(string file)
         {
             // Reads the whole file into memory before deserializing.
-            ActionDetail val = Serializer.DeserializeResponse<ActionDetail>(System.IO.File.ReadAllText(file));
-            return val;
+            return Serializer.DeserializeResponse<ActionDetail>(System.IO.File.ReadAllText(file));
         }
         #endregion
         #endregion

@@ -145,8 +145,7 @@ namespace TaxDeed.Domain.Entities
             // Whether child details come along depends on what the DTO maps; CopyWithoutIDs relies
             // on them being present.
             ActionHeaderDTO dto = ActionHeaderDTO.GetDTOFromDomainEntity(this);
-            ActionHeader e = ActionHeaderDTO.GetDomainEntityFromDTO(dto);
-            return e;
+            return ActionHeaderDTO.GetDomainEntityFromDTO(dto);
         }
         #endregion
 
@@ -330,16 +329,14 @@ namespace TaxDeed.Domain.Entities
         //xml is serialized entire object in xml format
         public static ActionHeader LoadXML(string xml)
         {
-            ActionHeader val = Serializer.DeserializeResponse<ActionHeader>(xml);
-            return val;
+            return Serializer.DeserializeResponse<ActionHeader>(xml);
         }
 
         //file
         public static ActionHeader LoadXMLFromFile(string file)
         {
             // Reads the whole file into memory before deserializing.
-            ActionHeader val = Serializer.DeserializeResponse<ActionHeader>(System.IO.File.ReadAllText(file));
-            return val;
+            return Serializer.DeserializeResponse<ActionHeader>(System.IO.File.ReadAllText(file));
         }
         #endregion
         public override string ToString()

@@ -481,9 +481,7 @@ namespace TaxDeed.Domain.Entities
         {
             var dto = Domain.DTOs.CaseDTO.GetDTOFromDomainEntity(this);
 
-            var entity = Domain.DTOs.CaseDTO.GetDomainEntityFromDTO(dto);
-
-            return entity;
+            return Domain.DTOs.CaseDTO.GetDomainEntityFromDTO(dto);
         }
         #endregion
         public Case()
@@ -1101,8 +1099,7 @@ namespace TaxDeed.Domain.Entities
         /// <returns></returns>
         private decimal GetSurplusFundsToDisburseAmount()
         {
-            var amt = GetPurchaseTypeAmount();
-            return amt;
+            return GetPurchaseTypeAmount();
         }
         private decimal GetSurplusFeesAmount()
         {

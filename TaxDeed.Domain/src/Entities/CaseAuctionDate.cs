@@ -584,8 +584,7 @@ namespace TaxDeed.Domain.Entities
 
         public string ToXML()        
         {
-            var result = Serializer.SerializeResponse(this, this.GetType());
-            return result;
+            return Serializer.SerializeResponse(this, this.GetType());
         }
         /// <summary>
         /// Writes to a temp file first and then copies it into place, replacing any existing target
@@ -788,8 +787,7 @@ namespace TaxDeed.Domain.Entities
         /// </summary>
         public CaseResult GetCaseResult()
         {            
-            var result = Serializer.DeserializeResponse<CaseResult>(this.DepositPaymentBreakdown.NullSafeTrim(),"caseresult");            
-            return result;
+            return Serializer.DeserializeResponse<CaseResult>(this.DepositPaymentBreakdown.NullSafeTrim(),"caseresult");
         }
 
         /// <summary>

@@ -775,8 +775,7 @@ namespace TaxDeed.Domain.Entities {
 
 		public string ToXML()
 		{
-			string xml = Serializer.SerializeResponse(this, this.GetType());
-			return xml;
+			return Serializer.SerializeResponse(this, this.GetType());
 		}
 
 		public void SaveToXML(string file)
@@ -793,14 +792,12 @@ namespace TaxDeed.Domain.Entities {
 
 		public static Domain.Entities.CheckRequest LoadXML(string xml)
 		{
-			Domain.Entities.CheckRequest obj = Serializer.DeserializeResponse<Domain.Entities.CheckRequest>(xml);
-			return obj;
+			return Serializer.DeserializeResponse<Domain.Entities.CheckRequest>(xml);
 		}
 	
 		public static Domain.Entities.CheckRequest LoadXMLFromFile(string file)
 		{
-			Domain.Entities.CheckRequest obj = Serializer.DeserializeResponse<Domain.Entities.CheckRequest>(System.IO.File.ReadAllText(file));
-			return obj;
+			return Serializer.DeserializeResponse<Domain.Entities.CheckRequest>(System.IO.File.ReadAllText(file));
 		}
 
 		public override string ToString()

@@ -130,8 +130,7 @@ namespace TaxDeed.Domain.Entities
                     && CheckRequestType.Items.Count > 0
                     )
                 {
-                    var result = CheckRequestType.Items.FirstOrDefault(t => t.Id == CheckRequestTypeId.GetValueOrDefault());
-                    return result;
+                    return CheckRequestType.Items.FirstOrDefault(t => t.Id == CheckRequestTypeId.GetValueOrDefault());
                 }
                 return null;
             }
@@ -264,8 +263,7 @@ namespace TaxDeed.Domain.Entities
                 if (CheckRequest.ApprovalLevels == null)
                     return null;
 
-                var result = CheckRequest.ApprovalLevels.Where(t => t.CheckRequestTypeId.GetValueOrDefault() == CheckRequestTypeId.GetValueOrDefault()).OrderBy(t => t.ApprovalRank.GetValueOrDefault()).ToList();
-                return result;
+                return CheckRequest.ApprovalLevels.Where(t => t.CheckRequestTypeId.GetValueOrDefault() == CheckRequestTypeId.GetValueOrDefault()).OrderBy(t => t.ApprovalRank.GetValueOrDefault()).ToList();
             }
         }
         #endregion

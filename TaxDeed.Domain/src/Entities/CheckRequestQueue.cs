@@ -183,8 +183,7 @@ namespace TaxDeed.Domain.Entities
         public CheckRequestQueue Copy()
         {
             var dto = DTOs.CheckRequestQueueDTO.GetDTOFromDomainEntity(this);
-            var result = DTOs.CheckRequestQueueDTO.GetDomainEntityFromDTO(dto);
-            return result;
+            return DTOs.CheckRequestQueueDTO.GetDomainEntityFromDTO(dto);
         }
         #endregion
 

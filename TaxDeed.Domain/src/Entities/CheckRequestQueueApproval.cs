@@ -255,8 +255,7 @@ namespace TaxDeed.Domain.Entities
 
         public static CheckRequestQueueApproval CreateNew()
         {
-            var item = new CheckRequestQueueApproval();
-            return item;
+            return new CheckRequestQueueApproval();
         }
 
         public CheckRequestQueueApproval CopyWithoutIDs()

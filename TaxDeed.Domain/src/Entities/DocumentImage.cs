@@ -88,9 +88,7 @@ namespace TaxDeed.Domain.Entities
             var myMD5 = MD5.Create();
             var hash = myMD5.ComputeHash(_tempImageBytes);
 
-            var hex = BitConverter.ToString(hash);
-
-            return hex;
+            return BitConverter.ToString(hash);
         }
 
         /// <summary>
@@ -717,8 +715,7 @@ namespace TaxDeed.Domain.Entities
         public DocumentImage Copy()
         {
             var dto = DocumentImageDTO.GetDTOFromDomainEntity(this);
-            var copy = DocumentImageDTO.GetDomainEntityFromDTO(dto);
-            return copy;
+            return DocumentImageDTO.GetDomainEntityFromDTO(dto);
         }
 
         /// <summary>

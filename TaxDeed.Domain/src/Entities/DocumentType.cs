@@ -128,8 +128,7 @@ namespace TaxDeed.Domain.Entities{
 		public DocumentType Copy()
 		{
 			var dto = TaxDeed.Domain.DTOs.DocumentTypeDTO.GetDTOFromDomainEntity(this);
-			var copy = TaxDeed.Domain.DTOs.DocumentTypeDTO.GetDomainEntityFromDTO(dto);
-			return copy;
+			return TaxDeed.Domain.DTOs.DocumentTypeDTO.GetDomainEntityFromDTO(dto);
 		}
 
 				
@@ -508,8 +507,7 @@ namespace TaxDeed.Domain.Entities{
 
 		public string ToXML()
 		{
-			var xml = Serializer.SerializeResponse(this, GetType());
-			return xml;
+			return Serializer.SerializeResponse(this, GetType());
 		}
 
 		public void SaveToXML(string file)
@@ -528,14 +526,12 @@ namespace TaxDeed.Domain.Entities{
 
 		public static DocumentType LoadXML(string xml)
 		{
-			var obj = Serializer.DeserializeResponse<DocumentType>(xml);
-			return obj;
+			return Serializer.DeserializeResponse<DocumentType>(xml);
 		}
 
 		public static DocumentType LoadXMLFromFile(string file)
 		{
-			var obj = Serializer.DeserializeResponse<DocumentType>(System.IO.File.ReadAllText(file));
-			return obj;
+			return Serializer.DeserializeResponse<DocumentType>(System.IO.File.ReadAllText(file));
 		}
 
 		#region DB Concurrency Helpers

@@ -193,8 +193,7 @@ namespace TaxDeed.Domain.Entities{
 		public Endorsement Copy()
 		{
 			var dto = TaxDeed.Domain.DTOs.EndorsementDTO.GetDTOFromDomainEntity(this);
-			var copy = TaxDeed.Domain.DTOs.EndorsementDTO.GetDomainEntityFromDTO(dto);
-			return copy;
+			return TaxDeed.Domain.DTOs.EndorsementDTO.GetDomainEntityFromDTO(dto);
 		}
 
 				
@@ -553,8 +552,7 @@ namespace TaxDeed.Domain.Entities{
 
 		public string ToXML()
 		{
-			var xml = Serializer.SerializeResponse(this, GetType());
-			return xml;
+			return Serializer.SerializeResponse(this, GetType());
 		}
 
 		public void SaveToXML(string file)
@@ -572,14 +570,12 @@ namespace TaxDeed.Domain.Entities{
 
 		public static Endorsement LoadXML(string xml)
 		{
-			var obj = Serializer.DeserializeResponse<Endorsement>(xml);
-			return obj;
+			return Serializer.DeserializeResponse<Endorsement>(xml);
 		}
 
 		public static Endorsement LoadXMLFromFile(string file)
 		{
-			var obj = Serializer.DeserializeResponse<Endorsement>(System.IO.File.ReadAllText(file));
-			return obj;
+			return Serializer.DeserializeResponse<Endorsement>(System.IO.File.ReadAllText(file));
 		}
 
 		#region DB Concurrency Helpers

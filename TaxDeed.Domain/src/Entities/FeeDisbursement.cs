@@ -531,8 +531,7 @@ namespace TaxDeed.Domain.Entities
         public FeeDisbursement Copy()
         {
             var dto = FeeDisbursementDTO.GetDTOFromDomainEntity(this);
-            var newDisbursement = FeeDisbursementDTO.GetDomainEntityFromDTO(dto);
-            return newDisbursement;
+            return FeeDisbursementDTO.GetDomainEntityFromDTO(dto);
         }
 
         /// <summary>

@@ -387,8 +387,7 @@ namespace TaxDeed.Domain.Entities
         public GLNumber Copy()
         {
             var dto = GLNumberDTO.GetDTOFromDomainEntity(this);
-            var newGL = GLNumberDTO.GetDomainEntityFromDTO(dto);
-            return newGL;
+            return GLNumberDTO.GetDomainEntityFromDTO(dto);
         }
 
         /// <summary>

@@ -627,8 +627,7 @@ namespace TaxDeed.Domain.Entities
         /// <returns></returns>
         public string ToXML()
         {
-            string xml = Serializer.SerializeResponse(this, GetType());
-            return xml;
+            return Serializer.SerializeResponse(this, GetType());
         }
 
         /// <summary>
@@ -658,8 +657,7 @@ namespace TaxDeed.Domain.Entities
         /// <returns></returns>
         public static LogInfo LoadXML(string xml)
         {
-            LogInfo loginfo = Serializer.DeserializeResponse<LogInfo>(xml);
-            return loginfo;
+            return Serializer.DeserializeResponse<LogInfo>(xml);
         }
 
         /// <summary>
@@ -669,8 +667,7 @@ namespace TaxDeed.Domain.Entities
         /// <returns></returns>
         public static LogInfo LoadXMLFromFile(string file)
         {
-            LogInfo loginfo = Serializer.DeserializeResponse<LogInfo>(File.ReadAllText(file));
-            return loginfo;
+            return Serializer.DeserializeResponse<LogInfo>(File.ReadAllText(file));
         }
         #endregion
         #endregion // public members

@@ -473,8 +473,7 @@ namespace TaxDeed.Domain.Entities
         /// <returns></returns>
         public string ToXML()
         {
-            string xml = Serializer.SerializeResponse(this, GetType());
-            return xml;
+            return Serializer.SerializeResponse(this, GetType());
         }
 
         /// <summary>
@@ -501,8 +500,7 @@ namespace TaxDeed.Domain.Entities
         /// <returns></returns>
         public static LookupList LoadXML(string xml)
         {
-            LookupList lookuplist = Serializer.DeserializeResponse<LookupList>(xml);
-            return lookuplist;
+            return Serializer.DeserializeResponse<LookupList>(xml);
         }
 
         /// <summary>
@@ -512,8 +510,7 @@ namespace TaxDeed.Domain.Entities
         /// <returns></returns>
         public static LookupList LoadXMLFromFile(string file)
         {
-            LookupList lookuplist = Serializer.DeserializeResponse<LookupList>(File.ReadAllText(file));
-            return lookuplist;
+            return Serializer.DeserializeResponse<LookupList>(File.ReadAllText(file));
         }
         #endregion
         #endregion // public members

@@ -407,8 +407,7 @@ namespace TaxDeed.Domain.Entities
                     value += (i) * p[i]; 
                 }
                 // The result is in the range 0..102 and is emitted as a raw char code by MOD13C.
-                int m = value % 103;
-                return m;
+                return value % 103;
             }
         }
         public string MOD13C

@@ -269,14 +269,12 @@ namespace TaxDeed.Domain.Entities
         }
         public static Note LoadXML(string xml)
         {
-            Note serializableObject = Serializer.DeserializeResponse<Note>(xml);
-            return serializableObject;
+            return Serializer.DeserializeResponse<Note>(xml);
         }
         public static Note LoadXMLFromFile(string file)
         {
             var xml = File.ReadAllText(file);
-            Note serializableObject = Serializer.DeserializeResponse<Note>(xml);
-            return serializableObject;
+            return Serializer.DeserializeResponse<Note>(xml);
         }
         #endregion
     }    

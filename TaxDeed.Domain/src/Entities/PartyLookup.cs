@@ -186,8 +186,7 @@ namespace TaxDeed.Domain.Entities
     public PartyLookup Copy()
     {
       PartyLookupDTO dto = PartyLookupDTO.GetDTOFromDomainEntity(this);
-      PartyLookup newEntity = PartyLookupDTO.GetDomainEntityFromDTO(dto);
-      return newEntity;
+      return PartyLookupDTO.GetDomainEntityFromDTO(dto);
     }
     #endregion 
 

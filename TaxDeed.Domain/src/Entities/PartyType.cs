@@ -153,8 +153,7 @@ namespace TaxDeed.Domain.Entities
     public PartyType Copy()
     {
       PartyTypeDTO dto = PartyTypeDTO.GetDTOFromDomainEntity(this);
-      PartyType newEntity = PartyTypeDTO.GetDomainEntityFromDTO(dto);
-      return newEntity;
+      return PartyTypeDTO.GetDomainEntityFromDTO(dto);
     }
     #endregion 
 

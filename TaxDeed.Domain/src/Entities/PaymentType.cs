@@ -168,8 +168,7 @@ namespace TaxDeed.Domain.Entities
     public PaymentType Copy()
     {
       PaymentTypeDTO dto = PaymentTypeDTO.GetDTOFromDomainEntity(this);
-      PaymentType newEntity = PaymentTypeDTO.GetDomainEntityFromDTO(dto);
-      return newEntity;
+      return PaymentTypeDTO.GetDomainEntityFromDTO(dto);
     }
     #endregion 
 

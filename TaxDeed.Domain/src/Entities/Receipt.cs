@@ -1140,8 +1140,7 @@ namespace TaxDeed.Domain.Entities
         public Receipt Copy()
         {
             ReceiptDTO dto = ReceiptDTO.GetDTOFromDomainEntity(this);
-            Receipt copy = ReceiptDTO.GetDomainEntityFromDTO(dto);
-            return copy;
+            return ReceiptDTO.GetDomainEntityFromDTO(dto);
         }
 
         /// <summary>
@@ -1765,8 +1764,7 @@ namespace TaxDeed.Domain.Entities
         }
         public static Receipt LoadXML(string xml)
         {
-            Receipt el = Serializer.DeserializeResponse<Receipt>(xml);
-            return el;        
+            return Serializer.DeserializeResponse<Receipt>(xml);
         }
         public static Receipt LoadXMLFromFile(string file)
         {

@@ -966,9 +966,7 @@ namespace TaxDeed.Domain.Entities
         {
             string contents = File.ReadAllText(file);
 
-            var ret = Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<Report>(contents);
-
-            return ret;
+            return Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<Report>(contents);
         }
 
 

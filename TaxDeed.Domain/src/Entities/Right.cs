@@ -190,14 +190,12 @@ namespace TaxDeed.Domain.Entities
         }
         public static Right LoadXML(string xml)
         {
-            Right right = Serializer.DeserializeResponse<Right>(xml);
-            return right;
+            return Serializer.DeserializeResponse<Right>(xml);
         }
         public static Right LoadXMLFromFile(string file)
         {
             string xml = System.IO.File.ReadAllText(file);
-            Right right = Serializer.DeserializeResponse<Right>(xml);
-            return right;
+            return Serializer.DeserializeResponse<Right>(xml);
         }
         #endregion 
 

@@ -213,14 +213,12 @@ namespace TaxDeed.Domain.Entities
         }
         public static Role LoadXML(string xml)
         {
-            Role role = Serializer.DeserializeResponse<Role>(xml);
-            return role;
+            return Serializer.DeserializeResponse<Role>(xml);
         }
         public static Role LoadXMLFromFile(string file)
         {
             string xml = System.IO.File.ReadAllText(file);
-            Role role = Serializer.DeserializeResponse<Role>(xml);
-            return role;
+            return Serializer.DeserializeResponse<Role>(xml);
         }
         #endregion 
 

@@ -184,14 +184,12 @@ namespace TaxDeed.Domain.Entities
         }
         public static RoleRight LoadXML(string xml)
         {
-            RoleRight roleright = Serializer.DeserializeResponse<RoleRight>(xml);
-            return roleright;
+            return Serializer.DeserializeResponse<RoleRight>(xml);
         }
         public static RoleRight LoadXMLFromFile(string file)
         {
             string xml = System.IO.File.ReadAllText(file);
-            RoleRight roleright = Serializer.DeserializeResponse<RoleRight>(xml);
-            return roleright;
+            return Serializer.DeserializeResponse<RoleRight>(xml);
         }
         #endregion 
 

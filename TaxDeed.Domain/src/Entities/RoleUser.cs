@@ -182,14 +182,12 @@ namespace TaxDeed.Domain.Entities
         }
         public static RoleUser LoadXML(string xml)
         {
-            RoleUser roleuser = Serializer.DeserializeResponse<RoleUser>(xml);
-            return roleuser;
+            return Serializer.DeserializeResponse<RoleUser>(xml);
         }
         public static RoleUser LoadXMLFromFile(string file)
         {
             string xml = System.IO.File.ReadAllText(file);
-            RoleUser roleuser = Serializer.DeserializeResponse<RoleUser>(xml);
-            return roleuser;
+            return Serializer.DeserializeResponse<RoleUser>(xml);
         }
         #endregion 
 

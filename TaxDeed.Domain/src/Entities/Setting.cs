@@ -1076,9 +1076,7 @@ namespace TaxDeed.Domain.Entities
                 get
                 {
                     // Returns DateTime.MinValue when no start date is configured.
-                    DateTime start = GetDateTimePreference("OnlineAuctionSendStartDate");
-                    
-                    return start;
+                    return GetDateTimePreference("OnlineAuctionSendStartDate");
                 }   
                 
             }

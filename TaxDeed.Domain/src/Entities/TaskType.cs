@@ -508,13 +508,11 @@ namespace TaxDeed.Domain.Entities
         }
         public static TaskType LoadXML(string xml)
         {
-            TaskType retVal = Utilities.Serializer.Serializer.DeserializeResponse<TaskType>(xml);
-            return retVal;
+            return Utilities.Serializer.Serializer.DeserializeResponse<TaskType>(xml);
         }
         public static TaskType LoadXMLFromFile(string file)
         {
-            TaskType retVal = Utilities.Serializer.Serializer.DeserializeResponse<TaskType>(System.IO.File.ReadAllText(file));
-            return retVal;
+            return Utilities.Serializer.Serializer.DeserializeResponse<TaskType>(System.IO.File.ReadAllText(file));
         }
         #endregion ToXML
     }

@@ -415,14 +415,12 @@ namespace TaxDeed.Domain.Entities
         }
         public static TaxCollector LoadXML(string xml)
         {
-            TaxCollector retVal = Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<TaxCollector>(xml);
-            return retVal;
+            return Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<TaxCollector>(xml);
         }
         public static TaxCollector LoadXMLFromFile(string file)
         {
             // The whole file is read into memory before it is deserialized.
-            TaxCollector retVal = Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<TaxCollector>(System.IO.File.ReadAllText(file));
-            return retVal;
+            return Infrastructure.CrossCutting.Utilities.Serializer.Serializer.DeserializeResponse<TaxCollector>(System.IO.File.ReadAllText(file));
         }
         #endregion ToXML
     }

@@ -136,14 +136,12 @@ namespace TaxDeed.Domain.Entities
         }
         public static TaxDeedConnection LoadXML(string xml)
         {
-            TaxDeedConnection serializableObject = Serializer.DeserializeResponse<TaxDeedConnection>(xml);
-            return serializableObject;
+            return Serializer.DeserializeResponse<TaxDeedConnection>(xml);
         }
         public static TaxDeedConnection LoadXMLFromFile(string file)
         {
             var xml = File.ReadAllText(file);
-            TaxDeedConnection serializableObject = Serializer.DeserializeResponse<TaxDeedConnection>(xml);
-            return serializableObject;
+            return Serializer.DeserializeResponse<TaxDeedConnection>(xml);
         }
         /// <summary>
         /// Equality compares only ConnectionKey; every other field is ignored.

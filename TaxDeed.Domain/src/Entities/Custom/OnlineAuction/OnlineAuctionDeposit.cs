@@ -68,8 +68,7 @@ namespace TaxDeed.Domain.Entities.Custom.OnlineAuction
         {
             // A null Name becomes empty. A null BidderNumber shows as "()". Example: " Bidder:
             // Smith (123) ".
-            string bidderinfo = " Bidder: " + this.Name.NullSafeTrim() + " (" + this.BidderNumber + ") ";
-            return bidderinfo;
+            return " Bidder: " + this.Name.NullSafeTrim() + " (" + this.BidderNumber + ") ";
         }
 
         #region Replica paymentdata

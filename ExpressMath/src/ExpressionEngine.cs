@@ -277,7 +277,7 @@ namespace ExpressMath
 
                 while (opIndex > -1)
                 {
-                    // this is the left exponent
+                    // this is the left operand
                     leftOperand = "";
                     leftNumIndex = 0;
 
@@ -316,7 +316,7 @@ namespace ExpressMath
                     }
 
 
-                    // this is the right exponent
+                    // this is the right operand
                     rightOperand = "";
                     rightNumIndex = res.Length - 1;
                     for (int i2 = opIndex + 1; i2 < res.Length; i2++)

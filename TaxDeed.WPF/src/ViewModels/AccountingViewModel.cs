@@ -781,7 +781,7 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         public decimal CashTotal { get { decimal cashTotal = 0; foreach (var c in _closeOuts.Where(t => !t.TotalRow)){cashTotal += c.TotalCash.GetValueOrDefault(0);} return cashTotal; } }
         public decimal CashOverShortTotal { get { decimal co = 0; foreach (var c in _closeOuts.Where(t => !t.TotalRow)) { co += c.CashOverShort.GetValueOrDefault(0); } return co; } }
-        public decimal ChecksTotal { get { decimal cashTotal = 0; foreach (var c in _closeOuts.Where(t => !t.TotalRow)){cashTotal += c.TotalChecks.GetValueOrDefault(0);} return cashTotal; } }
+        public decimal ChecksTotal { get { decimal checksTotal = 0; foreach (var c in _closeOuts.Where(t => !t.TotalRow)){checksTotal += c.TotalChecks.GetValueOrDefault(0);} return checksTotal; } }
         public int CheckCountTotal { get { int i = 0; foreach (var c in _closeOuts.Where(t => !t.TotalRow)) { i += c.CheckCount.GetValueOrDefault(); } return i; } }
         public decimal ChecksOverShortTotal { get { decimal co = 0; foreach (var c in _closeOuts.Where(t => !t.TotalRow)) { co += c.ChecksOverShort.GetValueOrDefault(0); } return co; } }
         public decimal SystemCashTotal { get { decimal cs = 0; foreach (var c in _closeOuts.Where(t => !t.TotalRow)) { cs += c.SystemCash.GetValueOrDefault(0); } return cs; } }

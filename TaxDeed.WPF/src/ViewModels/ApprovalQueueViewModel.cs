@@ -1381,9 +1381,9 @@ namespace TaxDeed.WPF.ViewModels
         /// </summary>
         private void CheckToReloadCase(CheckRequestPostParms entity)
         {
-            foreach (TaxDeed.Domain.Entities.Case l in entity.Cases)
+            foreach (TaxDeed.Domain.Entities.Case @case in entity.Cases)
             {
-                if (l.Id == Singleton.ActiveCaseId)
+                if (@case.Id == Singleton.ActiveCaseId)
                 {
                     Singleton.NeedToReloadCase = true;
                 }

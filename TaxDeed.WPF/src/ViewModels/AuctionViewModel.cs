@@ -1643,24 +1643,24 @@ namespace TaxDeed.WPF.ViewModels
                                     var fee = FeeCalculation.Fees.FirstOrDefault(t => t.Id == detail.FeeId.GetValueOrDefault());
                                     if (fee != null)
                                     {
-                                        var pc1 = fee.ProgramControl.CompareValue();
-                                        if (pc1 != "auctiondeposit" && pc1 != "auctionpayment" && pc1 != "surplusclerkfee" && pc1 != "surplusmailfee")
+                                        var programControl = fee.ProgramControl.CompareValue();
+                                        if (programControl != "auctiondeposit" && programControl != "auctionpayment" && programControl != "surplusclerkfee" && programControl != "surplusmailfee")
                                         {
-                                            var c = sr.CaseObject.GetCaseFeeByFeeIdThatHasNotBeenPaid(fee.Id);
-                                            if (c != null)
+                                            var caseFee = sr.CaseObject.GetCaseFeeByFeeIdThatHasNotBeenPaid(fee.Id);
+                                            if (caseFee != null)
                                             {
                                                 // Example: fee 25 left with remainder 10: a new fee
                                                 // of 15 is added, this fee is cut to 10, and the
                                                 // remainder then drops to 0.
-                                                if (c.AmountLeftToDisburse(true) > extraAfterSurplusFee)
+                                                if (caseFee.AmountLeftToDisburse(true) > extraAfterSurplusFee)
                                                 {
                                                     var newFee = this.AddCaseFee(sr.CaseObject, fee.ProgramControl);
-                                                    newFee.QuantityTotal = c.AmountLeftToDisburse(true) - extraAfterSurplusFee;
-                                                    c.QuantityTotal = extraAfterSurplusFee;
+                                                    newFee.QuantityTotal = caseFee.AmountLeftToDisburse(true) - extraAfterSurplusFee;
+                                                    caseFee.QuantityTotal = extraAfterSurplusFee;
                                                 }
 
-                                                auctionFeesToPay.Add(c);
-                                                extraAfterSurplusFee -= c.AmountLeftToDisburse(true);
+                                                auctionFeesToPay.Add(caseFee);
+                                                extraAfterSurplusFee -= caseFee.AmountLeftToDisburse(true);
                                             }
                                         }
                                     }

@@ -2712,10 +2712,10 @@ namespace TaxDeed.WPF.ViewModels
                 return;
                 }
 
-            LoginfoFilter ac = new LoginfoFilter();
-            ac.CheckRequestId = SelectedCaseCheckRequest.CheckRequestId.GetValueOrDefault();
+            LoginfoFilter filter = new LoginfoFilter();
+            filter.CheckRequestId = SelectedCaseCheckRequest.CheckRequestId.GetValueOrDefault();
 
-            NavigationController.ShowOverrideView(ac);
+            NavigationController.ShowOverrideView(filter);
             }
 
         public string CaseNumberLabel

@@ -204,21 +204,21 @@ namespace TaxDeed.WPF.ViewModels {
                 }
 
                 var dateline = "";
-                var iendate = 0;
+                var markerIndex = 0;
                 DateTime saledate;
 
                 dateline = "";
-                iendate = 0;
+                markerIndex = 0;
                 // The line has been passed through CompareValue, so the markers are matched in
                 // lowercase. The offset 10 is the length of "sale date:", so the rest of the line
                 // is parsed as the date.
-                iendate = line.IndexOf("sale date:");
+                markerIndex = line.IndexOf("sale date:");
 
                 // Requires at least one character after the marker; a line that ends exactly at
                 // "sale date:" falls through to the case-number check.
-                if(iendate > -1 && iendate + 10 < line.Length) {
+                if(markerIndex > -1 && markerIndex + 10 < line.Length) {
 
-                    dateline = line.Substring(iendate + 10);
+                    dateline = line.Substring(markerIndex + 10);
 
                     if(DateTime.TryParse(dateline,out saledate)) {
                         if(saledate > DateTime.MinValue) {
@@ -234,15 +234,15 @@ namespace TaxDeed.WPF.ViewModels {
                 }
 
                 dateline = "";
-                iendate = 0;
+                markerIndex = 0;
                 // Fallback when no usable sale date is found: 7 is the length of "case #:", and
                 // the remainder is taken as a case number.
-                iendate = line.IndexOf("case #:");
+                markerIndex = line.IndexOf("case #:");
                 saledate = DateTime.MinValue;
 
-                if(iendate > -1 && iendate + 7 < line.Length) {
+                if(markerIndex > -1 && markerIndex + 7 < line.Length) {
 
-                    dateline = line.Substring(iendate + 7).NullSafeTrim();
+                    dateline = line.Substring(markerIndex + 7).NullSafeTrim();
 
 
                     if(dateline.IsEmpty()) {

@@ -16,13 +16,13 @@ namespace TaxDeed.WPF.ViewModels
             var valToTest = 0;
             // Null or non-numeric values parse as 0.
             int.TryParse(value?.ToString() ?? "", out valToTest);
-            var valToTest2 = 0;
+            var limit = 0;
             // The ConverterParameter is the limit; it must be set, since null throws here, and a
             // non-numeric one counts as 0.
-            int.TryParse(parameter.ToString(), out valToTest2);
+            int.TryParse(parameter.ToString(), out limit);
             // Strictly greater, so a value equal to the limit stays white. Example: limit 10,
             // value 11 is highlighted, 10 is not.
-            if (valToTest > valToTest2)
+            if (valToTest > limit)
             {
                 return Brushes.OrangeRed;
             }

@@ -223,13 +223,13 @@ namespace TaxDeed.WPF.ViewModels.Admin
 			if (SelectedApprovalLevel == null)
 				return;
 
-			var aa = SelectedApprovalLevel.CopyWithoutIDs();
+			var newApprovalLevel = SelectedApprovalLevel.CopyWithoutIDs();
 			// Adds "Copy" to the code to tell the new level apart from its source, for example
 			// "ABC" becomes "ABCCopy".
-			aa.Code += "Copy";
-			ServiceLocator.ApprovalLevelService.Add(aa);
-			ApprovalLevels.Add(aa);
-			SelectedApprovalLevel = aa;
+			newApprovalLevel.Code += "Copy";
+			ServiceLocator.ApprovalLevelService.Add(newApprovalLevel);
+			ApprovalLevels.Add(newApprovalLevel);
+			SelectedApprovalLevel = newApprovalLevel;
 		}
 
 		public ICommand AddCommand { get { return new SimpleDelegateCommand(Add); } }
@@ -238,11 +238,11 @@ namespace TaxDeed.WPF.ViewModels.Admin
 		{
 			Save();
 
-			var aa = ApprovalLevel.CreateNew();
-			aa.Code = "new";
-			ServiceLocator.ApprovalLevelService.Add(aa);
-			ApprovalLevels.Add(aa);
-			SelectedApprovalLevel = aa;
+			var newApprovalLevel = ApprovalLevel.CreateNew();
+			newApprovalLevel.Code = "new";
+			ServiceLocator.ApprovalLevelService.Add(newApprovalLevel);
+			ApprovalLevels.Add(newApprovalLevel);
+			SelectedApprovalLevel = newApprovalLevel;
 		}
 		public ICommand DeleteCommand { get { return new SimpleDelegateCommand(Delete); } }
 

@@ -687,7 +687,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
         }
         private void PerformLoadTest()
         {
-            int qp = 1234;
+            int baseBid = 1234;
             TraceLogging.LogInfo("##########    PerformLoadTest   ###############");
             DateTime endStart = DateTime.Now;
 
@@ -745,7 +745,7 @@ namespace TaxDeed.WPF.ViewModels.Admin
             // code throws a NullReferenceException here.
             c.StatusId = ServiceLocator.StatusService.GetAll().Where(t => t.ProgramControl == "new").FirstOrDefault().Id;
             c.SaleDate = DateTime.Now;
-            c.BaseBid = qp;
+            c.BaseBid = baseBid;
 
             //Let's create a Primary Applicant and a Owner Party
             Party party = null;

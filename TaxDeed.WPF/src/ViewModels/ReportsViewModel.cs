@@ -907,22 +907,22 @@ namespace TaxDeed.WPF.ViewModels
         /// its first character, or is "ALL", the AllSelect list minus that value and blanks is sent
         /// instead.
         /// </summary>
-        private Microsoft.Reporting.WinForms.ReportParameter GetReportParameter(ReportParameter qp)
+        private Microsoft.Reporting.WinForms.ReportParameter GetReportParameter(ReportParameter rp)
         {
-            var paramName = qp.Parameter;
-            var paramValue = new[] { qp.ParamValue };
-            if (qp.IsImage)
+            var paramName = rp.Parameter;
+            var paramValue = new[] { rp.ParamValue };
+            if (rp.IsImage)
             {
-                paramValue[0] = qp.ImageBase64;
+                paramValue[0] = rp.ImageBase64;
             }
             // kick out the .id from the list - but the user will still defaults, or All values. we have an implicit condition below that uses allselect and IN
             // making allselect null forces the condition value in the report
-            else if (qp.AllSelect != null)
+            else if (rp.AllSelect != null)
             {
-                if (CultureInfo.CurrentCulture.CompareInfo.IndexOf(qp.ParamValue, ".id", CompareOptions.IgnoreCase) > 0 || qp.ParamValue == "ALL")
-                    paramValue = qp.AllSelect.Where(x => x != paramValue[0] && !string.IsNullOrWhiteSpace(x)).ToArray();
+                if (CultureInfo.CurrentCulture.CompareInfo.IndexOf(rp.ParamValue, ".id", CompareOptions.IgnoreCase) > 0 || rp.ParamValue == "ALL")
+                    paramValue = rp.AllSelect.Where(x => x != paramValue[0] && !string.IsNullOrWhiteSpace(x)).ToArray();
             }
-            return new Microsoft.Reporting.WinForms.ReportParameter(qp.Parameter, paramValue);
+            return new Microsoft.Reporting.WinForms.ReportParameter(rp.Parameter, paramValue);
         }
 
         private string _processingMessage = "Running Report...";
@@ -2069,35 +2069,35 @@ namespace TaxDeed.WPF.ViewModels
         private void ShowCase()
         {
             DataTable dataTable = ReportData;
-            int cmax = 0;
+            int columnIndex = 0;
             foreach (DataColumn colData in dataTable.Columns)
             {
                 if (colData.ColumnName.NullSafeTrim().ToLower() == "caseid")
                 {
                     DataRow row = SelectedRow;
-                    object caseid = row[cmax];
+                    object caseid = row[columnIndex];
                     int caseidvalue = 0;
                     int.TryParse(caseid.ToString(), out caseidvalue);
                     NavigationController.NavigateToWorkspace(Workspace.CaseDetail);
                     DataTable caseTable = ReportData.Clone();
-                    int count = -1;
+                    int selectedIndex = -1;
                     bool found = false;
                     foreach (DataRow rowData in this.SearchResultsCollection)
                     {
                         caseTable.ImportRow(rowData);
                         if (found == false)
                         {
-                            count++;
+                            selectedIndex++;
                             if (rowData.Equals(this.SelectedRow))
                             {
                                 found = true;
                             }
                         }
                     }
-                    this.GetEvent<OpenReportCases>().Publish(new OpenReportCasesPayload(caseTable, count));
+                    this.GetEvent<OpenReportCases>().Publish(new OpenReportCasesPayload(caseTable, selectedIndex));
                     return;
                 }
-                cmax++;
+                columnIndex++;
             }
         }
         private int GetRowIndex()

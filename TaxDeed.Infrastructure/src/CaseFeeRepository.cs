@@ -310,9 +310,9 @@ namespace TaxDeed.Infrastructure.Repositories
         {
             // Disbursements are loaded with the parent so they are tracked when the parent is
             // removed.
-            CaseFee objphonetorageInDB = _dbContext.CaseFees.Include(t => t.CaseFeeDisbursements).First(t => t.Id == entity.Id);
+            CaseFee caseFeeInDB = _dbContext.CaseFees.Include(t => t.CaseFeeDisbursements).First(t => t.Id == entity.Id);
 
-            _dbContext.CaseFees.Remove(objphonetorageInDB);
+            _dbContext.CaseFees.Remove(caseFeeInDB);
 
             // The audit uses the caller's instance for the old value and id, not the row just read
             // from the database.

@@ -165,9 +165,9 @@ namespace TaxDeed.Infrastructure.Repositories
         public void Delete(CaseReceiptFee entity)
         {
             // First throws if the row is already gone.
-            CaseReceiptFee objphonetorageInDB = _dbContext.CaseReceiptFees.First(t => t.Id == entity.Id);
+            CaseReceiptFee caseReceiptFeeInDB = _dbContext.CaseReceiptFees.First(t => t.Id == entity.Id);
 
-            _dbContext.CaseReceiptFees.Remove(objphonetorageInDB);
+            _dbContext.CaseReceiptFees.Remove(caseReceiptFeeInDB);
 
             // The audit records the caller's instance as the old value, not the row just read.
             if (_dbContext.NeedToAuditTable(ObjectContext.GetObjectType(entity.GetType()).Name))

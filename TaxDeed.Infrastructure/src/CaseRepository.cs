@@ -337,11 +337,11 @@ namespace TaxDeed.Infrastructure.Repositories
                                 audit.Action = "Deleted";
                                 // Reads the clock again, so this audit's time can differ from
                                 // dateTime used elsewhere in the call.
-                                var dateTime1 = _dbContext.GetCurrentDateTime();
+                                var deleteDateTime = _dbContext.GetCurrentDateTime();
                                 audit.CreateByUserId = _loggedinUserId;
-                                audit.CreateDate = dateTime1;
+                                audit.CreateDate = deleteDateTime;
                                 audit.ModifyByUserId = _loggedinUserId;
-                                audit.ModifyDate = dateTime1;
+                                audit.ModifyDate = deleteDateTime;
                                 audit.OldValue = FastSerialize.SerializeObject(PartyAddressInDB, ObjectContext.GetObjectType(PartyAddressInDB.GetType()).Name,
                                     TypeAccessor.Create(PartyAddressInDB.GetType()));
                                 _dbContext.Audits.Add(audit);
@@ -359,11 +359,11 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.TableId = PartyAddressInDB.Id;
                             audit.TableName = ObjectContext.GetObjectType(PartyAddressInDB.GetType()).Name;
                             audit.Action = "Deleted";
-                            var dateTime1 = _dbContext.GetCurrentDateTime();
+                            var deleteDateTime = _dbContext.GetCurrentDateTime();
                             audit.CreateByUserId = _loggedinUserId;
-                            audit.CreateDate = dateTime1;
+                            audit.CreateDate = deleteDateTime;
                             audit.ModifyByUserId = _loggedinUserId;
-                            audit.ModifyDate = dateTime1;
+                            audit.ModifyDate = deleteDateTime;
                             audit.OldValue = FastSerialize.SerializeObject(PartyAddressInDB, ObjectContext.GetObjectType(PartyAddressInDB.GetType()).Name,
                                 TypeAccessor.Create(PartyAddressInDB.GetType()));
                             _dbContext.Audits.Add(audit);
@@ -601,11 +601,11 @@ namespace TaxDeed.Infrastructure.Repositories
                                 audit.TableName = ObjectContext.GetObjectType(DocumentImageInDB.GetType()).Name;
                                 audit.Action = "Deleted";
                                 // Fresh clock read, so this time can differ from dateTime.
-                                var dateTime1 = _dbContext.GetCurrentDateTime();
+                                var deleteDateTime = _dbContext.GetCurrentDateTime();
                                 audit.CreateByUserId = _loggedinUserId;
-                                audit.CreateDate = dateTime1;
+                                audit.CreateDate = deleteDateTime;
                                 audit.ModifyByUserId = _loggedinUserId;
-                                audit.ModifyDate = dateTime1;
+                                audit.ModifyDate = deleteDateTime;
                                 audit.OldValue = FastSerialize.SerializeObject(DocumentImageInDB, ObjectContext.GetObjectType(DocumentImageInDB.GetType()).Name,
                                     TypeAccessor.Create(DocumentImageInDB.GetType()));
                                 _dbContext.Audits.Add(audit);
@@ -623,11 +623,11 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.TableId = DocumentImageInDB.Id;
                             audit.TableName = ObjectContext.GetObjectType(DocumentImageInDB.GetType()).Name;
                             audit.Action = "Deleted";
-                            var dateTime1 = _dbContext.GetCurrentDateTime();
+                            var deleteDateTime = _dbContext.GetCurrentDateTime();
                             audit.CreateByUserId = _loggedinUserId;
-                            audit.CreateDate = dateTime1;
+                            audit.CreateDate = deleteDateTime;
                             audit.ModifyByUserId = _loggedinUserId;
-                            audit.ModifyDate = dateTime1;
+                            audit.ModifyDate = deleteDateTime;
                             audit.OldValue = FastSerialize.SerializeObject(DocumentImageInDB, ObjectContext.GetObjectType(DocumentImageInDB.GetType()).Name,
                                 TypeAccessor.Create(DocumentImageInDB.GetType()));
                             _dbContext.Audits.Add(audit);
@@ -1037,11 +1037,11 @@ namespace TaxDeed.Infrastructure.Repositories
                                 audit.TableName = ObjectContext.GetObjectType(CaseFeeDisbursementInDB.GetType()).Name;
                                 audit.Action = "Deleted";
                                 // Fresh clock read, so this time can differ from dateTime.
-                                var dateTime1 = _dbContext.GetCurrentDateTime();
+                                var deleteDateTime = _dbContext.GetCurrentDateTime();
                                 audit.CreateByUserId = _loggedinUserId;
-                                audit.CreateDate = dateTime1;
+                                audit.CreateDate = deleteDateTime;
                                 audit.ModifyByUserId = _loggedinUserId;
-                                audit.ModifyDate = dateTime1;
+                                audit.ModifyDate = deleteDateTime;
                                 audit.OldValue = FastSerialize.SerializeObject(CaseFeeDisbursementInDB, ObjectContext.GetObjectType(CaseFeeDisbursementInDB.GetType()).Name,
                                     TypeAccessor.Create(CaseFeeDisbursementInDB.GetType()));
                                 _dbContext.Audits.Add(audit);
@@ -1059,11 +1059,11 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.TableId = CaseFeeDisbursementInDB.Id;
                             audit.TableName = ObjectContext.GetObjectType(CaseFeeDisbursementInDB.GetType()).Name;
                             audit.Action = "Deleted";
-                            var dateTime1 = _dbContext.GetCurrentDateTime();
+                            var deleteDateTime = _dbContext.GetCurrentDateTime();
                             audit.CreateByUserId = _loggedinUserId;
-                            audit.CreateDate = dateTime1;
+                            audit.CreateDate = deleteDateTime;
                             audit.ModifyByUserId = _loggedinUserId;
-                            audit.ModifyDate = dateTime1;
+                            audit.ModifyDate = deleteDateTime;
                             audit.OldValue = FastSerialize.SerializeObject(CaseFeeDisbursementInDB, ObjectContext.GetObjectType(CaseFeeDisbursementInDB.GetType()).Name,
                                 TypeAccessor.Create(CaseFeeDisbursementInDB.GetType()));
                             _dbContext.Audits.Add(audit);
@@ -1371,11 +1371,11 @@ namespace TaxDeed.Infrastructure.Repositories
                                 audit.TableName = ObjectContext.GetObjectType(CaseReceiptFeeInDB.GetType()).Name;
                                 audit.Action = "Deleted";
                                 // Fresh clock read, so this time can differ from dateTime.
-                                var dateTime1 = _dbContext.GetCurrentDateTime();
+                                var deleteDateTime = _dbContext.GetCurrentDateTime();
                                 audit.CreateByUserId = _loggedinUserId;
-                                audit.CreateDate = dateTime1;
+                                audit.CreateDate = deleteDateTime;
                                 audit.ModifyByUserId = _loggedinUserId;
-                                audit.ModifyDate = dateTime1;
+                                audit.ModifyDate = deleteDateTime;
                                 audit.OldValue = FastSerialize.SerializeObject(CaseReceiptFeeInDB, ObjectContext.GetObjectType(CaseReceiptFeeInDB.GetType()).Name,
                                     TypeAccessor.Create(CaseReceiptFeeInDB.GetType()));
                                 _dbContext.Audits.Add(audit);
@@ -1393,11 +1393,11 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.TableId = CaseReceiptFeeInDB.Id;
                             audit.TableName = ObjectContext.GetObjectType(CaseReceiptFeeInDB.GetType()).Name;
                             audit.Action = "Deleted";
-                            var dateTime1 = _dbContext.GetCurrentDateTime();
+                            var deleteDateTime = _dbContext.GetCurrentDateTime();
                             audit.CreateByUserId = _loggedinUserId;
-                            audit.CreateDate = dateTime1;
+                            audit.CreateDate = deleteDateTime;
                             audit.ModifyByUserId = _loggedinUserId;
-                            audit.ModifyDate = dateTime1;
+                            audit.ModifyDate = deleteDateTime;
                             audit.OldValue = FastSerialize.SerializeObject(CaseReceiptFeeInDB, ObjectContext.GetObjectType(CaseReceiptFeeInDB.GetType()).Name,
                                 TypeAccessor.Create(CaseReceiptFeeInDB.GetType()));
                             _dbContext.Audits.Add(audit);
@@ -1612,11 +1612,11 @@ namespace TaxDeed.Infrastructure.Repositories
                                 audit.TableName = ObjectContext.GetObjectType(CaseCheckRequestFeeInDB.GetType()).Name;
                                 audit.Action = "Deleted";
                                 // Fresh clock read, so this time can differ from dateTime.
-                                var dateTime1 = _dbContext.GetCurrentDateTime();
+                                var deleteDateTime = _dbContext.GetCurrentDateTime();
                                 audit.CreateByUserId = _loggedinUserId;
-                                audit.CreateDate = dateTime1;
+                                audit.CreateDate = deleteDateTime;
                                 audit.ModifyByUserId = _loggedinUserId;
-                                audit.ModifyDate = dateTime1;
+                                audit.ModifyDate = deleteDateTime;
                                 audit.OldValue = FastSerialize.SerializeObject(CaseCheckRequestFeeInDB, ObjectContext.GetObjectType(CaseCheckRequestFeeInDB.GetType()).Name,
                                     TypeAccessor.Create(CaseCheckRequestFeeInDB.GetType()));
                                 _dbContext.Audits.Add(audit);
@@ -1634,11 +1634,11 @@ namespace TaxDeed.Infrastructure.Repositories
                             audit.TableId = CaseCheckRequestFeeInDB.Id;
                             audit.TableName = ObjectContext.GetObjectType(CaseCheckRequestFeeInDB.GetType()).Name;
                             audit.Action = "Deleted";
-                            var dateTime1 = _dbContext.GetCurrentDateTime();
+                            var deleteDateTime = _dbContext.GetCurrentDateTime();
                             audit.CreateByUserId = _loggedinUserId;
-                            audit.CreateDate = dateTime1;
+                            audit.CreateDate = deleteDateTime;
                             audit.ModifyByUserId = _loggedinUserId;
-                            audit.ModifyDate = dateTime1;
+                            audit.ModifyDate = deleteDateTime;
                             audit.OldValue = FastSerialize.SerializeObject(CaseCheckRequestFeeInDB, ObjectContext.GetObjectType(CaseCheckRequestFeeInDB.GetType()).Name,
                                 TypeAccessor.Create(CaseCheckRequestFeeInDB.GetType()));
                             _dbContext.Audits.Add(audit);

@@ -210,9 +210,7 @@ namespace TaxDeed.Infrastructure.Repositories
             TransactionScope cscope = _dbContext.BeginTransaction(IsolationLevel.ReadUncommitted);
             try
             {
-                Redact redact = (ById(id));
-
-                return redact;
+                return ById(id);
             }
             catch (Exception)
             {

@@ -264,9 +264,8 @@ namespace TaxDeed.Infrastructure.Repositories.Redaction.RedactionProviders
             }
 
             //provide a valid user name and password to use basic authentication to the web service.
-            var uwsInterface = new UwsWebServLib.UwsServiceInterface(providerSettings.SubscriberId, providerSettings.UserId, providerSettings.Password,
+            return new UwsWebServLib.UwsServiceInterface(providerSettings.SubscriberId, providerSettings.UserId, providerSettings.Password,
                 providerSettings.Endpoint, binding);
-            return uwsInterface;
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace TaxDeed.Infrastructure.Repositories.Redaction
             var sql = GetDocumentForRedactionSql(redactStatus);
             // Parameters are passed in lower case; SQL Server matches names without regard to case
             // under the usual collation. No match gives 0.
-            return _dbContext.DataBase.SqlQuery<long>(sql.ToString(), new SqlParameter("@startdate", startDate), new SqlParameter("@today", today), new SqlParameter("@toskip", toSkip), new SqlParameter("@delay", delay), new SqlParameter("@redactstatus", redactStatus)).FirstOrDefault();
+            return _dbContext.DataBase.SqlQuery<long>(sql, new SqlParameter("@startdate", startDate), new SqlParameter("@today", today), new SqlParameter("@toskip", toSkip), new SqlParameter("@delay", delay), new SqlParameter("@redactstatus", redactStatus)).FirstOrDefault();
         }
 
         private Document GetDocumentForRedaction(DateTime startDate, DateTime today, long toSkip, int delay, int redactStatus)

@@ -36,7 +36,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The last saved state is copied before the save so it can be put back if the save
 			// throws. A record never saved has no copy, and null is restored.
-			DocumentImage _ret_DBSync = entity.DBSynch != null ? ((DocumentImage)entity.DBSynch.Copy()) : null;
+			DocumentImage _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 marks a record not yet stored, so it is added. Any other Id is treated as
 			// an update.
 			if (entity.Id == 0)

@@ -37,7 +37,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The last saved state is copied before the save and restored if the save throws. It
 			// is null for a document never saved.
-			Document _ret_DBSync = entity.DBSynch != null ? ((Document)entity.DBSynch.Copy()) : null;
+			Document _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			if (entity.Id == 0)
 				_repository.Add(entity);
 			else

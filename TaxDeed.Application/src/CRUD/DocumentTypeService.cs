@@ -34,7 +34,7 @@ namespace TaxDeed.Application.CRUD
 		public DocumentType ModifyAndUpdateDBCopy(DocumentType entity)
 		{
 			// The saved state is copied before the write and put back if Save throws.
-			DocumentType _ret_DBSync = entity.DBSynch != null ? ((DocumentType)entity.DBSynch.Copy()) : null;
+			DocumentType _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 adds the record. Any other Id modifies it.
 			if (entity.Id == 0)
 				_repository.Add(entity);

@@ -35,7 +35,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The last saved state is copied before the save. A failure restores it, and a
 			// never-saved record gets null back.
-			ERecord _ret_DBSync = entity.DBSynch != null ? ((ERecord)entity.DBSynch.Copy()) : null;
+			ERecord _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 adds the record. Any other Id updates it.
 			if (entity.Id == 0)
 				_repository.Add(entity);

@@ -35,7 +35,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The last saved state is copied first so a failed save can restore it. It is null if
 			// the record was never saved.
-			Endorsement _ret_DBSync = entity.DBSynch != null ? ((Endorsement)entity.DBSynch.Copy()) : null;
+			Endorsement _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 means the record is new and is added. Otherwise it is modified.
 			if (entity.Id == 0)
 				_repository.Add(entity);

@@ -36,7 +36,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The prior saved state is copied so it can be restored if Save throws. It is null for
 			// a new disbursement.
-			FeeDisbursement _ret_DBSync = entity.DBSynch != null ? ((FeeDisbursement)entity.DBSynch.Copy()) : null;
+			FeeDisbursement _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 adds the disbursement. Any other Id modifies it.
 			if (entity.Id == 0)
 				_repository.Add(entity);

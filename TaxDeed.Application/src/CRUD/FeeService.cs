@@ -37,7 +37,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The last saved state is copied before the save and restored on failure. It is null
 			// for a fee never saved.
-			Fee _ret_DBSync = entity.DBSynch != null ? ((Fee)entity.DBSynch.Copy()) : null;
+			Fee _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			if (entity.Id == 0)
 				_repository.Add(entity);
 			else

@@ -35,7 +35,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The saved state is copied before the save so a failure can restore it. It is null
 			// for a new record.
-			GLNumber _ret_DBSync = entity.DBSynch != null ? ((GLNumber)entity.DBSynch.Copy()) : null;
+			GLNumber _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 adds the record. Any other Id modifies it.
 			if (entity.Id == 0)
 				_repository.Add(entity);

@@ -35,7 +35,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The saved state is copied before the save so a failed save can restore it. It is
 			// null for a record never saved.
-			LogInfo _ret_DBSync = entity.DBSynch != null ? ((LogInfo)entity.DBSynch.Copy()) : null;
+			LogInfo _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 means the record is new and is added. Otherwise it is modified.
 			if (entity.Id == 0)
 				_repository.Add(entity);

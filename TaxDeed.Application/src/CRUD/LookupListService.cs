@@ -35,7 +35,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The last saved state is copied first and restored if Save throws. It is null for a
 			// new list entry.
-			LookupList _ret_DBSync = entity.DBSynch != null ? ((LookupList)entity.DBSynch.Copy()) : null;
+			LookupList _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 adds the entry. Any other Id modifies it.
 			if (entity.Id == 0)
 				_repository.Add(entity);

@@ -35,7 +35,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The last saved state is copied before the save and put back if the save fails. It is
 			// null if the record was never saved.
-			MailNumber _ret_DBSync = entity.DBSynch != null ? ((MailNumber)entity.DBSynch.Copy()) : null;
+			MailNumber _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 adds the record. Any other Id updates it.
 			if (entity.Id == 0)
 				_repository.Add(entity);

@@ -35,7 +35,7 @@ namespace TaxDeed.Application.CRUD
 		{
 			// The last saved state is copied before the save and restored if Save throws. It is
 			// null for a new type.
-			NoteType _ret_DBSync = entity.DBSynch != null ? ((NoteType)entity.DBSynch.Copy()) : null;
+			NoteType _ret_DBSync = entity.DBSynch != null ? entity.DBSynch.Copy() : null;
 			// An Id of 0 adds the type. Any other Id modifies it.
 			if (entity.Id == 0)
 				_repository.Add(entity);

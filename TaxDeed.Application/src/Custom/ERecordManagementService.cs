@@ -21,7 +21,7 @@ namespace TaxDeed.Application.Custom
         private IDocumentRepository _documentRepository;
         private IImageManagementService _imageManagementService;
         private ICaseRepository _caseRepository;
-        private ILogInfoRepository _logInfoService;
+        private ILogInfoRepository _logInfoRepository;
         private IDocumentTypeRepository _documentTypeRepository;
         private long _loggedinUserId;
         private Setting.Retriever _retriever;
@@ -29,7 +29,7 @@ namespace TaxDeed.Application.Custom
 
         public ERecordManagementService(IERecordManagementRepository eRecordManagementRepository, IERecordRepository erecordRepositry,
                                         ISettingRepository settingRepository, IDocumentRepository documentRepository, IImageManagementService imageManagementService,
-                                        ICaseRepository caseRepository, ILogInfoRepository logInfoService, IDocumentTypeRepository documentTypeRepository)
+                                        ICaseRepository caseRepository, ILogInfoRepository logInfoRepository, IDocumentTypeRepository documentTypeRepository)
         {
             _eRecordManagementRepository = eRecordManagementRepository;
             _erecordRepositry = erecordRepositry;
@@ -37,7 +37,7 @@ namespace TaxDeed.Application.Custom
             _documentRepository = documentRepository;
             _imageManagementService = imageManagementService;
             _caseRepository = caseRepository;
-            _logInfoService = logInfoService;
+            _logInfoRepository = logInfoRepository;
             _documentTypeRepository = documentTypeRepository;
         }
 
@@ -54,7 +54,7 @@ namespace TaxDeed.Application.Custom
             _documentRepository.Init(loggedinUserId);
             _imageManagementService.Init(loggedinUserId, serviceEndPoint);
             _caseRepository.Init(loggedinUserId);
-            _logInfoService.Init(loggedinUserId);
+            _logInfoRepository.Init(loggedinUserId);
             _documentTypeRepository.Init(loggedinUserId);
         }
 
@@ -183,8 +183,8 @@ namespace TaxDeed.Application.Custom
                 return;
             }
             var log = LogInfo.CreateNew(message, "ERecord");
-            _logInfoService.Add(log);
-            _logInfoService.UnitofWork.Save();
+            _logInfoRepository.Add(log);
+            _logInfoRepository.UnitofWork.Save();
         }
 
         /// <summary>

@@ -24,10 +24,10 @@ namespace TaxDeed.Application.Custom
 		private IImageManagementService _imageManagementService;
 		private long _loggedinUserId;
 
-        public ReportRunnerService(IReportRunnerRepository searchRepository, ISettingRepository settingRepository, IReportRepository reportRepository,
+        public ReportRunnerService(IReportRunnerRepository reportRunnerRepository, ISettingRepository settingRepository, IReportRepository reportRepository,
             IPermissionService permissionService, IImageManagementService imageManagementService)
         {
-            this._reportRunnerRepository = searchRepository;
+            this._reportRunnerRepository = reportRunnerRepository;
             this._settingRepository = settingRepository;
             this._reportRepository = reportRepository;
             this._permissionService = permissionService;

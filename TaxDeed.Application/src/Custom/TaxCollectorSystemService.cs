@@ -17,9 +17,9 @@ namespace TaxDeed.Application.Custom
         private ISettingRepository _settingRepository;
 		private long _loggedinUserId;
 
-        public TaxCollectorSystemService(ITaxCollectorSystemRepository searchRepository, ISettingRepository settingRepository)
+        public TaxCollectorSystemService(ITaxCollectorSystemRepository taxCollectorSystemRepository, ISettingRepository settingRepository)
         {
-            this._taxCollectorSystemRepository = searchRepository;
+            this._taxCollectorSystemRepository = taxCollectorSystemRepository;
             this._settingRepository = settingRepository;
         }
 

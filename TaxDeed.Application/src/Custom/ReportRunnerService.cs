@@ -67,19 +67,19 @@ namespace TaxDeed.Application.Custom
         /// </summary>
         public void ImportReport(ReportDTO dto)
         {
-            var charge = ReportDTO.GetDomainEntityFromDTO(dto);
+            var importedReport = ReportDTO.GetDomainEntityFromDTO(dto);
 
             //find existing row to preserve id
-            var chg = _reportRepository.GetAll().Where(t => t.Code.NullSafeTrim().ToLower() == dto.Code.NullSafeTrim().ToLower()).FirstOrDefault();
+            var existingReport = _reportRepository.GetAll().Where(t => t.Code.NullSafeTrim().ToLower() == dto.Code.NullSafeTrim().ToLower()).FirstOrDefault();
             // New report: zero every id so the repository inserts the report and all its
             // parameters as new rows.
-            if (chg == null)
+            if (existingReport == null)
             {
                 //add the imported entity as is
-                chg = charge;
-                chg.Id = 0;
+                existingReport = importedReport;
+                existingReport.Id = 0;
 
-                foreach(ReportParameter child in chg.ReportParameters)
+                foreach(ReportParameter child in existingReport.ReportParameters)
                 {
                     child.ReportId = 0;
                     child.Id = 0;
@@ -89,11 +89,11 @@ namespace TaxDeed.Application.Custom
             {
                 //add the imported definition and reconcile ids
 
-                foreach (var childToImport in charge.ReportParameters)
+                foreach (var childToImport in importedReport.ReportParameters)
                 {
                     // SingleOrDefault throws if two stored parameters compare equal, so parameter
                     // names must be unique per report.
-                    var item = chg.ReportParameters.SingleOrDefault(t => (t.Parameter.CompareValue()) == (childToImport.Parameter.CompareValue()));
+                    var item = existingReport.ReportParameters.SingleOrDefault(t => (t.Parameter.CompareValue()) == (childToImport.Parameter.CompareValue()));
                     if (item == null)
                     {
                         // An unmatched parameter gets id 0 so it is inserted; a matched one keeps
@@ -108,31 +108,31 @@ namespace TaxDeed.Application.Custom
 
                 // The imported graph replaces the stored one but keeps the stored report id, and
                 // every parameter is repointed at that id.
-                var firstId = chg.Id;
-                chg = charge;
-                chg.Id = firstId;
+                var existingReportId = existingReport.Id;
+                existingReport = importedReport;
+                existingReport.Id = existingReportId;
 
-                foreach (ReportParameter child in chg.ReportParameters)
+                foreach (ReportParameter child in existingReport.ReportParameters)
                 {
-                    child.ReportId = firstId;
+                    child.ReportId = existingReportId;
                 }
             }
 
             //add the new row or save graph 
-            if (chg.Id == 0)
+            if (existingReport.Id == 0)
             {
-                _reportRepository.Add(chg);
+                _reportRepository.Add(existingReport);
             }
             else
             {
-                _reportRepository.Modify(chg);
+                _reportRepository.Modify(existingReport);
             }
 
             // The definition is saved before the file, so a failed file write leaves the
             // definition committed.
             _reportRepository.UnitofWork.Save();
 
-            SaveReportFile(chg, dto.CrystalReport);
+            SaveReportFile(existingReport, dto.CrystalReport);
         }
 
         /// <summary>

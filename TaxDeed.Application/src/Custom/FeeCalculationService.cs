@@ -62,18 +62,15 @@ namespace TaxDeed.Application.Custom
             }
             if ((FeeCalculation.Fees == null || FeeCalculation.Fees.Count == 0) | reload)
             {
-                var fees = _feeRepository.GetAll();
-                FeeCalculation.Fees = fees;
+                FeeCalculation.Fees = _feeRepository.GetAll();
             }
             if ((FeeCalculation.PaymentTypes == null || FeeCalculation.PaymentTypes.Count == 0) | reload)
             {
-                var payments = _paymentTypeRepository.GetAll();
-                FeeCalculation.PaymentTypes = payments;
+                FeeCalculation.PaymentTypes = _paymentTypeRepository.GetAll();
             }
             if ((FeeCalculation.Settings == null || FeeCalculation.Settings.Count == 0) | reload)
             {
-                var settings = _settingRepository.GetAll();
-                FeeCalculation.Settings = settings;
+                FeeCalculation.Settings = _settingRepository.GetAll();
             }
             FeeCalculation.Refresh = false;
         }

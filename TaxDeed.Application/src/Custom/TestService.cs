@@ -100,7 +100,6 @@ namespace TaxDeed.Application.Custom
         public void Test3()
         {
             var rpt = new TaxDeed.Domain.Entities.Report();
-            var rptParam = new TaxDeed.Domain.Entities.ReportParameter();
             rpt.Code = "R1";
             rpt.Description = "Test Report";
             _reportRepository.Add(rpt);

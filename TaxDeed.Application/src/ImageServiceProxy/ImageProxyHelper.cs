@@ -28,9 +28,7 @@ namespace TaxDeed.Application.ImageServiceProxy
             (binding as BasicHttpBinding).ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
 
             // The caller owns the returned client and is responsible for closing it.
-            IFileAccess client = new FileAccessClient(binding, address);
-            
-            return client;
+            return new FileAccessClient(binding, address);
         }
     }
 }

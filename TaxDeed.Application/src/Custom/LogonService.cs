@@ -86,15 +86,15 @@ namespace TaxDeed.Application.Custom
             TraceLogging.LogInfo("DBUpdates - End");
 
             List<User> users = _userRepository.GetAll();
-            string u;
+            string loginName;
             if (connection.UseWindowsAuthentication)
-                u = OSVersionInfo.NetworkLogin().ToLower();
+                loginName = OSVersionInfo.NetworkLogin().ToLower();
             else
-                u = connection.UserName.ToLower();
+                loginName = connection.UserName.ToLower();
 
             foreach (User user in users)
             {
-                if ((user.UserName??"").ToLower() == u)
+                if ((user.UserName??"").ToLower() == loginName)
                 {
                     if (!connection.UseWindowsAuthentication)
                     {
@@ -118,25 +118,25 @@ namespace TaxDeed.Application.Custom
                         TaxDeedConnection.ReadOnlyUser = user.ReadOnly.GetValueOrDefault();
 
                         List<WorkStation> workstations = _workStationService.GetAll();
-                        WorkStation w = WorkStation.GetCurrentUpdatedWorkStation(workstations);
+                        WorkStation workStation = WorkStation.GetCurrentUpdatedWorkStation(workstations);
 
-                        w.ApplicationLoginID = user.Id;
-                        w.ApplicationLoginUser = user.UserName;
-                        w.ApplicationLoginFullName = user.FullName;
-                        w.ApplicationVersion = System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString();
-                        w.LastLogon = _userRepository.GetCurrentDateTime();
-                        w.LoggedOn = true;
-                        if (w.FirstLogon == null)
+                        workStation.ApplicationLoginID = user.Id;
+                        workStation.ApplicationLoginUser = user.UserName;
+                        workStation.ApplicationLoginFullName = user.FullName;
+                        workStation.ApplicationVersion = System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString();
+                        workStation.LastLogon = _userRepository.GetCurrentDateTime();
+                        workStation.LoggedOn = true;
+                        if (workStation.FirstLogon == null)
                         {
-                            w.FirstLogon = w.LastLogon;
+                            workStation.FirstLogon = workStation.LastLogon;
                         }
-                        if (w.LastLogoff == null)
+                        if (workStation.LastLogoff == null)
                         {
-                            w.LastLogoff = w.LastLogon;
+                            workStation.LastLogoff = workStation.LastLogon;
                         }
-                        _workStationService.Modify(w);
+                        _workStationService.Modify(workStation);
 
-                        TraceLogging.LogInfo("Logged On: " + w.ApplicationLoginUser + " (" + w.ApplicationLoginID + ") PC=" + w.WorkstationName);
+                        TraceLogging.LogInfo("Logged On: " + workStation.ApplicationLoginUser + " (" + workStation.ApplicationLoginID + ") PC=" + workStation.WorkstationName);
 
                         connection.MinWinVersion = _dBChangesRepository.GetstringWindowsVersion().NullSafeTrim();
                         return connection;
@@ -153,11 +153,11 @@ namespace TaxDeed.Application.Custom
             try
             {
                 List<WorkStation> workstations = _workStationService.GetAll();
-                WorkStation w = WorkStation.GetCurrentUpdatedWorkStation(workstations);
-                if (w.Id == 0) { return; }
-                w.LastLogoff = _userRepository.GetCurrentDateTime();
-                w.LoggedOn = false;
-                _workStationService.Modify(w);
+                WorkStation workStation = WorkStation.GetCurrentUpdatedWorkStation(workstations);
+                if (workStation.Id == 0) { return; }
+                workStation.LastLogoff = _userRepository.GetCurrentDateTime();
+                workStation.LoggedOn = false;
+                _workStationService.Modify(workStation);
             }
             catch (Exception) { };
         }

@@ -1328,7 +1328,7 @@ namespace TaxDeed.Domain.Entities
             entity.SurplusFees = 0;
             entity.SurplusDisbursed = 0;
             entity.SurplusRemaining = 0;
-            entity.CaseType = 0;
+            entity.CaseType = (int)TheCaseType.Normal;
 			// An empty ledger is built so that Ledgers is never null on a new case. It also sets
 			// Surplus to 0, because there are no receipts yet.
 			entity.UpdateLedgers(true);
@@ -4661,9 +4661,9 @@ namespace TaxDeed.Domain.Entities
             // Unknown or unset values are treated as a normal case.
             switch (type)
             {
-                case 1:
+                case (int)TheCaseType.Escrow:
                     return TheCaseType.Escrow;
-                case 2:
+                case (int)TheCaseType.Misc:
                     return TheCaseType.Misc;
                 default:
                     return TheCaseType.Normal;

@@ -586,7 +586,7 @@ namespace TaxDeed.Domain.Entities
             result.ShowToUser = false;
             result.TotalDisbursement = 0;
             result.VariableName = "";
-            result.VariableType = 0;
+            result.VariableType = (int)FeeVariableType.NumericVariable;
             return result;
         }
         #endregion

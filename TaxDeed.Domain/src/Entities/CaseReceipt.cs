@@ -398,7 +398,7 @@ namespace TaxDeed.Domain.Entities
         {
             get
             {
-                return 0;
+                return (int)TaxDeed.Domain.Entities.LedgerType.Receipt;
             }
         }
 

@@ -569,11 +569,11 @@ namespace TaxDeed.Domain.Entities
 
 				DocumentImages.Remove(_docimg_original);
 
-				if (this.RedactStatus.GetValueOrDefault() != 0)
+				if (this.RedactStatus.GetValueOrDefault() != NORMALWILLNEEDREDACTION)
 				{
 					TraceLogging.LogInfo("%%%%%%%%%%% Redaction Reset", this, _docimg_normal);
 				}
-				this.RedactStatus = 0;
+				this.RedactStatus = NORMALWILLNEEDREDACTION;
 			}
 		}
 

@@ -633,7 +633,7 @@ namespace TaxDeed.Domain.Entities
                                         val = property.GetValue(caseitem, null);
                                         // VariableType 0 means a numeric base value; any other
                                         // value is read as a date.
-                                        if (cfd.VariableType == 0)
+                                        if (cfd.VariableType == (int)FeeVariableType.NumericVariable)
                                         {
 
                                             if (variableName == "TotalCertified")

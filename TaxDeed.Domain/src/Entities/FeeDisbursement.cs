@@ -359,7 +359,7 @@ namespace TaxDeed.Domain.Entities
             r.ShowToUser = false;
             r.StartDate = new DateTime(2000, 1, 1);
             r.VariableName = "";
-            r.VariableType = 0;
+            r.VariableType = (int)FeeVariableType.NumericVariable;
 
             return r;
         }

@@ -45,7 +45,7 @@ namespace TaxDeed.Domain.Entities
             {
                 // Type 0 counts as a credit and adds to the balance. Every other type subtracts
                 // the debit, for example Debit 25 gives -25.
-                if (Type == 0) return Credit;
+                if (Type == (int)LedgerType.Receipt) return Credit;
                 else return (Debit * -1);
             }
         }

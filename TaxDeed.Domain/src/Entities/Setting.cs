@@ -1822,9 +1822,9 @@ namespace TaxDeed.Domain.Entities
                     // including a missing setting (0), shows just the receipt number.
                     switch (ReceiptNumberFormat)
                     {
-                        case 1:
+                        case (int)ReceiptNumberDisplayFormat.ReceiptNumberDotPostedCount:
                             return ReceiptNumberDisplayFormat.ReceiptNumberDotPostedCount;
-                        case 2:
+                        case (int)ReceiptNumberDisplayFormat.ReceiptNumberAlpha:
                             return ReceiptNumberDisplayFormat.ReceiptNumberAlpha;
                         default:
                             return ReceiptNumberDisplayFormat.JustReceiptNumber;

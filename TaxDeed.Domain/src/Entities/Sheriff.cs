@@ -456,7 +456,7 @@ namespace TaxDeed.Domain.Entities
 					return string.Empty;
 
 				DateTime dateValue = (DateTime)value;
-                return ((DateTime)dateValue).ToString("MM/dd/yyyy HH:mm:ss.fff");
+                return dateValue.ToString("MM/dd/yyyy HH:mm:ss.fff");
             }
             catch { }
 

@@ -121,7 +121,6 @@ namespace TaxDeed.Domain.Entities
             public static void CheckCaseFee(CaseFee fee)
             {
                 bool addAll = false;
-                decimal ta = fee.TotalAmount;
 
                 if (fee.CaseFeeDisbursements.Count == 0)
                 {

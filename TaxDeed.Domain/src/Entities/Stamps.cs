@@ -27,8 +27,6 @@ namespace TaxDeed.Domain.Entities
         {
 
             var settingsRetriever = new Setting.Retriever(settings);
-            Document verifiedDocument = null;
-            Document otherConsolidatedDocument = null;
 
             // With no image given, the lowest ImageSequence is used. A document with no images
             // leaves the page tokens untouched.
@@ -155,8 +153,6 @@ namespace TaxDeed.Domain.Entities
                 int funcEnd = bracketValue.IndexOf(")");
                 string[] functions = null;
                 string[] condFunctions = null;
-                bool hasFunction = false;
-                bool hasCondFunctions = false;
                 if (funcStart > -1 && funcEnd > -1)
                 {
                     string funcTxt = bracketValue.Substring(funcStart + 1, funcEnd - funcStart - 1);

@@ -695,36 +695,36 @@ namespace TaxDeed.Domain.Entities
             get
             {
 
-                string larNum = this.DisburseAmount.ToString("c");
+                string amountText = this.DisburseAmount.ToString("c");
                 // Shorter amounts get more padding so the formatted values line up in a column.
                 // For example, a width of 16 applies below 10 and a width of 11 applies below
                 // 1,000,000. Amounts of 1,000,000 or more, and negative amounts, follow the first
                 // matching branch or are left unpadded.
                 if (this.DisburseAmount < 10m)
                 {
-                    larNum = larNum.PadLeft(16);
+                    amountText = amountText.PadLeft(16);
                 }
                 else if (this.DisburseAmount < 100m)
                 {
-                    larNum = larNum.PadLeft(15);
+                    amountText = amountText.PadLeft(15);
                 }
                 else if (this.DisburseAmount < 1000m)
                 {
-                    larNum = larNum.PadLeft(14);
+                    amountText = amountText.PadLeft(14);
                 }
                 else if (this.DisburseAmount < 10000m)
                 {
-                    larNum = larNum.PadLeft(13);
+                    amountText = amountText.PadLeft(13);
                 }
                 else if (this.DisburseAmount < 100000m)
                 {
-                    larNum = larNum.PadLeft(12);
+                    amountText = amountText.PadLeft(12);
                 }
                 else if (this.DisburseAmount < 1000000m)
                 {
-                    larNum = larNum.PadLeft(11);
+                    amountText = amountText.PadLeft(11);
                 }
-                return larNum;
+                return amountText;
             }
             set { }
         }

@@ -223,17 +223,17 @@ namespace TaxDeed.Domain.Entities
 		{
 			get
 			{
-				String _s = Description;
+				String _safeDescription = Description;
 
 				// Only the text after the first colon is kept. The two spaces appended first keep
 				// Substring in range when the colon is the last character.
-				if (_s.Contains(":"))
+				if (_safeDescription.Contains(":"))
 				{
-					_s += "  ";
-					_s = _s.Substring(_s.IndexOf(":") + 1).NullSafeTrim();
+					_safeDescription += "  ";
+					_safeDescription = _safeDescription.Substring(_safeDescription.IndexOf(":") + 1).NullSafeTrim();
 				}
 
-				_s = _s.Replace("\\", "_")
+				_safeDescription = _safeDescription.Replace("\\", "_")
 						.Replace("/", "_")
 						.Replace(":", "_")
 						.Replace("*", "_")
@@ -246,13 +246,13 @@ namespace TaxDeed.Domain.Entities
 				// The removal passes follow the underscore replacement, so the listed characters
 				// become "_" and any other invalid characters are dropped.
 				foreach (char c in Path.GetInvalidFileNameChars())
-					_s = _s.Replace(c.ToString(), "");
+					_safeDescription = _safeDescription.Replace(c.ToString(), "");
 
 				foreach (char c in Path.GetInvalidPathChars())
-					_s = _s.Replace(c.ToString(), "");
+					_safeDescription = _safeDescription.Replace(c.ToString(), "");
 
 
-				return _s;
+				return _safeDescription;
 			}
 		}
 
@@ -367,11 +367,11 @@ namespace TaxDeed.Domain.Entities
 				}
 			}
 
-			var _dix = image as DocumentImage;
+			var _img = image as DocumentImage;
 
 			int _seqDest = 1;
-			if (_dix != null)
-				_seqDest = _dix.ImageSequence.GetValueOrDefault(0) + (behind == true ? 1 : 0);
+			if (_img != null)
+				_seqDest = _img.ImageSequence.GetValueOrDefault(0) + (behind == true ? 1 : 0);
 
 			// Going from the highest sequence down, every row at or above the target, of either
 			// type, is shifted up by one; the loop stops at the first row below. The new rows were
@@ -989,12 +989,12 @@ namespace TaxDeed.Domain.Entities
 		}
 		public void SaveToXML(string file)
 		{
-			string _x = ToXML();
+			string _xml = ToXML();
 
 			// The XML is written to a temp file first and then moved, so the target never holds
 			// half a write. Replaces the target if it already exists.
 			var tmp = Path.GetTempFileName();
-			File.WriteAllText(tmp, _x);
+			File.WriteAllText(tmp, _xml);
 			File.Delete(file);
 			File.Move(tmp, file);
 			File.Delete(tmp);

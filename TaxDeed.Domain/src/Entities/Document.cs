@@ -375,8 +375,8 @@ namespace TaxDeed.Domain.Entities
 
 			// Going from the highest sequence down, every row at or above the target, of either
 			// type, is shifted up by one; the loop stops at the first row below. The new rows were
-			// added with their copied sequences, so they can be shifted here too, before line 351
-			// sets them.
+			// added with their copied sequences, so they can be shifted here too, before the lines
+			// below set them.
 			foreach (var _di2 in DocumentImages.OrderByDescending(t => t.ImageSequence.GetValueOrDefault(0)))
 			{
 				if (!(_di2.ImageSequence >= _seqDest))
@@ -614,7 +614,7 @@ namespace TaxDeed.Domain.Entities
 				_docimg_orig.ImageExtension = docimg_normal.ImageExtension;
 
 
-				// The copy must come before the new bytes are written at line 567, or the original
+				// The copy must come before the new bytes are written to the normal page, or the original
 				// would hold the changed image.
 				_docimg_orig.SetImageBytes(docimg_normal.TempImageBytes, props);
 

@@ -393,10 +393,9 @@ namespace TaxDeed.Infrastructure.Repositories.ERecording.ERecordProviders
                     result.Book = endorsement._Volume;
                     result.BookType = endorsement._VolumeTypeOtherDescription;
                     long orderId = 0;
-                    // FirstOrDefault returns null when there is no "._OrderID" key, and reading
-                    // _Value then throws; a null KEY array throws too. Both end in the caller's
-                    // catch and clear Success. The name comparison is case-sensitive.
-                    if (long.TryParse(priaResponse.RESPONSE.KEY.Where(x => string.Compare(x._Name, "._OrderID") == 0).FirstOrDefault()._Value, out orderId))
+                    // A missing KEY array or "._OrderID" key leaves TransactionID as it was. The
+                    // name comparison is case-sensitive.
+                    if (long.TryParse(priaResponse.RESPONSE.KEY?.Where(x => string.Compare(x._Name, "._OrderID") == 0).FirstOrDefault()?._Value, out orderId))
                     {
                         result.TransactionID = orderId;
                     }

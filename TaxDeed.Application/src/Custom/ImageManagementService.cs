@@ -909,8 +909,7 @@ public TaxDeed.Domain.Entities.DocumentImageSaveProps GetSaveProps()
 
 
         /// <summary>
-        /// Returns null when the set is empty. Each slot i holds the page whose ImageSequence
-        /// equals i, so sequences are expected to run from 1 to the page count without gaps.
+        /// Returns null when the set is empty. Pages are kept in sequence order.
         /// </summary>
         public byte[][] GetDocumentPages(IImages ImageCollection, TaxDeed.Infrastructure.CrossCutting.Utilities.Imaging.ImageType imgtype)
         {
@@ -922,7 +921,7 @@ public TaxDeed.Domain.Entities.DocumentImageSaveProps GetSaveProps()
             byte[][] images = new byte[ImageCollection.GetImageSet(imgtype).Count()][];
             for (int i = 1; i <= ImageCollection.GetImageSet(imgtype).Count(); i++)
             {
-                IImage img = ImageCollection.GetImageSet(imgtype).Where(t=>t.ImageSequence==i).FirstOrDefault();
+                IImage img = ImageCollection.GetImageSet(imgtype).OrderBy(t => t.ImageSequence).ElementAt(i - 1);
                 
                 byte[] ba = GetImage(img);
 

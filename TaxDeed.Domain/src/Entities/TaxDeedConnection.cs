@@ -48,7 +48,7 @@ namespace TaxDeed.Domain.Entities
             // connection file by hand, using the text written below.
             ConnectionPasswordEncrypted = WebMonitorCrypto.EncryptPlainString(ConnectionPassword);
             String body = "Remove the existing xml tag in the connection file:\r\n";
-            body += String.Format("<ConnectionPassword>{0}</ConnectionPassword>", ConnectionPassword) + "\r\n\r\nReplace it with the following xml tag:\r\n";
+            body += "<ConnectionPassword>...</ConnectionPassword>\r\n\r\nReplace it with the following xml tag:\r\n";
             body += String.Format("<ConnectionPasswordEncrypted>{0}</ConnectionPasswordEncrypted>", ConnectionPasswordEncrypted);
             body += "\r\n\r\nKeep this xml tag in the connection file:\r\n<UseEncryptedPassword>true</UseEncryptedPassword>";
             // GetTempFileName creates an empty file. Adding ".txt" gives a second path so the

@@ -182,9 +182,9 @@ begin
 				   ,[ModifyByUserId]
 				   ,[ModifyDate])
 			 VALUES
-				   ('050-000-341-109-00'
+				   ('050-000-341-109.00'
 				   ,'RECORDING GENERAL'
-				   ,'050-000-341-109-00'
+				   ,'050-000-341-109.00'
 				   ,1
 				   ,1
 				   ,GETDATE()

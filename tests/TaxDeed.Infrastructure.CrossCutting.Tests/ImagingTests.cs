@@ -7,6 +7,7 @@ using TaxDeed.Infrastructure.CrossCutting.Annotate;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.OCR;
 using TaxDeed.Infrastructure.CrossCutting.Utilities.PDFToTif;
+using TaxDeed.Infrastructure.CrossCutting.Utilities.Printing;
 using Xunit;
 
 namespace TaxDeed.Infrastructure.CrossCutting.Tests
@@ -67,6 +68,23 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
             byte[] removed = stamper.RemoveStamp(stamper.Stamp(Pages.Tiff("DEED"), settings), settings);
 
             Assert.Equal(new Size(850, 1100), Pages.SizeOf(removed));
+        }
+
+        [Theory]
+        [InlineData(TextDirection.TOP_TO_BOTTOM, 0)]
+        [InlineData(TextDirection.BOTTOM_TO_TOP, 2)]
+        public void AVerticalLabelPictureTurnsTheWayItsTextReads(TextDirection direction, int startY)
+        {
+            // A one-row picture whose first (leftmost) pixel is black.
+            using (var picture = new Bitmap(3, 1))
+            using (var item = new PrintItem(new byte[0], "printer"))
+            {
+                picture.SetPixel(0, 0, Color.Black);
+
+                picture.RotateFlip(item.GetRotateFlip(direction));
+
+                Assert.Equal(Color.Black.ToArgb(), picture.GetPixel(0, startY).ToArgb());
+            }
         }
 
         [Theory]

@@ -153,7 +153,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
             {
                 case TextDirection.BOTTOM_TO_TOP:
                     {
-                        return RotateFlipType.Rotate90FlipNone;
+                        return RotateFlipType.Rotate270FlipNone;
                     }
                 case TextDirection.RIGHT_TO_LEFT:
                     {
@@ -161,7 +161,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
                     }
                 case TextDirection.TOP_TO_BOTTOM:
                     {
-                        return RotateFlipType.Rotate270FlipNone;
+                        return RotateFlipType.Rotate90FlipNone;
                     }
                 case TextDirection.LEFT_TO_RIGHT:
                 default:

@@ -43,6 +43,18 @@ namespace TaxDeed.Infrastructure.CrossCutting.Tests
             Assert.Equal(new Size(850, 1100), Pages.SizeOf(stamped));
         }
 
+        [Fact]
+        public void RemovingAStampKeepsTheWholePageWhenTheSettingSaysSo()
+        {
+            // A letter page at 200 dpi is redrawn at 300 dpi: 8.5 x 11 inches is 2550 x 3300 pixels.
+            byte[] page = Pages.WithResolution(Pages.Tiff("RECORDED", 1700, 2200), 200);
+            var settings = Settings("Text", "FILED", "AddWhiteSpace", "true", "PreserveOriginalImageDimensions", "true");
+
+            byte[] removed = new AnnotateStamp().RemoveStamp(page, settings);
+
+            Assert.Equal(new Size(2550, 3300), Pages.SizeOf(removed));
+        }
+
         [Theory]
         [InlineData("TOP", true)]
         [InlineData("BOTTOM", false)]

@@ -650,9 +650,9 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.ImageManipulation
                     //Create new picture image and create a brush
                     if (this.PreserveOriginalImageDimensions == true)
                     {
-                        // PreserveOriginalImageDimensions keeps the pixel size of the source as
-                        // decoded. Otherwise only the cropped page area is kept.
-                        AnnotatedImage = new Bitmap(this.OriginalImage.Width, this.OriginalImage.Height);
+                        // PreserveOriginalImageDimensions keeps the full size of the page redrawn
+                        // at 300 DPI. Otherwise only the cropped page area is kept.
+                        AnnotatedImage = new Bitmap(this.ImageToReceiveAnnotation.Width, this.ImageToReceiveAnnotation.Height);
                         AnnotatedImage.SetResolution(300, 300);
                     }
                     else

@@ -277,7 +277,7 @@ namespace TaxDeed.Infrastructure.CrossCutting.Utilities.Printing
         /// <param name="e">Event information.</param>
         public void PrintLabelPage(object sender, PrintPageEventArgs e)
         {
-            using (Font myfont = new Font(AnnotationFontName, AnnotationFontSize, GraphicsUnit.Point))
+            using (Font myfont = IsHtml ? null : new Font(AnnotationFontName, AnnotationFontSize, GraphicsUnit.Point))
             {
                 // Joins the lines with newlines. This throws if AnnotationText is empty or null,
                 // even in HTML mode where the joined text is not drawn.

@@ -197,13 +197,14 @@ namespace TaxDeedLink
         #region Cart
         /// <summary>
         /// Duplicates are checked against SearchDocumentId, the same key RemoveDocFromCart
-        /// matches on. Keep these two keys in mind when changing either method.
+        /// matches on. Keep these two keys in mind when changing either method. A duplicate
+        /// returns null without saving.
         /// </summary>
-        public void AddDocToCart(Order cart, long id)
+        public ReceiptPostParams AddDocToCart(Order cart, long id)
         {
             foreach (Document doc in cart.Documents)
             {
-                if (doc.SearchDocumentId == id) return;
+                if (doc.SearchDocumentId == id) return null;
             }
 
 
@@ -221,17 +222,19 @@ namespace TaxDeedLink
             else
                 { AddFee(d, this.GetSettingValue.GetWebUserCopyFee()); } 
 
-            // The cart is saved right away with no GL operation. The reassignment only changes the
-            // local parameter, so the caller's reference is not updated.
+            // The cart is saved right away with no GL operation. The saved order and any failure
+            // message are returned to the caller in the entity.
             ReceiptPostParams entity = PostandRetryAsNeeded(GetReceiptEntity(cart));
             cart = entity.Order;
 
+            return entity;
         }
 
         /// <summary>
-        /// If no document matches, nothing is deleted, but the cart is still saved.
+        /// If no document matches, nothing is deleted, but the cart is still saved. The saved order
+        /// and any failure message are returned in the entity.
         /// </summary>
-        public void RemoveDocFromCart(Order cart, long id)
+        public ReceiptPostParams RemoveDocFromCart(Order cart, long id)
         {
             Document doc = null;
             foreach (Document d in cart.Documents)
@@ -247,6 +250,7 @@ namespace TaxDeedLink
 
             ReceiptPostParams entity = PostandRetryAsNeeded(GetReceiptEntity(cart));
             cart = entity.Order;
+            return entity;
         }
 
         /// <summary>

@@ -255,10 +255,9 @@ namespace TaxDeedLink
 
         /// <summary>
         /// Retries the save up to TimeDelay.DefaultNumberofRetries times, with no delay, no reload
-        /// and no decline check. After the last failure it returns silently, and the saved result
-        /// is kept only in the local variable, not passed back to the caller.
+        /// and no decline check. Returns the saved result; the last failure is thrown to the caller.
         /// </summary>
-        public void SaveOrderReceipt(ReceiptPostParams entity)
+        public ReceiptPostParams SaveOrderReceipt(ReceiptPostParams entity)
         {
             int iNumRetrysPerformed = 0;
 
@@ -271,10 +270,13 @@ namespace TaxDeedLink
                 catch (Exception)
                 {
                     iNumRetrysPerformed++;
+                    if (iNumRetrysPerformed >= TimeDelay.DefaultNumberofRetries) throw;
                     continue;
                 }
                 break;
             } while (iNumRetrysPerformed < TimeDelay.DefaultNumberofRetries);
+
+            return entity;
         }
 
         /// <summary>

@@ -337,9 +337,10 @@ namespace TaxDeedLink
         /// <summary>
         /// Requires at least one payment and a zero balance. The post is done with GLOperation POST
         /// so that a failure reloads the order and receipt. Documents and their types are then
-        /// loaded on the returned order.
+        /// loaded on the posted order, and the posted entity is returned so the caller can check
+        /// Receipt.ProcessMessage and PostExceptionMessage.
         /// </summary>
-        public void CheckoutCart(ReceiptPostParams entity)
+        public ReceiptPostParams CheckoutCart(ReceiptPostParams entity)
         {
             if (entity.Receipt.ReceiptPayments.Count() == 0) throw new Exception("Cannot Checkout - no payments");
 
@@ -350,6 +351,7 @@ namespace TaxDeedLink
             entity = PostandRetryAsNeeded(entity);
             EnsureAllSearchDocsLoaded(entity.Order);
             SetOrderDocTypes(entity.Order);
+            return entity;
         }
 
         /// <summary>

@@ -61,8 +61,9 @@ namespace Updater
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("Unable to read " + networkPath + ": " + ex.Message, "Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         public void GetLatestVersion()

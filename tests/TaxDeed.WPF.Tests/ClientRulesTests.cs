@@ -8,6 +8,7 @@ using Microsoft.Practices.Prism.Events;
 using TaxDeed.Domain.Entities;
 using TaxDeed.WPF.ClientServices;
 using TaxDeed.WPF.ClientServices.Container;
+using TaxDeed.WPF.ClientServices.ServiceLocator;
 using TaxDeed.WPF.Events;
 using ViewModelExportGridToFileFormat;
 using Xunit;
@@ -29,6 +30,17 @@ namespace TaxDeed.WPF.Tests
 
             ServiceLoader.LoadRuntimeServices();
             Assert.NotSame(aggregator, ServiceContainer.Instance.GetService<IEventAggregator>());
+        }
+
+        private interface ISampleService { }
+        private class SampleService : ISampleService { }
+
+        [Fact]
+        public void Service_locator_resolves_a_registered_service_by_its_type()
+        {
+            var locator = new UnityServiceLocator();
+            locator.Register<ISampleService, SampleService>();
+            Assert.IsType<SampleService>(locator.Get(typeof(ISampleService)));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace TaxDeed.WPF.ClientServices.ServiceLocator
     {
         T Get<T>();
 
-        Type Get(Type type);
+        object Get(Type type);
 
         T Get<T>(string key);
 

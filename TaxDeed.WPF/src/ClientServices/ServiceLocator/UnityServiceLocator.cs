@@ -26,9 +26,9 @@ namespace TaxDeed.WPF.ClientServices.ServiceLocator
             return unityContainer.Resolve<T>();
         }
 
-        public Type Get(Type type)
+        public object Get(Type type)
         {
-            return (Type)unityContainer.Resolve(type);
+            return unityContainer.Resolve(type);
         }
 
         public T Get<T>(string key)

@@ -30,10 +30,10 @@ namespace TaxDeed.WPF.ViewModels
                 return;
             }
 
-            // A non-null CashierDate marks the receipt as already posted, so the disbursement is
-            // only attempted for a receipt that has not been posted yet. A type id of zero or less
-            // means no receipt type is chosen.
-            if (SelectedCaseReceipt == null || SelectedCaseReceipt.Receipt == null || SelectedCaseReceipt.Receipt.CashierDate != null || SelectedCaseReceipt.Receipt.ReceiptTypeId <= 0)
+            // A non-null CashierDate marks the receipt as posted, and the disbursement is only
+            // attempted for a receipt that has been posted. A type id of zero or less means no
+            // receipt type is chosen.
+            if (SelectedCaseReceipt == null || SelectedCaseReceipt.Receipt == null || SelectedCaseReceipt.Receipt.CashierDate == null || SelectedCaseReceipt.Receipt.ReceiptTypeId <= 0)
             {
                 return;
             }

@@ -198,8 +198,8 @@ namespace TaxDeed.WPF.ViewModels
         {
             if (!Singleton.Setting.ApplicantPayAuctionFromFundsEnabled)
                 return;
-            // Only receipts not yet cashiered and with a receipt type set are handled.
-            if (SelectedCaseReceipt == null || SelectedCaseReceipt.Receipt == null || (SelectedCaseReceipt.Receipt.CashierDate.HasValue || (SelectedCaseReceipt?.Receipt?.ReceiptTypeId ?? 0) <= 0))
+            // Only receipts already cashiered and with a receipt type set are handled.
+            if (SelectedCaseReceipt == null || SelectedCaseReceipt.Receipt == null || (!SelectedCaseReceipt.Receipt.CashierDate.HasValue || (SelectedCaseReceipt?.Receipt?.ReceiptTypeId ?? 0) <= 0))
                 return;
             var receiptType = ReceiptTypes.FirstOrDefault(t => t.Id == SelectedCaseReceipt?.Receipt?.ReceiptTypeId);
             if (receiptType?.ProgramControl?.NullSafeTrimToLower() != "BuyerAuctionPayment".NullSafeTrimToLower())
